@@ -1,0 +1,41 @@
+namespace DravoTec.WinForms.DataProviders
+{
+	/// <summary>
+	/// <para>This Descriptor class specifies field descriptions for the DataViewProvider.</para>
+	/// </summary>
+	///
+	internal sealed class DataViewColumnDescriptor : DravoTec.WinForms.Internal.BasicDescriptor
+	{
+		private System.Data.DataColumn dataColumn;
+		private int index;
+
+		public DataViewColumnDescriptor(System.Data.DataColumn col, int idx) : base(col.ColumnName)
+		{
+			dataColumn = col;
+			index = idx;
+		}
+
+		#region PropertyDescriptor members
+
+		/// <summary>
+		/// <para>Returns the value of the specified data point.</para>
+		/// </summary>
+		///
+		public override object GetValue(object descriptor)
+		{
+			System.Data.DataRowView Row = (System.Data.DataRowView)descriptor;
+			return Row[index];
+		}
+
+		/// <summary>
+		/// <para>Queries the type of the data field.</para>
+		/// </summary>
+		///
+		public override System.Type PropertyType
+		{
+			get { return dataColumn.DataType; }
+		}
+
+		#endregion PropertyDescriptors memmbers
+	}
+}

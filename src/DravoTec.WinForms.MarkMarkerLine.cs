@@ -1,0 +1,235 @@
+using System;
+using System.Drawing;
+using System.Collections;
+using DravoTec.WinForms.Internal;
+namespace DravoTec.WinForms
+{
+	internal sealed partial class SeriesMarkPainter : PaintMarkBase
+	{
+		private void SetProperty(GalleryProp dwTypeProp)
+		{
+			m_dwTypeProp = dwTypeProp;
+			m_bConnected = (m_dwTypeProp & GalleryProp.Connected) != 0;
+			if (m_bConnected)
+			{
+				m_connectedMarkers = ((m_dwTypeProp & GalleryProp.Marker) != 0);
+			}
+			else
+			{
+				m_connectedMarkers = false;
+			}
+			if ((m_dwTypeProp & (GalleryProp.Stacked | GalleryProp.Percentage)) != 0)
+			{
+				m_nAccumulate = ACCUMFLAG.Accumulate;
+			}
+			else
+			{
+				m_nAccumulate = 0;
+			}
+			if ((m_attributesThis != null && m_attributesThis.stacked == Stacked.Stacked100) || m_defaultAttributes.stacked == Stacked.Stacked100)
+			{
+				m_nAccumulate |= (ACCUMFLAG.PerValue | ACCUMFLAG.ReplacePercentage);
+			}
+			if ((m_dwTypeProp & GalleryProp.AcumSeries) != 0)
+			{
+				m_nAccumulate |= (ACCUMFLAG.Accumulate | ACCUMFLAG.PerSeries);
+			}
+			if (m_attributesThis != null && m_attributesThis.stacked == Stacked.Normal)
+			{
+				if (m_attributesThis.barShape == BarShape.Cone || m_attributesThis.barShape == BarShape.Pyramid)
+				{
+					m_nAccumulate |= ACCUMFLAG.PerValue;
+				}
+			}
+			if (m_modeHighlight != 0)
+			{
+				m_galleryObject.ConnectedMarkers = m_connectedMarkers;
+			}
+		}
+		private void PaintHighlight(bool bMinor, bool bOnlyBase)
+		{
+			if (bMinor || (bOnlyBase != ((m_axisY.Style & AxisStyles.GridFront) != 0)))
+			{
+				if (m_axisY.ShouldBreakZero())
+				{
+					CalcCoord(bOnlyBase, 0.0, m_axisY, m_scaleInfo.m_bHorizontal, m_axisX.Line, true, HighlightState.Always);
+				}
+			}
+			if (m_scaleInfo.m_bUseXData && (bMinor || (bOnlyBase != ((m_axisX.Style & AxisStyles.GridFront) != 0))))
+			{
+				if (m_axisX.ShouldBreakZero())
+				{
+					CalcCoord(bOnlyBase, 0.0, m_axisX, !m_scaleInfo.m_bHorizontal, m_axisY.Line, true, HighlightState.Always);
+				}
+			}
+		}
+		public int CalcCoord(bool minor, double value, Axis axis, bool bNeg, Line line, bool bFade, HighlightState state)
+		{
+			Pen pen = CreatePenWithDimming(line, state);
+			int x = axis.ValueToPixel(value);
+			if (!bNeg)
+			{
+				if (x < m_scaleInfo.m_rcChart.top || x > m_scaleInfo.m_rcChart.bottom)
+				{
+					x = -1;
+				}
+				else if (bFade)
+				{
+					DrawHighlight(pen, x, minor);
+				}
+			}
+			else
+			{
+				if (x < m_scaleInfo.m_rcChart.left || x > m_scaleInfo.m_rcChart.right)
+				{
+					x = -1;
+				}
+				else if (bFade)
+				{
+					PaintHighlightFade(pen, x, minor);
+				}
+			}
+			pen.Dispose();
+			return x;
+		}
+		public void DrawHighlight(Pen penMarker, int yV, bool bMinor)
+		{
+			bool bRight = (m_scaleInfo.m_x3DSig >= 0) ? bMinor : !bMinor;
+			IEnumerator enum2 = new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? m_chart.Panes : null, m_scaleInfo).GetEnumerator();
+			try
+			{
+				while (enum2.MoveNext())
+				{
+					Rectangle r = (Rectangle)enum2.Current;
+					if (!IsFlag(AttributesFlags.Show3D))
+					{
+						m_gx.DrawLine(penMarker, r.Left, yV, r.Right, yV);
+					}
+					else
+					{
+						int zV;
+						if (bMinor)
+							zV = m_scaleInfo.m_zWall;
+						else if (m_scaleInfo.m_zWall == 0)
+							zV = m_scaleInfo.m_zMax;
+						else
+							zV = 0;
+						m_engine3D.DrawLine(m_gx, penMarker, r.Left, yV, zV, r.Right - 1, yV, zV);
+						int xV = bRight ? r.Right - 1 : r.Left;
+						m_engine3D.DrawLine(m_gx, penMarker, xV, yV, 0, xV, yV, m_scaleInfo.m_zMax);
+					}
+				}
+			}
+			finally
+			{
+				IDisposable disposable = enum2 as IDisposable;
+				if (disposable != null)
+				{
+					disposable.Dispose();
+				}
+			}
+		}
+		public void PaintHighlightFade(Pen penMarker, int yV, bool bMinor)
+		{
+			IEnumerator enum2 = new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? null : m_chart.Panes, m_scaleInfo).GetEnumerator();
+			try
+			{
+				while (enum2.MoveNext())
+				{
+					Rectangle r = (Rectangle)enum2.Current;
+					if (!IsFlag(AttributesFlags.Show3D))
+					{
+						m_gx.DrawLine(penMarker, yV, r.Top, yV, r.Bottom);
+						continue;
+					}
+					int z0;
+					if (bMinor)
+						z0 = m_scaleInfo.m_zWall;
+					else if (m_scaleInfo.m_zWall == 0)
+						z0 = m_scaleInfo.m_zMax;
+					else
+						z0 = 0;
+					m_engine3D.DrawLine(m_gx, penMarker, yV, r.Bottom, z0, yV, r.Top, z0);
+					bool bBottom = m_scaleInfo.HasFloor ? bMinor : !bMinor;
+					int pt = bBottom ? r.Bottom : r.Top;
+					m_engine3D.DrawLine(m_gx, penMarker, yV, pt, 0, yV, pt, m_scaleInfo.m_zMax);
+				}
+			}
+			finally
+			{
+				IDisposable disposable = enum2 as IDisposable;
+				if (disposable != null)
+				{
+					disposable.Dispose();
+				}
+			}
+		}
+		public void PaintHighlight(Brush brush, Color line, double value1, double value2, Axis axis)
+		{
+			double aMin;
+			double aMax;
+			axis.GetOrderedRange(out aMin, out aMax, true);
+			value1 = AdornmentPainter.Range(value1, aMin, aMax);
+			value2 = AdornmentPainter.Range(value2, aMin, aMax);
+			if (value1 != value2)
+			{
+				m_engine3D.SelectColor(m_gx, brush, line, BorderEffect.None);
+				int y1 = axis.ValueToPixel(value2);
+				int y2 = axis.ValueToPixel(value1) - 1;
+				if (axis.IsHorizontal(m_scaleInfo))
+				{
+					this.PaintWalls(brush, y1, y2);
+				}
+				else
+				{
+					this.DrawHighlight(brush, y1, y2);
+				}
+			}
+		}
+		private void DrawHighlight(Brush brush, int y1, int y2)
+		{
+			Point3D[] bottom = new Point3D[4];
+			Point3D[] top = new Point3D[4];
+			bottom[0].z = bottom[1].z = bottom[2].z = bottom[3].z = m_scaleInfo.m_zWall;
+			top[0].x = top[1].x = top[2].x = top[3].x = m_scaleInfo.m_xWall;
+			top[1].z = top[2].z = 0;
+			top[0].z = top[3].z = m_scaleInfo.m_zMax;
+			bottom[0].y = bottom[1].y = top[0].y = top[1].y = y1;
+			bottom[2].y = bottom[3].y = top[2].y = top[3].y = y2;
+			Pen pen = new Pen(brush);
+			try
+			{
+				IEnumerator enum2 = new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? m_chart.Panes : null, m_scaleInfo).GetEnumerator();
+				try
+				{
+					while (enum2.MoveNext())
+					{
+						Rectangle r = (Rectangle)enum2.Current;
+						bottom[0].x = bottom[3].x = r.Left + 1;
+						bottom[1].x = bottom[2].x = r.Right - 1;
+						m_engine3D.Polygon3D(m_gx, bottom, 4, brush, pen);
+					}
+				}
+				finally
+				{
+					IDisposable disposable = enum2 as IDisposable;
+					if (disposable != null)
+					{
+						disposable.Dispose();
+					}
+				}
+			}
+			finally
+			{
+				if (pen != null)
+				{
+					((IDisposable)pen).Dispose();
+				}
+			}
+			if (IsFlag(AttributesFlags.Show3D))
+			{
+				m_engine3D.Plane(m_gx, top, 4, brush, null);
+			}
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void AxisLabelEventHandler(object sender, AxisLabelEventArgs e);
+}

@@ -1,0 +1,10 @@
+namespace DravoTec.WinForms
+{
+	public enum BarShape
+	{
+		Rectangle,
+		Cylinder,
+		Cone,
+		Pyramid
+	}
+}

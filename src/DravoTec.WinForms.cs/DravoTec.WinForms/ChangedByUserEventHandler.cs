@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void ChangedByUserEventHandler(object sender, ChangedByUserEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate double CompactFormulaHandler(IDataArray dataArray, int seriesIndex, int pointFrom, int pointTo);
+}

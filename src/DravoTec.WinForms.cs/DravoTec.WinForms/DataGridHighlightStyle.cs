@@ -1,0 +1,10 @@
+namespace DravoTec.WinForms
+{
+	public enum DataGridHighlightStyle
+	{
+		None,
+		Auto,
+		Marker,
+		Series
+	}
+}

@@ -1,0 +1,9 @@
+namespace DravoTec.WinForms
+{
+	public enum PageOrientation
+	{
+		Default,
+		Portrait,
+		Landscape
+	}
+}

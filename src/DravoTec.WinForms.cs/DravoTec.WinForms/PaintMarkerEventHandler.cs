@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void PaintMarkerEventHandler(object sender, PaintMarkerEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void ProcessUrlEventHandler(object sender, ProcessUrlEventArgs e);
+}

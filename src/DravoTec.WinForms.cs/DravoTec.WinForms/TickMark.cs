@@ -1,0 +1,10 @@
+namespace DravoTec.WinForms
+{
+	public enum TickMark
+	{
+		None,
+		Outside,
+		Inside,
+		Cross
+	}
+}

@@ -1,0 +1,43 @@
+using System.Windows.Forms;
+
+namespace DravoTec.WinForms.Internal.Highlight
+{
+	using DravoTec.WinForms;
+
+	/// <summary>
+	/// Supports cases when user highlights individual points and resolves actual highlighting.
+	/// </summary>
+	public sealed class CustomGridLineResolver : AxisValueResolver, IHighlightResolver
+	{
+		CustomGridLine cgl;
+		public CustomGridLineResolver(Chart chart, CustomGridLine gridLine)
+			: base(chart, gridLine.Axis, gridLine.Value, gridLine.Highlight.Condition, false)
+		{
+			this.cgl = gridLine;
+		}
+
+		HighlightState IHighlightResolver.GetState(
+		   HighlightType itemType, object item)
+		{
+			if (itemType == HighlightType.CustomGridLine)
+			{
+				if (item == cgl) return HighlightState.Highlighted;
+				return HighlightState.Dimmed;
+			}
+			return base.GetState(itemType, item);
+		}
+
+		HighlightingEventArgs IHighlightResolver.GetHighlightingEventArgs()
+		{
+			return new HighlightingEventArgs(cgl);
+		}
+
+		protected override int Series
+		{
+			get
+			{
+				return cgl.Highlight.Series;
+			}
+		}
+	}
+}

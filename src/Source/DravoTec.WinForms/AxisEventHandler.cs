@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void AxisEventHandler(object sender, AxisEventArgs e);
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	public enum AxisFormat
+	{
+		None,
+		Number,
+		Currency,
+		Scientific,
+		Percentage,
+		Date,
+		LongDate,
+		Time,
+		DateTime
+	}
+}

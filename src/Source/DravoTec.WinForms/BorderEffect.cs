@@ -1,0 +1,12 @@
+namespace DravoTec.WinForms
+{
+	public enum BorderEffect
+	{
+		None,
+		Raised,
+		Light,
+		Dark,
+		Opposite,
+		Shadow
+	}
+}

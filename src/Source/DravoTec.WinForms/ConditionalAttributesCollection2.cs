@@ -1,0 +1,7 @@
+namespace DravoTec.WinForms
+{
+	internal interface ConditionalAttributesCollection2
+	{
+		void AddItem(int index, string text);
+	}
+}

@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void ConditionalAttributesEventHandler(object sender, ConditionalAttributesEventArgs e);
+}

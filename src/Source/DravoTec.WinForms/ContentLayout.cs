@@ -1,0 +1,10 @@
+namespace DravoTec.WinForms
+{
+	public enum ContentLayout
+	{
+		Spread,
+		Near,
+		Center,
+		Far
+	}
+}

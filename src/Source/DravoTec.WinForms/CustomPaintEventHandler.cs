@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void CustomPaintEventHandler(object sender, CustomPaintEventArgs e);
+}

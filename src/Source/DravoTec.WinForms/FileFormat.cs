@@ -1,0 +1,12 @@
+namespace DravoTec.WinForms
+{
+	public enum FileFormat
+	{
+		Binary,
+		BinaryTemplate,
+		Xml,
+		Text,
+		Bitmap,
+		Metafile
+	}
+}

@@ -1,0 +1,10 @@
+namespace DravoTec.WinForms
+{
+	public enum FillMode
+	{
+		Solid,
+		Monochrome,
+		Pattern,
+		Gradient
+	}
+}

@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void GetTipEventHandler(object sender, GetTipEventArgs e);
+}

@@ -1,0 +1,9 @@
+namespace DravoTec.WinForms
+{
+	public enum HighLowClose
+	{
+		Low,
+		Close,
+		High
+	}
+}

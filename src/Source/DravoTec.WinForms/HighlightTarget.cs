@@ -1,0 +1,7 @@
+namespace DravoTec.WinForms
+{
+	internal interface HighlightTarget
+	{
+		void OnHighlight(object sender, DravoTec.WinForms.Internal.Highlight.HighlightEventArgs e);
+	}
+}

@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void HighlightingEventHandler(object sender, HighlightingEventArgs e);
+}

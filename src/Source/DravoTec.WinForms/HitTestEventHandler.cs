@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void HitTestEventHandler(object sender, HitTestEventArgs e);
+}

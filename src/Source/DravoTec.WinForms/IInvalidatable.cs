@@ -1,0 +1,7 @@
+namespace DravoTec.WinForms
+{
+	internal interface IInvalidatable
+	{
+		void Invalidate();
+	}
+}

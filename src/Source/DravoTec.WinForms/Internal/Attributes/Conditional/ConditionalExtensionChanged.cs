@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+namespace DravoTec.WinForms
+{
+	internal enum ConditionalExtensionChanged
+	{
+		None,
+		Changed
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using DravoTec.WinForms.Adornments;
+
+namespace DravoTec.WinForms.Internal
+{
+	[Flags]
+	public enum AxisFlags
+	{
+		NonLinear = 1,
+		PointAttr = 2
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Windows.Forms;
+
+namespace DravoTec.WinForms.Internal
+{
+	[Flags]
+	public enum CommandMenuFlags
+	{
+		ExternalHandler = 1,
+		TopMenu = 2
+	}
+}

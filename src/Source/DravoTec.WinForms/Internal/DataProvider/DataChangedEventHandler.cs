@@ -1,0 +1,6 @@
+using DravoTec.WinForms.Adornments;
+
+namespace DravoTec.WinForms.Internal
+{
+	public delegate void DataChangedEventHandler(object sender, DataChangedEventArgs e);
+}

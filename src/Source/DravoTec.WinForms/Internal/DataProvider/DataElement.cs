@@ -1,0 +1,11 @@
+using DravoTec.WinForms.Adornments;
+
+namespace DravoTec.WinForms.Internal
+{
+	public enum DataElement
+	{
+		YValue,
+		XValue,
+		IniValue
+	}
+}

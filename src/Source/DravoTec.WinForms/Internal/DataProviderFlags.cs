@@ -1,0 +1,16 @@
+using System;
+using DravoTec.WinForms.Adornments;
+
+namespace DravoTec.WinForms.Internal
+{
+	[Flags]
+	public enum DataProviderFlags
+	{
+		None = 0,
+		ColumnNames = 1,
+		DelayReadToBind = 2,
+		AllocHidden = 4,
+		ChangedEvent = 8,
+		RequiredDataSize = 16
+	}
+}

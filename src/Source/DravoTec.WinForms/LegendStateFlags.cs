@@ -1,0 +1,8 @@
+namespace DravoTec.WinForms
+{
+	internal enum LegendStateFlags
+	{
+		Flag1 = 1,
+		Flag2 = 2
+	}
+}

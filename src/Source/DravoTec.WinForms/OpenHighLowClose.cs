@@ -1,0 +1,10 @@
+namespace DravoTec.WinForms
+{
+	public enum OpenHighLowClose
+	{
+		Low,
+		Open,
+		Close,
+		High
+	}
+}

@@ -1,0 +1,8 @@
+namespace DravoTec.WinForms
+{
+	public enum PersonalizeAction
+	{
+		Save,
+		Load
+	}
+}

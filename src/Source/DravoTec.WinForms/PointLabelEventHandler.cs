@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void PointLabelEventHandler(object sender, PointLabelEventArgs e);
+}

@@ -1,0 +1,8 @@
+namespace DravoTec.WinForms
+{
+	public enum RealTimeMode
+	{
+		Scroll,
+		Loop
+	}
+}

@@ -1,0 +1,9 @@
+namespace DravoTec.WinForms
+{
+	public enum Shadow
+	{
+		None,
+		Fixed,
+		Realistic
+	}
+}

@@ -1,0 +1,9 @@
+namespace DravoTec.WinForms
+{
+	public enum Stacked
+	{
+		No,
+		Normal,
+		Stacked100
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	[Flags]
+	internal enum TitleFlags
+	{
+		Flag1 = 1,
+		Flag2 = 2,
+		Flag4 = 4,
+		Flag8 = 8,
+		Flag16 = 16,
+		Flag32768 = 32768,
+		Default = 1
+	}
+}

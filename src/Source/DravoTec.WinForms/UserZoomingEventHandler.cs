@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms
+{
+	public delegate void UserZoomingEventHandler(object sender, UserZoomingEventArgs e);
+}

@@ -1,0 +1,377 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing.Design;
+using System.Drawing.Printing;
+using System.Globalization;
+using System.Resources;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using DravoTec.WinForms.Adornments;
+using DravoTec.WinForms.Internal;
+using System.ComponentModel.Design.Serialization;
+
+
+namespace DravoTec.WinForms
+{
+	/// <summary>
+	/// Provides a graphical representation of data.
+	/// </summary>
+	public partial class Chart : Control, IDeserializationCallback, IFrameClient, IAdornmentHost, IContainerX, IDualData, IDataAmbient, IPaintDCHost, IPersistable, ISerializable, ISupportInitialize, IChartComponent
+	{
+
+#region Private helpers
+		private string BuildInfoString(string format, HitType hitType, int series, int point, GetInfoStringFlag flags, string lineBreak)
+		{
+			series = Math.Max(series, 0);
+			point = Math.Max(point, 0);
+
+			IData dr = activeDataValues;
+
+			SeriesAttributes sa = GetSeriesAttributes2(series);
+			Axis ax = sa.AxisX;
+			Axis ay = sa.AxisY;
+			Gallery gal = sa.Gallery;
+			GalleryProp galTypeProps = sa.TypeProp;
+
+			CultureInfo culture = Culture;
+			ValueFormat formatX = ax.GetValueFormat();
+			ValueFormat formatY = ay.GetValueFormat();
+			string realFormat = "N" + formatY.Decimals.ToString(CultureInfo.InvariantCulture);
+
+			bool useIniValues = dr.YFrom.HasData && ((galTypeProps & GalleryProp.UseIniValues) != 0);
+			bool hasX = dr.X.HasData;
+
+			// Get the gallery's default format string
+			if (format == null)
+			{
+				if ((galTypeProps & GalleryProp.InfoString) != 0)
+				{
+					GalleryAttrFlag infoFlags = (GalleryAttrFlag)hitType;
+					if (hasX)
+						infoFlags |= GalleryAttrFlag.XData;
+					if (useIniValues)
+						infoFlags |= GalleryAttrFlag.IniData;
+
+					format = (string)sa.GalleryType.GetAttr(
+						(int)sa.Gallery,
+						GalleryAttribute.InfoString,
+						(int)infoFlags, null);
+				}
+				else
+				{
+					string maskName;
+					if ((galTypeProps & GalleryProp.Percentage) != 0)
+						maskName = "Mask.Percentage";
+					else if (useIniValues)
+						maskName = "Mask.Ini";
+					else if (hasX)
+						maskName = "Mask.XY";
+					else if (hitType == HitType.Between)
+						maskName = "Mask.Between";
+					else
+						maskName = "Mask.Default";
+
+					format = GetLocalizedString(maskName);
+				}
+			}
+
+			object reqSerObj = sa.GalleryType.GetAttr(
+					(int)sa.Gallery,
+					GalleryAttribute.NumSeriesPaint,
+					null, null);
+
+			int requiredSeries = (reqSerObj != null) ? (int)reqSerObj : sa.RequiredSeries;
+
+			double seriesTotal = Hidden;
+			double pointTotal = Hidden;
+			double seriesAspectY, seriesAspectX, pointAspectY, pointAspectX;
+
+			int valueIndex = 0;
+			int xIndex = 0;
+			int iniIndex = 0;
+			int legendIndex = 0;
+			int legendValuesIndex = 0;
+
+			int ii = 0;
+			int cnt = format.Length;
+			bool multiGallery = globalAttributes.HasMultiFlag(MultiFlag.Gallery);
+			int points = dr.Points;
+			int firstSeries = -1;
+			int originalSeries = series;
+
+			StringBuilder u = new StringBuilder(128);
+
+			while (ii < cnt)
+			{
+				bool skipSeparators = false;
+				char cc = format[ii];
+
+				if (cc != '%')
+				{
+					if (lineBreak != null && cc == '\n')
+						u.Append(lineBreak);
+					else
+						u.Append(cc);
+				}
+				else
+				{
+					ii++;
+					cc = (ii < cnt) ? format[ii] : '\0';
+
+					bool isHexDigit = (cc >= '0' && cc <= '9') || (cc >= 'a' && cc <= 'f');
+					series = originalSeries;
+
+					// A digit after the code selects a series relative to the first series of the group
+					if (!isHexDigit && (ii + 1 < cnt) && char.IsDigit(format[ii + 1]))
+					{
+						char cc1 = format[ii + 1];
+
+						if (firstSeries == -1)
+						{
+							if (multiGallery)
+							{
+								firstSeries = series;
+								while (firstSeries > 0 && GetSeriesAttributes2(firstSeries - 1).Gallery == gal)
+									firstSeries--;
+							}
+							else
+							{
+								firstSeries = series / requiredSeries * requiredSeries;
+							}
+						}
+
+						int offset = cc1 - '1';
+						ii++;
+						if (offset >= requiredSeries)
+							return u.ToString();
+
+						series = firstSeries + offset;
+						valueIndex = 0;
+						xIndex = 0;
+						iniIndex = 0;
+						legendIndex = 0;
+						legendValuesIndex = 0;
+					}
+
+					string s = null;
+					double value = Hidden;
+					ValueFormat valueFormat = formatY;
+					bool isText = false;
+					ILabelCollection labels;
+
+					switch (cc)
+					{
+						case '%' :
+							u.Append('%');
+							break;
+
+						case 'L' :
+							if (pointAttributes != null)
+							{
+								PointAttributes pr = pointAttributes.a(series, point);
+								if (pr != null)
+									s = pr.Text;
+
+								if (s == null)
+								{
+									pr = pointAttributes.a(-1, point);
+									if (pr != null)
+										s = pr.Text;
+								}
+							}
+							isText = true;
+							break;
+
+						case 'N' :
+							u.Append(point);
+							break;
+
+						case 'P' :
+						case 'T' :
+							if (DataValues.IsHiddenValue(pointTotal))
+								pointTotal = dr.GetPointTotal(point, out pointAspectY, out pointAspectX);
+
+							if (cc == 'T')
+							{
+								value = pointTotal;
+							}
+							else
+							{
+								double percent;
+								if (pointTotal == 0d)
+									percent = 0d;
+								else
+									percent = dr.Y[series, point] / pointTotal * 100d;
+
+								u.Append(percent.ToString(realFormat, culture));
+							}
+							break;
+
+						case 'S' :
+							u.Append(series);
+							break;
+
+						case 'i' :
+							if (useIniValues)
+							{
+								value = dr.YFrom[series, (point + iniIndex) % points] / ay.ScaleUnit;
+								iniIndex++;
+							}
+							break;
+
+						case 'k' :
+							isText = true;
+							labels = dr.GetValuesLegend(true);
+							if (labels != null)
+								s = labels[(point + legendValuesIndex) % points];
+							legendValuesIndex++;
+							break;
+
+						case 'l' :
+							isText = true;
+							labels = dr.GetValuesLegend(false);
+							if (labels != null)
+								s = labels[(point + legendIndex) % points];
+							legendIndex++;
+							break;
+
+						case 'p' :
+						case 't' :
+							if (DataValues.IsHiddenValue(seriesTotal))
+								seriesTotal = dr.GetSeriesTotal(series, out seriesAspectY, out seriesAspectX);
+
+							if (cc == 't')
+							{
+								value = seriesTotal;
+							}
+							else
+							{
+								double percent;
+								if (seriesTotal == 0d)
+									percent = 0d;
+								else
+									percent = dr.Y[series, point] / seriesTotal * 100d;
+
+								u.Append(percent.ToString(realFormat, culture));
+							}
+							break;
+
+						case 's' :
+							isText = true;
+							labels = dr.GetSeriesAttributes();
+							if (labels != null)
+								s = labels[series];
+							break;
+
+						case 'v' :
+							value = dr.Y[series, point + valueIndex] / ay.ScaleUnit;
+							valueIndex++;
+							break;
+
+						case 'x' :
+							if (hasX)
+							{
+								value = dr.X[series, (point + xIndex) % points] / ax.ScaleUnit;
+								valueFormat = formatX;
+								xIndex++;
+							}
+							break;
+
+						default:
+							// Not a code: keep the percent sign and read the digit again as text
+							if (cc >= '0' && cc <= '9')
+							{
+								u.Append('%');
+								ii--;
+							}
+							break;
+					}
+
+					if (isText)
+					{
+						if (!string.IsNullOrEmpty(s))
+							u.Append(DravoTec.WinForms.AdornmentPainter.a(culture, s, flags));
+						else
+							skipSeparators = true;
+					}
+					else if (!DataValues.IsHiddenValue(value))
+					{
+						u.Append(valueFormat.FormatNumber(value));
+					}
+				}
+
+				ii++;
+
+				// An empty text drops the separators that follow it
+				if (skipSeparators)
+				{
+					while (ii < cnt)
+					{
+						cc = format[ii];
+						if ((cc != '\n') && (cc != ' ') && (cc != '-'))
+							break;
+						ii++;
+					}
+				}
+			}
+
+			return u.ToString();
+		}
+
+		internal string CheckLicense(out string licInfo)
+		{
+			licInfo = null;
+
+			ResourceKind aat = this.licenseInfo.GetUsageFlags();
+			int code = (int) aat;
+
+			if ((aat & ResourceKind.Text) != 0)
+				return "LicExpired";
+
+			if ((aat & ResourceKind.Node) != 0)
+			{
+				licInfo = code.ToString("X", Culture);
+				return "LicInvalid";
+			}
+
+			licInfo = code.ToString("X", Culture);
+			return "LicError";
+		}
+
+
+		internal static String GetResourceString(String name)
+		{
+			ResourceManager rm = CreateResourceManager("CfxStrings", (Type)null);
+			ResourceSet rs = rm.GetResourceSet(Thread.CurrentThread.CurrentUICulture, true, true);
+			String s = rs.GetString(name);
+			rs.Close();
+
+			return s;
+		}
+
+		internal static String FormatResource(String name, params Object[] args)
+		{
+			String s = GetResourceString(name);
+			return String.Format(Thread.CurrentThread.CurrentCulture, s, args);
+		}
+
+		private String GetLocalizedString(String name)
+		{
+			if (this.messageTexts != null)
+			{
+				String s = (string) this.messageTexts[name];
+				if (s != null)
+					return s;
+			}
+
+			if (resourceSet2 == null)
+				this.EnsureResourceSet();
+
+			return resourceSet2.GetString(name);
+		}
+#endregion
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace DravoTec.WinForms {
+	public sealed class ChangedByUserEventArgs : EventArgs {
+		internal ChangedByUserEventArgs(){
+		}
+	}
+}

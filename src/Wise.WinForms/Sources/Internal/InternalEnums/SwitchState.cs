@@ -1,0 +1,11 @@
+namespace DravoTec.WinForms.Internal
+{
+	/// <summary>
+	/// Internal enum.
+	/// </summary>
+	internal enum SwitchState
+	{
+		Off,
+		On
+	}
+}

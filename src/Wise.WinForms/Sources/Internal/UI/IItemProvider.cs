@@ -1,0 +1,7 @@
+namespace DravoTec.WinForms.Internal.UI
+{
+	internal interface IItemProvider
+	{
+		ChartTabPageBase[] GetItems(SettingsDialog dialog);
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+namespace DravoTec.WinForms.Internal
+{
+	public class DataChangedEventArgs : EventArgs
+	{
+		public DataChangedEventArgs()
+		{
+		}
+	}
+}

@@ -1,0 +1,180 @@
+namespace DravoTec.WinForms.Internal {
+  using System.Drawing;
+  using System.Drawing.Drawing2D;
+  using DravoTec.WinForms;
+  using DravoTec.WinForms.Data;
+  using DravoTec.WinForms.Adornments;
+  using DravoTec.WinForms.Internal.Highlight;
+
+  public abstract class PaintMarkBase {
+    public bool m_bFirst;
+    public bool m_bAxis;
+    public int m_currentSeries;
+    public int m_currentPoint;
+    public int m_previousSeries;
+    public int m_previousPoint;
+    public int m_currentSeriesAttributes;
+    public double m_dValue;
+    public double m_dMarkerValue;
+    public double m_dXValue;
+    public double m_iniValue;
+    public double m_dAcumMin;
+    public double m_dAcumMax;
+    public bool m_bPaint;
+    public int m_xyValue;
+    public int m_xyIndex;
+    public int m_xyLastValue;
+    public int m_xyLastIndex;
+    public int m_nValues;
+    public int m_hiddenCount;
+    public bool m_hidden;
+    public bool m_hiddenLast;
+    public Outside m_clippedFlags;
+    public Outside m_clippedFlagsLast;
+    public int m_xyZero;
+    public bool m_bConnected;
+    public Point3D m_p3DMarker;
+    public double m_dTotalValue;
+    public double m_dTotalValueP;
+    public double m_dTotalValueN;
+    public double m_dTotalSeries;
+    public double m_dTotalSeriesP;
+    public double m_dTotalSeriesN;
+    public int m_xyWidth;
+    public int m_xyDist;
+    public int m_zDist;
+    public int m_zWidth;
+    public DrawText m_udtLabels;
+    public DrawText m_udtLabelsInvert;
+    public StringAlignment m_labelsAlignment;
+    public StringAlignment m_labelsLineAlignment;
+    public Point m_labelOffset;
+    public Point m_labelOffsetUser;
+    public int m_cyLabel;
+    public MarkerShape m_nOriginalMarkerShape;
+    public double m_minY;
+    public double m_maxY;
+    public double m_minX;
+    public double m_maxX;
+    public GalleryProp m_dwTypeProp;
+    public bool m_bBorders;
+    public Font m_markerFont;
+    public Font m_labelFont;
+    public Pen m_penBorder;
+    public Pen m_penMarker;
+    public Pen m_penMarkerLeft;
+    public Brush m_brushFill;
+    public Region m_regionClip;
+    public Region m_regionFull;
+    public IHighlightManager m_highlightManager;
+    public HighlightModes m_modeHighlight;
+    public HighlightState m_highlightState;
+    public int m_highlightedSeries;
+    public int m_minYPix;
+    public int m_maxYPix;
+    public int m_minXPix;
+    public int m_maxXPix;
+    public int m_nSide;
+    public int m_nCluster;
+    public int m_nSideBySide;
+    public int m_nDepth;
+    public int m_nThisCluster;
+    public Rectangle m_rcThisPane;
+    public bool m_fullPaint;
+    public Rectangle m_rcChart;
+    public IGraphicsEx m_gx;
+    public IGraphicsEx m_gxUtil;
+    public Bitmap m_bitmapDetect;
+    public int m_xDetect;
+    public int m_yDetect;
+    public bool m_bDetecting;
+    public bool m_bHitMarker;
+    public Color m_clrDetect;
+    public Brush m_brushClipped;
+    public int m_firstSeries;
+    public int m_lastSeries;
+    public int m_seriesSign;
+    public int m_firstPoint;
+    public int m_lastPoint;
+    public int m_pointSign;
+    public double m_fZero;
+    public PaintMarkFlags m_flags;
+    public System.Globalization.CultureInfo m_culture;
+    public AxesStyle m_axesStyle;
+    public PaintBar m_wPaintBar;
+    public IEngine3D m_engine3D;
+    public ChartStyles m_dwTypeExVal;
+    public int m_nDepthVal;
+    public int m_nValidated;
+    public bool m_rotatedView;
+    public MultiFlag m_dwMultiMask;
+    public ACCUMFLAG m_nAccumulate;
+    public AttributesBase m_attributesThis;
+    public ScaleInfoBase m_scaleInfo;
+    public AxisX m_axisX;
+    public AxisY m_axisY;
+
+    #region virtual methods
+
+    public abstract int SelectSeries(int nSeries);
+    public abstract bool SelectPoint(int series, int point, bool inBetween);
+    public abstract bool DetectCheck();
+    public abstract void ResetDetect();
+    public abstract void BeginLoop();
+    public abstract void EndLoop(int nChangeSeries, int nChangePoint);
+    public abstract int GetMarkerPos(int series, int point, out double dataValue);
+    public abstract void PaintCurrentPointLabel(Point p2D, bool fromPreviousPoint);
+    public abstract void PaintPointLabel(DrawText udt, string label, Point p2D);
+    public abstract void GetPointPos();
+    public abstract void DrawMarker(int x, int y, int z, int nRadius);
+    public abstract void DrawMarker(int x, int y, int z);
+    public abstract void CreateGDIObjects(bool optimize);
+    public abstract void InitPercentageLabel(out PercLabelInfo percLabel);
+    public abstract string GetPercentageLabel(PercLabelInfo percLabel, double dRel);
+    public abstract bool DimOrHighlight(int nSeries, int nPoint, bool bNext);
+    public abstract void ApplyHighlight(HighlightState highlightState);
+    public abstract Color DimmedColor(Color clr);
+    public abstract Pen CreatePen(Line line, ElementColor elemColor);
+    public abstract Pen CreatePenWithDimming(Line line, HighlightState highlightState);
+    public abstract Pen CreateBorderPen(Color clr, BorderEffect borderEffect, out bool bDisposePen);
+    public abstract int GetReqSeries(int nSeries);
+
+    // properties
+    public abstract Color BackColor {
+      get;
+    }
+    public abstract Color InsideColor { 
+      get;
+    }
+    public abstract string GetPointLabelFromEvent(Axis axis, string label, int series, int point);
+    public abstract string GetAxisLabelFromEvent(Axis axis, string label);
+    public abstract AttributesBase AttributesGlobal {
+      get;
+    }
+
+    #endregion
+
+    // diagnostic aid
+
+    [System.Diagnostics.Conditional ("SERVER")]
+    public abstract void SelectSeriesUIObject (int nSeries);
+    [System.Diagnostics.Conditional ("SERVER")]
+    public abstract void SelectPointUIObject (int nPoint);
+    [System.Diagnostics.Conditional ("SERVER")]
+    public abstract void SelectSeriesPointUIObject (int series, int point);
+    [System.Diagnostics.Conditional ("SERVER")]
+    public abstract void SelectSeriesPointUIObject (int series, int point, bool inBetween);
+
+    public bool IsMulti (MultiFlag dwMultiMask) {
+      return (m_dwMultiMask & dwMultiMask) != 0;
+    }
+
+    public bool IsStyle (ChartStyles style) {
+      return (m_dwTypeExVal & style) != 0;
+    }
+
+    public bool IsFlag (AttributesFlags flags) {
+      return (m_attributesThis.flags & flags) != 0;
+    }
+  }
+}
