@@ -6,7 +6,7 @@ using System.Drawing.Drawing2D;
 
 namespace DravoTec.WinForms
 {
-    internal sealed class SeriesMarkPainter : PaintMarkBase
+    internal sealed partial class SeriesMarkPainter : PaintMarkBase
     {
         private void UpdateFillBrush(ref Rectangle bounds, bool isPoint)
         {

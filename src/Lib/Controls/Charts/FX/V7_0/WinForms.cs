@@ -3,8 +3,6 @@ using System.Drawing;
 using DravoTec.WinForms.Internal.Highlight;
 
 namespace DravoTec.WinForms {
-	[TypeConverter(typeof(ExpandableObjectConverter))]
-	[ToolboxItem(false)]
 	public sealed partial class DataGrid : DockableBar, DravoTec.WinForms.Internal.IRequiresAmbient, DravoTec.WinForms.Internal.IPersistable, DravoTec.WinForms.Internal.IUIObject, DravoTec.WinForms.Internal.IScrollBarContainer, DravoTec.WinForms.Internal.IDockableBarMouse, DravoTec.WinForms.Internal.IHitTest, IHighlightSource, HighlightTarget {
 		#region Private classes
 		private struct CellPaintState {
