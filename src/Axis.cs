@@ -12,7 +12,7 @@ namespace DravoTec.WinForms
 	/// Represents a chart axis
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
-	public abstract partial class Axis : AxisSectionBase, IPersistable, ILegendItemCollection, IScrollBarContainer, IUIObjPaint, IUIObjectTrack, IHighlightObject, IRequiresAmbient, IRequiresIndex, IDisposable {
+	public abstract partial class Axis : AxisSectionBase, IPersistable, ILegendItemCollection, IScrollBarContainer, IUIObject, IUIObjPaint, IUIObjectTrack, IHighlightObject, IRequiresAmbient, IRequiresIndex, IDisposable {
 
 		internal const int DefaultSize = 40;
 		internal const int DefaultMargin = 6;

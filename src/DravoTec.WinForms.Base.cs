@@ -70,6 +70,38 @@ namespace DravoTec.WinForms
             return Color.White;
         }
 
+        public override Color BackColor
+        {
+            get
+            {
+                if (!IsStyle(ChartStyles.Monochrome))
+                {
+                    return ((Internal.IAmbientDisplay)uc).GetElementColor(Internal.ElementColor.Background);
+                }
+                return Color.White;
+            }
+        }
+
+        public override Color InsideColor
+        {
+            get
+            {
+                if (!IsStyle(ChartStyles.Monochrome))
+                {
+                    return ((Internal.IAmbientDisplay)uc).GetElementColor(Internal.ElementColor.PlotAreaColor);
+                }
+                return Color.White;
+            }
+        }
+
+        public override Internal.AttributesBase AttributesGlobal
+        {
+            get
+            {
+                return m_attributes;
+            }
+        }
+
         public void DrawBarAdornment(Internal.PaintBar paintBar, Internal.IAdornment adornment, bool paintBackground, Point offset)
         {
             bool flag = paintBackground && !IsStyle(ChartStyles.OnlyChart) && (m_dwTypeProp & Internal.GalleryProp.Axis) != 0 && !m_scaleInfo.m_rcChart.IsEmpty() && adornment == null;

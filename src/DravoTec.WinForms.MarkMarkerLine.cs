@@ -63,6 +63,12 @@ namespace DravoTec.WinForms
 				}
 			}
 		}
+		// zero (base) lines of the axes: before the series on the back wall (3D) or behind the
+		// series (2D), after the series in front of them when the axis has its grid in front
+		private void PaintAxesBackground(bool show3D, bool before)
+		{
+			PaintHighlight(show3D && before, before);
+		}
 		public int CalcCoord(bool minor, double value, Axis axis, bool bNeg, Line line, bool bFade, HighlightState state)
 		{
 			Pen pen = CreatePenWithDimming(line, state);
@@ -230,6 +236,31 @@ namespace DravoTec.WinForms
 			{
 				m_engine3D.Plane(m_gx, top, 4, brush, null);
 			}
+		}
+		// names the axis, section and grid-line painters call the above by
+		public int PaintGridLine(bool minor, double value, Axis axis, bool bNeg, CustomGridLine gridLine, bool bFade, HighlightState state)
+		{
+			return CalcCoord(minor, value, axis, bNeg, gridLine, bFade, state);
+		}
+		public void DrawAxisSection(Brush brush, Color line, double value1, double value2, Axis axis)
+		{
+			PaintHighlight(brush, line, value1, value2, axis);
+		}
+		public void FillRectangle(Brush brush, Color line, double value1, double value2, Axis axis)
+		{
+			PaintHighlight(brush, line, value1, value2, axis);
+		}
+		public void a(Brush brush, Color line, double value1, double value2, Axis axis)
+		{
+			PaintHighlight(brush, line, value1, value2, axis);
+		}
+		public void a(Pen penMarker, int xV, bool bMinor)
+		{
+			PaintHighlightFade(penMarker, xV, bMinor);
+		}
+		public void b(Pen penMarker, int yV, bool bMinor)
+		{
+			DrawHighlight(penMarker, yV, bMinor);
 		}
 	}
 }

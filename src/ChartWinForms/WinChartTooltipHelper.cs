@@ -86,7 +86,7 @@ namespace DravoTec.WinForms
 			int delay;
 			// resolve and check whether action is required
 			loc = _owner.PointToClient(Control.MousePosition);
-			resource = _text.ToString(loc);
+			resource = _text.GetContent(loc);
 			// check
 			if (!String.IsNullOrEmpty(resource))
 			{
@@ -172,6 +172,19 @@ namespace DravoTec.WinForms
 			Tick += handler;
 		}
 
+		// false when the timer must stop after the next tick
+		private bool _repeat = true;
+
+		/// <summary>
+		/// Stops a one-shot timer before its tick is delivered
+		/// </summary>
+		protected override void OnTick(EventArgs e)
+		{
+			if (!_repeat)
+				Stop();
+			base.OnTick(e);
+		}
+
 		#region AnimationTimer Members
 
 		/// <summary>
@@ -213,6 +226,18 @@ namespace DravoTec.WinForms
 		/// </summary>
 		void AnimationTimer.Start()
 		{	// start timer
+			Start();
+		}
+
+		/// <summary>
+		/// Starts timer with the given interval
+		/// </summary>
+		/// <param name="interval">interval in milliseconds</param>
+		/// <param name="repeat">false to stop after the first tick</param>
+		void AnimationTimer.Start(int interval, bool repeat)
+		{	// setup
+			Interval = interval;
+			_repeat = repeat;
 			Start();
 		}
 

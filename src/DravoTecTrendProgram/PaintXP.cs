@@ -133,6 +133,46 @@ namespace DravoTec.WinForms.Internal
                 _Style = value;
             }
         }
+        /// <summary>
+        /// Takes the colors and the font of the system for painting menus (<paramref name="menu"/> true) or tool bars.
+        /// </summary>
+        public void SyncSystem(bool menu, CommandStyles cmdStyle)
+        {
+            DisposePens();
+
+            clrBase = SystemColors.Control;
+            clrNormal = System.Windows.Forms.ProfessionalColors.ButtonCheckedHighlight;
+            clrHiliteBegin = System.Windows.Forms.ProfessionalColors.ButtonSelectedGradientBegin;
+            clrHiliteMiddle = System.Windows.Forms.ProfessionalColors.ButtonSelectedGradientMiddle;
+            clrHiliteEnd = System.Windows.Forms.ProfessionalColors.ButtonSelectedGradientEnd;
+            clrPushedBegin = System.Windows.Forms.ProfessionalColors.ButtonPressedGradientBegin;
+            clrPushedMiddle = System.Windows.Forms.ProfessionalColors.ButtonPressedGradientMiddle;
+            clrPushedEnd = System.Windows.Forms.ProfessionalColors.ButtonPressedGradientEnd;
+            clrToolBarBegin = System.Windows.Forms.ProfessionalColors.ToolStripGradientBegin;
+            clrToolBarMiddle = System.Windows.Forms.ProfessionalColors.ToolStripGradientMiddle;
+            clrToolBarEnd = System.Windows.Forms.ProfessionalColors.ToolStripGradientEnd;
+
+            brushNormal = new SolidBrush(clrNormal);
+            brushHilite = new SolidBrush(System.Windows.Forms.ProfessionalColors.ButtonSelectedHighlight);
+            brushPushed = new SolidBrush(System.Windows.Forms.ProfessionalColors.ButtonPressedHighlight);
+            penBorder = new Pen(System.Windows.Forms.ProfessionalColors.ButtonSelectedBorder);
+
+            // shared drawing objects of the commands
+            cmdPaint.Dispose();
+            cmdPaint.brushBack = new SolidBrush(menu ? System.Windows.Forms.ProfessionalColors.ToolStripDropDownBackground : clrBase);
+            cmdPaint.brushText = menu ? SystemBrushes.MenuText : SystemBrushes.ControlText;
+            cmdPaint.brushTextDisabled = new SolidBrush(SystemColors.GrayText);
+            if (_FontText != null)
+                cmdPaint.fontText = _FontText;
+            else if (commandUI != null)
+                cmdPaint.fontText = commandUI.MenuFont;
+            else
+                cmdPaint.fontText = SystemFonts.MenuFont;
+            cmdPaint.xGapText = ListGapText;
+            cmdPaint.cmdStyle = cmdStyle;
+
+            fSynced = true;
+        }
 
         #endregion
         #region IUIPaint Members

@@ -340,6 +340,27 @@ public class PointLabelOrganizer : IRequiresAmbient, IPersistable
 			((IAmbientDisplay)ambient).Repaint();
 	}
 
+	// the painters call the label pass under these names
+	internal void Initialize()
+	{
+		ResetLabels();
+	}
+
+	internal void Clear()
+	{
+		ReleaseLabels();
+	}
+
+	internal void a(DrawText drawText, string text, Point anchor, int length, Font font, Brush brush, Pen pen)
+	{
+		AddLabel(drawText, text, anchor, length, font, brush, pen);
+	}
+
+	internal void a(IGraphicsEx g, bool clip)
+	{
+		DrawLabels(g, clip);
+	}
+
 	internal void SuspendAutoArrange()
 	{
 		autoArrangeTemp = autoArrange;

@@ -233,7 +233,7 @@ namespace DravoTec.WinForms.Galleries {
 
 						if (!bPrevUpper && !bStick && pmb.m_attributesThis.gallery == Gallery.OpenHighLowClose) {
 							int yTick = bVert ? iPrevYPix : yPix;
-							Bar.DrawBarShape(pmb,
+							Bar.DrawBar(pmb,
 								bUpper ? xLeft - nTickWidth : xLeft + nWidth,
 								yTick,
 								nTickWidth,
@@ -245,7 +245,7 @@ namespace DravoTec.WinForms.Galleries {
 						}
 
 						if (!bStick || iPrevYPix != yPix || pmb.IsFlag (AttributesFlags.Show3D))
-							Bar.DrawBarShape(pmb,
+							Bar.DrawBar(pmb,
 								xLeft,
 								yPix,
 								nWidth,
@@ -258,7 +258,7 @@ namespace DravoTec.WinForms.Galleries {
 						if (!bClipped && !bStick && pmb.m_attributesThis.gallery != Gallery.Candlestick) {
 							int yBottom = bVert ? (pmb.m_bBorders ? yPix : yPix + 1) : iPrevYPix;
 							int yTop = bVert ? yPix : (pmb.m_bBorders ? iPrevYPix : iPrevYPix - 1);
-							Bar.DrawBarShape(pmb,
+							Bar.DrawBar(pmb,
 								bUpper ? xLeft + nWidth : xLeft - nTickWidth,
 								yTop,
 								nTickWidth,

@@ -71,7 +71,7 @@ namespace DravoTec.WinForms.Internal
 
 		static object LICENSE_SPINLOCK = new object();
 
-		string IResourceLookup.LicenseText(Type type, string text, ref ResourceKind licenseFlags)
+		string IResourceLookup.GetLicenseKey(Type type, string text, ref ResourceKind licenseFlags)
 		{
 			string licenseFile = LicenseHelper.GetResourceString(type, LICENSE_TEXT);
 			return ReadRegisteredLicense(licenseFile, text, type, ref licenseFlags);

@@ -23,6 +23,20 @@ namespace DravoTec.WinForms.Internal
 		{
 			return this.left == this.right && this.top == this.bottom;
 		}
+		public int X
+		{
+			get
+			{
+				return this.left;
+			}
+		}
+		public int Y
+		{
+			get
+			{
+				return this.top;
+			}
+		}
 		public int Width
 		{
 			get

@@ -269,7 +269,7 @@ namespace DravoTec.WinForms
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override string Text {
 			get {
-				return null;
+				return string.Empty;
 			}
 			set {
 				throw new NotSupportedException("Use Titles property instead.");

@@ -46,7 +46,7 @@ namespace DravoTec.WinForms
 			}
 		}
 
-		void ICollectionOwner.Attach(ConditionalAttributesCollection2 owner) {
+		void ICollectionOwner.SetCollection(ConditionalAttributesCollection2 owner) {
 			_owner = owner;
 		}
 
@@ -78,7 +78,7 @@ namespace DravoTec.WinForms
 		/// <returns>The result of setting the attribute on the base attributes.</returns>
 		protected internal override bool SetAttribute(AttributeCode attributeCode, object attributeValue) {
 			if(attributeCode == AttributeCode.Text && _owner != null) {
-				_owner.SetItemText(_index, (string)attributeValue);
+				_owner.UpdateText(_index, (string)attributeValue);
 			}
 			return base.SetAttribute(attributeCode, attributeValue);
 		}

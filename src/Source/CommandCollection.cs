@@ -239,7 +239,7 @@ namespace DravoTec.WinForms {
 			for (int i = 0; i < count; i++) {
 				Command command = commands[n + i];
 				if ((command.Style & CommandStyles.Selector) != 0)
-					command.SubCommands.SetParentIndex(n + i);
+					command.SubCommands.AssignParentIndex(n + i);
 			}
 			return idStart;
 		}

@@ -57,6 +57,10 @@ namespace DravoTec.WinForms {
 			return file;
 		}
 
+		protected CultureInfo h () {
+			return culture;
+		}
+
 		#region Public Methods
 
 		public  bool    Serialize (string  path, ref  bool      value, bool dflt) {
@@ -517,7 +521,7 @@ namespace DravoTec.WinForms {
 			if (bResolved) {
 				if ((objFlags & ObjFlags.Collection) != 0)
 					objRet = DeserializeObj (objRet, type, objFlags);
-				else if ((objFlags & ObjFlags.Array) != 0)
+				else if (((objFlags & ObjFlags.Array) != 0) || (objRet is Array))
 					objRet = DeserializeArray (objRet);
 
 				o = objRet as IPersistable;

@@ -37,7 +37,7 @@ namespace DravoTec.WinForms
 			if (axisLayout == null)
 				UpdateScaleData(scaleInfo);
 
-			if (axisLayout.a() && !calculateFromMinMax)
+			if (axisLayout.IsEnabled() && !calculateFromMinMax)
 			{
 				if (!IsValidValue(maxValue) || !IsValidValue(minValue))
 					return;
@@ -246,6 +246,29 @@ namespace DravoTec.WinForms
 		internal ValueFormat GetValueFormat()
 		{
 			return altValueFormat ?? valueFormat;
+		}
+
+		internal ValueFormat ak()
+		{
+			return GetValueFormat();
+		}
+
+		/// <summary>
+		/// Gets the range shown by the axis (see <see cref="GetOrderedRange"/>).
+		/// </summary>
+		internal void GetRange(out double min, out double max, bool includeInverted)
+		{
+			GetOrderedRange(out min, out max, includeInverted);
+		}
+
+		internal void a(out double min, out double max, bool includeInverted)
+		{
+			GetOrderedRange(out min, out max, includeInverted);
+		}
+
+		internal Size a(IGraphicsEx gx, Font font, bool is3D)
+		{
+			return MeasureLabels(gx, font, is3D);
 		}
 
 		/// <summary>

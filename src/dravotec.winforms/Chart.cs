@@ -116,7 +116,7 @@ namespace DravoTec.WinForms {
             this.toolBar = (ToolBar)persist.Serialize("ToolBar", this.toolBar, "ToolBar", ObjFlags.None);
             this.toolBarBottom = (ToolBar)persist.Serialize("MenuBar", this.toolBarBottom, "ToolBar", ObjFlags.None);
             this.legendBox = (LegendBox)persist.Serialize("LegendBox", this.legendBox, "LegendBox", ObjFlags.None);
-            if ((persist.FileContents & FileContents.WorkSpaceMask) == 0) {
+            if (((FileContents)persist.FileContents & FileContents.WorkSpaceMask) == 0) {
                 this.dataGrid = (DataGrid)persist.Serialize("DataGrid", this.dataGrid, "DataGrid", ObjFlags.None);
             }
             if (!bVBPersist) {

@@ -60,7 +60,7 @@ namespace DravoTec.WinForms {
 			}
 			set {
                 if (collection != null)
-                    collection.ChangeGridLineText(owner, this._text);
+                    collection.UpdateText(owner, value);
 				_text = value;
                 RepaintFull();
 			}

@@ -210,7 +210,7 @@ namespace DravoTec.WinForms
                 m_regionFull = m_gx.Clip;
                 this.SetClipRegion(new Rectangle(m_rcChart.X, m_rcChart.Y, m_rcChart.Width, m_rcChart.Height));
             }
-            bool createObjects = (m_modeHighlight == Highlight.HighlightModes.None);
+            bool createObjects = (m_modeHighlight == Internal.Highlight.HighlightModes.None);
             while(m_nValues != 0)
             {
                 BeginLoop();
@@ -357,7 +357,7 @@ namespace DravoTec.WinForms
             m_bFirst = false;
         }
 
-        private static StringAlignment InvertAlignment(StringAlignment alignment)
+        private StringAlignment InvertAlignment(StringAlignment alignment)
         {
             if(alignment == StringAlignment.Near)
             {

@@ -390,7 +390,7 @@ namespace DravoTec.WinForms
 			{
 				case Gallery.Lines:
 				case Gallery.Step:						
-					attributes = new Line();
+					attributes = new Galleries.Line();
 					break;
 
 				case Gallery.Area:
@@ -649,7 +649,7 @@ namespace DravoTec.WinForms
 				{
 					this.attr.SetFlag( AttributesFlags.Horizontal, value );
 					Ambient.ScaleInfo.m_bHorizontal = this.ComputeHorizontal();
-					this.RePaint( ( RepaintFlags )2031679 );
+					this.Repaint( ( RepaintFlags )2031679 );
 				}
 			}			
 		}
@@ -678,7 +678,7 @@ namespace DravoTec.WinForms
 				if (this.attr.stacked != value)
 				{
 					this.SetAttribute( AttributeCode.Stacked, ( object )value );					
-					this.RePaint( ( RepaintFlags )2097184 );
+					this.Repaint( ( RepaintFlags )2097184 );
 				}
 			}
 		}
@@ -772,7 +772,7 @@ namespace DravoTec.WinForms
 			{
 				this.attr.SetFlag( AttributesFlags.EachBar, value );
 				Ambient.ReloadLegendBox();
-				this.RePaint( ( RepaintFlags )4912 );
+				this.Repaint( ( RepaintFlags )4912 );
 			}
 		}
 

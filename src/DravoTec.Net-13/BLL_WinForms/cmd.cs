@@ -642,7 +642,7 @@ namespace DravoTec.WinForms
             Rectangle bounds = e.Bounds;
             int subIndex = e.SubIndex;
             color = this.ambient.GetPaletteColor((subIndex < 0) ? 0 : subIndex);
-            IUIObject uiObject = this.chart.DrawWindow.GetUIObject();
+            IUIObject uiObject = this.chart.DrawWindow.GetActiveObject();
             if (id != CommandId.ColorCombo)
             {
                 bounds.Width = bounds.Height;

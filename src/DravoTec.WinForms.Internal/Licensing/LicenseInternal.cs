@@ -704,6 +704,52 @@ namespace DravoTec.WinForms.Internal
             Thread.SetData(namedDataSlot, true);
         }
 
+        /// <summary>Returns the extra fields of the license ("name=value;..."), null when none.</summary>
+        internal string GetKey()
+        {
+            return this.extra;
+        }
+
+        /// <summary>Extra license fields, read by the upgrade prompt.</summary>
+        internal string w()
+        {
+            return this.GetKey();
+        }
+
+        /// <summary>True when the license was issued for another caller (use is restricted).</summary>
+        internal bool b()
+        {
+            return (this.usageFlags & ResourceKind.Footer) == ResourceKind.Footer;
+        }
+
+        /// <summary>True when the license grants access (see <see cref="EvaluateAccess"/>).</summary>
+        internal bool b(bool force)
+        {
+            return this.EvaluateAccess(force);
+        }
+
+        /// <summary>Serial shown in the about/watermark text.</summary>
+        internal object d()
+        {
+            if (this.userName == null)
+            {
+                return this.serialNumber;
+            }
+            return this.ComputeSerial();
+        }
+
+        /// <summary>The license state flags.</summary>
+        internal ResourceKind f()
+        {
+            return this.stateFlags;
+        }
+
+        /// <summary>The notice (or expiry) message of the license, null when none.</summary>
+        internal string o()
+        {
+            return this.message;
+        }
+
         private void ShowSubscriptionReminder(int daysRemaining)
         {
             string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), @"SysaVo\License Manager\SysaVo.LicenseManager.exe");

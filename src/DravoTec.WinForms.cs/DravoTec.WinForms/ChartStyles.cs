@@ -27,6 +27,7 @@ namespace DravoTec.WinForms
 		NoTextSmoothing = 0x10000000,
 		PaintNoChart = 0x20000000,
 		HideZLabels = 0x40000000,
+		Custom = 0x1000,
 		Default = 0x1e4402
 	}
 }

@@ -29,6 +29,8 @@ namespace DravoTec.WinForms
 		TitlesText = 0x200000,
 		CustomGridlinesText = 0x400000,
 		Template = 0x10EC3B,
-		Default = 0x1CFFFF
+		Default = 0x1CFFFF,
+		None = 0,
+		WorkSpaceMask = ReuseExtensions | TitlesText | CustomGridlinesText
 	}
 }

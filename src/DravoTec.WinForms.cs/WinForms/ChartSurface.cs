@@ -25,7 +25,7 @@ namespace DravoTec.WinForms
 	sealed internal class ChartSurface :
         Control,
 	    IHitTest,
-	    DravoTec.WinForms.Internal.Highlight.IHighlightSource, IItemProvider, IContentProvider, IUIObjectTrack
+	    DravoTec.WinForms.Internal.Highlight.IHighlightSource, IItemProvider, IContentProvider, IUIObject, IUIObjectTrack
 	{
 
 		#region Fields
@@ -155,7 +155,7 @@ namespace DravoTec.WinForms
 
 		#region IContentProvider
 
-		string IContentProvider.a(Point position) 
+		string IContentProvider.GetContent(Point position) 
 		{
 			if (this.tooltipActive)
 				return null;
@@ -165,7 +165,7 @@ namespace DravoTec.WinForms
 			chart.OnGetTip(args);
 			return args.Text;
 		}
-		bool IContentProvider.a()
+		bool IContentProvider.HasContent()
 		{
 			return chart.ToolTips && trackObject == null;
 		}
@@ -446,7 +446,7 @@ namespace DravoTec.WinForms
 			}
 
 			tooltipActive = false;
-			HitTestEventArgs e2 = new HitTestEventArgs(e,this,trackObject);
+			HitTestEventArgs e2 = new HitTestEventArgs(e,this,trackObject as IHitTestElement);
 			chart.OnMouseMove(e2);
 			if (e2.Handled)
 				return;

@@ -165,7 +165,7 @@ namespace DravoTec.WinForms
 			set
 			{
 				if (owner != null)
-					owner.SetText(index, value);
+					owner.UpdateText(index, value);
 				attributes.Text = value;
 			}
 		}

@@ -247,6 +247,11 @@ namespace DravoTec.WinForms
 			}
 		}
 
+		object IListPersist.ItemFromIndex(int[] indexes)
+		{
+			return this[IndexesToItem(indexes)];
+		}
+
 		private object IndexesToItem(int[] indexes)
 		{
 			if (parent != null)

@@ -47,7 +47,7 @@ namespace DravoTec.WinForms
 		void IPersistable.Serialize(bool storing, IPersistBase persist)
 		{
 			base.Serialize(storing, persist);
-			if ((persist.Flags & PersistBase.Flags.Legacy) != PersistBase.Flags.None)
+			if ((persist.Flags & PersFlags.Legacy) != PersFlags.None)
 			{
 				return;
 			}
@@ -168,11 +168,11 @@ namespace DravoTec.WinForms
 			}
 			return 0;
 		}
-		bool IContentProvider.HasImages()
+		bool IContentProvider.HasContent()
 		{
 			return (this.toolBarFlags & ToolBarFlags.TextOnly) == 0;
 		}
-		string IContentProvider.GetText(Point point)
+		string IContentProvider.GetContent(Point point)
 		{
 			if (this.itemWithFocus >= 0)
 			{

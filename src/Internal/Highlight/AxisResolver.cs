@@ -1,5 +1,5 @@
 using DravoTec.WinForms;
-using DravoTec.WinForms.Highlight;
+using DravoTec.WinForms.Internal.Highlight;
 
 namespace DravoTec.WinForms.Internal.Highlight 
 {

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Forms;
 using DravoTec.WinForms;
-using DravoTec.WinForms.Highlight;
+using DravoTec.WinForms.Internal.Highlight;
 
 namespace DravoTec.WinForms.Internal.Highlight 
 {

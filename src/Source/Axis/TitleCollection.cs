@@ -59,6 +59,17 @@ namespace DravoTec.WinForms{
             }
         }
 
+        // The chart paints and hit tests its titles in the margins under these names
+        internal void b(SeriesMarkPainter painter, System.Drawing.Rectangle[] clipRects)
+        {
+            PaintTitles(painter, clipRects);
+        }
+
+        internal IUIObject a(SeriesMarkPainter painter, System.Drawing.Rectangle[] clipRects)
+        {
+            return FindHighlightedTitle(painter, clipRects);
+        }
+
         internal int MeasureTitles(IGraphicsEx graphics, RepaintFlags flags, ref Rectangle bounds)
         {
             int size = 0;

@@ -25,6 +25,7 @@ namespace DravoTec.WinForms.Internal
 		bool Paint ( PaintBar paintBar, ref PaintInfo paintInfo );
 
 		void AddToFrame(IFrame frame);
+		void Repaint();
     }
 
 	public interface IDockableBarMouse

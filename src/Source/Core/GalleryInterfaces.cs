@@ -20,6 +20,7 @@ namespace DravoTec.WinForms.Internal
 
 	[Flags]
 	public enum GetInfoStringFlag {
+		None = 0,
 		Title = 1,
 		Url = 2,
 		EncodeNewLine = 16,
@@ -162,6 +163,13 @@ namespace DravoTec.WinForms.Internal
 		NoTransparency	=	0x20000000 ,	
 		CustomLegend	=   0x40000000 ,	//gallery sets its own legend (may use more than one point on the legend/series)
 		NoCrossTab	=   0x80000000 ,	
+		XValues			=	0x100000000 ,	//gallery uses the X values
+		YValues			=	0x200000000 ,	//gallery uses the Y values
+		HasAxesY2		=	0x400000000 ,	//gallery may use a secondary Y axis
+		SameAxisY1Y2	=	0x800000000 ,	//primary and secondary Y axes share the scale
+		Missing			=	0x1000000000 ,	//gallery handles hidden (missing) values
+		Legend			=	0x2000000000 ,	//gallery shows points (not series) in the legend
+		DataDependent	=	0x4000000000 ,	//gallery appearance depends on the data values
 	}
 
 	public interface IGalleryType

@@ -8,6 +8,10 @@ namespace DravoTec.WinForms
 
 		void Stop();
 
+		void Start();
+
+		void Reset(int period, bool kill);
+
 		int Interval
 		{
 			get;

@@ -23,6 +23,13 @@ namespace DravoTec.WinForms
 		Flag33554432 = 33554432,
 		Flag67108864 = 67108864,
 		Flag134217728 = 134217728,
-		Flag268435456 = 268435456
+		Flag268435456 = 268435456,
+		CustomFont = Flag1,
+		NoGalleryValidation = Flag512,
+		SeriesNotPersisted = Flag1024,
+		b = Flag32,
+		UnmanagedCode = Flag65536,
+		n = Flag8388608,
+		Transient = Flag16777216
 	}
 }

@@ -18,6 +18,7 @@ namespace DravoTec.WinForms
 		SmartList = 0x100,
 		ShowTextOnly = 0x200,
 		SelectorChild = 0x400,
-		Transposed = 0x800
+		Transposed = 0x800,
+		TextOnly = ShowTextOnly
 	}
 }

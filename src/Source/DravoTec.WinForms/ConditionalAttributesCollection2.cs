@@ -2,6 +2,6 @@ namespace DravoTec.WinForms
 {
 	internal interface ConditionalAttributesCollection2
 	{
-		void AddItem(int index, string text);
+		void UpdateText(int index, string text);
 	}
 }

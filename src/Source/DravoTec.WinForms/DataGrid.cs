@@ -822,7 +822,7 @@ namespace DravoTec.WinForms {
         }
 
         protected override bool PaintClient(PaintBar paint, ref PaintInfo paintInfo) {
-            bool bMonochrome = (paint & PaintBar.Monochrome) != 0;
+            bool bMonochrome = (paint & Internal.PaintBar.Monochrome) != 0;
             SeriesMarkPainter painter = new SeriesMarkPainter(ambient as Chart, paintInfo.gx);
             painter.InitializePaintRange(false);
             if (needsRefresh) {
@@ -1887,7 +1887,7 @@ namespace DravoTec.WinForms {
             return !horizontalGridColorAmbient.IsFromAmbient;
         }
 
-        void HighlightTarget.a(object sender, HighlightEventArgs args) {
+        void HighlightTarget.OnHighlight(object sender, HighlightEventArgs args) {
             HighlightModes mode = args.Mode;
             if ((mode & HighlightModes.GlobalChange) != 0) {
                 highlightAttributes.SetMode(mode);

@@ -7,6 +7,9 @@ namespace DravoTec.WinForms
 		Hook2,
 		Hook3,
 		Hook4,
-		Hook5
+		Hook5,
+		XMethod,
+		Control,
+		Mouse
 	}
 }

@@ -5,6 +5,7 @@ namespace DravoTec.WinForms
 		Solid,
 		Monochrome,
 		Pattern,
-		Gradient
+		Gradient,
+		Winding
 	}
 }

@@ -4,6 +4,8 @@ namespace DravoTec.WinForms
 	{
 		None,
 		GreaterThan,
-		LessThan
+		LessThan,
+		Between,
+		Equal
 	}
 }

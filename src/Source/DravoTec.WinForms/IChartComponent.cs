@@ -8,6 +8,10 @@ namespace DravoTec.WinForms
 
 		void OnMouseUp(HitTestEventArgs e);
 
+		void OnMouseClick(HitTestEventArgs e);
+
+		void OnMouseDoubleClick(HitTestEventArgs e);
+
 		void OnDoubleClick(HitTestEventArgs e);
 
 		void OnMouseLeave(HitTestEventArgs e);

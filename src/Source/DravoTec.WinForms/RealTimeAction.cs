@@ -3,6 +3,7 @@ namespace DravoTec.WinForms
 	public enum RealTimeAction
 	{
 		Append,
-		Insert
+		Insert,
+		AppendNew = Append
 	}
 }

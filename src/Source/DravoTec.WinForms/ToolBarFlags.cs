@@ -10,6 +10,12 @@ namespace DravoTec.WinForms
 		Flag4 = 4,
 		Flag8 = 8,
 		Flag16 = 16,
-		Flag32 = 32
+		Flag32 = 32,
+		Vertical = Flag1,
+		TextOnly = Flag2,
+		Hidden = Flag4,
+		Dirty = Flag8,
+		SyncSelectors = Flag16,
+		InCommand = Flag32
 	}
 }

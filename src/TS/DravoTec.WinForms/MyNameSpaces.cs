@@ -549,12 +549,16 @@ namespace DravoTec.WinForms
 					return typeof(int);
 				case System.TypeCode.Int64:
 					return typeof(long);
+				case System.TypeCode.Single:
+					return typeof(float);
 				case System.TypeCode.Double:
 					return typeof(double);
 				case System.TypeCode.Decimal:
 					return typeof(decimal);
 				case System.TypeCode.DateTime:
 					return typeof(System.DateTime);
+				case System.TypeCode.String:
+					return typeof(string);
 			}
 			return null;
 		}

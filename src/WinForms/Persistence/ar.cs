@@ -239,6 +239,8 @@ namespace DravoTec.WinForms
                     }
                 }
             }
+            else
+                return result;
 
             string namespace_ = type.Namespace;
             if (namespace_ == null)
@@ -339,7 +341,7 @@ namespace DravoTec.WinForms
                 WriteCollection(type, value);
             }
 
-            if ((flags & DravoTec.WinForms.Internal.ObjFlags.inline) != DravoTec.WinForms.Internal.ObjFlags.none) {
+            if ((flags & DravoTec.WinForms.Internal.ObjFlags.inline) != DravoTec.WinForms.Internal.ObjFlags.none || type.IsArray) {
                 writer.Write((byte)4);
                 WriteArray(type, value);
                 return;

@@ -32,7 +32,7 @@ namespace DravoTec.WinForms.Internal
 			if (this.m_bFixDraw && this.m_adornment != null)
 			{
 				System.Drawing.Rectangle rectangle = this.m_rect;
-				this.m_adornment.RecalcLayout(AdornmentItem.Self, ref this.m_rect, ref rectangle, Painting.Layout);
+				this.m_adornment.RecalcLayout(AdornmentItem.Self, ref this.m_rect, ref rectangle, (int)Painting.Layout);
 			}
 		}
 	}

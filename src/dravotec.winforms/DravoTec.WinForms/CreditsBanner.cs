@@ -60,7 +60,7 @@ namespace DravoTec.WinForms
 			this.random = new Random();
 			this.Reset();
 			this.timer = new DelayTimer(new EventHandler(this.OnTimerTick), interval);
-			this.timer.a();
+			this.timer.Start();
 		}
 
 		private void Reset()
@@ -165,7 +165,7 @@ namespace DravoTec.WinForms
 
 		public void Dispose()
 		{
-			this.timer.a(1, true);
+			this.timer.Reset(1, true);
 			this.timer.Dispose();
 			if (this.child != null)
 			{

@@ -1878,7 +1878,7 @@ namespace DravoTec.WinForms
 					path.AddArc(area.Left, area.Top, area.Width, area.Height, start, end - start);
 					path.AddArc(areaBottom.Left, areaBottom.Top, areaBottom.Width, areaBottom.Height, end, start - end);
 					path.CloseFigure();
-					path.FillMode = FillMode.Winding;
+					path.FillMode = System.Drawing.Drawing2D.FillMode.Winding;
 					g.FillPath(sideBrush, path);
 					if ((flag & Flag3D.InternalBorder) != 0)
 					{

@@ -151,6 +151,11 @@ namespace DravoTec.WinForms.Internal {
     public abstract AttributesBase AttributesGlobal {
       get;
     }
+    public abstract AttributesBase CurrentAttributes {
+      get;
+    }
+    public abstract Color PrimaryColor();
+    public abstract Color SecondaryColor();
 
     #endregion
 

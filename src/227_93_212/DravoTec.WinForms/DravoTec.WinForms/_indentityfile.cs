@@ -65,7 +65,7 @@ namespace DravoTec.WinForms
 			base.ClearElements();
 			this.key.Close();
 		}
-		public override bool Start2(object target, string name, DravoTec.WinForms.Internal.PersFlags flags)
+		public override bool Start(object target, string name, DravoTec.WinForms.Internal.PersFlags flags)
 		{
 			if (this.key == null)
 			{

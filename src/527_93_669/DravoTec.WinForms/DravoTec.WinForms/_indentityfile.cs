@@ -384,6 +384,10 @@ namespace DravoTec.WinForms
 			{
 				this.SerializeItems(value, flags);
 			}
+			else if (value is System.Array)
+			{
+				this.SerializeItems(value, flags | IndexedItems);
+			}
 			if (flag)
 			{
 				this.EndElement((flags & ExternalTypeFlag) == 0 && string.IsNullOrEmpty(attributes));

@@ -9,7 +9,7 @@ namespace DravoTec.WinForms.Internal
     public abstract class DockableFrameCore : IPersistable, IFrame
     {
         private IFrameClient frameClient;
-        private DravoTec.WinForms.RECT rGaps;
+        private RECT rGaps;
         private IAdornmentHost adornmentHost;
         private IAdornment m_adFrame;
         private IAdornment m_adBack;
@@ -148,7 +148,7 @@ namespace DravoTec.WinForms.Internal
             }
         }
 
-        public DravoTec.WinForms.RECT Gaps
+        public RECT Gaps
         {
             get
             {
@@ -204,7 +204,7 @@ namespace DravoTec.WinForms.Internal
                 GetAdornmentInfo(ad);
             }
 
-            DravoTec.WinForms.RECT rBorder = Gaps;
+            RECT rBorder = Gaps;
             RecalcGaps();
             bool fLineBorder = (flags & StreamFlags.ReadAccess) != 0;
             bool fDrawSet = fLineBorder;
@@ -243,7 +243,8 @@ namespace DravoTec.WinForms.Internal
                         continue;
                     }
 
-                    if (!bar.PaintTest(layout))
+                    // layouts for printing or exporting leave out the bars shown only on the screen
+                    if (!bar.PaintTest((layout & (LayoutFlag.Print | LayoutFlag.PrintLike)) != 0 ? PaintBar.PaintLayout : PaintBar.Screen))
                     {
                         continue;
                     }

@@ -622,7 +622,7 @@ namespace DravoTec.WinForms.DataProviders
 			{
 				RandomDataProvider provider = (RandomDataProvider)component;
 				TypeCode code = typeCode;
-				if (provider.c() == FieldUsage.Label && code != TypeCode.DateTime)
+				if (((IDataProviderEx)provider).CurrentFieldUsage == FieldUsage.Label && code != TypeCode.DateTime)
 					code = TypeCode.String;
 
 				if (code != TypeCode.String && code != TypeCode.DateTime)

@@ -21,7 +21,7 @@ namespace DravoTec.WinForms
 			if (m_modeHighlight != HighlightModes.None)
 				m_paintMultiMask |= MultiFlag.Color;
 
-			SetAttributes(m_attributesThis.typeProp);
+			SetProperty(m_attributesThis.typeProp);
 			m_bAxis = bAxis;
 
 			m_rcChart = (Rectangle) m_scaleInfo.m_rcChart;
@@ -61,7 +61,7 @@ namespace DravoTec.WinForms
 					LayoutHelper.Swap(ref m_firstPoint, ref m_lastPoint);
 					m_pointSign = -m_pointSign;
 
-					if(m_attributesThis.stacked == StackType.None && !m_scaleInfo.m_multiStacked)
+					if(m_attributesThis.stacked == Stacked.No && !m_scaleInfo.m_multiStacked)
 					{
 						m_seriesSign = -m_seriesSign;
 						LayoutHelper.Swap(ref m_firstSeries, ref m_lastSeries);
@@ -195,9 +195,9 @@ namespace DravoTec.WinForms
 		}
 		#endregion
 		#region ** H i g h l i g h t **
-		public bool IsHighlightActive
+		public bool IsHighlightActive()
 		{
-            get { return m_modeHighlight != HighlightModes.None; }
+            return m_modeHighlight != HighlightModes.None;
 		}
 
 		public override void ApplyHighlight(HighlightState state)
@@ -314,7 +314,7 @@ namespace DravoTec.WinForms
 				// Sets first, middle or last flags as needed
 				if(IsMulti(MultiFlag.Stacked | MultiFlag.Gallery))
 					m_flags |= (PaintMarkFlags)m_scaleInfo.m_paintFlags[m_currentSeries];
-				else if(m_attributesThis.stacked != StackType.None)
+				else if(m_attributesThis.stacked != Stacked.No)
 				{
 					if(m_currentSeries == m_firstSeries)
 						m_flags |= PaintMarkFlags.FirstStack;

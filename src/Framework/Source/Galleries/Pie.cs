@@ -60,8 +60,8 @@ public sealed class Pie : Internal.IGalleryType, Internal.IGalleryTypeHitTest, I
 
 		Internal.GalleryProp Internal.IGalleryType.GetProperties(int idx)
 		{
-			Internal.GalleryProp prop = Internal.GalleryProp.XValues|Internal.GalleryProp.YValues|Internal.GalleryProp.HasAxesY2|Internal.GalleryProp.SameAxisY1Y2|Internal.GalleryProp.Missing|Internal.GalleryProp.Legend;
-			prop |= (Stacked) ? (Internal.GalleryProp.Stacked) : (Internal.GalleryProp.DataDependent);
+			Internal.GalleryProp prop = Internal.GalleryProp.NoDetect|Internal.GalleryProp.Percentage|Internal.GalleryProp.NoCluster|Internal.GalleryProp.AcumSeries;
+			prop |= (Stacked) ? (Internal.GalleryProp.Stacked) : (Internal.GalleryProp.OneSeries);
 			return prop;
 		}
 

@@ -27,6 +27,9 @@ namespace DravoTec.WinForms
 		private Axis mpOwner;
 
 		internal bool bDynamicData;
+		// set by the axis when the section was hit over the axis labels instead of the plot area:
+		// there the axis, not the section, is highlighted
+		internal bool suppressHighlight;
 
 		/// <internalonly/>
 		public AxisSection() : base(null)
@@ -82,7 +85,7 @@ namespace DravoTec.WinForms
 			set { mpFallBackUIObject = value; }
 		}
 
-		void ICollectionOwner.SetOwner(ConditionalAttributesCollection2 ownerObject)
+		void ICollectionOwner.SetCollection(ConditionalAttributesCollection2 ownerObject)
 		{
 			mpSectionOwner = ownerObject;
 		}
@@ -138,6 +141,8 @@ namespace DravoTec.WinForms
 
 		bool IHighlightObject.IsHighlight(Chart chart, Object value, HighlightEventArgs args)
 		{
+			if (suppressHighlight)
+				return false;
 			if (!bDynamicData || mpOwner == null)
 				args.Resolver = new AxisSectionResolver(chart, mpOwner, this);
 			else
@@ -269,7 +274,7 @@ namespace DravoTec.WinForms
 				mpString = value; 
 				if (mpSectionOwner != null) 
 				{
-					mpSectionOwner.OnTextChanged(mpIndex, mpString);
+					mpSectionOwner.UpdateText(mpIndex, mpString);
 				}
 				Repaint(); 
 			}

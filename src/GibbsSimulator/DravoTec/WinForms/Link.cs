@@ -16,6 +16,11 @@ namespace DravoTec.WinForms {
     flags |= (LinkFlags.PostBackFlag | LinkFlags.ExplicitPostBackFlag);
    }
   }
+
+  // the link of the global attributes has no UI owner: each point gets one through WithContext
+  internal Link(GlobalAttributes owner, Cfx.ILinkHost host, bool forceCallback)
+   : this((Cfx.IUIObject)null, host, forceCallback) {
+  }
  
   // Lifetime .................................................................
   

@@ -73,7 +73,7 @@ namespace DravoTec.WinForms.Galleries {
 
 			double dAreaD = ((double)uDepth2 - (double)(this._Separation * (max - 1))) * rc.Width / 2.0;
 			double dSeparationRelation = (double)uDepth2 / uWidth2;
-			Face borderEffect = Face.Highlight_Depth3 | pmb.m_attributesThis.borderEffect;
+			Face borderEffect = Face.Front | Face.Back | Face.Right | Face.Left | (Face)pmb.m_attributesThis.borderEffect;
 
 			if (!pmb.IsFlag(AttributesFlags.Show3D))
 				borderEffect |= Face.NoShadows;

@@ -7,7 +7,7 @@ using DravoTec.WinForms.Internal.Highlight;
 
 namespace DravoTec.WinForms
 {
-	internal sealed class PointTrackObject : DravoTec.WinForms.Internal.Highlight.IHighlightObject, DravoTec.WinForms.Internal.IUIObjectTrack
+	internal sealed class PointTrackObject : DravoTec.WinForms.Internal.Highlight.IHighlightObject, DravoTec.WinForms.Internal.IUIObject, DravoTec.WinForms.Internal.IUIObjectTrack
 	{
 		// Methods
 		public PointTrackObject(Chart chart, int seriesIndex, int pointIndex, bool isPoint, bool resolverFlag)
@@ -63,7 +63,7 @@ namespace DravoTec.WinForms
 					}
 				}
 			}
-			return this.chart.AllSeries.a(code, this.seriesIndex, this.pointIndex, this);
+			return this.chart.AllSeries.GetInheritedAttribute(code, this.seriesIndex, this.pointIndex, this.chart.AllSeries);
 		}
 
 		private void SetAttribute(AttributeCode code, object value)
@@ -86,7 +86,7 @@ namespace DravoTec.WinForms
 			}
 			if (code == AttributeCode.Color)
 			{
-				if (this.chart.AllSeries.r())
+				if (this.chart.AllSeries.MultipleColors)
 				{
 					this.chart.Points[this.pointIndex].Color = (Color)value;
 				}
@@ -266,7 +266,7 @@ namespace DravoTec.WinForms
 			{
 				this.xOffset = (xaxis.LogBase == 0d) ? (num - scaleInfo.m_data.X[this.seriesIndex, this.pointIndex]) : 0;
 			}
-			this.chart.AllSeries.PointLabelOrganizer.c();
+			this.chart.AllSeries.PointLabelOrganizer.SuspendAutoArrange();
 			if (scaleInfo.m_bUseXData)
 			{
 				return UITrackDirection.BothDirections;
@@ -332,7 +332,7 @@ namespace DravoTec.WinForms
 					{
 						s = yaxis.GetValueFormat().FormatNumber(num2);
 					}
-					this.chart.DrawWindow.b(s);
+					this.chart.DrawWindow.ShowToolTip(s);
 				}
 				if (scaleInfo.m_bUseXData)
 				{
@@ -351,9 +351,9 @@ namespace DravoTec.WinForms
 			this.trackArea = Rectangle.Empty;
 			if (scaleInfo.IsStyle(ChartStyles.ToolTips))
 			{
-				this.chart.DrawWindow.m();
+				this.chart.DrawWindow.HideToolTip();
 			}
-			this.chart.AllSeries.PointLabelOrganizer.f();
+			this.chart.AllSeries.PointLabelOrganizer.RestoreAutoArrange();
 		}
 
 		bool DravoTec.WinForms.Internal.Highlight.IHighlightObject.IsHighlight(Chart target, object data, DravoTec.WinForms.Internal.Highlight.HighlightEventArgs e)
@@ -374,7 +374,7 @@ namespace DravoTec.WinForms
 			}
 			Pane pane = null;
 			ScaleInfoBase scaleInfo = this.ambient.ScaleInfo;
-			if (((scaleInfo.m_dwTypeProp & GalleryProp.OneSeries) != ((GalleryProp) 0)) || (scaleInfo.m_seriesCount <= this.chart.AllSeries.k()) || (series < 0))
+			if (((scaleInfo.m_dwTypeProp & GalleryProp.OneSeries) != ((GalleryProp) 0)) || (scaleInfo.m_seriesCount <= this.chart.AllSeries.RequiredSeries) || (series < 0))
 			{
 				e.Mode = HighlightModes.Immediate;
 				series = -1;

@@ -7,6 +7,7 @@ namespace DravoTec.WinForms.Internal
 	public enum AxisFlags
 	{
 		NonLinear = 1,
-		PointAttr = 2
+		PointAttr = 2,
+		None = 0
 	}
 }

@@ -15,6 +15,7 @@ namespace DravoTec.WinForms.Internal
 		CompactPaint = 64,
 		PlotAreaOnly = 128,
 		Resizeable = 256,
-		New = 512
+		New = 512,
+		NoBorderSpace = 1024
 	}
 }

@@ -20,6 +20,7 @@ namespace DravoTec.WinForms.Internal
 		Toolbar = 0x800,
 		IndentText = 0x1000,
 		Combo = 0x2000,
-		ForceDisabled = 0x4000
+		ForceDisabled = 0x4000,
+		NoText = 0x8000
 	}
 }

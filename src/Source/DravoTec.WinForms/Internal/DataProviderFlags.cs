@@ -11,6 +11,8 @@ namespace DravoTec.WinForms.Internal
 		DelayReadToBind = 2,
 		AllocHidden = 4,
 		ChangedEvent = 8,
-		RequiredDataSize = 16
+		RequiredDataSize = 16,
+		HasData = 32,
+		Simplified = 64
 	}
 }

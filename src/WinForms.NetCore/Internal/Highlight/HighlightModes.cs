@@ -13,6 +13,10 @@ namespace DravoTec.WinForms.Internal.Highlight
 		/// </summary>
 		None = 0,
 		/// <summary>
+		/// Highlighting is off (same as <see cref="None"/>).
+		/// </summary>
+		Off = None,
+		/// <summary>
 		/// Highlighted.
 		/// </summary>
 		On = 1,

@@ -63,7 +63,7 @@ namespace DravoTec.WinForms
 			int index = 0;
 
 			foreach( ConditionalAttributes ca in this ) {
-				if( ca.CheckConditions( data, first, last ) ) {
+				if( ca.MatchesData( data, first, last ) ) {
 					ea.Attributes = index;
 					return;
 				}

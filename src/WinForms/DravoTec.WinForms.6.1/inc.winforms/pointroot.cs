@@ -39,7 +39,7 @@ namespace DravoTec.WinForms
 			text = pmb.m_attributesThis.text;
 			item = legendItem;
 
-			if( pmb.m_modeHighlight != Internal.Highlight.HighlightMode.Disabled ) {
+			if( pmb.m_modeHighlight != Internal.Highlight.HighlightModes.None ) {
 				HighlightState state = pmb.m_highlightManager.GetState( Internal.Highlight.HighlightType.Attributes, legendItem.Attributes );
 				pmb.ApplyHighlight( state );
 			}

@@ -198,7 +198,7 @@ namespace DravoTec.WinForms
 		{
 			if ((this.state & LegendStateFlags.a) != 0 && ((int)paint & 1) != 0)
 			{
-				this.RecalcLayout(paintInfo.gx, ref paintInfo.rClient, (paint & PaintBar.Invalidated) != PaintBar.None, ref paintInfo.rMain);
+				this.RecalcLayout(paintInfo.gx, ref paintInfo.rClient, (paint & Internal.PaintBar.Invalidated) != Internal.PaintBar.None, ref paintInfo.rMain);
 			}
 			return this.PaintItems(paintInfo.gx, paintInfo.rClient);
 		}
@@ -262,7 +262,7 @@ namespace DravoTec.WinForms
 		{
 			base.ResetMouseEventArgs();
 		}
-		void HighlightTarget.a(object sender, HighlightEventArgs args)
+		void HighlightTarget.OnHighlight(object sender, HighlightEventArgs args)
 		{
 			HighlightModes mode = args.Mode;
 			if ((mode & HighlightModes.GlobalChange) != HighlightModes.None)

@@ -200,17 +200,17 @@ namespace DravoTec.WinForms
 			graphics.FillRectangle(brush, bounds);
 			graphics.CurrentObject = null;
 			brush.Dispose();
-			if ((paintInfo.paintBar & ChartPaintBar.Back) != ChartPaintBar.None)
+			if (((ChartPaintBar)paintInfo.paintBar & ChartPaintBar.Back) != ChartPaintBar.None)
 			{
 				bounds = textBounds = (Rectangle)this.ambient.ScaleInfo.m_rcControl;
 			}
-			else if ((paintInfo.paintBar & ChartPaintBar.Export) == ChartPaintBar.None)
+			else if (((ChartPaintBar)paintInfo.paintBar & ChartPaintBar.Export) == ChartPaintBar.None)
 			{
 				backColor = this.chart.BackColor;
 			}
 			else
 			{
-				if ((paintInfo.paintBar & ChartPaintBar.Frame) != ChartPaintBar.None)
+				if (((ChartPaintBar)paintInfo.paintBar & ChartPaintBar.Frame) != ChartPaintBar.None)
 				{
 					offset.X = this.frame.Origin.X - bounds.Left;
 					offset.Y = this.frame.Origin.Y - bounds.Top;

@@ -190,7 +190,7 @@ namespace DravoTec.WinForms {
 			m_scaleInfo.m_zDesp = 0;
 
 			if(IsFlag(AttributesFlags.Show3D)) {
-				m_scaleInfo.m_zMax = AdornmentPainter.a(AdornmentPainter.a(m_rcChart.Width, m_nDepthVal, 100));
+				m_scaleInfo.m_zMax = AdornmentPainter.a(m_rcChart.Width, m_nDepthVal, 100);
 				if(!m_engine3D.Rotated) {
 					m_scaleInfo.m_zMax = (int) (m_scaleInfo.m_zMax / 1.35355);
 					m_scaleInfo.m_zDesp = (int) (m_scaleInfo.m_zMax * 0.35355);
@@ -291,7 +291,7 @@ namespace DravoTec.WinForms {
 				m_workAttributes = m_baseAttributes.Clone();
 				if(m_ownerChart.Series.ApplyAttributes(attIndex, m_workAttributes)) {
 					m_attributesThis = m_workAttributes;
-					SetGalleryProp(m_attributesThis.typeProp);
+					SetProperty(m_attributesThis.typeProp);
 				}
 			}
 
@@ -330,7 +330,7 @@ namespace DravoTec.WinForms {
 			if((m_flags & PaintMarkFlags.HighlightSeries) != 0)
 				DimOrHighlight(attIndex, -2, false);
 
-			SetGalleryProp(m_attributesThis.typeProp);
+			SetProperty(m_attributesThis.typeProp);
 
 			m_axisX = m_attributesThis.axisX;
 			m_axisY = m_attributesThis.axisY;
@@ -339,19 +339,19 @@ namespace DravoTec.WinForms {
 		}
 
 		void LoadPaneLayout(int paneIndex) {
-			if(m_paneSettings == null)
+			if(m_paneSlots == null)
 				return;
 
-			m_paneSettings[paneIndex].m_nSide = m_nSide;
-			m_paneSettings[paneIndex].m_nCluster = m_nCluster;
+			m_paneSlots[paneIndex].villageID = m_nSide;
+			m_paneSlots[paneIndex].clusterID = m_nCluster;
 			int newPane = m_axisY.Pane.Index;
 
 			if(newPane != paneIndex) {
 				m_dAcumMax = m_dAcumMin = 0;
 				m_nDepth = Math.Max(m_scaleInfo.m_paneInfo[newPane].depth, 1);
 				m_nSideBySide = Math.Max(m_scaleInfo.m_paneInfo[newPane].sideBySide, 1);
-				m_nSide = m_paneSettings[newPane].m_nSide;
-				m_nCluster = m_paneSettings[newPane].m_nCluster;
+				m_nSide = m_paneSlots[newPane].villageID;
+				m_nCluster = m_paneSlots[newPane].clusterID;
 				m_minYPix = m_scaleInfo.m_minYPix + m_scaleInfo.m_ySign*m_paneOffsets[newPane].OffsetFromMin;
 				m_maxYPix = m_scaleInfo.m_maxYPix - m_scaleInfo.m_ySign*m_paneOffsets[newPane].OffsetFromMax;
 				m_rcThisPane = m_scaleInfo.m_paneInfo[newPane].bounds;

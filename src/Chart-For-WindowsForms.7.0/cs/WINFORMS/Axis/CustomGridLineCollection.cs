@@ -230,7 +230,7 @@ namespace DravoTec.WinForms
 			
 			pmb.m_dwTypeProp |= GalleryProp.NeedPen | GalleryProp.Marker;
 
-			if (pmb.m_modeHighlight != ModeHighlight.None)
+			if (pmb.m_modeHighlight != Internal.Highlight.HighlightModes.None)
 			{
 				ConditionalHighlightAttributes ha = legendItem.Highlight;
 				pmb.DimOrHighlight(ha.Series, ha.Point, false);
@@ -250,10 +250,10 @@ namespace DravoTec.WinForms
 			return ((ILabelCollection)this).GetTextExtent(gex, font, false, out left);
 		}
 
-		bool ILegendItemCollection.GetHighlightArgs(Chart chart, int index, Highlight.HighlightEventArgs hea)
+		bool ILegendItemCollection.GetHighlightArgs(Chart chart, int index, Internal.Highlight.HighlightEventArgs hea)
 		{
 			CustomGridLine legendItem = this[index];
-			return ((Highlight.IHighlightObject)legendItem).IsHighlight(chart, null, hea);
+			return ((Internal.Highlight.IHighlightObject)legendItem).IsHighlight(chart, null, hea);
 		}
 
 		ILabelCollection ILegendItemCollection.Labels

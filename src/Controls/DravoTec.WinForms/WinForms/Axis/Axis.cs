@@ -210,7 +210,7 @@ namespace DravoTec.WinForms
                     su.colorInterlaced =    colorInterlaced;
                     su.interlaced =         Grids.Interlaced;
 
-                    a(painter, rects, repaint, paint, ref su, ref info, fMin, fMax);
+                    PaintLabel(painter, rects, repaint, paint, ref su, ref info, fMin, fMax);
                     section = info.axisSection;
 
                     su.textDraw.Color = colorAmbient;

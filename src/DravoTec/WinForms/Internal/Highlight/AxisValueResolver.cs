@@ -44,6 +44,14 @@ namespace DravoTec.WinForms.Internal.Highlight
 			return base.GetHashCode();
 		}
 
+		/// <summary>
+		/// true when Shift was held as the highlight started: the test is inverted.
+		/// </summary>
+		protected bool ShiftPressed
+		{
+			get { return inverted; }
+		}
+
 		static HighlightCondition inverted_test(HighlightCondition t)
 		{
 			switch (t)

@@ -239,7 +239,7 @@ namespace DravoTec.WinForms
             points[count++] = new System.Drawing.Point(x, y);
         }
 
-        private static void ClipPolylineToRect(ref DravoTec.WinForms.Internal.RECT bounds, ref DravoTec.WinForms.Internal.RECT segment, int xSign, int ySign, bool addIntersections, bool addVerticalIntersections, DravoTec.WinForms.Internal.Outside startOutside, DravoTec.WinForms.Internal.Outside endOutside, ref System.Drawing.Point[] points, ref int count)
+        private void ClipPolylineToRect(ref DravoTec.WinForms.Internal.RECT bounds, ref DravoTec.WinForms.Internal.RECT segment, int xSign, int ySign, bool addIntersections, bool addVerticalIntersections, DravoTec.WinForms.Internal.Outside startOutside, DravoTec.WinForms.Internal.Outside endOutside, ref System.Drawing.Point[] points, ref int count)
         {
             int index, top, bottom;
             DravoTec.WinForms.Internal.RECT clip = default(DravoTec.WinForms.Internal.RECT);

@@ -193,7 +193,7 @@ namespace DravoTec.WinForms
                 {
                     if (this.m_HighlightEventHandler == null && this.m_HighlightMgr != null)
                     {
-                        this.m_HighlightEventHandler = new HighlightEventHandler(this.m_Target.OnHighlighting);
+                        this.m_HighlightEventHandler = new HighlightEventHandler(this.m_Target.OnHighlight);
                         this.m_HighlightMgr.Highlighted += this.m_HighlightEventHandler;
                         this.SetMode(this.m_HighlightMgr.Mode);
                         return;

@@ -10,6 +10,9 @@ namespace DravoTec.WinForms
         public HighlightingEventArgs(IHitTestElement hitElement) : base(hitElement)
         {
         }
+        internal HighlightingEventArgs(object hitObject) : base(hitObject as IHitTestElement)
+        {
+        }
         public HighlightingEventArgs(MouseEventArgs mouseArgs, IHitTestElement hitElement) : base(mouseArgs, null, hitElement)
         {
         }

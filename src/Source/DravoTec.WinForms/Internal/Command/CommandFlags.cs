@@ -12,6 +12,10 @@ namespace DravoTec.WinForms
 		Flag2 = 2,
 		Flag4 = 4,
 		Flag8 = 8,
-		Flag16 = 16
+		Flag16 = 16,
+		AutoLoad = Flag1,
+		AutoSave = Flag2,
+		EnableRestore = Flag4,
+		Enabled = Flag16
 	}
 }

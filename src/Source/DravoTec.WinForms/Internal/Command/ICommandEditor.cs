@@ -4,7 +4,7 @@ namespace DravoTec.WinForms
 {
 	internal interface ICollectionOwner
 	{
-		void FillItems(ConditionalAttributesCollection2 sink);
+		void SetCollection(ConditionalAttributesCollection2 sink);
 
 		string Text
 		{

@@ -17,6 +17,7 @@ namespace DravoTec.WinForms.Internal
 		LeftBorder = 33554432,
 		RightBorder = 67108864,
 		NoShadows = 134217728,
-		All = 0x3F0000
+		All = 0x3F0000,
+		Highlight_Depth3 = 0x10000000
 	}
 }

@@ -109,6 +109,6 @@ namespace DravoTec.WinForms.Internal
 
 	internal interface IResourceLookup
 	{
-		string Lookup( Type type, string key, ref ResourceKind kind);
+		string GetLicenseKey( Type type, string key, ref ResourceKind kind);
 	};
 }

@@ -92,7 +92,7 @@ namespace DravoTec.WinForms
 
 		protected void SerializeSectionBase(Internal.IPersistBase persistence)
 		{
-			FileContents contents = persistence.FileContents;
+			FileContents contents = (FileContents)persistence.FileContents;
 
             grids = (Grids)persistence.Serialize("Grids", grids, "Grids");
             link = (Link)persistence.Serialize("Link", link);

@@ -69,7 +69,7 @@ namespace DravoTec.WinForms
 				Series = index;
         }
 		
-		void ICollectionOwner.SetContainer(ConditionalAttributesCollection2 container)
+		void ICollectionOwner.SetCollection(ConditionalAttributesCollection2 container)
 		{
 			attributes = container;
 		}
@@ -208,7 +208,7 @@ namespace DravoTec.WinForms
         {
             if ((attributeCode == AttributeCode.Text) && (attributes != null))
             {
-                attributes.SetItem(Series, (String) attributeValue);	
+                attributes.UpdateText(Series, (String) attributeValue);	
             }
             return base.SetAttribute(attributeCode, attributeValue);
         }
@@ -218,7 +218,7 @@ namespace DravoTec.WinForms
             if (attributeCode == AttributeCode.Text)
             {
                 if (attributes != null)
-                    attributes.SetItem(Series, String.Empty);
+                    attributes.UpdateText(Series, String.Empty);
             }
             else if (AttributeCode.Gallery == attributeCode)
             {
@@ -230,6 +230,50 @@ namespace DravoTec.WinForms
         }
 
 #endregion Attribute overrides
+
+        /// <summary>
+        /// Returns an attribute of the series; with fallback, the value inherited from
+        /// the global attributes when the series does not set it.
+        /// </summary>
+        protected internal new virtual object GetAttribute(AttributeCode attributeCode, bool fallback)
+        {
+            return base.GetAttribute(attributeCode, fallback);
+        }
+
+        /// <summary>
+        /// Resolves an attribute through the cascade series -> all series (global attributes).
+        /// </summary>
+        internal object GetInheritedAttribute(AttributeCode attributeCode, int series, int point, GlobalAttributes global)
+        {
+            object value = null;
+            Chart chart = Ambient as Chart;
+            if (series >= 0 && chart != null && chart.Series != null)
+            {
+                SeriesAttributes seriesAttributes = chart.Series.GetItemOrNull(series);
+                if (seriesAttributes != null && seriesAttributes != global)
+                    value = seriesAttributes.GetAttribute(attributeCode, false);
+            }
+            if (value == null && global != null)
+                value = global.Attributes.GetAttribute(attributeCode);
+            return value;
+        }
+
+        /// <summary>
+        /// Brings the resolved gallery of the series in line with its Gallery attribute when the
+        /// series is (re)inserted in a collection.
+        /// </summary>
+        internal void ResetInteriorAttributes()
+        {
+            Object gallery = base.GetAttribute(AttributeCode.Gallery, false);
+            if (gallery == null)
+            {
+                this.galleryTypeEx = null;
+                galleryType = null;
+                this.galleryIndex = -1;
+            }
+            else if (galleryType == null && Ambient != null)
+                ApplyGallery((Gallery) gallery, (int) gallery, null, null);
+        }
 
 #region Misc.
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -382,7 +426,7 @@ namespace DravoTec.WinForms
             }
             set
             {
-                 SetAttribute(AttributeCode.Stacked, value ? DravoTec.WinForms.Stacked.Yes : DravoTec.WinForms.Stacked.No);
+                 SetAttribute(AttributeCode.Stacked, value ? DravoTec.WinForms.Stacked.Normal : DravoTec.WinForms.Stacked.No);
                 base.Reparent(RepaintFlags.CLEARTOFIT | RepaintFlags.PARSEDATA | RepaintFlags.RECALCAXES);
             }
         }
@@ -494,6 +538,58 @@ namespace DravoTec.WinForms
             }
         }
 
+
+        /// <summary >
+        /// Gets or sets the shape of the bars of the series.
+        /// </summary>
+        [NotifyParentProperty(true)]
+        public BarShape BarShape
+        {
+            get
+            {
+                return (BarShape)GetAttribute(AttributeCode.BarShape, true);
+            }
+            set
+            {
+                SetAttribute(AttributeCode.BarShape, value);
+                base.Reparent(RepaintFlags.PREPAINT | RepaintFlags.PARSEDATA);
+            }
+        }
+
+        /// <summary >
+        /// Gets or sets the percentage of the available space that bars and similar markers occupy.
+        /// </summary>
+        [NotifyParentProperty(true)]
+        public short Volume
+        {
+            get
+            {
+                return (short)GetAttribute(AttributeCode.Volume, true);
+            }
+            set
+            {
+                SetAttribute(AttributeCode.Volume, value);
+                base.Reparent(RepaintFlags.PREPAINT | RepaintFlags.PARSEDATA);
+            }
+        }
+
+        PointLabelAttributes pointLabels;
+
+        /// <summary >
+        /// Gets the point labels attributes of the series.
+        /// </summary>
+        [NotifyParentProperty(true)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public PointLabelAttributes PointLabels
+        {
+            get
+            {
+                if (pointLabels == null)
+                    pointLabels = new PointLabelAttributes(this);
+                return pointLabels;
+            }
+        }
+
 #endregion Useful properties
 
 #region Misc
@@ -539,6 +635,54 @@ namespace DravoTec.WinForms
         public virtual bool ShouldSerializeMarkerStep()
         {
             return GetAttribute(AttributeCode.MarkerStep, false) != null;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual bool ShouldSerializeBarShape()
+        {
+            return GetAttribute(AttributeCode.BarShape, false) != null;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual bool ShouldSerializeMarkerShape()
+        {
+            return GetAttribute(AttributeCode.MarkerShape, false) != null;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual bool ShouldSerializeMarkerSize()
+        {
+            return GetAttribute(AttributeCode.MarkerSize, false) != null;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual bool ShouldSerializePattern()
+        {
+            return GetAttribute(AttributeCode.Pattern, false) != null;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual bool ShouldSerializeFillMode()
+        {
+            return GetAttribute(AttributeCode.FillMode, false) != null;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual bool ShouldSerializeVolume()
+        {
+            return GetAttribute(AttributeCode.Volume, false) != null;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual bool ShouldSerializeAlternateColor()
+        {
+            return GetAttribute(AttributeCode.AlternateColor, false) != null;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual bool ShouldSerializeColor()
+        {
+            return GetAttribute(AttributeCode.Color, false) != null;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

@@ -255,12 +255,12 @@ namespace DravoTec.WinForms
       return null;
     }
 
-    bool IContentProvider.HitTestResetCachedElement()
+    bool IContentProvider.HasContent()
     {
       return false;
     }
 
-    string IContentProvider.GetToolTipText(Point pt)
+    string IContentProvider.GetContent(Point pt)
     {
       return null;
     }
@@ -366,6 +366,11 @@ namespace DravoTec.WinForms
     protected internal void Repaint()
     {
       mm_barControl.Invalidate();
+    }
+
+    void IDockableBar.Repaint()
+    {
+      Repaint();
     }
 
     [EldevexDescription("DockableBar.BackColor")]

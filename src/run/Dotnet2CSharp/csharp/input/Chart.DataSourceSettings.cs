@@ -116,6 +116,48 @@ namespace DravoTec.WinForms
 			return dataProvider;
 		}
 
+		/// <summary>
+		/// Attaches the settings to the chart once its handle exists and binds the data source set before
+		/// </summary>
+		internal void a(Chart chart)
+		{
+			this.SetChart(chart);
+			if (this.dataSource != null && this.dataProvider == null)
+			{
+				this.RebindDataProvider();
+			}
+		}
+
+		/// <summary>
+		/// Returns the provider of the current data source
+		/// </summary>
+		internal IDataProvider GetDataProvider()
+		{
+			return this.GetEffectiveDataProvider();
+		}
+
+		/// <summary>
+		/// Binds again the data source when the binding context of the chart changes and reads its data
+		/// through the new binding manager
+		/// </summary>
+		internal void RefreshBindingContext()
+		{
+			if (this.dataSource == null || this.chart == null || (this.localFlags & LocalFlags.Reading) != 0)
+			{
+				return;
+			}
+			// providers and readers do not depend on the binding context
+			if (this.dataSource is IDataProvider || this.dataSource is IDataReader)
+			{
+				return;
+			}
+			this.RebindDataProvider();
+			if (this.dataProvider is BindingManagerProvider)
+			{
+				this.ReadData();
+			}
+		}
+
 		internal void RebindDataProvider()
 		{
 			this.DetachDataProvider();
@@ -644,7 +686,7 @@ namespace DravoTec.WinForms
 
         private static void ResetSeriesAttributes(IData data)
         {
-            data.GetSeriesAttributes().a(data);
+            data.GetSeriesAttributes().SyncWithData(data);
         }
 
 		private static DataTable GetDataTable(object value)

@@ -244,7 +244,7 @@ namespace DravoTec.WinForms
 				if (painter.m_attributesThis.color.A == 0)
 					painter.m_attributesThis.color = sec.TextColor;
 				painter.m_attributesThis.flags |= AttributesFlags.NoBorders;
-				if (painter.m_modeHighlight != HighlightState.Normal)
+				if (painter.m_modeHighlight != Internal.Highlight.HighlightModes.None)
 					painter.DimOrHighlight(sec.Series, sec.Point, false);
 				painter.CreateGDIObjects(false);
 				text = sec.Text;

@@ -82,13 +82,31 @@ namespace DravoTec.WinForms {
 				this.secondaryText = null;
 			}
 
+			internal void a(HighlightType type, Color textColor, Color alternateColor, StringAlignment alignment) {
+				this.DisposeTexts();
+				this.highlightType = type;
+				if (this.isMonochrome) {
+					textColor = Color.Black;
+					if (!alternateColor.IsEmpty) {
+						alternateColor = Color.Black;
+					}
+				}
+				this.primaryText = new DravoTec.WinForms.Internal.DrawText(textColor, alignment, StringAlignment.Center);
+				if (alternateColor.IsEmpty) {
+					this.secondaryText = this.primaryText;
+				}
+				else {
+					this.secondaryText = new DravoTec.WinForms.Internal.DrawText(this.primaryText, alternateColor);
+				}
+			}
+
 			private DravoTec.WinForms.Internal.IGraphicsEx graphics;
 			private SeriesMarkPainter chart;
 			private Font currentFont;
 			private Font defaultFont;
 			private Color highlightColor;
 			private DataGrid owner;
-			private bool isMonochrome;
+			internal bool isMonochrome;
 			private int paddingY;
 			private int paddingX;
 			private HighlightPaintContext highlightSession;
@@ -113,7 +131,7 @@ namespace DravoTec.WinForms {
 				else {
 					this.highlightSession = new HighlightPaintContext(grid.highlightAttributes.HighlightManager);
 					this.highlightSession.Font = this.currentFont;
-					grid.highlightAttributes.a(this.highlightSession);
+					grid.highlightAttributes.ApplyStyle(this.highlightSession);
 				}
 				this.pointInfo = new SeriesPointInfo();
 				this.pointInfo.ForcePoint = true;

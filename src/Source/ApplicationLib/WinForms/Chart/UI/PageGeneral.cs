@@ -173,12 +173,12 @@ namespace DravoTec.WinForms.Internal.UI
                 chart.Palette = ((IContainerX)chart).PaletteNames[cbPalette.SelectedIndex];
 
             // Back color
-            int selColor = cbBackColor.SelectedId();
+            int selColor = cbBackColor.SelectedId;
             if (selColor != -1)
                 chart.BackColor = MyAmbient.GetPaletteColor(selColor);
 
             // Inside color
-            selColor = cbInsideColor.SelectedId();
+            selColor = cbInsideColor.SelectedId;
             if (selColor != -1)
                 chart.PlotAreaColor = MyAmbient.GetPaletteColor(selColor);
 

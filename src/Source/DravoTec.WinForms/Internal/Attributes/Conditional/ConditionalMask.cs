@@ -7,6 +7,8 @@ namespace DravoTec.WinForms
 		Mode1 = 1,
 		Mode2 = 2,
 		Mode4 = 4,
-		Mode16 = 16
+		Mode16 = 16,
+		Invalidate = Mode2,
+		Erase = Mode4
 	}
 }

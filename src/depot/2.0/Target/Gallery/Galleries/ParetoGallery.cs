@@ -42,7 +42,7 @@ namespace DravoTec.WinForms.Galleries
 			}
 			if (pMark.m_bPaint)
 			{
-				Bar.DrawBarShape(pMark,x,y,pMark.m_xyWidth,pMark.m_minYPix,pMark.m_p3DMarker.z,pMark.m_zWidth, Face.All);
+				Bar.DrawBar(pMark,x,y,pMark.m_xyWidth,pMark.m_minYPix,pMark.m_p3DMarker.z,pMark.m_zWidth, Face.All);
 				if (pMark.IsFlag(AttributesFlags.Show3D) == false)
 					x += pMark.m_xyWidth;
 				if (!pMark.m_bDetecting && pMark.m_currentPoint != pMark.m_firstPoint && pMark.m_dTotalSeries > 0)

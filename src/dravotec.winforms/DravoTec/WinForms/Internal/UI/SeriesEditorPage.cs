@@ -265,7 +265,7 @@ namespace DravoTec.WinForms.Internal.UI
             series.Volume = (short) (100 - Convert.ToInt16(this.udGapWidth.Value, currentCulture));
             if (this.radioSquare.Checked)
             {
-                series.BarShape = DravoTec.WinForms.BarShape.Square;
+                series.BarShape = DravoTec.WinForms.BarShape.Rectangle;
             }
             else if (this.radioCylinder.Checked)
             {
@@ -365,7 +365,7 @@ namespace DravoTec.WinForms.Internal.UI
             this.udMarkerSize.Value = (decimal) markerSize;
             this.udGapWidth.Value = (decimal) (100 - this.seriesAttributes.Volume);
             this.barShape = this.seriesAttributes.BarShape;
-            if (this.barShape == DravoTec.WinForms.BarShape.Square)
+            if (this.barShape == DravoTec.WinForms.BarShape.Rectangle)
             {
                 this.radioSquare.Checked = true;
             }
@@ -422,7 +422,7 @@ namespace DravoTec.WinForms.Internal.UI
             int num;
             if ((int) this.currentGallery <= 20)
             {
-                this.chart.AllSeries.a(this.currentGallery, out gallery, out maxEx);
+                this.chart.AllSeries.ResolveGalleryType(this.currentGallery, out gallery, out maxEx);
                 num = (int) this.currentGallery;
             }
             else
@@ -552,7 +552,7 @@ namespace DravoTec.WinForms.Internal.UI
             else
             {
                 CommandCollection commands = this.chart.Commands;
-                this.currentGallery = (Gallery) commands.GetCommandFromIndex(selectedItem).ID;
+                this.currentGallery = (Gallery) commands.GetCommandByIndex(selectedItem).ID;
             }
             this.UpdateGalleryState();
             this.UpdateFillControls();
@@ -575,8 +575,8 @@ namespace DravoTec.WinForms.Internal.UI
 
         private void OnFillColorChanged(object sender, EventArgs e)
         {
-            int paletteIndex = this.cbFillColor.SelectedId();
-            this.fillColor = (paletteIndex < 0) ? Color.FromArgb(this.cbFillColor.ItemIndex()) : Color.FromArgb(this.fillColor.A, this.ambient.GetPaletteColor(paletteIndex));
+            int paletteIndex = this.cbFillColor.SelectedId;
+            this.fillColor = (paletteIndex < 0) ? Color.FromArgb(this.cbFillColor.ItemIndex) : Color.FromArgb(this.fillColor.A, this.ambient.GetPaletteColor(paletteIndex));
             this.cbPattern.Invalidate();
             this.cbMarkerShape.Invalidate();
             this.cbBorderWeight.Invalidate();
@@ -585,15 +585,15 @@ namespace DravoTec.WinForms.Internal.UI
 
         private void OnAlternateColorChanged(object sender, EventArgs e)
         {
-            int paletteIndex = this.cbAlternateColor.SelectedId();
-            this.alternateColor = (paletteIndex < 0) ? Color.FromArgb(this.cbAlternateColor.ItemIndex()) : Color.FromArgb(this.alternateColor.A, this.ambient.GetPaletteColor(paletteIndex));
+            int paletteIndex = this.cbAlternateColor.SelectedId;
+            this.alternateColor = (paletteIndex < 0) ? Color.FromArgb(this.cbAlternateColor.ItemIndex) : Color.FromArgb(this.alternateColor.A, this.ambient.GetPaletteColor(paletteIndex));
             this.cbPattern.Invalidate();
         }
 
         private void OnBorderColorChanged(object sender, EventArgs e)
         {
-            int paletteIndex = this.cbBorderColor.SelectedId();
-            this.borderColor = (paletteIndex < 0) ? Color.FromArgb(this.cbBorderColor.ItemIndex()) : Color.FromArgb(this.borderColor.A, this.ambient.GetPaletteColor(paletteIndex));
+            int paletteIndex = this.cbBorderColor.SelectedId;
+            this.borderColor = (paletteIndex < 0) ? Color.FromArgb(this.cbBorderColor.ItemIndex) : Color.FromArgb(this.borderColor.A, this.ambient.GetPaletteColor(paletteIndex));
             this.cbMarkerShape.Invalidate();
             this.cbBorderWeight.Invalidate();
             this.cbBorderStyle.Invalidate();

@@ -162,8 +162,8 @@ namespace DravoTec.WinForms.Internal.UI
         {
             if(gridColor != axis.Grids.Major.Color) axis.Grids.Major.Color = gridColor;
 
-            int color = interlacedColorPicker.SelectedId ();
-            Color c = color >= 0 ? Color.FromArgb(((Color)axis.Grids.InterlacedColor).A,ambient.GetPaletteColor (color)) : Color.FromArgb(interlacedColorPicker.ItemIndex ());
+            int color = interlacedColorPicker.SelectedId;
+            Color c = color >= 0 ? Color.FromArgb(((Color)axis.Grids.InterlacedColor).A,ambient.GetPaletteColor (color)) : Color.FromArgb(interlacedColorPicker.ItemIndex);
             
             if(c != axis.Grids.InterlacedColor) axis.Grids.InterlacedColor = c;
 
@@ -377,8 +377,8 @@ namespace DravoTec.WinForms.Internal.UI
 
         private void OnGridColorChanged(object A_0, EventArgs A_1)
         {
-            int index = gridColorPicker.SelectedId();
-            gridColor = index >= 0 ? Color.FromArgb(((Color)gridColor).A,ambient.GetPaletteColor (index)) : Color.FromArgb (gridColorPicker.ItemIndex());
+            int index = gridColorPicker.SelectedId;
+            gridColor = index >= 0 ? Color.FromArgb(((Color)gridColor).A,ambient.GetPaletteColor (index)) : Color.FromArgb (gridColorPicker.ItemIndex);
             gridWeightCombo.Invalidate();
             gridStyleCombo.Invalidate();
         }

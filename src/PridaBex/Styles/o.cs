@@ -1,0 +1,7 @@
+namespace DravoTec.WinForms {
+	/// <summary>
+	/// An object that writes diagnostic messages (see <see cref="DiagnosticLog"/>).
+	/// </summary>
+	internal abstract class o {
+	}
+}

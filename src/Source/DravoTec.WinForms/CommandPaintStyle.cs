@@ -1,0 +1,10 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	[Flags]
+	public enum CommandPaintStyle
+	{
+		Style2003 = 1,
+	}
+}

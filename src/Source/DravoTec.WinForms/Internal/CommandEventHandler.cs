@@ -1,0 +1,4 @@
+namespace DravoTec.WinForms.Internal
+{
+	public delegate void CommandEventHandler(object sender, CommandsEventArgs e);
+}

@@ -1,0 +1,258 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms
+{
+	/// <summary>
+	/// Small helpers shared by the layout, painting and persistence code.
+	/// </summary>
+	internal static class LayoutHelper
+	{
+		static Bitmap measureBitmap;
+
+		#region Arithmetic and swapping
+
+		/// <summary>
+		/// Computes <c>number * numerator / denominator</c> with a 64-bit intermediate result, rounded
+		/// to the nearest integer; returns -1 when <paramref name="denominator"/> is 0 (as Win32 MulDiv).
+		/// </summary>
+		public static int a(int number, int numerator, int denominator)
+		{
+			if (denominator == 0)
+				return -1;
+			long product = (long)number * numerator;
+			long half = Math.Abs((long)denominator) / 2;
+			if ((product < 0) != (denominator < 0))
+				return (int)((product - ((product < 0) ? half : -half)) / denominator);
+			return (int)((product + ((product < 0) ? -half : half)) / denominator);
+		}
+
+		public static void Swap(ref int a, ref int b)
+		{
+			int temp = a;
+			a = b;
+			b = temp;
+		}
+
+		public static void a(ref int first, ref int second)
+		{
+			Swap(ref first, ref second);
+		}
+
+		public static void a(ref Point first, ref Point second)
+		{
+			Point temp = first;
+			first = second;
+			second = temp;
+		}
+
+		/// <summary>
+		/// Grows <paramref name="maxSize"/> so that it also holds <paramref name="size"/>.
+		/// </summary>
+		public static void a(Size size, ref Size maxSize)
+		{
+			maxSize.Width = Math.Max(maxSize.Width, size.Width);
+			maxSize.Height = Math.Max(maxSize.Height, size.Height);
+		}
+
+		#endregion
+
+		#region Dates
+
+		/// <summary>
+		/// Converts a date into the double the chart stores (an OLE Automation date).
+		/// </summary>
+		public static double DateTimeToDouble(DateTime date)
+		{
+			return date.ToOADate();
+		}
+
+		/// <summary>
+		/// Converts a stored double (an OLE Automation date) back into a date.
+		/// </summary>
+		public static DateTime DoubleToDateTime(double value)
+		{
+			return DateTime.FromOADate(value);
+		}
+
+		public static double a(DateTime date)
+		{
+			return DateTimeToDouble(date);
+		}
+
+		#endregion
+
+		#region Persistence
+
+		/// <summary>
+		/// Reads or writes one bit of a style word as a boolean property.
+		/// </summary>
+		/// <param name="persist">The persister.</param>
+		/// <param name="name">The property name.</param>
+		/// <param name="bits">The style word.</param>
+		/// <param name="bit">The bit of the property.</param>
+		/// <param name="defaultValue">The default value of the property.</param>
+		/// <param name="positive">true when the bit set means the property is true; false when it means the property is false (a "Hide" bit saved as "Visible").</param>
+		/// <returns>The style word with the bit as read.</returns>
+		public static uint SerializeStyleBit(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
+		{
+			bool value = ((bits & bit) != 0) == positive;
+			persist.Serialize(name, ref value, defaultValue);
+			if (value == positive)
+				bits |= bit;
+			else
+				bits &= ~bit;
+			return bits;
+		}
+
+		public static uint Flag(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
+		{
+			return SerializeStyleBit(persist, name, bits, bit, defaultValue, positive);
+		}
+
+		public static uint a(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
+		{
+			return SerializeStyleBit(persist, name, bits, bit, defaultValue, positive);
+		}
+
+		#endregion
+
+		#region Resources
+
+		public static void SafeDispose(object obj)
+		{
+			IDisposable disposable = obj as IDisposable;
+			if (disposable != null)
+				disposable.Dispose();
+		}
+
+		public static void SetNull(ref Font font, bool dispose)
+		{
+			if (dispose && font != null)
+				font.Dispose();
+			font = null;
+		}
+
+		/// <summary>
+		/// Creates a graphics object to measure text when no paint is in progress.
+		/// The caller disposes it.
+		/// </summary>
+		public static IGraphicsEx CreateGraphics(IAmbient ambient)
+		{
+			if (measureBitmap == null)
+				measureBitmap = new Bitmap(1, 1);
+			IGraphicsEx gx = new GraphicsEx(Graphics.FromImage(measureBitmap), true);
+			if (ambient != null)
+				ambient.PrepareGraphics(gx);
+			return gx;
+		}
+
+		#endregion
+
+		#region Colors and fonts
+
+		public static Color GetAlphaColor(int alpha, Color color)
+		{
+			return Color.FromArgb(Math.Max(0, Math.Min(255, alpha)), color);
+		}
+
+		/// <summary>
+		/// Gets the colors of an edit box over a cell of <paramref name="backColor"/>:
+		/// the fill (the cell color) and a text color that contrasts with it.
+		/// </summary>
+		public static void b(Color backColor, out Color fillColor, out Color textColor)
+		{
+			fillColor = backColor;
+			textColor = backColor.GetBrightness() < 0.5f ? Color.White : Color.Black;
+		}
+
+		/// <summary>
+		/// Lets the user pick a font; returns the new font, or the given one when the dialog is cancelled.
+		/// </summary>
+		public static Font a(Font font, ref bool handled)
+		{
+			handled = true;
+			using (FontDialog dialog = new FontDialog())
+			{
+				dialog.Font = font;
+				if (dialog.ShowDialog() == DialogResult.OK)
+					return dialog.Font;
+			}
+			return font;
+		}
+
+		#endregion
+
+		#region Layout
+
+		/// <summary>
+		/// true when a bar docked at <paramref name="dock"/> stands at a side (left or right).
+		/// </summary>
+		public static bool a(DockArea dock)
+		{
+			return dock == DockArea.Left || dock == DockArea.Right;
+		}
+
+		/// <summary>
+		/// true when a bar docked at <paramref name="dock"/> stands above or below the chart.
+		/// </summary>
+		public static bool b(DockArea dock)
+		{
+			return dock == DockArea.Top || dock == DockArea.Bottom;
+		}
+
+		/// <summary>
+		/// Widens the margin of a custom grid line label: the sides named in <paramref name="used"/>
+		/// (left, top, right, bottom as X, Y, Width, Height) get <paramref name="size"/>.
+		/// </summary>
+		public static void AutoAdjustLabelBounds(ref Rectangle bounds, RepaintFlags used, int size)
+		{
+			if ((used & RepaintFlags.LeftMargin) != 0)
+				bounds.X = Math.Max(bounds.X, size);
+			if ((used & RepaintFlags.TopMargin) != 0)
+				bounds.Y = Math.Max(bounds.Y, size);
+			if ((used & RepaintFlags.RightMargin) != 0)
+				bounds.Width = Math.Max(bounds.Width, size);
+			if ((used & RepaintFlags.BottomMargin) != 0)
+				bounds.Height = Math.Max(bounds.Height, size);
+		}
+
+		/// <summary>
+		/// Scrolls the area <paramref name="rect"/> of the surface by (<paramref name="dx"/>, <paramref name="dy"/>).
+		/// The bits are not moved: the area is repainted, which gives the same picture.
+		/// </summary>
+		public static void a(ChartSurface surface, int dx, int dy, Rectangle rect, RedrawMode mode)
+		{
+			if ((dx == 0 && dy == 0) || rect.IsEmpty)
+				return;
+			if ((mode & RedrawMode.Invalidate) != 0)
+				surface.Invalidate(rect);
+			else
+				surface.Refresh();
+		}
+
+		#endregion
+
+		#region Mouse
+
+		/// <summary>
+		/// The mouse gesture that shows the credits: a right click with Ctrl, Shift and Alt held down.
+		/// </summary>
+		public static bool a(MouseEventArgs e)
+		{
+			return e.Button == MouseButtons.Right && Control.ModifierKeys == (Keys.Control | Keys.Shift | Keys.Alt);
+		}
+
+		/// <summary>
+		/// The number of clicks of a mouse-down: 1 for a single click, 2 for a double click.
+		/// </summary>
+		public static int b(MouseEventArgs e)
+		{
+			return e.Clicks;
+		}
+
+		#endregion
+	}
+}
