@@ -178,8 +178,9 @@ def cursor():
 # colour indexes and 28 element colour indexes (0-48 palette colours, 242-255 system colours).
 
 NUM_COLORS = 49
-ELEMENT_MAP = [254, 251, 247, 252, 253, 250, 249, 248, 246, 245, 244, 243, 242, 255,
-               251, 252, 247, 250, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25]
+# one entry per ElementColor value (Source/Core/ElementColor.cs), in its order
+ELEMENT_MAP = [254, 252, 254, 250, 252, 249, 251, 255, 251, 254, 251, 254, 254, 249,
+               253, 252, 251, 251, 250, 251, 253, 244, 253, 16, 40, 44, 247, 244]
 
 
 def palette(subs, shift):

@@ -46,7 +46,10 @@ namespace DravoTec.WinForms
 			this.axisXCollection = new AxisXCollection(this);
 			this.panes = new PaneCollection(this);
 			this.globalAttributes = new GlobalAttributes(this);
-			this.globalAttributes.Gallery = Gallery.Lines;
+			IGalleryType galleryType;
+			IGalleryTypeEx galleryTypeEx;
+			this.globalAttributes.ResolveGalleryType(Gallery.Lines, out galleryType, out galleryTypeEx);
+			this.globalAttributes.ApplyGalleryType(Gallery.Lines, (int)Gallery.Lines, galleryType, galleryTypeEx, false);
 			this.personalizeAttributes = new PersonalizeAttributes(this);
 			this.frame = new DockableFrame(this);
 			this.ApplyDefaultBorder();
@@ -330,6 +333,13 @@ namespace DravoTec.WinForms
 				if (((IAmbient)this).IsSeriesVisible(i))
 					scale.m_visibleSeriesCount++;
 			}
+			// clustered 3D series stand one behind the other, otherwise (not stacked) they stand side by side
+			AttributesBase attributes = this.globalAttributes.Attributes;
+			int series = Math.Max(scale.m_visibleSeriesCount, 1);
+			bool cluster = attributes.IsFlag(AttributesFlags.Show3D) && attributes.IsFlag(AttributesFlags.Cluster);
+			bool stacked = (scale.m_dwTypeProp & GalleryProp.Stacked) != 0 && attributes.stacked != Stacked.No;
+			scale.m_nDepth = cluster ? series : 1;
+			scale.m_nSideBySide = cluster || stacked ? 1 : series;
 			scale.m_firstSeries = 0;
 			scale.m_lastSeries = scale.m_seriesCount - 1;
 			scale.ScrollDataTo(scale.m_nScrollPos);

@@ -587,7 +587,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return this.ambientCulture.Get(this);
+				return this.ambientCulture.Get(null);
 			}
 			set
 			{

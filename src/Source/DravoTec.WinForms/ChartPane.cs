@@ -14,6 +14,11 @@ namespace DravoTec.WinForms
 		int index;
 		ScaleInfoBase scaleInfo;
 		Point start;
+		// the two panes as the drag started
+		int sizeFirst;
+		int total;
+		bool firstBefore;
+		double proportion;
 
 		internal ChartPane(PaneCollection panes, int index, ScaleInfoBase scaleInfo)
 		{
@@ -31,26 +36,34 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Moves the splitter by <paramref name="delta"/> pixels (towards the pane after it when positive).
+		/// Takes the sizes and proportions of the two panes as the layout left them.
 		/// </summary>
-		internal void MoveSplitter(ScaleInfoBase scaleInfo, int delta)
+		void Capture()
 		{
 			Pane first = panes[index];
 			Pane second = panes[index + 1];
 			Rectangle rcFirst = first.GetInnerBounds(scaleInfo);
 			Rectangle rcSecond = second.GetInnerBounds(scaleInfo);
-			int sizeFirst = scaleInfo.m_bHorizontal ? rcFirst.Width : rcFirst.Height;
-			int sizeSecond = scaleInfo.m_bHorizontal ? rcSecond.Width : rcSecond.Height;
-			int total = sizeFirst + sizeSecond;
-			if (total <= 0 || delta == 0)
+			sizeFirst = scaleInfo.m_bHorizontal ? rcFirst.Width : rcFirst.Height;
+			total = sizeFirst + (scaleInfo.m_bHorizontal ? rcSecond.Width : rcSecond.Height);
+			// the order on the screen decides which pane grows
+			firstBefore = scaleInfo.m_bHorizontal ? rcFirst.Left <= rcSecond.Left : rcFirst.Top <= rcSecond.Top;
+			proportion = first.Proportion + second.Proportion;
+		}
+
+		/// <summary>
+		/// Moves the splitter <paramref name="delta"/> pixels (towards the pane after it when positive)
+		/// from where the layout placed it: the two panes share their proportion by their new sizes.
+		/// </summary>
+		internal void MoveSplitter(int delta)
+		{
+			if (total <= 0)
 				return;
-			// Growing towards the second pane enlarges the first one; the order on the screen decides the sign.
-			bool firstBefore = scaleInfo.m_bHorizontal ? rcFirst.Left <= rcSecond.Left : rcFirst.Top <= rcSecond.Top;
 			int newFirst = sizeFirst + (firstBefore ? delta : -delta);
 			newFirst = Math.Max(1, Math.Min(total - 1, newFirst));
-			double proportion = first.Proportion + second.Proportion;
+			Pane first = panes[index];
 			first.Proportion = proportion * newFirst / total;
-			second.Proportion = proportion - first.Proportion;
+			panes[index + 1].Proportion = proportion - first.Proportion;
 		}
 
 		#region IHitTestElement Members
@@ -103,17 +116,26 @@ namespace DravoTec.WinForms
 		UITrackDirection IUIObjectTrack.BeginMouseTrack(int x, int y)
 		{
 			start = new Point(x, y);
+			Capture();
 			return UITrackDirection.Splitter;
 		}
 
 		void IUIObjectTrack.MouseTracking(int x, int y)
 		{
+			Track(x, y);
 		}
 
 		void IUIObjectTrack.EndMouseTrack(int x, int y)
 		{
-			int delta = scaleInfo.m_bHorizontal ? x - start.X : y - start.Y;
-			MoveSplitter(scaleInfo, delta);
+			Track(x, y);
+		}
+
+		/// <summary>
+		/// Moves the splitter with the mouse (the panes are resized while the mouse moves).
+		/// </summary>
+		void Track(int x, int y)
+		{
+			MoveSplitter(scaleInfo.m_bHorizontal ? x - start.X : y - start.Y);
 		}
 
 		#endregion

@@ -10,8 +10,6 @@ namespace DravoTec.WinForms
 	/// </summary>
 	internal static class LayoutHelper
 	{
-		static Bitmap measureBitmap;
-
 		#region Arithmetic and swapping
 
 		/// <summary>
@@ -141,9 +139,8 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public static IGraphicsEx CreateGraphics(IAmbient ambient)
 		{
-			if (measureBitmap == null)
-				measureBitmap = new Bitmap(1, 1);
-			IGraphicsEx gx = new GraphicsEx(Graphics.FromImage(measureBitmap), true);
+			// without a Graphics, GraphicsEx measures on a bitmap of its own
+			IGraphicsEx gx = new GraphicsEx(null);
 			if (ambient != null)
 				ambient.PrepareGraphics(gx);
 			return gx;

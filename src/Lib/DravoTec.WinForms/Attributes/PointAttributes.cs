@@ -136,7 +136,8 @@ namespace DravoTec.WinForms
 		/// </summary>
 		protected internal void SerializeAttributes(bool writing, IPersistBase persist)
 		{
-			bool reading = (persist.Flags & PersFlags.Reading) != 0;
+			// the persisters call IPersistable.Serialize(true, ...) to write and (false, ...) to read
+			bool reading = !writing;
 			ArrayList codes = new ArrayList();
 			if (!reading)
 			{
