@@ -93,7 +93,7 @@ namespace DravoTec.WinForms.DataProviders
 			set 
 			{ 
 				position = value; 
-				if (position == 0)
+				if (position <= 0)
 					itsEnumerator.Reset();
 			}
 		}

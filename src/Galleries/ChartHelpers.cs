@@ -16,7 +16,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public static int MulDiv(int number, int numerator, int denominator)
 		{
-			return LayoutHelper.a(number, numerator, denominator);
+			return AdornmentPainter.MulDiv(number, numerator, denominator);
 		}
 
 		public static int a(int number, int numerator, int denominator)
@@ -52,16 +52,12 @@ namespace DravoTec.WinForms
 
 		public static void Swap(ref int first, ref int second)
 		{
-			int temp = first;
-			first = second;
-			second = temp;
+			AdornmentPainter.Swap(ref first, ref second);
 		}
 
 		public static void Swap(ref double first, ref double second)
 		{
-			double temp = first;
-			first = second;
-			second = temp;
+			AdornmentPainter.Swap(ref first, ref second);
 		}
 
 		public static void DoSwap(ref int first, ref int second)
@@ -76,9 +72,7 @@ namespace DravoTec.WinForms
 
 		public static void a(ref Point first, ref Point second)
 		{
-			Point temp = first;
-			first = second;
-			second = temp;
+			LayoutHelper.a(ref first, ref second);
 		}
 
 		#endregion
@@ -90,7 +84,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public static Color a(byte alpha, int red, int green, int blue)
 		{
-			return Color.FromArgb(alpha, Clamp(red), Clamp(green), Clamp(blue));
+			return AdornmentPainter.MakeColor(alpha, red, green, blue);
 		}
 
 		/// <summary>
@@ -118,12 +112,7 @@ namespace DravoTec.WinForms
 				case 4: r = x; g = 0; b = chroma; break;
 				default: r = chroma; g = 0; b = x; break;
 			}
-			return Color.FromArgb(color.A, Clamp((int)Math.Round((r + m) * 255f)), Clamp((int)Math.Round((g + m) * 255f)), Clamp((int)Math.Round((b + m) * 255f)));
-		}
-
-		static int Clamp(int value)
-		{
-			return Math.Max(0, Math.Min(255, value));
+			return AdornmentPainter.MakeColor(color.A, (int)Math.Round((r + m) * 255f), (int)Math.Round((g + m) * 255f), (int)Math.Round((b + m) * 255f));
 		}
 
 		#endregion
@@ -136,18 +125,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public static void a(ref Rectangle rect, out int cx, out int cy, out int rx, out int ry, bool square)
 		{
-			if (square)
-			{
-				int side = Math.Min(rect.Width, rect.Height);
-				rect.X += (rect.Width - side) / 2;
-				rect.Y += (rect.Height - side) / 2;
-				rect.Width = side;
-				rect.Height = side;
-			}
-			rx = rect.Width / 2;
-			ry = rect.Height / 2;
-			cx = rect.X + rx;
-			cy = rect.Y + ry;
+			AdornmentPainter.a(ref rect, out cx, out cy, out rx, out ry, square);
 		}
 
 		#endregion
@@ -156,7 +134,7 @@ namespace DravoTec.WinForms
 
 		public static uint a(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
 		{
-			return LayoutHelper.SerializeStyleBit(persist, name, bits, bit, defaultValue, positive);
+			return AdornmentPainter.SerializeFlags(persist, name, bits, bit, defaultValue, positive);
 		}
 
 		#endregion

@@ -351,13 +351,13 @@ namespace DravoTec.WinForms
 			if( pointCount <= 0 )
 				pointCount= points > 0 ? points : MinPointCount;
 
-			if( string.IsNullOrEmpty( randomDataFile ) )
-				provider= new RandomDataProvider( ambient, seriesCount, pointCount, ambient.CurrentDataSourceColumns );
-			else
-				provider= new TextProvider( randomDataFile );
-
 			try
 			{
+				if( string.IsNullOrEmpty( randomDataFile ) )
+					provider= new RandomDataProvider( ambient, seriesCount, pointCount, ambient.CurrentDataSourceColumns );
+				else
+					provider= new TextProvider( randomDataFile );
+
 				ambient.ReadFromDataProvider( provider );
 			}
 			catch( System.IO.DirectoryNotFoundException )

@@ -349,16 +349,11 @@ namespace DravoTec.WinForms
 
 		bool IContainerX.SolveAttach(AttachOperation operation, ref int x, ref int y, ref double dx, ref double dy)
 		{
+			// in a horizontal chart the X axis runs up the plot area and the Y axis across it
 			Axis axisX = this.AxisX;
 			Axis axisY = this.AxisY;
 			if (this.engine.m_pointCount == 0 && !this.engine.m_bUseXData)
 				return false;
-			if (this.engine.m_bHorizontal)
-			{
-				Axis swap = axisX;
-				axisX = axisY;
-				axisY = swap;
-			}
 			if (operation == AttachOperation.PhysicalToLogical)
 			{
 				dx = axisX.PixelToValue(this.engine.m_bHorizontal ? y : x);

@@ -364,6 +364,9 @@ namespace DravoTec.WinForms
 			}
 			else if (hasAxes)
 			{
+				// a small gap keeps the labels at the ends of the axes inside the chart
+				int gap = scale.LogicalToPhysical(8);
+				plot.Inflate(-gap, -gap);
 				foreach (Axis axis in this.GetAllAxes(true))
 					axis.PaintAxis(scale, gx, ref plot, RepaintFlags.All);
 			}

@@ -8,9 +8,6 @@ using DravoTec.WinForms.Internal;
 
 namespace DravoTec.WinForms
 {
-	/// <summary>
-	/// Provides a graphical representation of data.
-	/// </summary>
 	[LicenseProvider(typeof(ChartLicenseProvider))]
 	public partial class Chart
 	{

@@ -177,20 +177,34 @@ namespace DravoTec.WinForms
 
 		private void OnPrintPage(object sender, PrintPageEventArgs e)
 		{
-			PageSettings settings = e.PageSettings;
-			Size paper = new Size(settings.PaperSize.Width, settings.PaperSize.Height);
-			PageOrientation pageOrientation = settings.Landscape ? PageOrientation.Landscape : PageOrientation.Portrait;
-			Rectangle bounds = ComputePageLayout(paper, pageOrientation, settings.Margins, this.chart.ClientSize);
+			// the page bounds are already turned to the orientation of the page settings
+			Rectangle page = e.PageBounds;
+			Rectangle marginBounds = e.MarginBounds;
+			System.Drawing.Printing.Margins margins = new System.Drawing.Printing.Margins(
+				marginBounds.Left - page.Left, page.Right - marginBounds.Right,
+				marginBounds.Top - page.Top, page.Bottom - marginBounds.Bottom);
+			Rectangle bounds = ComputePageLayout(page.Size, PageOrientation.Default, margins, this.chart.ClientSize);
 
-			// the page is in hundredths of an inch from the printable area; paint in device pixels
+			// the graphics starts at the printable area of the printer (none when there is no printer: preview)
+			float hardX = 0, hardY = 0;
+			try
+			{
+				hardX = e.PageSettings.HardMarginX;
+				hardY = e.PageSettings.HardMarginY;
+			}
+			catch (InvalidPrinterException)
+			{
+			}
+
+			// the page is in hundredths of an inch; paint in device pixels
 			Graphics graphics = e.Graphics;
 			float scaleX = graphics.DpiX / 100f;
 			float scaleY = graphics.DpiY / 100f;
 			Rectangle device = Rectangle.FromLTRB(
-				(int)((bounds.Left - settings.HardMarginX) * scaleX),
-				(int)((bounds.Top - settings.HardMarginY) * scaleY),
-				(int)((bounds.Right - settings.HardMarginX) * scaleX),
-				(int)((bounds.Bottom - settings.HardMarginY) * scaleY));
+				(int)((bounds.Left - hardX) * scaleX),
+				(int)((bounds.Top - hardY) * scaleY),
+				(int)((bounds.Right - hardX) * scaleX),
+				(int)((bounds.Bottom - hardY) * scaleY));
 			graphics.PageUnit = GraphicsUnit.Pixel;
 
 			IGraphicsEx gx = new GraphicsEx(graphics, false);

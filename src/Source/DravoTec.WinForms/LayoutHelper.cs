@@ -12,31 +12,19 @@ namespace DravoTec.WinForms
 	{
 		#region Arithmetic and swapping
 
-		/// <summary>
-		/// Computes <c>number * numerator / denominator</c> with a 64-bit intermediate result, rounded
-		/// to the nearest integer; returns -1 when <paramref name="denominator"/> is 0 (as Win32 MulDiv).
-		/// </summary>
 		public static int a(int number, int numerator, int denominator)
 		{
-			if (denominator == 0)
-				return -1;
-			long product = (long)number * numerator;
-			long half = Math.Abs((long)denominator) / 2;
-			if ((product < 0) != (denominator < 0))
-				return (int)((product - ((product < 0) ? half : -half)) / denominator);
-			return (int)((product + ((product < 0) ? -half : half)) / denominator);
+			return AdornmentPainter.MulDiv(number, numerator, denominator);
 		}
 
 		public static void Swap(ref int a, ref int b)
 		{
-			int temp = a;
-			a = b;
-			b = temp;
+			AdornmentPainter.Swap(ref a, ref b);
 		}
 
 		public static void a(ref int first, ref int second)
 		{
-			Swap(ref first, ref second);
+			AdornmentPainter.Swap(ref first, ref second);
 		}
 
 		public static void a(ref Point first, ref Point second)
@@ -59,50 +47,28 @@ namespace DravoTec.WinForms
 
 		#region Dates
 
-		/// <summary>
-		/// Converts a date into the double the chart stores (an OLE Automation date).
-		/// </summary>
 		public static double DateTimeToDouble(DateTime date)
 		{
-			return date.ToOADate();
+			return AdornmentPainter.MakeDateTime(date);
 		}
 
-		/// <summary>
-		/// Converts a stored double (an OLE Automation date) back into a date.
-		/// </summary>
 		public static DateTime DoubleToDateTime(double value)
 		{
-			return DateTime.FromOADate(value);
+			return AdornmentPainter.DoubleToDate(value);
 		}
 
 		public static double a(DateTime date)
 		{
-			return DateTimeToDouble(date);
+			return AdornmentPainter.MakeDateTime(date);
 		}
 
 		#endregion
 
 		#region Persistence
 
-		/// <summary>
-		/// Reads or writes one bit of a style word as a boolean property.
-		/// </summary>
-		/// <param name="persist">The persister.</param>
-		/// <param name="name">The property name.</param>
-		/// <param name="bits">The style word.</param>
-		/// <param name="bit">The bit of the property.</param>
-		/// <param name="defaultValue">The default value of the property.</param>
-		/// <param name="positive">true when the bit set means the property is true; false when it means the property is false (a "Hide" bit saved as "Visible").</param>
-		/// <returns>The style word with the bit as read.</returns>
 		public static uint SerializeStyleBit(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
 		{
-			bool value = ((bits & bit) != 0) == positive;
-			persist.Serialize(name, ref value, defaultValue);
-			if (value == positive)
-				bits |= bit;
-			else
-				bits &= ~bit;
-			return bits;
+			return AdornmentPainter.SerializeFlags(persist, name, bits, bit, defaultValue, positive);
 		}
 
 		public static uint Flag(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
@@ -121,16 +87,12 @@ namespace DravoTec.WinForms
 
 		public static void SafeDispose(object obj)
 		{
-			IDisposable disposable = obj as IDisposable;
-			if (disposable != null)
-				disposable.Dispose();
+			AdornmentPainter.DisposeObject(obj);
 		}
 
 		public static void SetNull(ref Font font, bool dispose)
 		{
-			if (dispose && font != null)
-				font.Dispose();
-			font = null;
+			AdornmentPainter.Dispose(ref font, dispose);
 		}
 
 		/// <summary>
@@ -165,39 +127,23 @@ namespace DravoTec.WinForms
 			textColor = backColor.GetBrightness() < 0.5f ? Color.White : Color.Black;
 		}
 
-		/// <summary>
-		/// Lets the user pick a font; returns the new font, or the given one when the dialog is cancelled.
-		/// </summary>
 		public static Font a(Font font, ref bool handled)
 		{
-			handled = true;
-			using (FontDialog dialog = new FontDialog())
-			{
-				dialog.Font = font;
-				if (dialog.ShowDialog() == DialogResult.OK)
-					return dialog.Font;
-			}
-			return font;
+			return AdornmentPainter.ShowFontDialog(font, ref handled);
 		}
 
 		#endregion
 
 		#region Layout
 
-		/// <summary>
-		/// true when a bar docked at <paramref name="dock"/> stands at a side (left or right).
-		/// </summary>
 		public static bool a(DockArea dock)
 		{
-			return dock == DockArea.Left || dock == DockArea.Right;
+			return AdornmentPainter.IsVertical(dock);
 		}
 
-		/// <summary>
-		/// true when a bar docked at <paramref name="dock"/> stands above or below the chart.
-		/// </summary>
 		public static bool b(DockArea dock)
 		{
-			return dock == DockArea.Top || dock == DockArea.Bottom;
+			return AdornmentPainter.IsHorizontalDock(dock);
 		}
 
 		/// <summary>

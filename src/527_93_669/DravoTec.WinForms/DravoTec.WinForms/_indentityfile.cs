@@ -93,7 +93,7 @@ namespace DravoTec.WinForms
 				this.WriteIndented("<{2}{0}>{1}</{2}{0}>", new object[]
 				{
 					name.ToUpper(this.culture),
-					System.Security.SecurityElement.Escape(value.ToString()),
+					System.Security.SecurityElement.Escape(System.Convert.ToString(value, this.culture)),
 					this.prefix
 				});
 			}
@@ -101,7 +101,7 @@ namespace DravoTec.WinForms
 			{
 				this.WriteIndented("{0}", new object[]
 				{
-					System.Security.SecurityElement.Escape(value.ToString())
+					System.Security.SecurityElement.Escape(System.Convert.ToString(value, this.culture))
 				});
 			}
 			return true;

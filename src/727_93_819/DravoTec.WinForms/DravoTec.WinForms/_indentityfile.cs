@@ -76,6 +76,19 @@ namespace DravoTec.WinForms
 			{
 				return null;
 			}
+			if (name == null)
+			{
+				// a value written without a name is the element's own text, beside its child elements
+				string text = null;
+				foreach (System.Xml.XmlNode child in xmlNode.ChildNodes)
+				{
+					if (child.NodeType == System.Xml.XmlNodeType.Text)
+					{
+						text += child.Value;
+					}
+				}
+				return (text == null) ? null : text.Trim();
+			}
 			return xmlNode.InnerText.Trim();
 		}
 		protected override object ReadObject(object item)

@@ -25,7 +25,7 @@ namespace DravoTec.WinForms
         public PersonalizeAttributes()
             : base()
         {
-            __flags = PersonalizeFlags.None;
+            __flags = PersonalizeFlags.Default;
         }
 
         internal PersonalizeAttributes(Chart chart)

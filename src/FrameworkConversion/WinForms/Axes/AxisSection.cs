@@ -271,11 +271,11 @@ namespace DravoTec.WinForms
 			get { return this.mpString; }
 			set 
 			{ 
-				mpString = value; 
 				if (mpSectionOwner != null) 
 				{
-					mpSectionOwner.UpdateText(mpIndex, mpString);
+					mpSectionOwner.UpdateText(mpIndex, value);
 				}
+				mpString = value; 
 				Repaint(); 
 			}
 		}

@@ -26,7 +26,7 @@ namespace DravoTec.WinForms
                 }
 
 		internal AxisSectionCollection(IAmbient ambient, Axis axis):
-			base(ambient, false, RepaintFlags.LegendBox)
+			base(ambient, true, RepaintFlags.LegendBox)
 		{
 			this.m_axis = axis;
 		}
