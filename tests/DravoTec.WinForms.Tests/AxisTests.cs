@@ -185,6 +185,38 @@ namespace DravoTec.WinForms.Tests
 		}
 
 		[Fact]
+		public void PanesShareThePlotAreaByProportionAndMapTheirAxesIntoTheirOwnPart()
+		{
+			// 430 pixels high: two separators of 15 and 400 shared 1:3
+			var ambient = new TestAmbient(new Rectangle(10, 20, 200, 430));
+			ScaleInfoBase scale = ambient.ScaleInfo;
+			scale.m_dwTypeProp = GalleryProp.Axis;
+			scale.m_data = new DataValues(null);
+			var panes = new PaneCollection(ambient);
+			var second = new Pane();
+			panes.Add(second);
+			second.Proportion = 3;
+			Pane first = panes[0];
+			first.AxisY.Min = 0;
+			first.AxisY.Max = 10;
+			first.AxisY.Step = 1;
+			second.AxisY.Min = 0;
+			second.AxisY.Max = 30;
+			second.AxisY.Step = 5;
+
+			panes.Layout(scale, null, new AxisXCollection(ambient));
+			Assert.Equal(new Rectangle(10, 35, 200, 100), first.BoundingRectangle);
+			Assert.Equal(new Rectangle(10, 150, 200, 300), second.BoundingRectangle);
+			Assert.Equal(second.BoundingRectangle, scale.m_paneInfo[1].bounds);
+			Rectangle splitter = panes.GetSplitterBounds(scale, 0);
+			Assert.True(splitter.Top <= 135 && splitter.Bottom >= 150);
+			Assert.Equal(135, first.AxisY.ValueToPixel(0));
+			Assert.Equal(35, first.AxisY.ValueToPixel(10));
+			Assert.Equal(450, second.AxisY.ValueToPixel(0));
+			Assert.Equal(150, second.AxisY.ValueToPixel(30));
+		}
+
+		[Fact]
 		public void SectionsAndCustomGridLinesJoinTheirAxisAndTheLegend()
 		{
 			var axis = new AxisY();

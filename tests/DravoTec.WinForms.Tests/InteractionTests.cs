@@ -11,7 +11,7 @@ namespace DravoTec.WinForms.Tests
 	public class InteractionTests
 	{
 		// The command table as the chart loads it (ChartCommands.SetupCommandsBar).
-		static CommandCollection LoadCommands()
+		internal static CommandCollection LoadCommands()
 		{
 			var resources = Chart.CreateResourceManager("Tools.Commands", null).GetResourceSet(CultureInfo.InvariantCulture, true, true);
 			var commands = new CommandCollection();

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using DravoTec.WinForms.Adornments;
 using DravoTec.WinForms.Internal;
 using Xunit;
 
@@ -104,6 +105,76 @@ namespace DravoTec.WinForms.Tests
 			Write(new XmlPersistWriter(stream, CultureInfo.InvariantCulture, PersFlags.None));
 			stream.Position = 0;
 			ReadAndCheck(new XmlPersistReader(stream, new Printer(), CultureInfo.InvariantCulture));
+		}
+
+		// The chart's collections as Chart.SerializeContents writes and reads them (and builds them: Chart.Core/ObjectModel)
+		static object[] ChartCollections(IPersistBase persist, object[] c)
+		{
+			persist.FileContents = (int)FileContents.Default;
+			Assert.True(persist.Start(new Printer(), "CFX7", PersFlags.None));
+			object[] result = {
+				persist.Serialize("Panes", c[0], "PaneCollection", ObjFlags.ReadOnly | ObjFlags.Ambient),
+				persist.Serialize("AxesX", c[1], "AxisXCollection", ObjFlags.ReadOnly | ObjFlags.Ambient),
+				persist.Serialize("ConditionalAttributes", c[2], "ConditionalAttributesCollection", ObjFlags.Ambient),
+				persist.Serialize("Series", c[3], "SeriesAttributesCollection", ObjFlags.Ambient),
+				persist.Serialize("Points", c[4], "PointAttributesCollection", ObjFlags.Ambient),
+				persist.Serialize("Titles", c[5], "TitleCollection", ObjFlags.Ambient),
+				persist.Serialize("Highlight", c[6], "HighlightAttributes", ObjFlags.ReadOnly) };
+			persist.Dispose();
+			return result;
+		}
+
+		static object[] NewChartCollections(IAmbient ambient)
+		{
+			var points = new PointAttributesCollection();
+			return new object[] { new PaneCollection(ambient), new AxisXCollection(ambient), new ConditionalAttributesCollection(ambient, points),
+				new SeriesAttributesCollection(ambient), points, new TitleCollection(ambient), new HighlightAttributes() };
+		}
+
+		[Fact]
+		public void ChartCollectionsComeBackWithTheirItems()
+		{
+			var ambient = new AxisTests.TestAmbient(new Rectangle(0, 0, 200, 100));
+			object[] saved = NewChartCollections(ambient);
+			((PaneCollection)saved[0]).Add(new Pane { Proportion = 2, Background = new GradientBackground { ColorFrom = Color.Red } });
+			((AxisXCollection)saved[1]).Add(new AxisX { LogBase = 10 });
+			((ConditionalAttributesCollection)saved[2]).Add(new ConditionalAttributes(5.5, 8, Color.Green));
+			((SeriesAttributesCollection)saved[3]).Add(new SeriesAttributes { Text = "Sales" });
+			((PointAttributesCollection)saved[4])[1, 3].Color = Color.Blue;
+			((TitleCollection)saved[5]).Add(new TitleDockable("Report"));
+			for (int xml = 0; xml < 2; xml++)
+			{
+				var stream = new MemoryStream();
+				ChartCollections(xml == 0 ? (IPersistBase)new BinaryPersister(stream) : new XmlPersistWriter(stream, CultureInfo.InvariantCulture, PersFlags.None), saved);
+				stream.Position = 0;
+				IPersistBase reader = xml == 0 ? (IPersistBase)new BinaryPersistReader(stream) : new XmlPersistReader(stream, new Printer(), CultureInfo.InvariantCulture);
+				reader.Flags |= PersFlags.Reading;
+				object[] fresh = NewChartCollections(ambient);
+				fresh[4] = null;	// the chart has no point attributes until they are asked for: the reader creates them
+				object[] read = ChartCollections(reader, fresh);
+
+				// panes, X axes and highlight are read-only properties of the chart: read into its own objects, items get its ambient
+				Assert.Same(fresh[0], read[0]);
+				Assert.Same(fresh[1], read[1]);
+				Assert.Same(fresh[6], read[6]);
+				var panes = (PaneCollection)read[0];
+				Assert.Equal(2, panes.Count);
+				Assert.Equal(2, panes[1].Proportion);
+				Assert.Same(ambient, panes[1].Ambient);
+				Assert.Equal(Color.Red.ToArgb(), ((GradientBackground)panes[1].Background).ColorFrom.ToArgb());
+				var axes = (AxisXCollection)read[1];
+				Assert.Equal(2, axes.Count);
+				Assert.Equal(10, axes[1].LogBase);
+				Assert.Equal(Color.Green.ToArgb(), ((ConditionalAttributesCollection)read[2])[0].Color.ToArgb());
+				Assert.Equal(5.5, ((ConditionalAttributesCollection)read[2])[0].Condition.From);
+				Assert.Equal("Sales", ((SeriesAttributesCollection)read[3])[0].Text);
+				var points = (PointAttributesCollection)read[4];
+				Assert.Equal(1, points.Count);
+				Assert.Equal(Color.Blue.ToArgb(), points.a(1, 3).Color.ToArgb());
+				Assert.Equal("Report", ((TitleCollection)read[5])[0].Text);
+				if (xml == 0)
+					Assert.Equal(stream.Length, stream.Position);
+			}
 		}
 
 		[Fact]

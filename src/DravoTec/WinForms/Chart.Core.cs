@@ -349,6 +349,10 @@ namespace DravoTec.WinForms
 			if (scale.m_paintFlags == null || scale.m_paintFlags.Length < scale.m_seriesCount)
 				scale.m_paintFlags = new PaintMarkFlags[scale.m_seriesCount];
 
+			// without a rectangle (a property asking for the scale) the plot area of the last layout stays
+			if (rectFull.IsEmpty)
+				return;
+
 			// the plot area is what the margins (or the axes) leave
 			scale.PrepareLayout();
 			scale.SetBounds(rectFull, rectFull);
@@ -376,34 +380,25 @@ namespace DravoTec.WinForms
 				plot.Height = 0;
 			scale.SetBounds(rectFull, plot);
 
-			// panes share the plot area by their proportion
-			int paneCount = this.panes.Count;
-			if (scale.m_paneInfo == null || scale.m_paneInfo.Length != paneCount)
-				scale.m_paneInfo = new PaneScaleInfo[paneCount];
-			double total = 0;
-			foreach (Pane pane in this.panes)
-				total += pane.Proportion;
-			int offset = 0;
-			int length = scale.m_bHorizontal ? plot.Width : plot.Height;
-			for (int i = 0; i < paneCount; i++)
-			{
-				int size = total > 0 ? (int)(length * this.panes[i].Proportion / total) : length;
-				if (i == paneCount - 1)
-					size = length - offset;
-				Rectangle bounds = scale.m_bHorizontal
-					? new Rectangle(plot.Left + offset, plot.Top, size, plot.Height)
-					: new Rectangle(plot.Left, plot.Top + offset, plot.Width, size);
-				scale.m_paneInfo[i].bounds = bounds;
-				scale.m_paneInfo[i].seriesCount = scale.m_visibleSeriesCount;
-				scale.m_paneInfo[i].depth = scale.m_nDepth;
-				scale.m_paneInfo[i].sideBySide = scale.m_nSideBySide;
-				offset += size;
-			}
+			// the panes share the plot area and lay their axes out
+			this.panes.Layout(scale, gx, this.axisXCollection);
 
-			if (hasAxes)
+			// each pane makes room for its own visible series
+			int[] paneSeries = new int[scale.m_paneInfo.Length];
+			for (int i = 0; i < scale.m_seriesCount; i++)
 			{
-				foreach (Axis axis in this.GetAllAxes(true))
-					axis.LayoutAxis(scale, gx, plot.Width, plot.Height, 0, 0);
+				if (((IAmbient)this).IsSeriesVisible(i))
+				{
+					Pane pane = (this.GetSeriesAttributes2(i).AxisY ?? this.AxisY).Pane;
+					paneSeries[(pane != null) ? pane.Index : 0]++;
+				}
+			}
+			for (int i = 0; i < paneSeries.Length; i++)
+			{
+				int count = Math.Max(paneSeries[i], 1);
+				scale.m_paneInfo[i].seriesCount = paneSeries[i];
+				scale.m_paneInfo[i].depth = cluster ? count : 1;
+				scale.m_paneInfo[i].sideBySide = cluster || stacked ? 1 : count;
 			}
 			scale.m_pendingUpdates &= ~(RepaintFlags.Recalc | RepaintFlags.ScaleInfo);
 		}

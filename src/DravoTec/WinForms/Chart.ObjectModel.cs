@@ -138,7 +138,7 @@ namespace DravoTec.WinForms
 			{
 				if (this.conditionalAttributes == null)
 				{
-					this.conditionalAttributes = new ConditionalAttributesCollection(this, this.pointAttributes);
+					this.conditionalAttributes = new ConditionalAttributesCollection(this, this.Points);
 					((IAmbient)this).ReloadLegendBox();
 				}
 				return this.conditionalAttributes;

@@ -146,6 +146,7 @@ namespace DravoTec.WinForms
 			string oldCustom = this.customFormat;
 			int oldCustomSc = this.separatorIndex;
 			this.customFormat = this.GetDefaultFormat();
+			this.separatorIndex = -1;
 			string s= this.FormatNumber(d);
 			this.customFormat = oldCustom;
 			this.separatorIndex = oldCustomSc;

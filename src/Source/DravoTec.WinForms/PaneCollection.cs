@@ -106,6 +106,67 @@ namespace DravoTec.WinForms
 
 		#endregion
 
+		#region Layout
+
+		/// <summary>
+		/// Lays the panes out over the plot area of <paramref name="scaleInfo"/>: every visible pane takes the size of its
+		/// title (or separator) and a share of the rest by its <see cref="Pane.Proportion"/>, the first pane at the max end
+		/// of the Y axes (top, or right when horizontal). Then lays out the Y axes of each pane over its share and the X axes
+		/// over the whole plot area, and fills the pane information the painter reads. A lone pane without a title, or a
+		/// chart without axes, keeps the whole plot area.
+		/// </summary>
+		internal void Layout(ScaleInfoBase scaleInfo, IGraphicsEx gx, AxisXCollection axesX)
+		{
+			Rectangle plot = scaleInfo.m_rcChart;
+			bool hasAxes = (scaleInfo.m_dwTypeProp & GalleryProp.Axis) != 0;
+			bool layout = hasAxes && (Count > 1 || this[0].ShouldSerializeTitle());
+			int sizeTitles = 0;
+			double proportions = 0;
+			foreach (Pane pane in this)
+			{
+				pane.ResetOffsets();
+				if (!layout || !pane.Visible)
+					continue;
+				pane.UpdateTitleDock(scaleInfo);
+				sizeTitles += pane.MeasureHeight(gx, scaleInfo.m_bHorizontal);
+				proportions += pane.Proportion;
+			}
+			if (proportions > 0)
+			{
+				int size = Math.Max((scaleInfo.m_bHorizontal ? plot.Width : plot.Height) - sizeTitles, 0);
+				// the titles before a pane add to its offset from the max end, the titles after it to its offset from the min end
+				int offsetFromMin = 0;
+				int offsetFromMax = sizeTitles;
+				double following = proportions;	// proportion of this pane and the panes after it
+				foreach (Pane pane in this)
+				{
+					if (!pane.Visible)
+						continue;
+					pane.ComputeOffsets(size, following, proportions, ref offsetFromMin, ref offsetFromMax);
+					following -= pane.Proportion;
+				}
+			}
+
+			if (scaleInfo.m_paneInfo == null || scaleInfo.m_paneInfo.Length != Count)
+				scaleInfo.m_paneInfo = new PaneScaleInfo[Count];
+			for (int i = 0; i < Count; i++)
+			{
+				scaleInfo.m_paneInfo[i].bounds = this[i].GetInnerBounds(scaleInfo);
+				scaleInfo.m_paneInfo[i].seriesCount = scaleInfo.m_visibleSeriesCount;
+				scaleInfo.m_paneInfo[i].depth = scaleInfo.m_nDepth;
+				scaleInfo.m_paneInfo[i].sideBySide = scaleInfo.m_nSideBySide;
+			}
+
+			if (hasAxes)
+			{
+				foreach (Pane pane in this)
+					pane.PaintAllAxes(scaleInfo, gx, plot.Width, plot.Height);
+				axesX.CalcXRange(scaleInfo, gx, plot.Width, plot.Height);
+			}
+		}
+
+		#endregion
+
 		#region Painting and hit test
 
 		/// <summary>

@@ -30,9 +30,11 @@ namespace DravoTec.WinForms.Internal
 		Propagate = BindReadonly,
 		ByReference = 0x400,
 		UntypedItems = 0x800,
-		Ambient = 0x1000,
+		/// <summary>A member owned by the ambient: persisted with its items when it is a collection.</summary>
+		Ambient = 0x1000 | Collection,
 		Shared = 0x2000,
-		ReadOnly = 0x4000,
+		/// <summary>A read-only member: read into the instance it has.</summary>
+		ReadOnly = 0x4000 | KeepInstance,
 		DeserializeWithInit = 0x8000,
 		GetNonDepAsLink = 0x10000,
 		NoCreate = 0x20000,

@@ -334,7 +334,7 @@ namespace DravoTec.WinForms
             long id;
             bool typeWritten = false;
             Type type = value.GetType();
-            if ((flags & DravoTec.WinForms.Internal.ObjFlags.collection) != DravoTec.WinForms.Internal.ObjFlags.none) {
+            if ((flags & DravoTec.WinForms.Internal.ObjFlags.collection) != DravoTec.WinForms.Internal.ObjFlags.none && value is IEnumerable) {
                 writer.Write((byte)2);
                 WriteType(type, out id, flags);
                 typeWritten = true;
@@ -356,7 +356,7 @@ namespace DravoTec.WinForms
                 return;
             }
 
-            if ((flags & DravoTec.WinForms.Internal.ObjFlags.collection) != DravoTec.WinForms.Internal.ObjFlags.none) {
+            if (typeWritten) {
                 writer.Write((byte)3);
                 return;
             }

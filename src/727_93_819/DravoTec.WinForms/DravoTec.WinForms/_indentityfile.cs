@@ -10,6 +10,7 @@ namespace DravoTec.WinForms
 	{
 		private System.Xml.XmlDocument document;
 		private System.Xml.XmlNode currentNode;
+		private System.Xml.XmlNode lastFound;	// a name written several times (Key, Value, ...) is read in turn after it
 		public XmlPersistReader(Stream stream, object target, CultureInfo culture) : base(target, culture)
 		{
 			System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
@@ -32,6 +33,7 @@ namespace DravoTec.WinForms
 			object result = null;
 			System.Xml.XmlNodeList xmlNodeList = null;
 			System.Collections.IEnumerator enumerator = null;
+			bool afterLast = false;
 			if (this.document == null)
 			{
 				return null;
@@ -54,9 +56,17 @@ namespace DravoTec.WinForms
 					xmlNode = (System.Xml.XmlNode)enumerator.Current;
 					if (string.Compare(text, xmlNode.Name, true, base.h()) == 0)
 					{
-						result = xmlNode;
-						break;
+						if (result == null)
+						{
+							result = xmlNode;
+						}
+						if (afterLast)
+						{
+							result = xmlNode;
+							break;
+						}
 					}
+					afterLast |= (xmlNode == this.lastFound);
 				}
 			}
 			finally
@@ -66,6 +76,10 @@ namespace DravoTec.WinForms
 				{
 					disposable.Dispose();
 				}
+			}
+			if (result != null)
+			{
+				this.lastFound = (System.Xml.XmlNode)result;
 			}
 			return result;
 		}

@@ -10,10 +10,18 @@ namespace DravoTec.WinForms
 	/// in every series (series -1). The attributes of a point in a series win over the attributes of
 	/// the point in every series, which win over the attributes of the series.
 	/// </summary>
-	public sealed class PointAttributesCollection : ICollection, IDisposable
+	public sealed class PointAttributesCollection : ICollection, IDisposable, IListPersist, IRequiresAmbient
 	{
-		private Chart chart;
+		private IAmbient chart;
 		private Hashtable items;
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PointAttributesCollection"/> class (a file being read creates it;
+		/// the chart then gives it its ambient).
+		/// </summary>
+		public PointAttributesCollection() : this(null)
+		{
+		}
 
 		internal PointAttributesCollection(Chart chart)
 		{
@@ -170,6 +178,44 @@ namespace DravoTec.WinForms
 					((IDisposable)attributes).Dispose();
 			}
 			this.items.Clear();
+		}
+
+		#endregion
+
+		#region IRequiresAmbient
+
+		void IRequiresAmbient.SetAmbient(IAmbient ambient)
+		{
+			this.chart = ambient;
+			foreach (PointAttributes attributes in this.items.Values)
+				attributes.SetAmbient(ambient);
+		}
+
+		#endregion
+
+		#region IListPersist
+
+		int IListPersist.GetIndexes(out string[] names)
+		{
+			names = new string[] { "series", "point" };
+			return 2;
+		}
+
+		void IListPersist.SetItem(int[] indexes, object item)
+		{
+			this[indexes[0], indexes[1]] = (PointAttributes)item;
+		}
+
+		void IListPersist.EnumeratedItemToIndex(object item, out int[] indexes, out object value)
+		{
+			PointAttributes attributes = (PointAttributes)item;
+			indexes = attributes != null ? new int[] { attributes.Series, attributes.Point } : new int[2];
+			value = item;
+		}
+
+		object IListPersist.ItemFromIndex(int[] indexes)
+		{
+			return this[indexes[0], indexes[1]];
 		}
 
 		#endregion

@@ -225,7 +225,8 @@ namespace DravoTec.WinForms.Internal
 		}
 
 		/// <summary>
-		/// Margins around the plot area: left, top, right and bottom.
+		/// Margins around the plot area: left, top, right and bottom; then the whole control (titles that are not
+		/// for the plot area only span it) and the plot area (where the embedded scroll bars go).
 		/// </summary>
 		public Rectangle[] GetMarginsArray()
 		{
@@ -236,7 +237,9 @@ namespace DravoTec.WinForms.Internal
 				Rectangle.FromLTRB(control.left, chart.top, chart.left, chart.bottom),
 				Rectangle.FromLTRB(chart.left, control.top, chart.right, chart.top),
 				Rectangle.FromLTRB(chart.right, chart.top, control.right, chart.bottom),
-				Rectangle.FromLTRB(chart.left, chart.bottom, chart.right, control.bottom)
+				Rectangle.FromLTRB(chart.left, chart.bottom, chart.right, control.bottom),
+				Rectangle.FromLTRB(control.left, control.top, control.right, control.bottom),
+				Rectangle.FromLTRB(chart.left, chart.top, chart.right, chart.bottom)
 			};
 		}
 
