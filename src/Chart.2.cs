@@ -235,6 +235,7 @@ namespace DravoTec.WinForms
 
 		internal void RaiseUserChanged()
 		{
+			flags |= ChartStateFlags.Transient;
 			OnChangedByUser(new ChangedByUserEventArgs());
 		}
 
@@ -283,6 +284,12 @@ namespace DravoTec.WinForms
 			if (!this.frame.HasSize)
 			{
 				OnResize(e);
+			}
+			if (this.personalizeAttributes.AutoLoad && this.personalizeAttributes.Enabled && !DesignMode)
+			{
+				// keep the designed chart for RestoreDefault, then load the user's settings
+				this.ApplyPersonalization();
+				this.personalizeAttributes.Load();
 			}
 			base.OnHandleCreated(e);
 		}

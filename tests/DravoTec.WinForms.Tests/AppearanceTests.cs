@@ -177,6 +177,16 @@ namespace DravoTec.WinForms.Tests
 			extensions.Remove(last);
 			Assert.False(extensions.a(ExtensionHook.Mouse, IMouseXMethod.MouseUp, new object[] { click }));
 
+			// a gallery extension selected by its command, until the gallery is removed
+			var gallery = new Galleries.Bubble();
+			extensions.Add(gallery);
+			extensions.a(29952, gallery, 1);
+			int subType;
+			Assert.Same(gallery, extensions.a(29952, out subType));
+			Assert.Equal(1, subType);
+			extensions.Remove(gallery);
+			Assert.Null(extensions.a(29952, out subType));
+
 			using (var bitmap = new Bitmap(10, 10))
 			using (var gx = new GraphicsEx(Graphics.FromImage(bitmap)))
 			{

@@ -201,6 +201,11 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal("http://example.com/a%20b", ((ILink)title.Link).FinalUrl);
 			title.Link.Url = "http://example.com/?item=%s";
 			Assert.Equal("http://example.com/?item=" + title, ((ILink)title.Link).FinalUrl);
+			// the chart surface asks the element it clicks for its link, ProcessUrl reads the url from the same element
+			Assert.Same(title.Link, ((IUIObject)title).GetValue(UIValue.LinkData));
+			Assert.Equal(((ILink)title.Link).FinalUrl, new ProcessUrlEventArgs(title).Url);
+			var section = new AxisSection(0, 10, Color.Red);
+			Assert.Same(section.Link, ((IUIObject)section).GetValue(UIValue.LinkData));
 			var loose = new Link();
 			loose.Url = "http://example.com/?item=%s";
 			Assert.Equal("http://example.com/?item=%s", ((ILink)loose).FinalUrl);

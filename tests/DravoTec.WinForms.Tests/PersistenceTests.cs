@@ -28,7 +28,7 @@ namespace DravoTec.WinForms.Tests
 			writer.Serialize("PageColor", ref color);
 			writer.Serialize("Printer", printer, "Printer", ObjFlags.None);
 			writer.Serialize("View3D", new Attributes3D(null) { AngleX = 45, Depth = 50 }, "Attributes3D", ObjFlags.None);
-			writer.Serialize("Personalize", new PersonalizeAttributes { Name = "Sales", AutoSave = true, EnableRestore = false }, "PersonalizeAttributes", ObjFlags.None);
+			writer.Serialize("Personalize", new PersonalizeAttributes { Name = "Sales", AutoSave = true, EnableRestore = false }, "PersonalizeAttributes", ObjFlags.Existing);
 			writer.Serialize("Palette", new Palette("Schemes.Earth"), null, ObjFlags.None);
 			writer.Serialize("Conditional", conditional, null, ObjFlags.None);
 			writer.Serialize("Labels", labels, "LabelCollection", ObjFlags.Collection);
@@ -47,7 +47,9 @@ namespace DravoTec.WinForms.Tests
 			// the chart reads its 3D settings into the object it has (Attributes3D is not created from the file)
 			var view = new Attributes3D(null);
 			Assert.Same(view, reader.Serialize("View3D", view, "Attributes3D", ObjFlags.None));
-			var personalize = (PersonalizeAttributes)reader.Serialize("Personalize", null, "PersonalizeAttributes", ObjFlags.None);
+			// and its personalisation too: the default template it keeps for RestoreDefault survives a Load
+			var personalize = new PersonalizeAttributes();
+			Assert.Same(personalize, reader.Serialize("Personalize", personalize, "PersonalizeAttributes", ObjFlags.Existing));
 			var palette = (Palette)reader.Serialize("Palette", null, null, ObjFlags.None);
 			var conditional = (ConditionalAttributes)reader.Serialize("Conditional", null, null, ObjFlags.None);
 			var labels = (LabelCollection)reader.Serialize("Labels", new LabelCollection(), "LabelCollection", ObjFlags.Collection);

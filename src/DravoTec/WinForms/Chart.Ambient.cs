@@ -136,13 +136,22 @@ namespace DravoTec.WinForms
 				if (this.conditionalAttributes != null)
 					lists.Add(this.conditionalAttributes);
 				foreach (Axis axis in this.GetAllAxes(true))
+				{
 					lists.Add(axis);
+					// sections and custom grid lines with a text show in the legend too
+					lists.Add(axis.Sections);
+					lists.Add(axis.CustomGridLines);
+				}
 				if (this.legendBox != null)
 				{
 					ILegendItemCollection custom = this.legendBox.CustomItems as ILegendItemCollection;
 					if (custom != null)
 						lists.Add(custom);
 				}
+				// a gallery that makes its own legend items (the colour bands of a surface)
+				ILegendItemCollection galleryItems = this.globalAttributes.Attributes.galleryType as ILegendItemCollection;
+				if (galleryItems != null)
+					lists.Add(galleryItems);
 				ILegendItemCollection[] result = new ILegendItemCollection[lists.Count];
 				lists.CopyTo(result);
 				return result;
@@ -230,6 +239,13 @@ namespace DravoTec.WinForms
 
 		Color IAmbientDisplay.GetElementColor(ElementColor index)
 		{
+			// the colours set on the chart itself stand for their elements in all its parts
+			if (index == ElementColor.Background && !this.backColorAmbient.IsFromAmbient)
+				return this.BackColor;
+			if (index == ElementColor.PlotAreaColor && !this.ambientBackColor.IsFromAmbient)
+				return this.PlotAreaColor;
+			if (index == ElementColor.Text && !this.foreColorAmbient.IsFromAmbient)
+				return this.ForeColor;
 			return this.activePalette.GetElementColor(index);
 		}
 
@@ -277,14 +293,14 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return (this.flags & ChartStateFlags.Flag16777216) != 0;
+				return (this.flags & ChartStateFlags.Flag33554432) != 0;
 			}
 			set
 			{
 				if (value)
-					this.flags |= ChartStateFlags.Flag16777216;
+					this.flags |= ChartStateFlags.Flag33554432;
 				else
-					this.flags &= ~ChartStateFlags.Flag16777216;
+					this.flags &= ~ChartStateFlags.Flag33554432;
 			}
 		}
 
@@ -480,7 +496,7 @@ namespace DravoTec.WinForms
 
 		SeriesAttributesCollection IDataAmbient.GetSeriesAttributes(IData data)
 		{
-			return this.seriesAttributes;
+			return this.Series;
 		}
 
 		ILabelCollection IDataAmbient.GetValuesLegend(IData data, bool keys)
@@ -490,10 +506,9 @@ namespace DravoTec.WinForms
 
 		void IDataAmbient.SetData(DataValues data)
 		{
-			this.dataValues = data;
+			// the data shown: the compacted values, or the raw values again (the raw values stay the chart's Data)
 			this.activeDataValues = data;
-			if (this.randomData != null)
-				this.randomData.Attach(data);
+			this.engine.m_data = data;
 			if (this.seriesAttributes != null)
 				this.seriesAttributes.SyncWithData(data);
 			this.ApplyRepaintFlags(RepaintFlags.Data | RepaintFlags.Axes | RepaintFlags.Legend | RepaintFlags.DataGrid | RepaintFlags.Layout);

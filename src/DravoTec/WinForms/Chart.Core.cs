@@ -42,7 +42,9 @@ namespace DravoTec.WinForms
 			this.highlightAttributes = new HighlightAttributes(this);
 			this.marginSettings = new Margins(this);
 			this.attributes3D = new Attributes3D(this);
+			this.engine.m_engine3D = new Renderer3D(this.attributes3D);
 			this.dataValues = this.activeDataValues = new DataValues(this);
+			this.engine.m_data = this.activeDataValues;
 			this.axisXCollection = new AxisXCollection(this);
 			this.panes = new PaneCollection(this);
 			this.globalAttributes = new GlobalAttributes(this);
@@ -234,6 +236,8 @@ namespace DravoTec.WinForms
 		{
 			int numMark;
 			SeriesMarkPainter painter = new SeriesMarkPainter(this, gx);
+			// the painter paints the background of the bar (and of the panes) as the bar asks
+			painter.m_wPaintBar = paintBar;
 			painter.PaintMarks(this.frame, paintBar, out numMark);
 			this.engine.m_pendingUpdates &= ~(RepaintFlags.Redraw | RepaintFlags.Paint);
 		}
@@ -247,16 +251,21 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Lays the chart out again and paints it at once.
+		/// Does the pending layout and paints at once (the hit test of every mouse move asks for it,
+		/// so nothing is laid out or invalidated again when nothing is pending).
 		/// </summary>
 		private void PaintAll()
 		{
 			if (!IsHandleCreated)
 				return;
-			IGraphicsEx gx = this.CreateGraphicsEx();
-			this.RecalcLayoutFor(gx, true);
-			gx.Dispose();
-			this.Refresh();
+			if ((this.engine.m_pendingUpdates & RepaintFlags.Layout) != 0)
+			{
+				IGraphicsEx gx = this.CreateGraphicsEx();
+				this.RecalcLayoutFor(gx, true);
+				gx.Dispose();
+			}
+			this.Update();
+			this.chartLayout.Update();
 		}
 
 		/// <summary>
@@ -265,6 +274,9 @@ namespace DravoTec.WinForms
 		internal void RequestRepaint(RepaintFlags flags)
 		{
 			this.engine.m_pendingUpdates |= flags;
+			// galleries, specific, 3D and axes changes update the checked and enabled states of the commands
+			if ((flags & DesignRepaintFlag) != 0 && this.commandDispatcher != null)
+				this.commandDispatcher.UpdateCommandStates(flags);
 		}
 
 		internal void BeginUpdate()
@@ -275,7 +287,9 @@ namespace DravoTec.WinForms
 		internal void EndUpdate()
 		{
 			this.flags &= ~ChartStateFlags.Suspended;
-			this.ApplyRepaintFlags(RepaintFlags.InvalidateControl | RepaintFlags.InvalidatePlotArea);
+			// while suspended the changes were only stored: the legend, the data grid and a pending layout are redone too
+			this.ApplyRepaintFlags(RepaintFlags.InvalidateControl | RepaintFlags.InvalidatePlotArea | RepaintFlags.Legend | RepaintFlags.DataGrid
+				| (this.engine.m_pendingUpdates & RepaintFlags.Layout));
 		}
 
 		/// <summary>
@@ -286,10 +300,12 @@ namespace DravoTec.WinForms
 			if (percentage <= 0)
 				return;
 			AxisX axis = this.AxisX;
-			double min, max;
-			axis.GetOrderedRange(out min, out max, false);
+			// the whole scale of the axis; the start is the first value in view (ScrollPosition counts steps, not values)
+			double min = Math.Min(axis.ValidatedMin, axis.ValidatedMax);
+			double max = Math.Max(axis.ValidatedMin, axis.ValidatedMax);
 			double extent = (max - min) * 100d / percentage;
-			double start = axis.ScrollPosition;
+			double start, end;
+			axis.GetScrollView(out start, out end);
 			if (start < min || start + extent > max)
 				start = min;
 			this.Zoom = true;
@@ -324,7 +340,9 @@ namespace DravoTec.WinForms
 			scale.m_dwTypeProp = this.globalAttributes.TypeProp;
 			scale.m_bHorizontal = this.globalAttributes.ComputeHorizontal();
 			scale.m_bUseXData = data.X.HasData;
-			scale.m_rotatedView = this.attributes3D.Rotated;
+			scale.m_rotatedView = this.attributes3D.Enabled && this.attributes3D.Rotated;
+			// series stacked on their own (Series[i].Stacked) pile up in groups instead of all together
+			scale.m_multiStacked = this.globalAttributes.HasMultiFlag(MultiFlag.Stacked);
 			scale.m_seriesCount = data.Series;
 			scale.m_pointCount = data.Points;
 			scale.m_visibleSeriesCount = 0;
@@ -333,8 +351,18 @@ namespace DravoTec.WinForms
 				if (((IAmbient)this).IsSeriesVisible(i))
 					scale.m_visibleSeriesCount++;
 			}
-			// clustered 3D series stand one behind the other, otherwise (not stacked) they stand side by side
+			// a gallery that paints its series in groups (high, low, close...) needs at least one group,
+			// as RefreshGallery asks when the gallery is chosen; otherwise the painter shows a message
+			if (scale.m_seriesCount != 0 && !this.globalAttributes.HasMultiFlag(MultiFlag.Gallery)
+				&& this.globalAttributes.RequiredSeries > scale.m_seriesCount)
+				scale.m_flags |= ScaleFlags.InvalidGallery;
+			else
+				scale.m_flags &= ~ScaleFlags.InvalidGallery;
+			// the 3D view reaches the painters through the flags of the attributes and the 3D engine of the scale
 			AttributesBase attributes = this.globalAttributes.Attributes;
+			attributes.SetFlag(AttributesFlags.Show3D, this.attributes3D.Enabled);
+			attributes.SetFlag(AttributesFlags.Cluster, this.attributes3D.Cluster);
+			// clustered 3D series stand one behind the other, otherwise (not stacked) they stand side by side
 			int series = Math.Max(scale.m_visibleSeriesCount, 1);
 			bool cluster = attributes.IsFlag(AttributesFlags.Show3D) && attributes.IsFlag(AttributesFlags.Cluster);
 			bool stacked = (scale.m_dwTypeProp & GalleryProp.Stacked) != 0 && attributes.stacked != Stacked.No;
@@ -366,13 +394,37 @@ namespace DravoTec.WinForms
 					rectFull.Right - scale.LogicalToPhysical(this.marginSettings.Right),
 					rectFull.Bottom - scale.LogicalToPhysical(this.marginSettings.Bottom));
 			}
-			else if (hasAxes)
+			else if (this.ShouldSerializeTitles())
+			{
+				// the titles are painted in the margins: they take their room from the edges first
+				this.titles.MeasureTitles(gx, RepaintFlags.BarAll, ref plot);
+			}
+			if (this.marginSettings.Auto && hasAxes)
 			{
 				// a small gap keeps the labels at the ends of the axes inside the chart
 				int gap = scale.LogicalToPhysical(8);
 				plot.Inflate(-gap, -gap);
 				foreach (Axis axis in this.GetAllAxes(true))
 					axis.PaintAxis(scale, gx, ref plot, RepaintFlags.All);
+			}
+			// the series of a 3D chart take the depth of a point each; seen obliquely, the back of the
+			// plot area shifts right and up, and its front leaves room for that
+			scale.m_zMax = 0;
+			scale.m_zDesp = 0;
+			scale.m_zWall = 0;
+			if (hasAxes && this.attributes3D.Enabled && (scale.m_dwTypeProp & GalleryProp.No3D) == 0)
+			{
+				int slot = scale.m_nNumMark > 0 ? (scale.m_bHorizontal ? plot.Height : plot.Width) / scale.m_nNumMark : 0;
+				scale.m_zMax = ChartHelpers.MulDiv(slot * scale.m_nDepth, this.attributes3D.Depth, 100);
+				// the back wall (grid lines, sections) stands at the far end of the depth
+				scale.m_zWall = scale.m_zSig > 0 ? scale.m_zMax : 0;
+				if (!this.attributes3D.Rotated)
+				{
+					scale.m_zDesp = (int)(scale.m_zMax * Renderer3D.ObliqueFactorX);
+					plot.Width -= scale.m_zDesp;
+					plot.Y += scale.m_zDesp;
+					plot.Height -= scale.m_zDesp;
+				}
 			}
 			if (plot.Width < 0)
 				plot.Width = 0;
@@ -474,7 +526,8 @@ namespace DravoTec.WinForms
 
 		internal bool IsChangeAllowed(AllowChanges change)
 		{
-			return (this.allowChangeFlags & change) != 0;
+			// All (a bit of its own) allows every change
+			return (this.allowChangeFlags & (change | AllowChanges.All)) != 0;
 		}
 
 		internal void SetChartFont(Font font)

@@ -44,6 +44,8 @@ namespace DravoTec.WinForms
 				persist.Flags |= PersFlags.Template;
 				persist.FileContents = (int)this.fileContentsMask;
 			}
+			else if (format == FileFormat.Xml)
+				persist.FileContents = (int)(FileContents.Default & ~FileContents.License);	// the licence values have no element name in XML
 			else
 				persist.FileContents = (int)FileContents.Default;
 			this.SerializeContents(false, persist);
@@ -98,6 +100,8 @@ namespace DravoTec.WinForms
 				persist.Flags |= PersFlags.Template;
 				persist.FileContents = (int)this.fileContentsMask;
 			}
+			else if (format == FileFormat.Xml)
+				persist.FileContents = (int)(FileContents.Default & ~FileContents.License);	// the licence values have no element name in XML
 			else
 				persist.FileContents = (int)FileContents.Default;
 			this.SerializeContents(true, persist);

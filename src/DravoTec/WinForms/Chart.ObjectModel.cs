@@ -354,7 +354,7 @@ namespace DravoTec.WinForms
 			}
 			set
 			{
-				this.DataSourceSettings.SetDataSource(value);
+				this.DataSourceSettings.DataSource = value;
 			}
 		}
 
@@ -592,6 +592,12 @@ namespace DravoTec.WinForms
 			set
 			{
 				this.ambientCulture.Set(value);
+				// the UI strings are read again in the new culture
+				if (this.resourceSet2 != null)
+				{
+					this.resourceSet2.Close();
+					this.resourceSet2 = null;
+				}
 				this.ApplyRepaintFlags(RepaintFlags.Layout | RepaintFlags.Labels);
 			}
 		}
@@ -616,7 +622,8 @@ namespace DravoTec.WinForms
 					foreach (Axis axis in this.GetAllAxes(true))
 						axis.ZoomOff();
 				}
-				this.ApplyRepaintFlags(RepaintFlags.Layout | RepaintFlags.Scale);
+				// Specific: the Zoom command shows the new state
+				this.ApplyRepaintFlags(RepaintFlags.Layout | RepaintFlags.Scale | RepaintFlags.Specific);
 			}
 		}
 

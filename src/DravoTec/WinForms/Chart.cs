@@ -197,7 +197,7 @@ namespace DravoTec.WinForms {
 				axesStyleSetting = (AxesStyle)persist.Serialize("AxesStyle", axesStyleSetting, AxesStyle.FlatFrame);
 				SerializeStyles(saving, persist, isTemplate);
 				persist.Serialize("ToolTipFormat", ref templateName);
-				personalizeAttributes = (PersonalizeAttributes)persist.Serialize("Personalize", personalizeAttributes, "PersonalizeAttributes", DravoTec.WinForms.Internal.ObjFlags.None);
+				personalizeAttributes = (PersonalizeAttributes)persist.Serialize("Personalize", personalizeAttributes, "PersonalizeAttributes", DravoTec.WinForms.Internal.ObjFlags.Existing);
 				if(!isTemplate)
 					SerializeStringTable(saving, persist);
 				ambientCulture.Serialize("Culture", saving, persist);

@@ -10,7 +10,8 @@ namespace DravoTec.WinForms.Internal
 		Description,
 		Location,
 		ToolTip,
-		ToolTipText,
+		// the chart surface asks for the tool tip of the object under the mouse under this name
+		ToolTipText = ToolTip,
 		DataHint,
 		FinalUrl,
 	}

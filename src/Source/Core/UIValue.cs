@@ -6,17 +6,18 @@ namespace DravoTec.WinForms.Internal
 	{
 		Index,
 		Series,
-		SeriesIndex,
+		// the parts of the chart ask for the same value under these names too
+		SeriesIndex = Series,
 		Point,
-		PointIndex,
+		PointIndex = Point,
 		Color,
 		BackColor,
 		TextColor,
-		Link,
-		ILink,
-		ULink,
 		LinkColor,
-		LinkData,
+		Link,
+		ILink = Link,
+		ULink = Link,
+		LinkData = Link,
 		TooltipEvent,
 	}
 }

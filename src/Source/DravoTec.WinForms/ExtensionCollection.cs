@@ -60,6 +60,7 @@ namespace DravoTec.WinForms
 		{
 			int index = this.items.Add(extension);
 			Attach(extension);
+			AddGalleryCommands(extension);
 			return index;
 		}
 
@@ -72,6 +73,7 @@ namespace DravoTec.WinForms
 			{
 				this.items.Remove(extension);
 				Detach(extension);
+				RemoveGalleryCommands(extension);
 			}
 		}
 
@@ -84,6 +86,7 @@ namespace DravoTec.WinForms
 		{
 			this.items.Insert(index, extension);
 			Attach(extension);
+			AddGalleryCommands(extension);
 		}
 
 		public bool Contains(object extension)
@@ -176,6 +179,7 @@ namespace DravoTec.WinForms
 					IExtensionX extensionX = extension as IExtensionX;
 					if (extensionX != null)
 						extensionX.InitializeCommands(commands);
+					AddGalleryCommands(extension);
 				}
 				return;
 			}
@@ -236,6 +240,37 @@ namespace DravoTec.WinForms
 		#endregion
 
 		#region Galleries
+
+		/// <summary>
+		/// Adds the commands of a gallery extension to the gallery menu, once the chart has its commands.
+		/// </summary>
+		private void AddGalleryCommands(object extension)
+		{
+			IGalleryType galleryType = extension as IGalleryType;
+			if (galleryType != null && this.chart != null && this.chart.ShouldSerializeCommands())
+				ChartCommands.AddGalleryCommands(this.chart, galleryType);
+		}
+
+		/// <summary>
+		/// Removes the commands of a gallery extension from the gallery menu.
+		/// </summary>
+		private void RemoveGalleryCommands(object extension)
+		{
+			if (this.galleryCommands == null || !(extension is IGalleryType))
+				return;
+			ArrayList commandIds = new ArrayList();
+			foreach (DictionaryEntry command in this.galleryCommands)
+			{
+				if (((DictionaryEntry)command.Value).Key == extension)
+					commandIds.Add(command.Key);
+			}
+			foreach (int commandId in commandIds)
+			{
+				this.galleryCommands.Remove(commandId);
+				if (this.chart != null && this.chart.ShouldSerializeCommands())
+					ChartCommands.RemoveGalleryCommand(this.chart, commandId);
+			}
+		}
 
 		/// <summary>
 		/// The gallery number of <paramref name="galleryType"/> (after the built-in galleries), or 0 when it is not an extension.

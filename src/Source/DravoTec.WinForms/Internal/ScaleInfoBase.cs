@@ -75,6 +75,9 @@ namespace DravoTec.WinForms.Internal
 			m_ySign = -1;
 			m_seriesSign = 1;
 			m_pointSign = 1;
+			// one slot until the first layout (the legend may paint its markers before the plot area)
+			m_nDepth = 1;
+			m_nSideBySide = 1;
 			m_x3DSig = 1;
 			m_zSig = 1;
 			m_wallWidth = 4;
