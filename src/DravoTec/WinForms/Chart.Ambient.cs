@@ -593,11 +593,10 @@ namespace DravoTec.WinForms
 
 		private void PrepareRandomDataIfNeeded()
 		{
-			if (this.IsInitializingFromDesignerOutput || this.IsSerializing)
-				return;
-			((IDataEx)this.dataValues).RandomIfNeeded(RandomFlags.None);
-			if (this.seriesAttributes != null)
-				this.seriesAttributes.SyncWithData(this.activeDataValues);
+			// InitializeData syncs the series attributes with the data: they must exist
+			if (this.seriesAttributes == null && !this.IsInitializingFromDesignerOutput && !this.IsSerializing)
+				this.seriesAttributes = this.Series;
+			this.InitializeData();
 		}
 		#endregion
 	}
