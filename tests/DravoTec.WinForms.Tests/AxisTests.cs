@@ -154,6 +154,32 @@ namespace DravoTec.WinForms.Tests
 		}
 
 		[Fact]
+		public void ZoomedXAxisScrollsTheDataAndSetsThePointsInView()
+		{
+			var ambient = new TestAmbient(new Rectangle(0, 0, 200, 100));
+			ScaleInfoBase scale = ambient.ScaleInfo;
+			scale.m_data = new DataValues(null);
+			scale.m_pointCount = 10;
+			AxisX axis = new AxisXCollection(ambient)[0];
+			axis.Step = 1;
+			axis.LayoutAxis(scale, null, 200, 100, 0, 0);
+			scale.SetVisiblePoints(axis);
+			Assert.Equal(10, scale.m_nNumMark);
+			Assert.Equal(20, scale.m_xyDist);
+			// more points before the next layout: an axis showing its whole scale does not limit them
+			scale.m_pointCount = 12;
+			scale.SetVisiblePoints(axis);
+			Assert.Equal(12, scale.m_nNumMark);
+			// points 3 to 6 in view: the data scrolls to the third point, four points share the plot width
+			axis.Zoom(3, 6);
+			axis.LayoutAxis(scale, null, 200, 100, 0, 0);
+			scale.SetVisiblePoints(axis);
+			Assert.Equal(2, scale.m_nScrollPos);
+			Assert.Equal(4, scale.m_nNumMark);
+			Assert.Equal(50, scale.m_xyDist);
+		}
+
+		[Fact]
 		public void AxisCollectionsKeepTheirMainAxisFirst()
 		{
 			var axes = new AxisXCollection(null);

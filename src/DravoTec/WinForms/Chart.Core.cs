@@ -371,8 +371,10 @@ namespace DravoTec.WinForms
 			scale.m_firstSeries = 0;
 			scale.m_lastSeries = scale.m_seriesCount - 1;
 			scale.ScrollDataTo(scale.m_nScrollPos);
-			scale.m_nNumMark = Math.Max(scale.m_pointCount - scale.m_nScrollPos, 0);
-			scale.m_firstPoint = scale.m_nScrollPos;
+			// the points in view are those the X axis shows (as its last layout left it); the painters count
+			// the first and last points painted from the scroll position
+			scale.SetVisiblePoints(this.AxisX);
+			scale.m_firstPoint = 0;
 			scale.m_lastPoint = scale.m_pointCount - 1;
 			if (scale.m_paintFlags == null || scale.m_paintFlags.Length < scale.m_seriesCount)
 				scale.m_paintFlags = new PaintMarkFlags[scale.m_seriesCount];
@@ -416,6 +418,13 @@ namespace DravoTec.WinForms
 			{
 				int slot = scale.m_nNumMark > 0 ? (scale.m_bHorizontal ? plot.Height : plot.Width) / scale.m_nNumMark : 0;
 				scale.m_zMax = ChartHelpers.MulDiv(slot * scale.m_nDepth, this.attributes3D.Depth, 100);
+				// the walls stand where their inner faces are seen: the side wall on the left while the back of the
+				// chart goes right (oblique view, AngleY below 180), else on the right; seen from behind (AngleY
+				// between 90 and 270) the back wall stands at the near end of the depth
+				bool rotated = this.attributes3D.Rotated;
+				int angleY = this.attributes3D.AngleY;
+				scale.m_x3DSig = rotated && angleY > 180 ? 1 : -1;
+				scale.m_zSig = rotated && angleY > 90 && angleY < 270 ? -1 : 1;
 				// the back wall (grid lines, sections) stands at the far end of the depth
 				scale.m_zWall = scale.m_zSig > 0 ? scale.m_zMax : 0;
 				if (!this.attributes3D.Rotated)
@@ -431,9 +440,12 @@ namespace DravoTec.WinForms
 			if (plot.Height < 0)
 				plot.Height = 0;
 			scale.SetBounds(rectFull, plot);
+			// the side wall (and the Y line of the Math axes style) stands on the edge of the plot area on its side
+			scale.m_xWall = scale.m_x3DSig > 0 ? plot.Right : plot.Left;
 
-			// the panes share the plot area and lay their axes out
+			// the panes share the plot area and lay their axes out; the X axis may scroll the data to its view
 			this.panes.Layout(scale, gx, this.axisXCollection);
+			scale.SetVisiblePoints(this.AxisX);
 
 			// each pane makes room for its own visible series
 			int[] paneSeries = new int[scale.m_paneInfo.Length];

@@ -125,8 +125,10 @@ namespace DravoTec.WinForms.Galleries {
 			for (int y = 0; y < max; y++) {
 				pmb.BeginLoop();
 
-				if (pmb.m_dMarkerValue == 0 || DataValues.IsHiddenValue(pmb.m_dMarkerValue))
+				if (pmb.m_dMarkerValue == 0 || DataValues.IsHiddenValue(pmb.m_dMarkerValue)) {
+					pmb.EndLoop(0, 1);
 					continue;
+				}
 
 				int uInvertedHeight;
 				if (pmb.m_pointSign >= 0) {

@@ -219,9 +219,7 @@ namespace DravoTec.WinForms.Internal
 			m_minYPix = rcChart.Bottom;
 			m_maxYPix = rcChart.Top;
 			m_ySign = -1;
-			int length = m_bHorizontal ? rcChart.Height : rcChart.Width;
-			m_xyDist = m_nNumMark > 0 ? length / m_nNumMark : 0;
-			m_nRemainder = m_nNumMark > 0 ? length % m_nNumMark : 0;
+			SetPointDistance();
 			// the chart laid out is the one painted next on this thread: its labels go to its events
 			if (m_chart != null)
 				LabelEventDispatcher.Current = m_chart;
@@ -261,6 +259,34 @@ namespace DravoTec.WinForms.Internal
 				m_nScrollPos = position;
 				m_pendingUpdates |= RepaintFlags.Redraw;
 			}
+		}
+
+		/// <summary>
+		/// Sets the number of points in view (<see cref="m_nNumMark"/>) from the view of the X axis, whose layout scrolled
+		/// the data to the first point in view: while the axis shows only part of its scale (zoomed or scrolled), the points
+		/// in that part, otherwise (or when the points stand at their X values) all the points after the scroll position.
+		/// Then the distance between the points over the plot area follows.
+		/// </summary>
+		public void SetVisiblePoints(Axis axisX)
+		{
+			int count = Math.Max(m_pointCount - m_nScrollPos, 0);
+			if (!m_bUseXData && axisX != null)
+			{
+				double min, max;
+				axisX.GetOrderedRange(out min, out max, true);
+				double view = GeometryHelper.CeilingWithTolerance(max - min);
+				if (view > 0 && max - min < Math.Abs(axisX.ValidatedMax - axisX.ValidatedMin) && view < count)
+					count = (int)view;
+			}
+			m_nNumMark = count;
+			SetPointDistance();
+		}
+
+		void SetPointDistance()
+		{
+			int length = m_bHorizontal ? m_rcChart.Height : m_rcChart.Width;
+			m_xyDist = m_nNumMark > 0 ? length / m_nNumMark : 0;
+			m_nRemainder = m_nNumMark > 0 ? length % m_nNumMark : 0;
 		}
 
 		#endregion
