@@ -104,12 +104,7 @@ namespace DravoTec.WinForms.Tests
 		public void LaidOutAxisMapsValuesToPixelsAndBack()
 		{
 			var ambient = new TestAmbient(new Rectangle(0, 0, 200, 100));
-			var axis = new AxisY();
-			AmbientUtils.SetAmbient(axis, ambient);
-			axis.Min = 0;
-			axis.Max = 100;
-			axis.Step = 10;
-			axis.LayoutAxis(ambient.ScaleInfo, null, 200, 100, 0, 0);
+			var axis = ambient.LaidOut<AxisY>(0, 100, 10);
 			Assert.Equal(100, axis.ValueToPixel(0));
 			Assert.Equal(25, axis.ValueToPixel(75));
 			Assert.Equal(75, axis.PixelToValue(25), 6);
@@ -279,6 +274,19 @@ namespace DravoTec.WinForms.Tests
 			}
 
 			public ScaleInfoBase ScaleInfo { get { return scaleInfo; } }
+
+			/// <summary>An axis of this ambient with the scale given, laid out over the plot area.</summary>
+			internal T LaidOut<T>(double min, double max, double step) where T : Axis, new()
+			{
+				var axis = new T();
+				AmbientUtils.SetAmbient(axis, this);
+				axis.Min = min;
+				axis.Max = max;
+				axis.Step = step;
+				Rectangle plot = (Rectangle)scaleInfo.m_rcChart;
+				axis.LayoutAxis(scaleInfo, null, plot.Width, plot.Height, 0, 0);
+				return axis;
+			}
 			public void Repaint(RepaintFlags flags) { Repainted |= flags; }
 			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
 			public Font AmbientFont { get { return SystemFonts.DefaultFont; } }

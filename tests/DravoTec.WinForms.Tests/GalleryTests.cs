@@ -128,12 +128,7 @@ namespace DravoTec.WinForms.Tests
 		public void SurfaceColoursOneBandPerStepOfTheValueRange()
 		{
 			var ambient = new AxisTests.TestAmbient(new Rectangle(0, 0, 100, 100));
-			var axis = new AxisY();
-			AmbientUtils.SetAmbient(axis, ambient);
-			axis.Min = 0;
-			axis.Max = 100;
-			axis.Step = 25;
-			axis.LayoutAxis(ambient.ScaleInfo, null, 100, 100, 0, 0);
+			var axis = ambient.LaidOut<AxisY>(0, 100, 25);
 			Color[] bands = { Color.Red, Color.Lime, Color.Blue, Color.Yellow };
 			using (var bitmap = new Bitmap(100, 100))
 			using (var gx = new GraphicsEx(Graphics.FromImage(bitmap)))
@@ -190,12 +185,7 @@ namespace DravoTec.WinForms.Tests
 		static string BubbleRow(int maximumSize, int size)
 		{
 			var layout = new AxisTests.TestAmbient(new Rectangle(0, 0, 100, 100));
-			var axis = new AxisY();
-			AmbientUtils.SetAmbient(axis, layout);
-			axis.Min = 0;
-			axis.Max = 100;
-			axis.Step = 25;
-			axis.LayoutAxis(layout.ScaleInfo, null, 100, 100, 0, 0);
+			var axis = layout.LaidOut<AxisY>(0, 100, 25);
 			var data = new DataValues(null);
 			((IData)data).SuspendUpdate();
 			data[0, 0] = 80;

@@ -39,6 +39,15 @@ namespace DravoTec.WinForms
 					throw new InvalidEnumArgumentException("format", (int)format, typeof(FileFormat));
 			}
 			persist.Flags |= PersFlags.Reading;
+			this.SetFileContents(format, persist);
+			this.SerializeContents(false, persist);
+		}
+
+		/// <summary>
+		/// Sets what a file of the given format holds: the template parts, or the whole chart.
+		/// </summary>
+		private void SetFileContents(FileFormat format, IPersistBase persist)
+		{
 			if (format == FileFormat.BinaryTemplate)
 			{
 				persist.Flags |= PersFlags.Template;
@@ -48,7 +57,6 @@ namespace DravoTec.WinForms
 				persist.FileContents = (int)(FileContents.Default & ~FileContents.License);	// the licence values have no element name in XML
 			else
 				persist.FileContents = (int)FileContents.Default;
-			this.SerializeContents(false, persist);
 		}
 		#endregion
 
@@ -95,15 +103,7 @@ namespace DravoTec.WinForms
 				default:
 					throw new InvalidEnumArgumentException("format", (int)format, typeof(FileFormat));
 			}
-			if (format == FileFormat.BinaryTemplate)
-			{
-				persist.Flags |= PersFlags.Template;
-				persist.FileContents = (int)this.fileContentsMask;
-			}
-			else if (format == FileFormat.Xml)
-				persist.FileContents = (int)(FileContents.Default & ~FileContents.License);	// the licence values have no element name in XML
-			else
-				persist.FileContents = (int)FileContents.Default;
+			this.SetFileContents(format, persist);
 			this.SerializeContents(true, persist);
 		}
 
