@@ -1,0 +1,66 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms.Tests
+{
+	// A Chart docked on a shown form, as a calling program holds one. It begins behind the licence check: for the
+	// construction only, ChartLicenseProvider holds a licence with no key in the usage state under which the painter
+	// draws the chart (Chart.HasLicenseError reads false); the provider gets its own licence back right after.
+	sealed class ChartForm : IDisposable
+	{
+		public readonly Form Form;
+		public readonly Chart Chart;
+
+		public ChartForm(int width = 640, int height = 420)
+		{
+			var license = new ChartLicense(typeof(Chart));
+			license.SetUsageFlags(ResourceKind.Text);
+			ChartLicense held = ChartLicenseProvider.cachedLicense;
+			ChartLicenseProvider.cachedLicense = license;
+			try
+			{
+				Chart = new Chart { Dock = DockStyle.Fill };
+			}
+			finally
+			{
+				ChartLicenseProvider.cachedLicense = held;
+			}
+			Form = new Form { Width = width, Height = height };
+			Form.Controls.Add(Chart);
+			Form.Show();
+			Application.DoEvents();
+		}
+
+		// What the chart paints, as Export(FileFormat.Bitmap) hands it to a calling program.
+		public Bitmap Picture()
+		{
+			Application.DoEvents();
+			var stream = new MemoryStream();
+			Chart.Export(FileFormat.Bitmap, stream);
+			stream.Position = 0;
+			return new Bitmap(stream);
+		}
+
+		// Pixels of the picture within 12 of colour on each channel.
+		public static int Count(Bitmap picture, Color colour)
+		{
+			int count = 0;
+			for (int y = 0; y < picture.Height; y++)
+				for (int x = 0; x < picture.Width; x++)
+				{
+					Color pixel = picture.GetPixel(x, y);
+					if (Math.Abs(pixel.R - colour.R) <= 12 && Math.Abs(pixel.G - colour.G) <= 12 && Math.Abs(pixel.B - colour.B) <= 12)
+						count++;
+				}
+			return count;
+		}
+
+		public void Dispose()
+		{
+			Form.Dispose();
+		}
+	}
+}
