@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using DravoTec.WinForms.Adornments;
+using DravoTec.WinForms.Galleries;
 using DravoTec.WinForms.Internal;
 using Xunit;
 
@@ -237,6 +238,31 @@ namespace DravoTec.WinForms.Tests
 			Assert.True(condition.Evaluate(25));
 			Assert.False(condition.Evaluate(15));
 			Assert.True(new Condition().Evaluate(double.MaxValue));
+		}
+
+		// J27: a PrePaintMarker handler that sets Handled turns off m_bPaint, and the gallery then leaves the marker out
+		[Fact]
+		public void GalleryLeavesOutTheMarkerTheHookHandled()
+		{
+			foreach (bool paint in new[] { true, false })
+				using (var bitmap = new Bitmap(20, 20))
+				using (var gx = new GraphicsEx(Graphics.FromImage(bitmap)))
+				using (var pen = new Pen(Color.Red))
+				{
+					gx.Graphics.Clear(Color.White);
+					var painter = new SeriesMarkPainter(gx);
+					painter.m_attributesThis = new AttributesBase();
+					painter.m_attributesThis.markerShape = MarkerShape.Rect;
+					painter.m_attributesThis.markerSize = 3;
+					painter.m_engine3D = Renderer3D.CreateDefault();
+					painter.m_brushFill = Brushes.Blue;
+					painter.m_penMarker = painter.m_penMarkerLeft = pen;
+					painter.m_p3DMarker = new Point3D(10, 10, 0);
+					painter.m_bPaint = paint;
+					int result, step;
+					((IGalleryType)new Scatter()).Paint((int)Gallery.Scatter, painter, out result, out step);
+					Assert.Equal(paint ? Color.Blue.ToArgb() : Color.White.ToArgb(), bitmap.GetPixel(10, 10).ToArgb());
+				}
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
@@ -367,6 +368,30 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(new DateTime(2024, 1, 5), columns["Day"].GetValue(row));
 			Assert.Equal(-4.0, columns["Value"].GetValue(row));
 			Assert.False(((IDataProvider)provider).MoveNext());
+		}
+
+		// J9: a grid cell opens its editor with the value in the plain pattern of the axis format (not the custom format
+		// of the labels), and the edited text is read back into a value with the same format
+		[Fact]
+		public void GridCellEditorShowsThePlainPatternAndReadsItBack()
+		{
+			ValueFormat format = new AxisY().GetValueFormat();
+			format.Culture = CultureInfo.InvariantCulture;
+			format.Format = AxisFormat.Date;
+			format.CustomFormat = "MMM yyyy;MMM";
+			double day = new DateTime(2020, 3, 15).ToOADate();
+			string text = format.FormatWithDefaultPattern(day);
+			Assert.Equal("03/15/2020", text);
+			Assert.Equal(day, format.Parse(text));
+			Assert.Equal("Mar 2020", format.FormatNumber(day));
+
+			format.Format = AxisFormat.Number;
+			format.Decimals = 2;
+			format.CustomFormat = "0.0 'kg'";
+			text = format.FormatWithDefaultPattern(1234.5);
+			Assert.Equal("1,234.50", text);
+			Assert.Equal(1234.5, format.Parse(text));
+			Assert.Equal("1234.5 kg", format.FormatNumber(1234.5));
 		}
 	}
 }

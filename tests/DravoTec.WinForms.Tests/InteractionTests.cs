@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.Reflection;
 using System.Windows.Forms;
+using DravoTec.WinForms.Galleries;
 using DravoTec.WinForms.Internal;
 using DravoTec.WinForms.Internal.Highlight;
 using Xunit;
@@ -209,6 +212,125 @@ namespace DravoTec.WinForms.Tests
 			var loose = new Link();
 			loose.Url = "http://example.com/?item=%s";
 			Assert.Equal("http://example.com/?item=%s", ((ILink)loose).FinalUrl);
+		}
+
+		// Runs the message loop (the WinForms timers tick in it) until the condition holds or the time is up
+		static bool PumpUntil(Func<bool> condition, int milliseconds)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+			while (!condition())
+			{
+				if (DateTime.Now > end)
+					return false;
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(5);
+			}
+			return true;
+		}
+
+		// J18: the chart finds the title under the mouse by drawing the titles in black into a one pixel bitmap at that point
+		[Fact]
+		public void HitTestFindsTheTitleDrawnUnderThePoint()
+		{
+			var ambient = new AxisTests.TestAmbient(new Rectangle(0, 0, 300, 200));
+			var titles = new TitleCollection(ambient);
+			var header = new TitleDockable("Sales");
+			var footer = new TitleDockable("Source: ledger");
+			footer.Dock = DockArea.Bottom;
+			titles.Add(header);
+			titles.Add(footer);
+			ambient.ScaleInfo.SetBounds(new Rectangle(0, 0, 300, 200), new Rectangle(40, 40, 220, 120));
+
+			Func<int, int, IUIObject> hitAt = (x, y) =>
+			{
+				var painter = new SeriesMarkPainter((IGraphicsEx)null);
+				typeof(SeriesMarkPainter).GetMethod("CreateDetectGraphics", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(painter, new object[] { x, y });
+				painter.m_bDetecting = true;
+				painter.m_brushFill = Brushes.Black;
+				return titles.a(painter, ambient.ScaleInfo.GetMarginsArray());
+			};
+			Assert.Same(header, hitAt(150, 10));
+			// a bottom title is drawn just under the plot
+			Assert.Same(footer, hitAt(150, 165));
+			Assert.Null(hitAt(150, 100));
+			// outside the plot width the titles (PlotAreaOnly by default) are not there
+			Assert.Null(hitAt(10, 10));
+
+			var e = new HitTestEventArgs((IHitTestElement)hitAt(150, 10));
+			Assert.Equal(HitType.Title, e.HitType);
+			Assert.Same(header, e.Object);
+			Assert.Equal(-1, e.Series);
+		}
+
+		// J19: the tooltip helper asks the element under the mouse for its text once the delay has passed, and shows
+		// a tip only when there is text (the tool bar stands for the plot area, the chart's own content provider)
+		[Fact]
+		public void TooltipShowsTheTextOfTheElementAfterTheDelay()
+		{
+			CommandCollection commands = InteractionTests.LoadCommands();
+			var toolBar = new ToolBar(new AxisTests.TestAmbient(new Rectangle(0, 0, 700, 300)));
+			toolBar.Control.Size = new Size(700, 28);
+			ChartCommands.PopulateToolBar(commands, toolBar, false, false);
+			IDockableBarMouse mouse = toolBar;
+			using (var owner = new Control { Size = new Size(700, 28) })
+			using (var tooltip = new TooltipController(owner, toolBar, 10, -1))
+			{
+				Rectangle button = toolBar[toolBar.FindCommand(CommandId.Show3D)].bounds;
+				mouse.OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, button.X + 2, button.Y + 2, 0));
+				// the first move only starts the delay
+				Assert.False(tooltip.ClearPendingTooltip());
+				Assert.True(PumpUntil(() => tooltip.ClearPendingTooltip(), 3000));
+
+				Rectangle separator = toolBar[3].bounds;
+				mouse.OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, separator.X + 1, separator.Y + 2, 0));
+				Assert.False(PumpUntil(() => tooltip.ClearPendingTooltip(), 300));
+			}
+		}
+
+		// J21: the crosshair readout reads the pixel as an axis value and writes it in the data format of the axis,
+		// or in its label format when it has none
+		[Fact]
+		public void CrosshairReadoutWritesThePixelInTheFormatOfTheAxis()
+		{
+			var ambient = new AxisTests.TestAmbient(new Rectangle(0, 0, 200, 100));
+			var axisX = new AxisX();
+			AmbientUtils.SetAmbient(axisX, ambient);
+			axisX.Min = 0;
+			axisX.Max = 50;
+			axisX.Step = 10;
+			axisX.LabelsFormat.Decimals = 0;
+			axisX.LayoutAxis(ambient.ScaleInfo, null, 200, 100, 0, 0);
+			Assert.Equal("13", axisX.GetValueFormat().FormatNumber(axisX.PixelToValue(52)));
+			axisX.DataFormat.Decimals = 2;
+			axisX.DataFormat.Culture = CultureInfo.InvariantCulture;
+			Assert.Equal("13.00", axisX.GetValueFormat().FormatNumber(axisX.PixelToValue(52)));
+			Assert.Equal("0", axisX.LabelsFormat.FormatNumber(axisX.PixelToValue(0)));
+		}
+
+		// J35: the credits ball rolls in from the left on the banner's timer and is drawn where it has got to
+		[Fact]
+		public void CreditsBallRollsIntoViewOnItsTimer()
+		{
+			var ambient = new AxisTests.TestAmbient(new Rectangle(0, 0, 200, 200));
+			using (var control = new Control { Size = new Size(200, 200) })
+			using (var banner = new CreditsBanner(control, ambient, 0, 1))
+			using (var bitmap = new Bitmap(200, 200))
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+			{
+				Func<int> inked = () =>
+				{
+					graphics.Clear(Color.White);
+					banner.Draw(graphics);
+					int count = 0;
+					for (int x = 0; x < 200; x += 2)
+						for (int y = 0; y < 200; y += 2)
+							if (bitmap.GetPixel(x, y).ToArgb() != Color.White.ToArgb())
+								count++;
+					return count;
+				};
+				Assert.Equal(0, inked());
+				Assert.True(PumpUntil(() => inked() > 100, 5000));
+			}
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -218,6 +219,67 @@ namespace DravoTec.WinForms.Tests
 			Assert.False(reader.Serialize("_Build", ref build, 10));
 			Assert.Equal(10, build);
 			Assert.Null(reader.Serialize("Printer", null, "Printer", ObjFlags.None));
+		}
+
+		// J31: loading personal settings that were never saved under the name reports false
+		[Fact]
+		public void PersonalizationLoadWithNothingSavedReportsFalse()
+		{
+			var personalize = new PersonalizeAttributes { Name = "/JobPartsTests/NeverSaved" + Guid.NewGuid().ToString("N") };
+			Assert.False(personalize.Load());
+		}
+
+		// J34: the chart stores its string table as Key/Value pairs closed by an empty key and reads it back in the same loop.
+		// Only the binary format: the XML reader finds the first element of a name, so it would read the first key forever.
+		static void WriteStringTable(IPersistBase persist, IDictionary<string, string> table)
+		{
+			persist.Start(new Printer(), "CFX7", PersFlags.None);
+			bool hasTable = true;
+			persist.Serialize("StringTable", ref hasTable, false);
+			foreach (KeyValuePair<string, string> entry in table)
+			{
+				string text = entry.Key;
+				persist.Serialize("Key", ref text);
+				text = entry.Value;
+				persist.Serialize("Value", ref text);
+			}
+			string end = string.Empty;
+			persist.Serialize("Key", ref end);
+			persist.Dispose();
+		}
+
+		static Dictionary<string, string> ReadStringTable(IPersistBase persist)
+		{
+			var table = new Dictionary<string, string>();
+			persist.Flags |= PersFlags.Reading;
+			persist.Start(new Printer(), "CFX7", PersFlags.None);
+			bool hasTable = false;
+			persist.Serialize("StringTable", ref hasTable, false);
+			Assert.True(hasTable);
+			string key = string.Empty, text = string.Empty;
+			persist.Serialize("Key", ref key);
+			while (key != null && key.Length != 0)
+			{
+				persist.Serialize("Value", ref text);
+				table[key] = text;
+				persist.Serialize("Key", ref key);
+			}
+			return table;
+		}
+
+		[Fact]
+		public void StringTableOverridesAreWrittenAndReadBack()
+		{
+			var table = new Dictionary<string, string> { { "NoData", "Nothing to show" }, { "LicError", "Licence problem" } };
+			var stream = new MemoryStream();
+			WriteStringTable(new BinaryPersister(stream), table);
+			stream.Position = 0;
+			Assert.Equal(table, ReadStringTable(new BinaryPersistReader(stream)));
+			// in XML the names Key and Value stand once per entry: each read takes the next one
+			stream = new MemoryStream();
+			WriteStringTable(new XmlPersistWriter(stream, CultureInfo.InvariantCulture, PersFlags.None), table);
+			stream.Position = 0;
+			Assert.Equal(table, ReadStringTable(new XmlPersistReader(stream, new Printer(), CultureInfo.InvariantCulture)));
 		}
 	}
 }
