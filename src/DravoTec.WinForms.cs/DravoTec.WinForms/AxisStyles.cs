@@ -49,7 +49,6 @@ namespace DravoTec.WinForms
 		HighlightValues = 0x8000000,
 		LeftAligned = 0x10000000,
 		DoNotReset = 0x20000000,
-		Show3D = 0x100,
 		Default = 0xee8b828
 	}
 }

@@ -370,7 +370,7 @@ namespace DravoTec.WinForms
 			{
 				this.labelAngle = value;
 				GeometryHelper.NormalizeAngleShort(ref this.labelAngle);
-				this.axisStyles &= ~AxisStyles.Show3D;
+				this.axisStyles &= ~AxisStyles.AutoLabelLayout;
 				this.Repaint(this.repaintFlags | RepaintFlags.For | RepaintFlags.ForceChangeSize);
 			}
 		}
@@ -428,7 +428,7 @@ namespace DravoTec.WinForms
 			set
 			{
 				this.SetStyle(AxisStyles.Show2Levels, value);
-				this.axisStyles &= ~AxisStyles.Show3D;
+				this.axisStyles &= ~AxisStyles.AutoLabelLayout;
 				this.Repaint(this.repaintFlags | RepaintFlags.Gp | RepaintFlags.For | RepaintFlags.ForceChangeSize);
 			}
 		}
