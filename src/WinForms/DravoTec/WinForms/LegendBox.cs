@@ -1109,7 +1109,8 @@ namespace DravoTec.WinForms
 		}
 		public void SizeToFit()
 		{
-			this.ambient.Repaint(RepaintFlags.Frame | RepaintFlags.Inherited);
+			base.State |= SerialFlags.Seek | SerialFlags.Delete;
+			base.RecalcFrameLayout(false);
 		}
 		public override string ToString()
 		{
