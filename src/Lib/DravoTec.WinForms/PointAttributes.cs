@@ -201,7 +201,7 @@ namespace DravoTec.WinForms
 			}
 			set
 			{
-				object effect = GetAttribute(AttributeCode.Border_Effect, usePalette: false);
+				object effect = GetAttribute(AttributeCode.Border_Effect, usePalette: true);
 				if (effect != null && (BorderEffect)effect != BorderEffect.None)
 				{
 					SetAttribute(AttributeCode.Border_Effect, BorderEffect.None);
