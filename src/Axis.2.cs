@@ -484,7 +484,7 @@ namespace DravoTec.WinForms
 			UpdateTitleDock(scaleInfo);
 			UpdateScaleData(scaleInfo);
 			SetMargins(marginStart, marginEnd);
-			size = isVertical ? height : width;
+			size = IsHorizontal(scaleInfo) ? width : height;
 			size -= bottomMargin + marginAfter;
 			if (Visible)
 			{

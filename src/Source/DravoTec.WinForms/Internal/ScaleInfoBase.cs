@@ -207,18 +207,19 @@ namespace DravoTec.WinForms.Internal
 
 		/// <summary>
 		/// Sets the control and plot bounds and the pixel frame the axes map into:
-		/// X grows to the right from the left side, Y grows up from the bottom side.
+		/// X grows to the right from the left side, Y grows up from the bottom side;
+		/// in a horizontal chart X grows up from the bottom side and Y to the right from the left side.
 		/// </summary>
 		public void SetBounds(Rectangle rcControl, Rectangle rcChart)
 		{
 			m_rcControl = new RECT(rcControl.Left, rcControl.Top, rcControl.Right, rcControl.Bottom);
 			m_rcChart = new RECT(rcChart.Left, rcChart.Top, rcChart.Right, rcChart.Bottom);
-			m_minXPix = rcChart.Left;
-			m_maxXPix = rcChart.Right;
-			m_xSign = 1;
-			m_minYPix = rcChart.Bottom;
-			m_maxYPix = rcChart.Top;
-			m_ySign = -1;
+			m_minXPix = m_bHorizontal ? rcChart.Bottom : rcChart.Left;
+			m_maxXPix = m_bHorizontal ? rcChart.Top : rcChart.Right;
+			m_xSign = m_bHorizontal ? -1 : 1;
+			m_minYPix = m_bHorizontal ? rcChart.Left : rcChart.Bottom;
+			m_maxYPix = m_bHorizontal ? rcChart.Right : rcChart.Top;
+			m_ySign = m_bHorizontal ? 1 : -1;
 			SetPointDistance();
 			// the chart laid out is the one painted next on this thread: its labels go to its events
 			if (m_chart != null)
