@@ -398,6 +398,7 @@ namespace DravoTec.WinForms
 		public override void ResetFont()
 		{
 			AdornmentPainter.DisposeObject(ref this.chartFont, true);
+			base.Font = null;
 			this.flags &= ~ChartStateFlags.CustomFont;
 			this.ApplyRepaintFlags(LayoutRepaintFlag);
 		}
