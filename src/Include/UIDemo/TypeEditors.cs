@@ -41,8 +41,8 @@ namespace DravoTec.WinForms.Internal.UI
                 page.Bind(this.target, this.uiObject, this);
             }
 
-            loadedPages[selectedIndex] = true;
-            selectedPage = selectedIndex;
+            selectedPage = Math.Max(selectedIndex, 0);
+            loadedPages[selectedPage] = true;
             tabPages.SelectedIndex = selectedPage;
             FormBorderStyle = FormBorderStyle.FixedDialog;
         }
@@ -653,7 +653,7 @@ namespace DravoTec.WinForms.Internal.UI
         {
             if (ApplyChanges())
             {
-                Close();
+                DialogResult = DialogResult.OK;
             }
         }
 

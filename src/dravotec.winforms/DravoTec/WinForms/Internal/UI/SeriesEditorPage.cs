@@ -460,6 +460,10 @@ namespace DravoTec.WinForms.Internal.UI
         private void DrawBorderEffectItem(object sender, DrawItemEventArgs e)
         {
             this.DrawItemBackground(sender, e);
+            if (e.Index < 0)
+            {
+                return;
+            }
             StringFormat format = new StringFormat {
                 LineAlignment = StringAlignment.Center
             };

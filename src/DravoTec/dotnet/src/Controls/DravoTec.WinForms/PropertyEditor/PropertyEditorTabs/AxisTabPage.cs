@@ -386,6 +386,7 @@ namespace DravoTec.WinForms.Internal.UI
         private void OnDrawFormatItem(object A_0, DrawItemEventArgs A_1)
         {
             DrawItemBackground (A_0,A_1);
+            if(A_1.Index < 0) return;
 
             StringFormat center = new StringFormat ();
             center.LineAlignment = StringAlignment.Center;
