@@ -119,7 +119,7 @@ namespace DravoTec.WinForms
 		{
 			Rectangle plot = scaleInfo.m_rcChart;
 			bool hasAxes = (scaleInfo.m_dwTypeProp & GalleryProp.Axis) != 0;
-			bool layout = hasAxes && (Count > 1 || this[0].ShouldSerializeTitle());
+			bool layout = hasAxes && (Count > 1 || (this[0].ShouldSerializeTitle() && !string.IsNullOrEmpty(this[0].Title.Text)));
 			int sizeTitles = 0;
 			double proportions = 0;
 			foreach (Pane pane in this)
