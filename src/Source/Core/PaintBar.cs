@@ -23,7 +23,7 @@ namespace DravoTec.WinForms.Internal
 		HighResOutline = 0x800,
 		Print = 0x1000,
 		Export = 0x2000,
-		PrintBar = 0x4000,			// bars paint at their own position in the frame
+		PrintBar = InFrame,			// bars paint at their own position in the frame
 		CalculateLayout = 0x8000,
 		Markers = 0x10000,			// series of the chart
 		Render = 0x20000,			// axes and plot area
