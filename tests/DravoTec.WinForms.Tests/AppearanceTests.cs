@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.WinForms.Adornments;
 using DravoTec.WinForms.Galleries;
@@ -161,24 +165,46 @@ namespace DravoTec.WinForms.Tests
 			public bool PaintRecalc(IGraphicsEx gx, Rectangle r, bool printing) { return false; }
 		}
 
+		// J33: extensions added to the chart get the mouse on the plot in turn until one handles it, and paint over the chart
 		[Fact]
 		public void ExtensionsGetTheMouseInTurnAndPaintOverTheChart()
 		{
-			var first = new Plugin();
-			var handler = new Plugin { Handles = true };
-			var last = new Plugin { Handles = true };
-			var extensions = new ExtensionCollection();
-			extensions.Add(first);
-			extensions.Add(handler);
-			extensions.Add(last);
-			var click = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
-			Assert.True(extensions.a(ExtensionHook.Mouse, IMouseXMethod.MouseDown, new object[] { click }));
-			Assert.Equal(new[] { 1, 1, 0 }, new[] { first.Calls, handler.Calls, last.Calls });
-			extensions.Remove(handler);
-			extensions.Remove(last);
-			Assert.False(extensions.a(ExtensionHook.Mouse, IMouseXMethod.MouseUp, new object[] { click }));
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 1, 10, 20, 30);
+				var first = new Plugin();
+				var handler = new Plugin { Handles = true };
+				var last = new Plugin { Handles = true };
+				chart.Extensions.Add(first);
+				chart.Extensions.Add(handler);
+				chart.Extensions.Add(last);
+				int downs = 0;
+				chart.MouseDown += (sender, e) => downs++;
+				Control plot = null;
+				foreach (Control child in chart.Controls)
+					if (child is ChartSurface)
+						plot = child;
+				MethodInfo onMouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic);
+				var click = new MouseEventArgs(MouseButtons.Left, 1, plot.Width / 2, plot.Height / 2, 0);
+				onMouseDown.Invoke(plot, new object[] { click });
+				Assert.Equal(new[] { 1, 1, 0 }, new[] { first.Calls, handler.Calls, last.Calls });
+				Assert.Equal(0, downs);
+				chart.Extensions.Remove(handler);
+				chart.Extensions.Remove(last);
+				onMouseDown.Invoke(plot, new object[] { click });
+				Assert.Equal(1, downs);
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle area = PlotPixels.Plot(chart);
+					Assert.True(PlotPixels.Count(picture, Color.Red, area) > area.Width * area.Height * 9 / 10);
+				}
+			}
+		}
 
-			// a gallery extension selected by its command, until the gallery is removed
+		[Fact]
+		public void GalleryExtensionIsSelectedByItsCommandUntilRemoved()
+		{
+			var extensions = new ExtensionCollection();
 			var gallery = new Galleries.Bubble();
 			extensions.Add(gallery);
 			extensions.a(29952, gallery, 1);
@@ -187,38 +213,42 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(1, subType);
 			extensions.Remove(gallery);
 			Assert.Null(extensions.a(29952, out subType));
-
-			using (var bitmap = new Bitmap(10, 10))
-			using (var gx = new GraphicsEx(Graphics.FromImage(bitmap)))
-			{
-				extensions.a(ExtensionHook.Hook0, IPaintXMethod.PaintAfter, gx, new Rectangle(2, 2, 3, 3), false, 0, 0);
-				Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(3, 3).ToArgb());
-				Assert.Equal(0, bitmap.GetPixel(6, 6).A);
-			}
 		}
 
+		// J26: each point takes the attributes of the condition its value (or its position) meets, unless the callback
+		// takes them away; the conditions with a text join the legend
 		[Fact]
-		public void ConditionalAttributesPickThePointsOfTheirSeriesAndElement()
+		public void ConditionalAttributesColourThePointsTheyMatch()
 		{
-			var data = new DataValues(null);
-			((IData)data).SuspendUpdate();
-			data[0, 0] = 5;
-			data[0, 1] = 15;
-			data[1, 0] = 15;
-			var attributes = new ConditionalAttributes(10, 20, Color.Red);
-			Assert.False(attributes.MatchesData(data, 0, 0));
-			Assert.True(attributes.MatchesData(data, 0, 1));
-			Assert.True(attributes.MatchesData(data, 1, 0));
-			attributes.Series = 1;
-			Assert.False(attributes.MatchesData(data, 0, 1));
-			Assert.True(attributes.MatchesData(data, 1, 0));
-			// with no X values a condition on X tests the position of the point, counted from 1
-			attributes.Condition.DataElement = DataElement.XValue;
-			attributes.Condition.From = attributes.Condition.To = 2;
-			Assert.False(attributes.MatchesData(data, 1, 0));
-			Assert.True(attributes.MatchesData(data, 1, 1));
-			attributes.Condition.Active = false;
-			Assert.False(attributes.MatchesData(data, 1, 1));
+			using (var host = new ChartForm())
+			{
+				double[] values = { 5, 15, 25, 35, 45, 12, 8 };
+				Chart chart = Bars(host, values);
+				Color grey = Color.FromArgb(128, 128, 128), green = Color.FromArgb(0, 180, 0), red = Color.FromArgb(230, 0, 0), orange = Color.FromArgb(255, 140, 0);
+				chart.Series[0].Color = grey;
+				chart.AxisY.Min = 0;
+				chart.AxisY.Max = 50;
+				chart.LegendBox.Visible = true;
+				chart.ConditionalAttributesCallback += (sender, e) => { if (e.Point == 6) e.Attributes = -1; };
+				chart.ConditionalAttributes.Add(new ConditionalAttributes(0, 20, green) { Text = "Low", MarkerShape = MarkerShape.Rect });
+				chart.ConditionalAttributes.Add(new ConditionalAttributes(30, 100, red) { MarkerShape = MarkerShape.Rect });
+				var third = new ConditionalAttributes(3, 3, orange);
+				third.Condition.DataElement = DataElement.XValue;
+				chart.ConditionalAttributes.Add(third);
+				using (Bitmap picture = host.Picture())
+				{
+					string colours = "";
+					for (int p = 0; p < values.Length; p++)
+					{
+						Color pixel = picture.GetPixel(chart.AxisX.ValueToPixel(p + 1), chart.AxisY.ValueToPixel(values[p] / 2));
+						colours += Near(pixel, green) ? "G" : Near(pixel, red) ? "R" : Near(pixel, orange) ? "O" : Near(pixel, grey) ? "-" : "?";
+					}
+					Assert.Equal("GGORRG-", colours);
+					Rectangle legend = PlotPixels.Bar(chart);
+					Assert.True(PlotPixels.Count(picture, green, legend) > 10);
+					Assert.Equal(0, PlotPixels.Count(picture, red, legend));
+				}
+			}
 		}
 
 		[Fact]
@@ -240,29 +270,175 @@ namespace DravoTec.WinForms.Tests
 			Assert.True(new Condition().Evaluate(double.MaxValue));
 		}
 
-		// J27: a PrePaintMarker handler that sets Handled turns off m_bPaint, and the gallery then leaves the marker out
+		// J27: PrePaint paints under the chart and PostPaint over it; with ChartStyles.PaintMarker a PrePaintMarker handler
+		// that sets Handled leaves the point out, and PaintMarker gets the others
 		[Fact]
-		public void GalleryLeavesOutTheMarkerTheHookHandled()
+		public void PaintHooksDrawUnderAndOverTheChartAndCanLeaveAPointOut()
 		{
-			foreach (bool paint in new[] { true, false })
-				using (var bitmap = new Bitmap(20, 20))
-				using (var gx = new GraphicsEx(Graphics.FromImage(bitmap)))
-				using (var pen = new Pen(Color.Red))
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				chart.Data.Series = 2;
+				chart.Data.Points = 5;
+				for (int p = 0; p < 5; p++)
 				{
-					gx.Graphics.Clear(Color.White);
-					var painter = new SeriesMarkPainter(gx);
-					painter.m_attributesThis = new AttributesBase();
-					painter.m_attributesThis.markerShape = MarkerShape.Rect;
-					painter.m_attributesThis.markerSize = 3;
-					painter.m_engine3D = Renderer3D.CreateDefault();
-					painter.m_brushFill = Brushes.Blue;
-					painter.m_penMarker = painter.m_penMarkerLeft = pen;
-					painter.m_p3DMarker = new Point3D(10, 10, 0);
-					painter.m_bPaint = paint;
-					int result, step;
-					((IGalleryType)new Scatter()).Paint((int)Gallery.Scatter, painter, out result, out step);
-					Assert.Equal(paint ? Color.Blue.ToArgb() : Color.White.ToArgb(), bitmap.GetPixel(10, 10).ToArgb());
+					chart.Data[0, p] = 10 + 3 * p;
+					chart.Data[1, p] = 30 - 2 * p;
 				}
+				chart.Gallery = Gallery.Lines;
+				chart.AllSeries.Line.Width = 3;
+				chart.Series[0].Color = Color.Red;
+				chart.Series[1].Color = Color.Blue;
+				chart.PrePaint += (sender, e) => e.Graphics.FillRectangle(Brushes.Yellow, 0, 0, e.Width, e.Height);
+				chart.PostPaint += (sender, e) => { using (var pen = new Pen(Color.Magenta, 5)) e.Graphics.DrawLine(pen, 0, 0, e.Width, e.Height); };
+				chart.ExtraStyle |= ChartStyles.PaintMarker;
+				var painted = new List<string>();
+				chart.PrePaintMarker += (sender, e) => e.Handled = e.Series == 1;
+				chart.PaintMarker += (sender, e) => painted.Add(e.Series + "/" + e.Point);
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle plot = PlotPixels.Plot(chart);
+					Assert.True(PlotPixels.Count(picture, Color.Yellow, plot) > 10000);
+					Assert.True(PlotPixels.Count(picture, Color.Magenta, plot) > 1000);
+					Assert.True(PlotPixels.Count(picture, Color.Red, plot) > 300);
+					Assert.Equal(0, PlotPixels.Count(picture, Color.Blue, plot));
+				}
+				Assert.Contains("0/4", painted);
+			}
+		}
+
+		// J24: each series and a single point paint in their own colour, and the 3D view turns the picture
+		[Fact]
+		public void SeriesAndPointColoursAndThe3DViewShowInThePicture()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 10, 20, 30, 40);
+				chart.Data.Series = 2;
+				for (int p = 0; p < 4; p++)
+					chart.Data[1, p] = 25;
+				chart.Series[1].Color = Color.Blue;
+				Color orange = Color.FromArgb(255, 140, 0);
+				chart.Points[0, 2].Color = orange;
+				using (Bitmap flat = host.Picture())
+				{
+					Rectangle plot = PlotPixels.Plot(chart);
+					Assert.True(PlotPixels.Count(flat, Color.Magenta, plot) > 1000);
+					Assert.True(PlotPixels.Count(flat, Color.Blue, plot) > 1000);
+					Rectangle point = PlotPixels.Bounds(flat, orange, plot);
+					Assert.InRange(point.Top - chart.AxisY.ValueToPixel(30), -2, 2);
+					Assert.True(point.Left < chart.AxisX.ValueToPixel(3) && point.Right <= chart.AxisX.ValueToPixel(3) + 2);
+					chart.View3D.Enabled = true;
+					using (Bitmap deep = host.Picture())
+					{
+						int changed = 0;
+						for (int y = plot.Top; y < plot.Bottom; y++)
+							for (int x = plot.Left; x < plot.Right; x++)
+								if (flat.GetPixel(x, y) != deep.GetPixel(x, y))
+									changed++;
+						Assert.True(changed > 5000);
+					}
+				}
+			}
+		}
+
+		// J24: a border colour set on all series, or on one, is drawn instead of the border effect they inherit
+		[Fact]
+		public void BorderColourIsDrawnInsteadOfTheInheritedEffect()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 10, 20, 30);
+				chart.Data.Series = 2;
+				for (int p = 0; p < 3; p++)
+					chart.Data[1, p] = 25;
+				chart.Series[1].Color = Color.Blue;
+				Color cyan = Color.FromArgb(0, 200, 200);
+				chart.AllSeries.Border.Visible = true;
+				chart.AllSeries.Border.Width = 3;
+				chart.AllSeries.Border.Color = Color.Lime;
+				chart.Series[1].Border.Color = cyan;
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle plot = PlotPixels.Plot(chart);
+					Assert.True(PlotPixels.Count(picture, Color.Lime, plot) > 300);
+					Assert.True(PlotPixels.Count(picture, cyan, plot) > 300);
+				}
+			}
+		}
+
+		// J24: horizontal bars lie across the plot, a row a point from the bottom up, as long as the Y axis maps their value
+		[Fact]
+		public void HorizontalBarsLieAcrossThePlotOneRowAPoint()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 10, 20, 30, 40, 50);
+				chart.AllSeries.Horizontal = true;
+				using (Bitmap picture = host.Picture())
+				{
+					Assert.True(chart.AxisY.ValueToPixel(50) > chart.AxisY.ValueToPixel(0));
+					Assert.True(chart.AxisX.ValueToPixel(1) > chart.AxisX.ValueToPixel(5));
+					Rectangle plot = PlotPixels.Plot(chart);
+					int column = chart.AxisY.ValueToPixel(5), rows = 0;
+					bool inside = false;
+					for (int y = plot.Top; y < plot.Bottom; y++)
+					{
+						bool magenta = Near(picture.GetPixel(column, y), Color.Magenta);
+						if (magenta && !inside)
+							rows++;
+						inside = magenta;
+					}
+					Assert.Equal(5, rows);
+					int top = chart.AxisX.ValueToPixel(5);
+					Rectangle longest = PlotPixels.Bounds(picture, Color.Magenta, new Rectangle(plot.Left, top - 2, plot.Width, 5));
+					Assert.InRange(longest.Right - chart.AxisY.ValueToPixel(50), -2, 2);
+				}
+			}
+		}
+
+		// J25: point labels show the values above the points; with Notify on the Y axis GetPointLabel gets each label and
+		// can drop it
+		[Fact]
+		public void PointLabelsShowTheValuesAndTheEventCanDropThem()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 10, 20, 30);
+				chart.AxisY.Min = 0;
+				chart.AxisY.Max = 50;
+				chart.AllSeries.PointLabels.Visible = true;
+				chart.AllSeries.PointLabels.TextColor = Color.Blue;
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle labels = PlotPixels.Bounds(picture, Color.Blue, PlotPixels.Plot(chart));
+					Assert.True(labels.Bottom <= chart.AxisY.ValueToPixel(10) && labels.Top < chart.AxisY.ValueToPixel(30));
+				}
+				var texts = new List<string>();
+				chart.GetPointLabel += (sender, e) => { texts.Add(e.Text); e.Handled = true; };
+				chart.AxisY.Notify = true;
+				using (Bitmap picture = host.Picture())
+					Assert.Equal(0, PlotPixels.Count(picture, Color.Blue, PlotPixels.Plot(chart)));
+				Assert.Equal(new[] { "10", "20", "30" }, texts.Distinct());
+			}
+		}
+
+		// A chart of one magenta series of bars with the values given.
+		static Chart Bars(ChartForm host, params double[] values)
+		{
+			Chart chart = host.Chart;
+			chart.Data.Series = 1;
+			chart.Data.Points = values.Length;
+			for (int p = 0; p < values.Length; p++)
+				chart.Data[0, p] = values[p];
+			chart.Gallery = Gallery.Bar;
+			chart.Series[0].Color = Color.Magenta;
+			return chart;
+		}
+
+		static bool Near(Color pixel, Color colour)
+		{
+			return Math.Abs(pixel.R - colour.R) <= 30 && Math.Abs(pixel.G - colour.G) <= 30 && Math.Abs(pixel.B - colour.B) <= 30;
 		}
 	}
 }

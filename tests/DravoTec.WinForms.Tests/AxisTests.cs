@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using DravoTec.WinForms.Internal;
@@ -100,167 +101,273 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(1, scale.ResolveTickOffset(25, 100, out aligned, out fixedStep, ref position));
 		}
 
-		[Fact]
-		public void LaidOutAxisMapsValuesToPixelsAndBack()
+		// A chart of one magenta series of bars with the values given.
+		static Chart Bars(ChartForm host, params double[] values)
 		{
-			var ambient = new TestAmbient(new Rectangle(0, 0, 200, 100));
-			var axis = ambient.LaidOut<AxisY>(0, 100, 10);
-			Assert.Equal(100, axis.ValueToPixel(0));
-			Assert.Equal(25, axis.ValueToPixel(75));
-			Assert.Equal(75, axis.PixelToValue(25), 6);
-			Assert.Equal(50, axis.DistanceToPixel(50));
+			Chart chart = host.Chart;
+			chart.Data.Series = 1;
+			chart.Data.Points = values.Length;
+			for (int p = 0; p < values.Length; p++)
+				chart.Data[0, p] = values[p];
+			chart.Gallery = Gallery.Bar;
+			chart.Series[0].Color = Color.Magenta;
+			return chart;
+		}
 
-			axis.LogBase = 10;
-			axis.Min = 1;
-			axis.Max = 10000;
-			axis.LayoutAxis(ambient.ScaleInfo, null, 200, 100, 0, 0);
-			Assert.Equal(50, axis.ValueToPixel(100));
-			Assert.Equal(1000, axis.PixelToValue(25), 6);
+		// Pixels that differ between two pictures of the same size.
+		static int Differ(Bitmap a, Bitmap b)
+		{
+			int count = 0;
+			for (int y = 0; y < a.Height; y++)
+				for (int x = 0; x < a.Width; x++)
+					if (a.GetPixel(x, y) != b.GetPixel(x, y))
+						count++;
+			return count;
+		}
+
+		// J10: the scale set on the Y axis places the bars, the axis converts both ways, and its labels come in its format
+		[Fact]
+		public void AxisScaleAndLabelFormatShapeThePaintedChart()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 25, 50, 75);
+				Axis axis = chart.AxisY;
+				axis.Min = 0;
+				axis.Max = 100;
+				axis.Step = 25;
+				axis.LabelsFormat.Format = AxisFormat.Currency;
+				axis.LabelsFormat.Decimals = 2;
+				axis.Notify = true;
+				var labels = new List<string>();
+				chart.GetAxisLabel += (sender, e) => { if (e.Axis == axis) labels.Add(e.Text); };
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle plot = PlotPixels.Plot(chart);
+					Rectangle bars = PlotPixels.Bounds(picture, Color.Magenta, plot);
+					Assert.InRange(bars.Top - axis.ValueToPixel(75), -2, 2);
+					Assert.InRange(bars.Bottom - axis.ValueToPixel(0), -2, 2);
+				}
+				Assert.InRange(axis.ValueToPixel(0) + axis.ValueToPixel(100) - 2 * axis.ValueToPixel(50), -1, 1);
+				Assert.Equal(60, axis.PixelToValue(axis.ValueToPixel(60)), 0);
+				Assert.Contains(25.0.ToString("C2", chart.Culture), labels);
+
+				axis.LogBase = 10;
+				axis.Min = 1;
+				axis.Max = 10000;
+				host.Picture().Dispose();
+				Assert.InRange(axis.ValueToPixel(1) + axis.ValueToPixel(10000) - 2 * axis.ValueToPixel(100), -1, 1);
+				Assert.InRange(axis.PixelToValue(axis.ValueToPixel(1000)), 950, 1050);
+			}
+		}
+
+		// J10: a label angle and staggered labels set on the X axis stay through the layouts and turn the labels
+		[Fact]
+		public void LabelAngleAndStaggeredStayThroughThePaint()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 10, 20, 30, 40, 50, 60);
+				string[] months = { "January", "February", "March", "April", "May", "June" };
+				for (int i = 0; i < months.Length; i++)
+					chart.AxisX.Labels[i] = months[i];
+				using (Bitmap flat = host.Picture())
+				{
+					chart.AxisX.LabelAngle = 45;
+					using (Bitmap turned = host.Picture())
+						Assert.True(Differ(flat, turned) > 200);
+					Assert.Equal(45, chart.AxisX.LabelAngle);
+					chart.AxisX.LabelAngle = 0;
+					chart.AxisX.Staggered = true;
+					using (Bitmap staggered = host.Picture())
+						Assert.True(Differ(flat, staggered) > 50);
+					Assert.True(chart.AxisX.Staggered);
+				}
+			}
 		}
 
 		[Fact]
 		public void ZoomShowsPartOfTheScaleRoundedToMinorStepsUntilZoomOff()
 		{
-			var ambient = new TestAmbient(new Rectangle(0, 0, 200, 100));
-			var axis = new AxisY();
-			AmbientUtils.SetAmbient(axis, ambient);
-			axis.Min = 0;
-			axis.Max = 100;
-			axis.Step = 10;
-			axis.MinorStep = 10;
-			axis.LayoutAxis(ambient.ScaleInfo, null, 200, 100, 0, 0);
-			double min, max;
-			axis.Zoom(22, 47);
-			axis.GetScrollView(out min, out max);
-			Assert.Equal(20, min);
-			Assert.Equal(50, max);
-			axis.Zoom(-50, 30);
-			axis.GetScrollView(out min, out max);
-			Assert.Equal(0, min);
-			Assert.Equal(30, max);
-			axis.Zoom(200, 300);
-			axis.GetScrollView(out min, out max);
-			Assert.Equal(0, min);
-			Assert.True(axis.Zoomed);
-			ambient.Repainted = 0;
-			axis.ZoomOff();
-			Assert.False(axis.Zoomed);
-			Assert.Equal(RepaintFlags.Zoom, ambient.Repainted & RepaintFlags.Zoom);
+			using (var host = new ChartForm())
+			{
+				Axis axis = Bars(host, 10, 90).AxisY;
+				axis.Min = 0;
+				axis.Max = 100;
+				axis.Step = 10;
+				axis.MinorStep = 10;
+				host.Picture().Dispose();
+				double min, max;
+				axis.Zoom(22, 47);
+				axis.GetScrollView(out min, out max);
+				Assert.Equal(20, min);
+				Assert.Equal(50, max);
+				axis.Zoom(-50, 30);
+				axis.GetScrollView(out min, out max);
+				Assert.Equal(0, min);
+				Assert.Equal(30, max);
+				axis.Zoom(200, 300);
+				axis.GetScrollView(out min, out max);
+				Assert.Equal(0, min);
+				host.Picture().Dispose();
+				axis.ZoomOff();
+				host.Picture().Dispose();
+				axis.GetScrollView(out min, out max);
+				Assert.Equal(0, min);
+				Assert.Equal(100, max);
+			}
 		}
 
 		[Fact]
-		public void ZoomedXAxisScrollsTheDataAndSetsThePointsInView()
+		public void ZoomedXAxisShowsItsPointsOverTheWholePlot()
 		{
-			var ambient = new TestAmbient(new Rectangle(0, 0, 200, 100));
-			ScaleInfoBase scale = ambient.ScaleInfo;
-			scale.m_data = new DataValues(null);
-			scale.m_pointCount = 10;
-			AxisX axis = new AxisXCollection(ambient)[0];
-			axis.Step = 1;
-			axis.LayoutAxis(scale, null, 200, 100, 0, 0);
-			scale.SetVisiblePoints(axis);
-			Assert.Equal(10, scale.m_nNumMark);
-			Assert.Equal(20, scale.m_xyDist);
-			// more points before the next layout: an axis showing its whole scale does not limit them
-			scale.m_pointCount = 12;
-			scale.SetVisiblePoints(axis);
-			Assert.Equal(12, scale.m_nNumMark);
-			// points 3 to 6 in view: the data scrolls to the third point, four points share the plot width
-			axis.Zoom(3, 6);
-			axis.LayoutAxis(scale, null, 200, 100, 0, 0);
-			scale.SetVisiblePoints(axis);
-			Assert.Equal(2, scale.m_nScrollPos);
-			Assert.Equal(4, scale.m_nNumMark);
-			Assert.Equal(50, scale.m_xyDist);
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 10, 20, 30, 40, 50, 60, 70, 80, 90, 100);
+				chart.AxisY.Min = 0;
+				chart.AxisY.Max = 100;
+				chart.AxisX.Zoom(3, 6);
+				using (Bitmap picture = host.Picture())
+				{
+					// points 3 to 6 in view: four bars across the plot, the first one the third point (30)
+					Rectangle plot = PlotPixels.Plot(chart);
+					int row = chart.AxisY.ValueToPixel(5), bars = 0;
+					bool inside = false;
+					for (int x = plot.Left; x < plot.Right; x++)
+					{
+						bool magenta = PlotPixels.Count(picture, Color.Magenta, new Rectangle(x, row, 1, 1)) == 1;
+						if (magenta && !inside)
+							bars++;
+						inside = magenta;
+					}
+					Assert.Equal(4, bars);
+					Rectangle first = PlotPixels.Bounds(picture, Color.Magenta, new Rectangle(plot.Left, plot.Top, plot.Width / 4, plot.Height));
+					Assert.InRange(first.Top - chart.AxisY.ValueToPixel(30), -2, 2);
+				}
+			}
 		}
 
 		[Fact]
 		public void AxisCollectionsKeepTheirMainAxisFirst()
 		{
-			var axes = new AxisXCollection(null);
-			AxisX main = axes[0];
-			var second = new AxisX();
-			var third = new AxisX();
-			axes.Add(second);
-			axes.Insert(0, third);
-			Assert.Same(main, axes[0]);
-			Assert.Same(third, axes[1]);
-			Assert.Equal(2, second.Index);
-			axes.RemoveAt(0);
-			axes.Remove(main);
-			Assert.Equal(3, axes.Count);
-			axes.Remove(third);
-			Assert.Equal(1, second.Index);
-			axes.Clear();
-			Assert.Equal(1, axes.Count);
-			Assert.Same(main, axes[0]);
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				AxisXCollection axes = chart.AxesX;
+				AxisX main = axes[0];
+				var second = new AxisX();
+				var third = new AxisX();
+				axes.Add(second);
+				axes.Insert(0, third);
+				Assert.Same(main, axes[0]);
+				Assert.Same(third, axes[1]);
+				Assert.Equal(2, second.Index);
+				axes.RemoveAt(0);
+				axes.Remove(main);
+				Assert.Equal(3, axes.Count);
+				axes.Remove(third);
+				Assert.Equal(1, second.Index);
+				axes.Clear();
+				Assert.Single(axes);
+				Assert.Same(main, axes[0]);
 
-			var panes = new PaneCollection(null);
-			var pane = new Pane();
-			panes.Add(pane);
-			Assert.Same(pane, pane.AxisY.Pane);
-			var extraY = new AxisY();
-			pane.Axes.Add(extraY);
-			Assert.Same(pane, extraY.Pane);
-			Assert.Equal(2, panes.Count);
+				var pane = new Pane();
+				chart.Panes.Add(pane);
+				Assert.Same(pane, pane.AxisY.Pane);
+				var extraY = new AxisY();
+				pane.Axes.Add(extraY);
+				Assert.Same(pane, extraY.Pane);
+				Assert.Equal(2, chart.Panes.Count);
+			}
 		}
 
+		// J11: a second pane takes its share of the plot by proportion, and the series put on it is drawn there by its axis
 		[Fact]
-		public void PanesShareThePlotAreaByProportionAndMapTheirAxesIntoTheirOwnPart()
+		public void SecondPaneTakesItsShareOfThePlotAndShowsItsSeries()
 		{
-			// 430 pixels high: two separators of 15 and 400 shared 1:3
-			var ambient = new TestAmbient(new Rectangle(10, 20, 200, 430));
-			ScaleInfoBase scale = ambient.ScaleInfo;
-			scale.m_dwTypeProp = GalleryProp.Axis;
-			scale.m_data = new DataValues(null);
-			var panes = new PaneCollection(ambient);
-			var second = new Pane();
-			panes.Add(second);
-			second.Proportion = 3;
-			Pane first = panes[0];
-			first.AxisY.Min = 0;
-			first.AxisY.Max = 10;
-			first.AxisY.Step = 1;
-			second.AxisY.Min = 0;
-			second.AxisY.Max = 30;
-			second.AxisY.Step = 5;
-
-			panes.Layout(scale, null, new AxisXCollection(ambient));
-			Assert.Equal(new Rectangle(10, 35, 200, 100), first.BoundingRectangle);
-			Assert.Equal(new Rectangle(10, 150, 200, 300), second.BoundingRectangle);
-			Assert.Equal(second.BoundingRectangle, scale.m_paneInfo[1].bounds);
-			Rectangle splitter = panes.GetSplitterBounds(scale, 0);
-			Assert.True(splitter.Top <= 135 && splitter.Bottom >= 150);
-			Assert.Equal(135, first.AxisY.ValueToPixel(0));
-			Assert.Equal(35, first.AxisY.ValueToPixel(10));
-			Assert.Equal(450, second.AxisY.ValueToPixel(0));
-			Assert.Equal(150, second.AxisY.ValueToPixel(30));
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				chart.Data.Series = 2;
+				chart.Data.Points = 6;
+				for (int p = 0; p < 6; p++)
+				{
+					chart.Data[0, p] = 10 + p;
+					chart.Data[1, p] = 200 + 10 * p;
+				}
+				chart.Gallery = Gallery.Lines;
+				chart.AllSeries.MarkerShape = MarkerShape.None;
+				chart.AllSeries.Line.Width = 3;
+				chart.Series[0].Color = Color.Red;
+				chart.Series[1].Color = Color.Blue;
+				var pane = new Pane();
+				chart.Panes.Add(pane);
+				chart.Series[1].Pane = pane;
+				chart.Panes[0].Proportion = 2;
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle top = chart.Panes[0].BoundingRectangle, bottom = pane.BoundingRectangle;
+					Assert.True(top.Bottom <= bottom.Top);
+					Assert.InRange((double)top.Height / bottom.Height, 1.6, 2.5);
+					top.Inflate(3, 3);
+					bottom.Inflate(3, 3);
+					Rectangle whole = new Rectangle(Point.Empty, picture.Size);
+					Assert.True(top.Contains(PlotPixels.Bounds(picture, Color.Red, whole)));
+					Rectangle blue = PlotPixels.Bounds(picture, Color.Blue, whole);
+					Assert.True(bottom.Contains(blue));
+					Assert.InRange(blue.Top - pane.AxisY.ValueToPixel(250), -3, 3);
+				}
+			}
 		}
 
+		// J11: reading the title of a lone pane leaves it the whole plot area; a title with text takes its room
 		[Fact]
-		public void SectionsAndCustomGridLinesJoinTheirAxisAndTheLegend()
+		public void LonePaneKeepsThePlotUntilItsTitleHasText()
 		{
-			var axis = new AxisY();
-			var low = new AxisSection(0, 10, Color.Red);
-			low.Text = "Low";
-			var middle = new AxisSection(10, 20, Color.Yellow);
-			axis.Sections.Add(low);
-			axis.Sections.Add(middle);
-			ILegendItemCollection sections = axis.Sections;
-			Assert.Same(axis, middle.Axis);
-			Assert.True(sections.ShowInLegend);
-			Assert.Equal(1, sections.CountVisible());
-			middle.Text = "Middle";
-			Assert.Equal(2, sections.CountVisible());
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 10, 20, 30);
+				host.Picture().Dispose();
+				Rectangle whole = chart.Panes[0].BoundingRectangle;
+				Title title = chart.Panes[0].Title;
+				host.Picture().Dispose();
+				Assert.Equal(whole, chart.Panes[0].BoundingRectangle);
+				title.Text = "Pane";
+				host.Picture().Dispose();
+				Assert.True(chart.Panes[0].BoundingRectangle.Top > whole.Top);
+			}
+		}
 
-			ILegendItemCollection lines = axis.CustomGridLines;
-			Assert.False(lines.ShowInLegend);
-			var target = new CustomGridLine(50, "Target");
-			axis.CustomGridLines.Add(target);
-			axis.CustomGridLines.Add(new CustomGridLine(60, ""));
-			Assert.Same(axis, target.Axis);
-			Assert.True(lines.ShowInLegend);
-			Assert.Equal(1, lines.CountVisible());
+		// J12: a section colours the band of its range and a custom grid line is drawn at its value; those with a text
+		// join the legend
+		[Fact]
+		public void SectionsAndCustomGridLinesAreDrawnAtTheirValuesAndListed()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host, 5, 5, 5);
+				chart.AxisY.Min = 0;
+				chart.AxisY.Max = 50;
+				chart.LegendBox.Visible = true;
+				chart.LegendBox.Dock = DockArea.Right;
+				Color orange = Color.FromArgb(255, 200, 120), violet = Color.FromArgb(200, 160, 255), cyan = Color.FromArgb(0, 170, 200);
+				chart.AxisY.Sections.Add(new AxisSection(10, 20, orange) { Text = "Low" });
+				chart.AxisY.Sections.Add(new AxisSection(30, 40, violet));
+				chart.AxisY.CustomGridLines.Add(new CustomGridLine(25, "Target") { Color = cyan, Width = 3 });
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle plot = PlotPixels.Plot(chart), legend = PlotPixels.Bar(chart);
+					Rectangle band = PlotPixels.Bounds(picture, orange, plot);
+					Assert.InRange(band.Top - chart.AxisY.ValueToPixel(20), -3, 3);
+					Assert.InRange(band.Bottom - chart.AxisY.ValueToPixel(10), -3, 3);
+					int line = chart.AxisY.ValueToPixel(25);
+					Assert.True(PlotPixels.Count(picture, cyan, new Rectangle(plot.Left, line - 2, plot.Width, 5)) > plot.Width);
+					Assert.True(PlotPixels.Count(picture, violet, plot) > 1000);
+					Assert.True(PlotPixels.Count(picture, orange, legend) > 10);
+					Assert.True(PlotPixels.Count(picture, cyan, legend) > 5);
+					Assert.Equal(0, PlotPixels.Count(picture, violet, legend));
+				}
+			}
 		}
 
 		internal sealed class TestAmbient : IAmbient

@@ -25,59 +25,105 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(new Rectangle(80, 90, 20, 10), AdornmentPainter.RectTranslate(ref outer, ref size, StringAlignment.Far, StringAlignment.Near, true, false));
 		}
 
-		[Fact]
-		public void TitlesTakeTheirMarginFromTheSideTheyAreDockedTo()
+		// A chart of two series of bars, red and blue, with the legend and the data grid hidden.
+		static Chart Bars(ChartForm host)
 		{
-			var ambient = new AxisTests.TestAmbient(new Rectangle(0, 0, 300, 200));
-			var titles = new TitleCollection(ambient);
-			titles.Add(new TitleDockable("Sales"));
-			var footer = new TitleDockable("Source: ledger");
-			footer.Dock = DockArea.Bottom;
-			titles.Add(footer);
-			var hidden = new TitleDockable("");
-			hidden.Dock = DockArea.Left;
-			titles.Add(hidden);
-			using (var bitmap = new Bitmap(300, 200))
-			using (var gx = new GraphicsEx(Graphics.FromImage(bitmap)))
+			Chart chart = host.Chart;
+			chart.Data.Series = 2;
+			chart.Data.Points = 5;
+			for (int p = 0; p < 5; p++)
 			{
-				var bounds = new Rectangle(0, 0, 300, 200);
-				titles.MeasureTitles(gx, RepaintFlags.TopMargin | RepaintFlags.BottomMargin | RepaintFlags.LeftMargin, ref bounds);
-				Assert.True(bounds.Top > 0);
-				Assert.True(bounds.Bottom < 200);
-				Assert.Equal(0, bounds.Left);
-				Assert.Equal(300, bounds.Width);
-				bounds = new Rectangle(0, 0, 300, 200);
-				titles.MeasureTitles(gx, RepaintFlags.BottomMargin, ref bounds);
-				Assert.Equal(0, bounds.Top);
+				chart.Data[0, p] = 10 + 3 * p;
+				chart.Data[1, p] = 20 + 2 * p;
 			}
-			Assert.Same(footer, titles.FindTitleByDock(DockArea.Bottom, 0));
+			chart.Gallery = Gallery.Bar;
+			chart.Series[0].Color = Color.Red;
+			chart.Series[1].Color = Color.Blue;
+			return chart;
 		}
 
+		// J13: titles are drawn on the side they are docked to and take their room from the plot; an empty one takes none
 		[Fact]
-		public void LegendAsksForOneRowPerItemWhenDockedAtTheSide()
+		public void TitlesAreDrawnWhereDockedAndTakeTheirRoom()
 		{
-			var ambient = new AxisTests.TestAmbient(new Rectangle(0, 0, 400, 300));
-			var items = new CustomLegendItemCollection();
-			foreach (string text in new[] { "North", "South", "East" })
+			using (var host = new ChartForm())
 			{
-				var item = new CustomLegendItem();
-				item.Text = text;
-				items.Add(item);
+				Chart chart = Bars(host);
+				host.Picture().Dispose();
+				Rectangle plain = chart.Panes[0].BoundingRectangle;
+				chart.Titles.Add(new TitleDockable("") { Dock = DockArea.Top });
+				host.Picture().Dispose();
+				Assert.Equal(plain, chart.Panes[0].BoundingRectangle);
+				chart.Titles.Add(new TitleDockable("Sales by month") { TextColor = Color.Green, Font = new Font(FontFamily.GenericSansSerif, 16, FontStyle.Bold) });
+				chart.Titles.Add(new TitleDockable("source: ledger") { TextColor = Color.Magenta, Dock = DockArea.Bottom, Alignment = StringAlignment.Far });
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle pane = chart.Panes[0].BoundingRectangle, whole = new Rectangle(Point.Empty, picture.Size);
+					Assert.True(pane.Top > plain.Top && pane.Bottom < plain.Bottom);
+					Rectangle top = PlotPixels.Bounds(picture, Color.Green, whole), bottom = PlotPixels.Bounds(picture, Color.Magenta, whole);
+					Assert.True(top.Height > 10 && top.Bottom <= pane.Top);
+					Assert.True(bottom.Top >= pane.Bottom && bottom.Left > picture.Width / 2);
+				}
 			}
-			ambient.LegendBoxItems = new ILegendItemCollection[] { items };
-			var legend = new LegendBox(ambient);
-			using (var bitmap = new Bitmap(400, 300))
-			using (var gx = new GraphicsEx(Graphics.FromImage(bitmap)))
+		}
+
+		// J14: the legend docks beside the plot with a swatch per series and its custom items, lies across it at the
+		// bottom, keeps a width given by hand and fits its items again on SizeToFit
+		[Fact]
+		public void LegendListsTheSeriesBesideThePlotAndFitsItsItems()
+		{
+			using (var host = new ChartForm())
 			{
-				var side = new BarBestSize { gx = gx, sizeAvail = new Size(400, 300), nDockPos = DockArea.Right };
-				((IDockableBar)legend).BarEvent(BarEvent.BestSize, side);
-				var bottom = new BarBestSize { gx = gx, sizeAvail = new Size(400, 300), nDockPos = DockArea.Bottom };
-				((IDockableBar)legend).BarEvent(BarEvent.BestSize, bottom);
-				Assert.True(side.size.Height > 2 * bottom.size.Height);
-				Assert.True(bottom.size.Width > 2 * side.size.Width);
-				ambient.LegendBoxItems = new ILegendItemCollection[] { new CustomLegendItemCollection() };
-				((IDockableBar)legend).BarEvent(BarEvent.BestSize, side);
-				Assert.True(side.size.Height < bottom.size.Height);
+				Chart chart = Bars(host);
+				host.Picture().Dispose();
+				Rectangle whole = PlotPixels.Plot(chart);
+				chart.LegendBox.Visible = true;
+				chart.LegendBox.Dock = DockArea.Right;
+				chart.LegendBox.CustomItems.Add(new CustomLegendItem { Text = "Forecast", Color = Color.Magenta, MarkerShape = MarkerShape.Rect });
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle legend = PlotPixels.Bar(chart);
+					Assert.True(legend.Height > legend.Width && legend.Left >= PlotPixels.Plot(chart).Right);
+					Assert.True(PlotPixels.Plot(chart).Width < whole.Width);
+					Assert.True(PlotPixels.Count(picture, Color.Red, legend) > 10);
+					Assert.True(PlotPixels.Count(picture, Color.Blue, legend) > 10);
+					Assert.True(PlotPixels.Count(picture, Color.Magenta, legend) > 10);
+				}
+				int fitted = PlotPixels.Bar(chart).Width;
+				chart.LegendBox.Width = 250;
+				host.Picture().Dispose();
+				Assert.InRange(PlotPixels.Bar(chart).Width, 244, 256);
+				chart.LegendBox.SizeToFit();
+				host.Picture().Dispose();
+				Assert.Equal(fitted, PlotPixels.Bar(chart).Width);
+				chart.LegendBox.Dock = DockArea.Bottom;
+				host.Picture().Dispose();
+				Rectangle across = PlotPixels.Bar(chart);
+				Assert.True(across.Width > across.Height && across.Top >= PlotPixels.Plot(chart).Bottom);
+			}
+		}
+
+		// J15: the data grid shows under the plot in its colours, and a cell takes the colour set on it
+		[Fact]
+		public void DataGridShowsTheValuesInItsColours()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host);
+				Color cream = Color.FromArgb(255, 250, 200), orange = Color.FromArgb(255, 150, 0);
+				chart.DataGrid.Visible = true;
+				chart.DataGrid.BackColorData = cream;
+				chart.DataGrid.TextColorData = Color.Green;
+				chart.DataGrid.Cells[1, 3].BackColor = orange;
+				using (Bitmap picture = host.Picture())
+				{
+					Rectangle grid = PlotPixels.Bar(chart);
+					Assert.True(grid.Width > grid.Height && grid.Top >= PlotPixels.Plot(chart).Bottom);
+					Assert.True(PlotPixels.Count(picture, cream, grid) > 500);
+					Assert.True(PlotPixels.Count(picture, Color.Green, grid) > 20);
+					Rectangle cell = PlotPixels.Bounds(picture, orange, grid);
+					Assert.True(cell.Width > 10 && cell.Width < grid.Width / 3 && cell.Height < grid.Height / 2);
+				}
 			}
 		}
 

@@ -5,6 +5,7 @@ namespace DravoTec.WinForms.Tests
 {
 	public class HostingTests
 	{
+		// J1: a chart docked on a shown form paints its data in the colours it was given
 		[Fact]
 		public void ChartOnAFormPaintsItsBars()
 		{
@@ -23,6 +24,37 @@ namespace DravoTec.WinForms.Tests
 					Assert.True(ChartForm.Count(picture, Color.Magenta) > 1000);
 				}
 			}
+		}
+
+		// J1: a font set on the chart sizes its texts; ResetFont goes back to the font of the form and the chart paints on
+		[Fact]
+		public void ResetFontGoesBackToTheFormFont()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Font inherited = chart.Font;
+				using (Bitmap plain = host.Picture())
+				{
+					chart.Font = new Font(FontFamily.GenericSansSerif, 16f, FontStyle.Bold);
+					using (Bitmap big = host.Picture())
+						Assert.False(SamePixels(plain, big));
+					chart.ResetFont();
+					Assert.Equal(inherited, chart.Font);
+					Assert.False(chart.ShouldSerializeFont());
+					using (Bitmap reset = host.Picture())
+						Assert.True(SamePixels(plain, reset));
+				}
+			}
+		}
+
+		static bool SamePixels(Bitmap a, Bitmap b)
+		{
+			for (int y = 0; y < a.Height; y++)
+				for (int x = 0; x < a.Width; x++)
+					if (a.GetPixel(x, y) != b.GetPixel(x, y))
+						return false;
+			return true;
 		}
 	}
 }
