@@ -412,11 +412,6 @@ namespace DravoTec.WinForms
 			    return;
 			if (currentHit == null)
 				return ;
-			if (e.Button == MouseButtons.Left && highlightManager != null)
-			{
-				highlightManager.ClearHighlight(null);
-				highlightManager.Ignore(this);
-			}
 			if (e.Button == MouseButtons.Right)
 				ShowContextMenu(new Point(e.X,e.Y),currentHit,false);
 			else if (trackObject != null)
@@ -431,6 +426,11 @@ namespace DravoTec.WinForms
 				if (value != null)
 					chart.OnProcessUrl(currentHit);
             }
+			if (e.Button == MouseButtons.Left && highlightManager != null)
+			{
+				highlightManager.ClearHighlight(null);
+				highlightManager.Ignore(this);
+			}
 			currentHit = null;
 		}
 		#endregion
