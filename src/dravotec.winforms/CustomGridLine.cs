@@ -520,6 +520,7 @@ namespace DravoTec.WinForms {
             switch (x)
             {
                 case UIValue.Color:
+                case UIValue.BackColor:
                     return Color;
                 case UIValue.Link:
                     return link;

@@ -8,6 +8,6 @@ namespace DravoTec.WinForms
 		Font = 1,
 		Color = 2,
 		TextColor = 4,
-		ShowText = 8,
+		ShowText = 32,
 	}
 }

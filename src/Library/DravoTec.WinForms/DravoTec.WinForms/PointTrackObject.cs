@@ -205,12 +205,13 @@ namespace DravoTec.WinForms
 					return this.pointIndex;
 				}
 				case UIValue.Color:
+				case UIValue.BackColor:
 				{
 					return (Color) this.GetAttribute(AttributeCode.Color);
 				}
 				case UIValue.Link:
 				{
-					return (Link) this.GetAttribute(AttributeCode.Link);
+					return ((Link) this.GetAttribute(AttributeCode.Link)).WithContext(this, this.ambient);
 				}
 			}
 			return null;
