@@ -112,7 +112,7 @@ namespace DravoTec.WinForms {
 				return enabled;
 			} set {
 				enabled = value;
-				Repaint(RepaintFlags.RepaintArea);
+				Repaint(RepaintFlags.RepaintArea | RepaintFlags.View3D);
 			}
 		}
 

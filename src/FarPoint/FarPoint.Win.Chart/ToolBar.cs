@@ -731,7 +731,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return this.items.Length;
+				return this.items == null ? 0 : this.items.Length;
 			}
 		}
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

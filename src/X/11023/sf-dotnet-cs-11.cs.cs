@@ -231,7 +231,7 @@ namespace DravoTec.WinForms
             get {	return (this.smoothFlags & (~ DravoTec.WinForms.Internal.SmoothFlags.Text)) != 0;}
             set { 
                 this.smoothFlags = value ? DravoTec.WinForms.Internal.SmoothFlags.All | DravoTec.WinForms.Internal.SmoothFlags.Text : (this.HasChartStyle( ChartStyles.NoTextSmoothing ) ? DravoTec.WinForms.Internal.SmoothFlags.None : DravoTec.WinForms.Internal.SmoothFlags.Text);
-                this.ApplyRepaintFlags( DravoTec.WinForms.Internal.RepaintFlags.Axes | DravoTec.WinForms.Internal.RepaintFlags.DataGrid | DravoTec.WinForms.Internal.RepaintFlags.InvalidateControl );
+                this.ApplyRepaintFlags( DravoTec.WinForms.Internal.RepaintFlags.Axes | DravoTec.WinForms.Internal.RepaintFlags.DataGrid | DravoTec.WinForms.Internal.RepaintFlags.InvalidateControl | DravoTec.WinForms.Internal.RepaintFlags.Specific );
             }
         }
         [ Browsable( false ) ]
