@@ -507,11 +507,11 @@ namespace DravoTec.WinForms
 		{
 			ClearHighlight (null);
 			IHitTestElement hte = item as IHitTestElement;
-			if (hte == null)
-				return;
 			PointAttributes pa = item as PointAttributes;
 			if (pa != null)
 				hte = new PointTrackObject (m_Chart, pa.Series, pa.Point, true, false);
+			if (hte == null)
+				return;
 			((IHighlightManager)this).ShowHighlightedObject(hte, MouseButtons.Left);
 			((IHighlightManager)this).Lock(1);
 		}
