@@ -940,6 +940,18 @@ namespace DravoTec.WinForms
 			}
 		}
 
+		/// <summary>
+		/// Gets the link (URL) of all the series: the one the chart uses for the points.
+		/// </summary>
+		[ ComponentModel.DesignerSerializationVisibility( ComponentModel.DesignerSerializationVisibility.Content ), ComponentModel.NotifyParentProperty( true ) ]
+		public new Link Link
+		{
+			get
+			{
+				return this.attr.link;
+			}
+		}
+
 		// ShouldSerialize
 
 		/// <summary>
