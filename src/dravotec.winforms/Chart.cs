@@ -62,9 +62,7 @@ namespace DravoTec.WinForms {
             if (bVBPersist == true) {
                 if (saving == true) {
                     text = this.activePalette.Name;
-                    if (text != "Default") {
-                        persist.Serialize("Palette", ref text);
-                    }
+                    persist.Serialize("Palette", ref text);
                 }
                 else {
                     persist.Serialize("Palette", ref text);

@@ -102,13 +102,14 @@ namespace DravoTec.WinForms
 
 		internal void InitializeAmbient( IAmbient ambient )
 		{
+			this.SetAmbient( ambient );
 			this.attr = new AttributesBase();
 			this.attr.source = this;
 
 			this.seriesAttr = new SeriesAttributes( ambient, -1 );
 			this.attr.markerFont = new Font( "Wingdings", 8 );
 			this.attr.pointLabels.borderWidth = 1;
-			this.attr.link = new Link( this, Ambient, Ambient.HasEvent );
+			this.attr.link = new Link( this, ambient, ambient.HasEvent );
 			this.attr.gallery = Gallery.None;
 
 			this.warnOfGalleryChange = true;
@@ -211,7 +212,7 @@ namespace DravoTec.WinForms
 
 			if (( flags & ( FileContents.General )) != 0)
 			{
-				this.galleries = ( IGalleryType[] )stm.Serialize( "GalleryArray", this.galleries, null, ( ObjFlags )544 );
+				this.galleries = ( IGalleryType[] )stm.Serialize( "GalleryArray", this.galleries ?? new IGalleryType[20], null, ( ObjFlags )544 );
 
 				stm.Serialize( "Volume", ref this.attr.volume, ( short )75 );
 				stm.Serialize( "MarkerSize", ref this.attr.markerSize, ( short )3 );
@@ -226,7 +227,7 @@ namespace DravoTec.WinForms
 
 				stm.Serialize( "MarkerStep", ref this.attr.markerStep, ( short )1 );
 
-				Gallery gallery = ( Gallery )stm.Serialize( "Gallery", ( Enum )this.attr.gallery, ( Enum )Gallery.Lines );
+				Gallery gallery = ( Gallery )stm.Serialize( "Gallery", ( Enum )( old ? this.attr.gallery : Gallery.Lines ), ( Enum )Gallery.Lines );
 
 				this.pointLabelOrg = ( PointLabelOrganizer )stm.Serialize( "PointLabelOrganizer", this.pointLabelOrg, "PointLabelOrganizer", ( ObjFlags )0 );	
 

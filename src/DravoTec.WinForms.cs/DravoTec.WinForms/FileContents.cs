@@ -31,6 +31,6 @@ namespace DravoTec.WinForms
 		Template = 0x10EC3B,
 		Default = 0x1CFFFF,
 		None = 0,
-		WorkSpaceMask = ReuseExtensions | TitlesText | CustomGridlinesText
+		WorkSpaceMask = TitlesText | CustomGridlinesText
 	}
 }

@@ -155,7 +155,7 @@ namespace DravoTec.WinForms {
 		private void SerializeContents(bool saving, IPersistBase persist) {
 			int build = CurrentBuild;
 			bool isTemplate = (persist.Flags & PersFlags.Template) != 0;
-			if(!persist.Start(of, "CFX7", PersFlags.None))
+			if(!persist.Start(this, "CFX7", PersFlags.None))
 				throw new System.FormatException(GetLocalizedString("InvalidFileFormat"));
 			frame.IgnoreLayout++;
 

@@ -123,7 +123,7 @@ namespace DravoTec.WinForms
 				m_ambientBackColor.Serialize("BackColor", archive);
 				m_background=(IAdornment)archive.Serialize("InsideBackground", m_background, null, ObjFlags.Ambient);
 			}
-			m_axes=(AxisYCollection)archive.Serialize("Axes", m_axes, "AxisYCollection", ObjFlags.Forced|ObjFlags.ObjectProperty);
+			m_axes=(AxisYCollection)archive.Serialize("Axes", m_axes, "AxisYCollection", ObjFlags.ReadOnly|ObjFlags.Ambient);
 			if ((fileContents & FileContents.Titles)!=0)
 				m_title=(Title)archive.Serialize("Title", m_title, "Title", ObjFlags.None);
 			archive.Serialize("Visible", ref m_visible, true);

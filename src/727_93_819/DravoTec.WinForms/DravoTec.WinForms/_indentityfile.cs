@@ -113,6 +113,7 @@ namespace DravoTec.WinForms
 		}
 		protected override void FinishObject(object previous)
 		{
+			this.lastFound = this.currentNode;	// names read next in the parent are read after the element just read
 			this.currentNode = (System.Xml.XmlNode)previous;
 		}
 		protected override string GetElementName(object item)

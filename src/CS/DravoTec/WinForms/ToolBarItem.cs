@@ -37,11 +37,11 @@ namespace DravoTec.WinForms
 
         #region IPersistable Members
 
-        void IPersistable.Serialize(bool reading, IPersistBase persist)
+        void IPersistable.Serialize(bool storing, IPersistBase persist)
         {
             int __cmd = 0;
 
-            if (reading)
+            if (!storing)
             {
                 persist.Serialize("Cmd", ref __cmd, 0);
                 CommandId = __cmd;

@@ -509,9 +509,9 @@ namespace DravoTec.WinForms.Internal
                     ipbObjectOwner.Serialize("_Contents", bar, null, ObjFlags.DeserializeWithInit);
                 }
 
-                // a zero position marks the end of the bar list
+                // a zero position marks the end of the bar list (written in XML too, where a default is left out)
                 iPos = 0;
-                ipbObjectOwner.Serialize("_Pos", ref iPos, 0);
+                ipbObjectOwner.Serialize("_Pos", ref iPos, -1);
             }
             else
             {
@@ -523,7 +523,7 @@ namespace DravoTec.WinForms.Internal
                         break;
                     }
 
-                    IDockableBar bar = (IDockableBar)ipbObjectOwner.Serialize("_DockableBar", null, null, ObjFlags.DeserializeWithInit);
+                    IDockableBar bar = (IDockableBar)ipbObjectOwner.Serialize("_Contents", null, null, ObjFlags.DeserializeWithInit);
                     Add(bar, false);
                 }
             }
