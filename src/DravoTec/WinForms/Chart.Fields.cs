@@ -8,6 +8,7 @@ using DravoTec.WinForms.Internal;
 
 namespace DravoTec.WinForms
 {
+	[Serializable]
 	[LicenseProvider(typeof(ChartLicenseProvider))]
 	public partial class Chart
 	{
