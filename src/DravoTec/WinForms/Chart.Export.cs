@@ -28,7 +28,7 @@ namespace DravoTec.WinForms
 					break;
 
 				case FileFormat.Xml:
-					persist = new XmlPersistReader(stream, this, this.Culture);
+					persist = new XmlPersistReader(stream, this, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 
 				case FileFormat.Text:
@@ -75,7 +75,7 @@ namespace DravoTec.WinForms
 					break;
 
 				case FileFormat.Xml:
-					persist = new XmlPersistWriter(stream, this.Culture, PersFlags.None);
+					persist = new XmlPersistWriter(stream, System.Globalization.CultureInfo.InvariantCulture, PersFlags.None);
 					break;
 
 				case FileFormat.Text:
