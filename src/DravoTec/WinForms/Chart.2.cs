@@ -597,11 +597,11 @@ namespace DravoTec.WinForms
 					char[] chars;
 
 					ExportToText(ms, new UnicodeEncoding(false, false));
-					chars = System.Text.Encoding.Unicode.GetChars(ms.GetBuffer());
+					chars = System.Text.Encoding.Unicode.GetChars(ms.ToArray());
 					StringBuilder sb;
 					sb = new StringBuilder(chars.Length);
 					sb.Append(chars);
-					Clipboard.SetDataObject(new DataObject(DataFormats.UnicodeText, sb), true);
+					Clipboard.SetDataObject(new DataObject(DataFormats.UnicodeText, sb.ToString()), true);
 					ms.Close();
 					break;
 				}
@@ -610,7 +610,6 @@ namespace DravoTec.WinForms
 					Bitmap bitmap;
 					bitmap = this.ExportBitmap(null);
 					Clipboard.SetDataObject(new DataObject(DataFormats.Bitmap, bitmap), true);
-					bitmap.Dispose();
 					break;
 				}
 
