@@ -40,7 +40,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Gets or sets the orientation of the printed page.
 		/// </summary>
-		internal PageOrientation Orientation
+		public PageOrientation Orientation
 		{
 			get { return this.orientation; }
 			set { this.orientation = value; }
@@ -49,7 +49,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Gets or sets the margins of the printed page, in hundredths of an inch.
 		/// </summary>
-		internal System.Drawing.Printing.Margins Margins
+		public System.Drawing.Printing.Margins Margins
 		{
 			get { return new System.Drawing.Printing.Margins(this.marginLeft, this.marginRight, this.marginTop, this.marginBottom); }
 			set
