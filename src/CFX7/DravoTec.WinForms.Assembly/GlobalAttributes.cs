@@ -109,7 +109,7 @@ namespace DravoTec.WinForms
 			this.seriesAttr = new SeriesAttributes( ambient, -1 );
 			this.attr.markerFont = new Font( "Wingdings", 8 );
 			this.attr.pointLabels.borderWidth = 1;
-			this.attr.link = new Link( this, ambient, ambient.HasEvent );
+			this.attr.link = new Link( this, Ambient, Ambient.HasEvent );
 			this.attr.gallery = Gallery.None;
 
 			this.warnOfGalleryChange = true;
