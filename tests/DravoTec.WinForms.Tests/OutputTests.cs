@@ -2,117 +2,122 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using System.Windows.Forms;
 using DravoTec.WinForms.Adornments;
-using DravoTec.WinForms.Internal;
 using Xunit;
 
 namespace DravoTec.WinForms.Tests
 {
 	public class OutputTests
 	{
-		// The frame paints for a control that is its client and adornment host; only Chart is one in the library
-		sealed class FrameClient : Control, IFrameClient, IAdornmentHost
-		{
-			public Rectangle ClientArea;
-
-			public void LayoutClient(BarLayoutEventArgs args, LayoutClientState layoutState) { }
-			public void GetAdornmentInfo(ref AdornmentInfo info) { info.clrBack = Color.White; }
-			public void PaintClient(PaintBar paint, IGraphicsEx gx, ref Rectangle r)
-			{
-				ClientArea = r;
-				gx.FillRectangle(Brushes.Lime, r.X + r.Width / 2 - 2, r.Y + r.Height / 2 - 2, 4, 4);
-			}
-			bool IFrameAmbient.IsSerializing { get { return false; } }
-			void IFrameAmbient.GetMargins(ref Size size, ref Size sizeBrowser) { }
-			void IFrameAmbient.UpdateMargin(RepaintFlags flags) { }
-			Font IAmbientDisplay.AmbientFont { get { return Font; } }
-			Color IAmbientDisplay.GetElementColor(ElementColor index) { return Color.Black; }
-			int IAmbientDisplay.LogicalToPhysical(int value) { return value; }
-			void IAmbientDisplay.RecalcLayout() { }
-			void IAmbientDisplay.Repaint() { }
-			void IAmbientDisplay.ShowContextMenu(Point point, IUIObject uiel, bool constructOnly) { }
-			IFrameAmbient IAdornmentHost.FrameAmbient { get { return this; } }
-			void IAdornmentHost.DrawElement(IGraphicsEx graphics, AdornmentElement element, ref Rectangle rectangle) { }
-			object IAdornmentHost.GetElementInfo(IGraphicsEx g, AdornmentElement element) { return null; }
-			void IAdornmentHost.SetElementInfo(AdornmentElement element, object value) { }
-			void IAdornmentHost.OnAdornmentDirty(bool flush, bool bMeasure) { }
-			void IAdornmentHost.PaintBackground(ref PaintInfo pi, ref Rectangle bounds, DockBorder inflate) { }
-			void IAdornmentHost.RecalcLayout(bool bMeasure) { }
-		}
-
+		// J29: the chart exports a bitmap of the asked size with its border, background and bars, and its data as
+		// tab separated text: values in the format of their axis, a hidden value as an empty cell
 		[Fact]
-		public void ExportedBitmapHasTheBorderTheBackgroundAndTheChartBody()
+		public void ChartIsExportedAsBitmapAndText()
 		{
-			using (var client = new FrameClient())
+			using (var host = new ChartForm())
 			{
-				var frame = new DockableFrame(client);
-				frame.Border = new SimpleBorder { Color = Color.Blue };
-				frame.Background = new GradientBackground(GradientType.LeftRight) { ColorFrom = Color.Red, ColorTo = Color.Yellow };
-				using (Bitmap bitmap = frame.PaintToBitmap(new Size(60, 40), PaintBar.Background | PaintBar.Border | PaintBar.Export))
+				Chart chart = host.Chart;
+				chart.Data.Series = 2;
+				chart.Data.Points = 2;
+				chart.Data[0, 0] = 1;
+				chart.Data[1, 0] = 3;
+				chart.Data[0, 1] = 2;
+				chart.Data[1, 1] = DataValues.Hidden;
+				chart.AxisX.Labels[0] = "Jan";
+				chart.AxisX.Labels[1] = "Feb";
+				chart.Gallery = Gallery.Bar;
+				chart.Series[0].Text = "North";
+				chart.Series[1].Text = "South";
+				chart.Series[1].Color = Color.Magenta;
+				chart.Border = new SimpleBorder { Color = Color.Blue };
+				chart.Background = new GradientBackground(GradientType.LeftRight) { ColorFrom = Color.Red, ColorTo = Color.Yellow };
+				chart.ExportImageSize = new Size(300, 200);
+				var stream = new MemoryStream();
+				chart.Export(FileFormat.Bitmap, stream);
+				stream.Position = 0;
+				using (var bitmap = new Bitmap(stream))
 				{
-					Assert.Equal(new Size(60, 40), bitmap.Size);
-					Assert.Equal(new Rectangle(1, 1, 58, 38), client.ClientArea);
+					Assert.Equal(new Size(300, 200), bitmap.Size);
 					Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(0, 0).ToArgb());
-					Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(59, 39).ToArgb());
-					Color left = bitmap.GetPixel(2, 20), right = bitmap.GetPixel(57, 20);
+					Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(299, 199).ToArgb());
+					Color left = bitmap.GetPixel(2, 100), right = bitmap.GetPixel(297, 100);
 					Assert.True(left.R > 200 && left.G < 60, left.ToString());
 					Assert.True(right.R > 200 && right.G > 200, right.ToString());
-					Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(30, 20).ToArgb());
+					Assert.True(ChartForm.Count(bitmap, Color.Magenta) > 100);
+				}
+
+				stream = new MemoryStream();
+				chart.Export(FileFormat.Text, stream);
+				string text = Encoding.Unicode.GetString(stream.ToArray()).TrimStart('\uFEFF');
+				Assert.Equal(string.Format("\tNorth\tSouth{0}Jan\t1\t3{0}Feb\t2\t{0}", Environment.NewLine), text);
+				chart.Data.X[0, 0] = 10;
+				chart.ExtraStyle |= ChartStyles.ExportXValues;
+				stream = new MemoryStream();
+				chart.Export(FileFormat.Text, stream);
+				Assert.Contains(Environment.NewLine + "Jan\t10\t1\t", Encoding.Unicode.GetString(stream.ToArray()));
+			}
+		}
+
+		// Clipboard export: the text put on the clipboard reads back as it was written, and the bitmap stays readable for the clipboard
+		[Fact]
+		public void ClipboardReadsBackTheExportedText()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				chart.Data.Series = 1;
+				chart.Data.Points = 2;
+				chart.Data[0, 0] = 5;
+				chart.Data[0, 1] = 7;
+				var stream = new MemoryStream();
+				chart.Export(FileFormat.Text, stream);
+				chart.Export(FileFormat.Text);
+				Assert.Equal(Encoding.Unicode.GetString(stream.ToArray()).TrimStart('\uFEFF'), Clipboard.GetText());
+				chart.Export(FileFormat.Bitmap);
+				Clipboard.GetImage();
+			}
+		}
+
+		// J30: the print settings a calling program sets are kept in the chart's file, and the page handler paints the
+		// chart inside the margins of the page
+		[Fact]
+		public void PrintSettingsAreKeptAndThePageIsPaintedInsideTheMargins()
+		{
+			using (var host = new ChartForm())
+			using (var other = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				chart.Gallery = Gallery.Bar;
+				chart.Series[0].Color = Color.Magenta;
+				chart.Printer.Orientation = PageOrientation.Landscape;
+				chart.Printer.Margins = new System.Drawing.Printing.Margins(50, 60, 70, 80);
+				var stream = new MemoryStream();
+				chart.Export(FileFormat.Binary, stream);
+				stream.Position = 0;
+				other.Chart.Import(FileFormat.Binary, stream);
+				Assert.Equal(PageOrientation.Landscape, other.Chart.Printer.Orientation);
+				Assert.Equal(new System.Drawing.Printing.Margins(50, 60, 70, 80), other.Chart.Printer.Margins);
+
+				// no printer here: the page handler is given a 100 dpi Letter page
+				using (var page = new Bitmap(850, 1100))
+				{
+					page.SetResolution(100, 100);
+					using (Graphics graphics = Graphics.FromImage(page))
+					{
+						graphics.Clear(Color.White);
+						var args = new System.Drawing.Printing.PrintPageEventArgs(graphics, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), new System.Drawing.Printing.PageSettings());
+						typeof(Printer).GetMethod("OnPrintPage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(chart.Printer, new object[] { null, args });
+						Assert.False(args.HasMorePages);
+					}
+					Rectangle bounds = Printer.ComputePageLayout(new Size(850, 1100), PageOrientation.Default, new System.Drawing.Printing.Margins(100, 100, 100, 100), chart.ClientSize);
+					Assert.True(ChartForm.Count(page, Color.Magenta) > 1000);
+					Assert.Equal(Color.White.ToArgb(), page.GetPixel(bounds.Left - 2, bounds.Top + 10).ToArgb());
+					Assert.Equal(Color.White.ToArgb(), page.GetPixel(bounds.Left + 10, bounds.Bottom + 2).ToArgb());
+					Assert.NotEqual(Color.White.ToArgb(), page.GetPixel(bounds.Left + 1, bounds.Top + 1).ToArgb());
 				}
 			}
-		}
-
-		// Only the Chart implements IDataAmbient; this stand-in gives the text export its point labels and axes
-		sealed class ExportAmbient : RealProxy
-		{
-			public readonly LabelCollection PointLabels = new LabelCollection();
-			readonly AxisX axisX = new AxisX();
-			readonly AxisY axisY = new AxisY();
-
-			public ExportAmbient() : base(typeof(IDataAmbient))
-			{
-				AmbientUtils.SetAmbient(axisX, (IAmbient)GetTransparentProxy());
-				AmbientUtils.SetAmbient(axisY, (IAmbient)GetTransparentProxy());
-			}
-
-			public override IMessage Invoke(IMessage message)
-			{
-				var call = (IMethodCallMessage)message;
-				Type type = ((MethodInfo)call.MethodBase).ReturnType;
-				object result = type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-				if (call.MethodName == "GetValuesLegend")
-					result = PointLabels;
-				else if (call.MethodName == "GetSeriesAxes")
-					return new ReturnMessage(null, new object[] { call.Args[0], axisX, axisY }, 3, call.LogicalCallContext, call);
-				return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-			}
-		}
-
-		[Fact]
-		public void DataIsExportedAsTabSeparatedRowsOfPoints()
-		{
-			var host = new ExportAmbient();
-			host.PointLabels.AddRange(new[] { "Jan", "Feb" });
-			var data = new DataValues((IDataAmbient)host.GetTransparentProxy());
-			data[0, 0] = 1;
-			data[1, 0] = 3;
-			data[0, 1] = 2;
-			data[1, 1] = DataValues.Hidden;
-			var stream = new MemoryStream();
-			data.ExportText(stream, new UnicodeEncoding(false, true), false);
-			string text = new UnicodeEncoding().GetString(stream.ToArray()).TrimStart('\uFEFF');
-			// values are written in the format of their axis; a hidden value leaves its cell empty
-			Assert.Equal(string.Format("Jan\t1\t3{0}Feb\t2\t{0}", Environment.NewLine), text);
-
-			data.X[0, 0] = 10;
-			data.X[0, 1] = 20;
-			stream = new MemoryStream();
-			data.ExportText(stream, new UnicodeEncoding(false, false), true);
-			Assert.StartsWith("Jan\t10\t1\t", new UnicodeEncoding().GetString(stream.ToArray()));
 		}
 
 		[Fact]

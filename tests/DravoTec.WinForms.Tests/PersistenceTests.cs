@@ -1,8 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.IO.IsolatedStorage;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using DravoTec.WinForms.Adornments;
 using DravoTec.WinForms.Internal;
@@ -110,76 +111,6 @@ namespace DravoTec.WinForms.Tests
 			ReadAndCheck(new XmlPersistReader(stream, new Printer(), CultureInfo.InvariantCulture));
 		}
 
-		// The chart's collections as Chart.SerializeContents writes and reads them (and builds them: Chart.Core/ObjectModel)
-		static object[] ChartCollections(IPersistBase persist, object[] c)
-		{
-			persist.FileContents = (int)FileContents.Default;
-			Assert.True(persist.Start(new Printer(), "CFX7", PersFlags.None));
-			object[] result = {
-				persist.Serialize("Panes", c[0], "PaneCollection", ObjFlags.ReadOnly | ObjFlags.Ambient),
-				persist.Serialize("AxesX", c[1], "AxisXCollection", ObjFlags.ReadOnly | ObjFlags.Ambient),
-				persist.Serialize("ConditionalAttributes", c[2], "ConditionalAttributesCollection", ObjFlags.Ambient),
-				persist.Serialize("Series", c[3], "SeriesAttributesCollection", ObjFlags.Ambient),
-				persist.Serialize("Points", c[4], "PointAttributesCollection", ObjFlags.Ambient),
-				persist.Serialize("Titles", c[5], "TitleCollection", ObjFlags.Ambient),
-				persist.Serialize("Highlight", c[6], "HighlightAttributes", ObjFlags.ReadOnly) };
-			persist.Dispose();
-			return result;
-		}
-
-		static object[] NewChartCollections(IAmbient ambient)
-		{
-			var points = new PointAttributesCollection();
-			return new object[] { new PaneCollection(ambient), new AxisXCollection(ambient), new ConditionalAttributesCollection(ambient, points),
-				new SeriesAttributesCollection(ambient), points, new TitleCollection(ambient), new HighlightAttributes() };
-		}
-
-		[Fact]
-		public void ChartCollectionsComeBackWithTheirItems()
-		{
-			var ambient = new AxisTests.TestAmbient(new Rectangle(0, 0, 200, 100));
-			object[] saved = NewChartCollections(ambient);
-			((PaneCollection)saved[0]).Add(new Pane { Proportion = 2, Background = new GradientBackground { ColorFrom = Color.Red } });
-			((AxisXCollection)saved[1]).Add(new AxisX { LogBase = 10 });
-			((ConditionalAttributesCollection)saved[2]).Add(new ConditionalAttributes(5.5, 8, Color.Green));
-			((SeriesAttributesCollection)saved[3]).Add(new SeriesAttributes { Text = "Sales" });
-			((PointAttributesCollection)saved[4])[1, 3].Color = Color.Blue;
-			((TitleCollection)saved[5]).Add(new TitleDockable("Report"));
-			for (int xml = 0; xml < 2; xml++)
-			{
-				var stream = new MemoryStream();
-				ChartCollections(xml == 0 ? (IPersistBase)new BinaryPersister(stream) : new XmlPersistWriter(stream, CultureInfo.InvariantCulture, PersFlags.None), saved);
-				stream.Position = 0;
-				IPersistBase reader = xml == 0 ? (IPersistBase)new BinaryPersistReader(stream) : new XmlPersistReader(stream, new Printer(), CultureInfo.InvariantCulture);
-				reader.Flags |= PersFlags.Reading;
-				object[] fresh = NewChartCollections(ambient);
-				fresh[4] = null;	// the chart has no point attributes until they are asked for: the reader creates them
-				object[] read = ChartCollections(reader, fresh);
-
-				// panes, X axes and highlight are read-only properties of the chart: read into its own objects, items get its ambient
-				Assert.Same(fresh[0], read[0]);
-				Assert.Same(fresh[1], read[1]);
-				Assert.Same(fresh[6], read[6]);
-				var panes = (PaneCollection)read[0];
-				Assert.Equal(2, panes.Count);
-				Assert.Equal(2, panes[1].Proportion);
-				Assert.Same(ambient, panes[1].Ambient);
-				Assert.Equal(Color.Red.ToArgb(), ((GradientBackground)panes[1].Background).ColorFrom.ToArgb());
-				var axes = (AxisXCollection)read[1];
-				Assert.Equal(2, axes.Count);
-				Assert.Equal(10, axes[1].LogBase);
-				Assert.Equal(Color.Green.ToArgb(), ((ConditionalAttributesCollection)read[2])[0].Color.ToArgb());
-				Assert.Equal(5.5, ((ConditionalAttributesCollection)read[2])[0].Condition.From);
-				Assert.Equal("Sales", ((SeriesAttributesCollection)read[3])[0].Text);
-				var points = (PointAttributesCollection)read[4];
-				Assert.Equal(1, points.Count);
-				Assert.Equal(Color.Blue.ToArgb(), points.a(1, 3).Color.ToArgb());
-				Assert.Equal("Report", ((TitleCollection)read[5])[0].Text);
-				if (xml == 0)
-					Assert.Equal(stream.Length, stream.Position);
-			}
-		}
-
 		[Fact]
 		public void BinaryReaderRefusesAForeignHeaderAndStopsAtTheEndOfACutStream()
 		{
@@ -193,24 +124,6 @@ namespace DravoTec.WinForms.Tests
 		}
 
 		[Fact]
-		public void XmlKeepsDecimalNumbersInTheCultureOfTheChart()
-		{
-			var german = new CultureInfo("de-DE");
-			var condition = new Condition { From = 5.5, To = 1234.25 };
-			var stream = new MemoryStream();
-			IPersistBase writer = new XmlPersistWriter(stream, german, PersFlags.None);
-			writer.Start(new Printer(), "CFX7", PersFlags.None);
-			writer.Serialize("Condition", condition, "Condition", ObjFlags.None);
-			writer.Dispose();
-			stream.Position = 0;
-			IPersistBase reader = new XmlPersistReader(stream, new Printer(), german);
-			reader.Start(new Printer(), "CFX7", PersFlags.None);
-			var read = (Condition)reader.Serialize("Condition", null, "Condition", ObjFlags.None);
-			Assert.Equal(5.5, read.From);
-			Assert.Equal(1234.25, read.To);
-		}
-
-		[Fact]
 		public void XmlReaderGivenBrokenXmlReadsNothing()
 		{
 			var stream = new MemoryStream(Encoding.UTF8.GetBytes("<CFX7><PRINTER><MARGINLEFT>5</MARGINLEFT>"));
@@ -221,65 +134,203 @@ namespace DravoTec.WinForms.Tests
 			Assert.Null(reader.Serialize("Printer", null, "Printer", ObjFlags.None));
 		}
 
-		// J31: loading personal settings that were never saved under the name reports false
-		[Fact]
-		public void PersonalizationLoadWithNothingSavedReportsFalse()
+		// A chart filled as a calling program fills it: 3 series of 7 points, bars, two titles, a magenta series, a blue
+		// point, a fixed Y scale and a light yellow background
+		static void Dress(Chart chart)
 		{
-			var personalize = new PersonalizeAttributes { Name = "/JobPartsTests/NeverSaved" + Guid.NewGuid().ToString("N") };
-			Assert.False(personalize.Load());
+			chart.Data.Series = 3;
+			chart.Data.Points = 7;
+			for (int s = 0; s < 3; s++)
+				for (int p = 0; p < 7; p++)
+					chart.Data[s, p] = 10 * s + 2 * p + 6;
+			chart.Gallery = Gallery.Bar;
+			chart.Titles.Add(new TitleDockable("Sales 2024"));
+			chart.Titles.Add(new TitleDockable("by region"));
+			chart.Series[1].Color = Color.Magenta;
+			chart.Points[2, 5].Color = Color.Blue;
+			chart.AxisY.Min = 0;
+			chart.AxisY.Max = 80;
+			chart.AxisY.Step = 20;
+			chart.BackColor = Color.LightYellow;
 		}
 
-		// J34: the chart stores its string table as Key/Value pairs closed by an empty key and reads it back in the same loop.
-		// Only the binary format: the XML reader finds the first element of a name, so it would read the first key forever.
-		static void WriteStringTable(IPersistBase persist, IDictionary<string, string> table)
+		static void Reload(Chart from, FileFormat format, Chart into)
 		{
-			persist.Start(new Printer(), "CFX7", PersFlags.None);
-			bool hasTable = true;
-			persist.Serialize("StringTable", ref hasTable, false);
-			foreach (KeyValuePair<string, string> entry in table)
-			{
-				string text = entry.Key;
-				persist.Serialize("Key", ref text);
-				text = entry.Value;
-				persist.Serialize("Value", ref text);
-			}
-			string end = string.Empty;
-			persist.Serialize("Key", ref end);
-			persist.Dispose();
-		}
-
-		static Dictionary<string, string> ReadStringTable(IPersistBase persist)
-		{
-			var table = new Dictionary<string, string>();
-			persist.Flags |= PersFlags.Reading;
-			persist.Start(new Printer(), "CFX7", PersFlags.None);
-			bool hasTable = false;
-			persist.Serialize("StringTable", ref hasTable, false);
-			Assert.True(hasTable);
-			string key = string.Empty, text = string.Empty;
-			persist.Serialize("Key", ref key);
-			while (key != null && key.Length != 0)
-			{
-				persist.Serialize("Value", ref text);
-				table[key] = text;
-				persist.Serialize("Key", ref key);
-			}
-			return table;
-		}
-
-		[Fact]
-		public void StringTableOverridesAreWrittenAndReadBack()
-		{
-			var table = new Dictionary<string, string> { { "NoData", "Nothing to show" }, { "LicError", "Licence problem" } };
 			var stream = new MemoryStream();
-			WriteStringTable(new BinaryPersister(stream), table);
+			from.Export(format, stream);
 			stream.Position = 0;
-			Assert.Equal(table, ReadStringTable(new BinaryPersistReader(stream)));
-			// in XML the names Key and Value stand once per entry: each read takes the next one
-			stream = new MemoryStream();
-			WriteStringTable(new XmlPersistWriter(stream, CultureInfo.InvariantCulture, PersFlags.None), table);
-			stream.Position = 0;
-			Assert.Equal(table, ReadStringTable(new XmlPersistReader(stream, new Printer(), CultureInfo.InvariantCulture)));
+			into.Import(format, stream);
+		}
+
+		// J28: a chart saved as Binary and as XML loads into a second chart with its data, gallery, titles, colours and Y scale
+		[Fact]
+		public void SavedChartLoadsIntoAnotherChart()
+		{
+			using (var host = new ChartForm())
+			{
+				Dress(host.Chart);
+				foreach (FileFormat format in new[] { FileFormat.Binary, FileFormat.Xml })
+					using (var other = new ChartForm())
+					{
+						Chart chart = other.Chart;
+						Reload(host.Chart, format, chart);
+						Assert.Equal(3, chart.Data.Series);
+						Assert.Equal(7, chart.Data.Points);
+						Assert.Equal(22, chart.Data[1, 3]);
+						Assert.Equal(Gallery.Bar, chart.Gallery);
+						Assert.Equal(2, chart.Titles.Count);
+						Assert.Equal("Sales 2024", chart.Titles[0].Text);
+						Assert.Equal(Color.Magenta.ToArgb(), chart.Series[1].Color.ToArgb());
+						Assert.Equal(Color.Blue.ToArgb(), chart.Points[2, 5].Color.ToArgb());
+						Assert.Equal(new[] { 0d, 80, 20 }, new[] { chart.AxisY.Min, chart.AxisY.Max, chart.AxisY.Step });
+						Assert.Equal(Color.LightYellow.ToArgb(), chart.BackColor.ToArgb());
+						using (Bitmap picture = other.Picture())
+							Assert.True(ChartForm.Count(picture, Color.Magenta) > 1000, format.ToString());
+					}
+			}
+		}
+
+		// Save and load: the chart's collections come back with their items, each pane with its own Y axis
+		[Fact]
+		public void ChartCollectionsComeBackWithTheirItems()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart saved = host.Chart;
+				saved.Data.Series = 2;
+				saved.Data.Points = 5;
+				saved.Panes.Add(new Pane { Proportion = 2, Background = new GradientBackground { ColorFrom = Color.Red } });
+				saved.Series[1].Pane = saved.Panes[1];
+				saved.Panes[1].AxisY.Max = 500;
+				saved.AxesX.Add(new AxisX { LogBase = 10 });
+				saved.ConditionalAttributes.Add(new ConditionalAttributes(5.5, 8, Color.Green));
+				saved.Series[0].Text = "Sales";
+				foreach (FileFormat format in new[] { FileFormat.Binary, FileFormat.Xml })
+					using (var other = new ChartForm())
+					{
+						Chart chart = other.Chart;
+						Reload(saved, format, chart);
+						Assert.Equal(2, chart.Panes.Count);
+						Assert.Equal(2, chart.Panes[1].Proportion);
+						Assert.Equal(500, chart.Panes[1].AxisY.Max);
+						Assert.Equal(Color.Red.ToArgb(), ((GradientBackground)chart.Panes[1].Background).ColorFrom.ToArgb());
+						Assert.Equal(2, chart.AxesX.Count);
+						Assert.Equal(10, chart.AxesX[1].LogBase);
+						Assert.Equal(Color.Green.ToArgb(), chart.ConditionalAttributes[0].Color.ToArgb());
+						Assert.Equal(5.5, chart.ConditionalAttributes[0].Condition.From);
+						Assert.Equal("Sales", chart.Series[0].Text);
+					}
+			}
+		}
+
+		// Save and load: a template (through Chart.Template) carries the look with the default palette, and BinaryFormatter
+		// gives back the whole chart
+		[Fact]
+		public void TemplateAndDotNetSerializationGiveBackTheChart()
+		{
+			using (var host = new ChartForm())
+			using (var other = new ChartForm())
+			{
+				Dress(host.Chart);
+				var stream = new MemoryStream();
+				host.Chart.Export(FileFormat.BinaryTemplate, stream);
+				other.Chart.Template = Convert.ToBase64String(stream.ToArray());
+				Assert.Equal(Gallery.Bar, other.Chart.Gallery);
+				Assert.Equal(Color.Magenta.ToArgb(), other.Chart.Series[1].Color.ToArgb());
+				Assert.Equal(Color.LightYellow.ToArgb(), other.Chart.BackColor.ToArgb());
+				Assert.Equal(host.Chart.Palette, other.Chart.Palette);
+
+				var formatter = new BinaryFormatter();
+				stream = new MemoryStream();
+				formatter.Serialize(stream, host.Chart);
+				stream.Position = 0;
+				using (var copy = (Chart)BehindLicence(() => formatter.Deserialize(stream)))
+				{
+					Assert.Equal(22, copy.Data[1, 3]);
+					Assert.Equal(Gallery.Bar, copy.Gallery);
+					Assert.Equal(80, copy.AxisY.Max);
+				}
+			}
+		}
+
+		// Like ChartForm: a chart built by the formatter begins behind the licence check too
+		static object BehindLicence(Func<object> build)
+		{
+			var license = new ChartLicense(typeof(Chart));
+			license.SetUsageFlags(ResourceKind.Text);
+			ChartLicense held = ChartLicenseProvider.cachedLicense;
+			ChartLicenseProvider.cachedLicense = license;
+			try
+			{
+				return build();
+			}
+			finally
+			{
+				ChartLicenseProvider.cachedLicense = held;
+			}
+		}
+
+		// Save and load: the docked bars come back: a visible data grid, a legend on the left and a customised toolbar
+		// (Binary); in XML the bar list ends, and a chart with the default Lines gallery loads as Lines and can change gallery
+		[Fact]
+		public void BarsAndDefaultGalleryComeBack()
+		{
+			using (var host = new ChartForm())
+			using (var other = new ChartForm())
+			{
+				Chart saved = host.Chart;
+				saved.DataGrid.Visible = true;
+				saved.LegendBox.Visible = true;
+				saved.LegendBox.Dock = DockArea.Left;
+				saved.ToolBar.Insert(0, new ToolBarItem(CommandId.Gallery));
+				Reload(saved, FileFormat.Binary, other.Chart);
+				Assert.True(other.Chart.DataGrid.Visible);
+				Assert.True(other.Chart.LegendBox.Visible);
+				Assert.Equal(DockArea.Left, other.Chart.LegendBox.Dock);
+				Assert.Equal((int)CommandId.Gallery, other.Chart.ToolBar[0].CommandId);
+				using (Bitmap picture = other.Picture())
+					Assert.Equal(other.Chart.Size, picture.Size);
+			}
+			using (var host = new ChartForm())
+			using (var other = new ChartForm())
+			{
+				host.Chart.LegendBox.Visible = true;
+				other.Chart.Gallery = Gallery.Pie;
+				Reload(host.Chart, FileFormat.Xml, other.Chart);
+				Assert.Equal(Gallery.Lines, other.Chart.Gallery);
+				other.Chart.Gallery = Gallery.Bar;
+				using (Bitmap picture = other.Picture())
+					Assert.Equal(other.Chart.Size, picture.Size);
+			}
+		}
+
+		// J31: personal settings are saved, loaded and restored to the default taken before the user changed the chart
+		[Fact]
+		public void PersonalSettingsAreSavedLoadedAndRestored()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				string name = "PersistenceTests" + Guid.NewGuid().ToString("N");
+				chart.Personalize.Name = name;
+				Assert.False(chart.Personalize.Load());
+				chart.Gallery = Gallery.Area;
+				chart.Personalize.SetAsDefault();
+				Dress(chart);
+				Assert.True(chart.Personalize.Save());
+				chart.Gallery = Gallery.Pie;
+				chart.BackColor = Color.PaleGreen;
+				Assert.True(chart.Personalize.Load());
+				Assert.Equal(Gallery.Bar, chart.Gallery);
+				Assert.Equal(Color.LightYellow.ToArgb(), chart.BackColor.ToArgb());
+				Assert.True(chart.Personalize.CanRestore);
+				chart.Personalize.RestoreDefault();
+				Assert.Equal(Gallery.Area, chart.Gallery);
+				Assert.False(chart.Personalize.CanRestore);
+				using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain())
+					foreach (string file in store.GetFileNames("*" + name + ".chf"))
+						store.DeleteFile(file);
+			}
 		}
 	}
 }

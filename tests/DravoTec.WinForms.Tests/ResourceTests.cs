@@ -1,5 +1,7 @@
 using System.Drawing;
+using System;
 using System.Globalization;
+using System.IO;
 using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
@@ -53,6 +55,35 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(new Point(8, 20), label.Location);
 			CheckBox check = SettingsDialog.CreateCheckBox(lookup, "check3D");
 			Assert.Equal("3D view", check.Text);
+		}
+
+		// J34: a chart's culture and string table go with its file: a de-DE chart saved as XML loads its numbers in an
+		// invariant chart, which takes the culture and the overridden message (Binary carries the table too)
+		[Fact]
+		public void CultureAndStringTableTravelWithTheFile()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart saved = host.Chart;
+				saved.Data.Series = 1;
+				saved.Data.Points = 2;
+				saved.Data[0, 0] = 1234.5;
+				saved.Culture = new CultureInfo("de-DE");
+				saved.SetMessageText("InvalidFileFormat", "Keine Diagrammdatei.");
+				foreach (FileFormat format in new[] { FileFormat.Xml, FileFormat.Binary })
+					using (var other = new ChartForm())
+					{
+						Chart chart = other.Chart;
+						var stream = new MemoryStream();
+						saved.Export(format, stream);
+						stream.Position = 0;
+						chart.Import(format, stream);
+						Assert.Equal(1234.5, chart.Data[0, 0]);
+						Assert.Equal("de-DE", chart.Culture.Name);
+						var garbage = new MemoryStream(new byte[] { 88, 88, 88, 88 });
+						Assert.Equal("Keine Diagrammdatei.", Assert.Throws<FormatException>(() => chart.Import(FileFormat.Binary, garbage)).Message);
+					}
+			}
 		}
 	}
 }
