@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using DravoTec.WinForms.Adornments;
@@ -311,9 +310,9 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				Chart chart = host.Chart;
-				string name = "PersistenceTests" + Guid.NewGuid().ToString("N");
-				chart.Personalize.Name = name;
+				chart.Personalize.Name = "PersistenceTests" + Guid.NewGuid().ToString("N");
 				Assert.False(chart.Personalize.Load());
+				chart.Personalize.Name = "PersistenceTests";	// Save replaces the file of the previous run
 				chart.Gallery = Gallery.Area;
 				chart.Personalize.SetAsDefault();
 				Dress(chart);
@@ -327,9 +326,6 @@ namespace DravoTec.WinForms.Tests
 				chart.Personalize.RestoreDefault();
 				Assert.Equal(Gallery.Area, chart.Gallery);
 				Assert.False(chart.Personalize.CanRestore);
-				using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain())
-					foreach (string file in store.GetFileNames("*" + name + ".chf"))
-						store.DeleteFile(file);
 			}
 		}
 	}
