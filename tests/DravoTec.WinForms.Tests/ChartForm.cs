@@ -16,22 +16,28 @@ namespace DravoTec.WinForms.Tests
 
 		public ChartForm(int width = 640, int height = 420)
 		{
+			Chart = BehindLicence(() => new Chart { Dock = DockStyle.Fill });
+			Form = new Form { Width = width, Height = height };
+			Form.Controls.Add(Chart);
+			Form.Show();
+			Application.DoEvents();
+		}
+
+		// Builds a chart (new Chart(), or a formatter that deserialises one) with the licence handed over
+		public static T BehindLicence<T>(Func<T> build)
+		{
 			var license = new ChartLicense(typeof(Chart));
 			license.SetUsageFlags(ResourceKind.Text);
 			ChartLicense held = ChartLicenseProvider.cachedLicense;
 			ChartLicenseProvider.cachedLicense = license;
 			try
 			{
-				Chart = new Chart { Dock = DockStyle.Fill };
+				return build();
 			}
 			finally
 			{
 				ChartLicenseProvider.cachedLicense = held;
 			}
-			Form = new Form { Width = width, Height = height };
-			Form.Controls.Add(Chart);
-			Form.Show();
-			Application.DoEvents();
 		}
 
 		// What the chart paints, as Export(FileFormat.Bitmap) hands it to a calling program.

@@ -243,29 +243,12 @@ namespace DravoTec.WinForms.Tests
 				stream = new MemoryStream();
 				formatter.Serialize(stream, host.Chart);
 				stream.Position = 0;
-				using (var copy = (Chart)BehindLicence(() => formatter.Deserialize(stream)))
+				using (var copy = (Chart)ChartForm.BehindLicence(() => formatter.Deserialize(stream)))
 				{
 					Assert.Equal(22, copy.Data[1, 3]);
 					Assert.Equal(Gallery.Bar, copy.Gallery);
 					Assert.Equal(80, copy.AxisY.Max);
 				}
-			}
-		}
-
-		// Like ChartForm: a chart built by the formatter begins behind the licence check too
-		static object BehindLicence(Func<object> build)
-		{
-			var license = new ChartLicense(typeof(Chart));
-			license.SetUsageFlags(ResourceKind.Text);
-			ChartLicense held = ChartLicenseProvider.cachedLicense;
-			ChartLicenseProvider.cachedLicense = license;
-			try
-			{
-				return build();
-			}
-			finally
-			{
-				ChartLicenseProvider.cachedLicense = held;
 			}
 		}
 
