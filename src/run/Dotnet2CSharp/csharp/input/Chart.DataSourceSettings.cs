@@ -195,7 +195,7 @@ namespace DravoTec.WinForms
             {
                 return new DataReaderProvider(dataReader);
             }
-            if (chart != null)
+            if (chart != null && !(dataSource is DataSet))
             {
                 BindingManagerBase bindingManagerBase = GetBindingManager(dataSource, chart);
                 if (bindingManagerBase != null)
@@ -294,7 +294,7 @@ namespace DravoTec.WinForms
         {
             if ((this.localFlags & LocalFlags.Reading) == 0)
             {
-                this.chart.ApplyRepaintFlags(RepaintFlags.DataChanged);
+                this.ReadData();
             }
         }
 
@@ -802,7 +802,7 @@ namespace DravoTec.WinForms
                     {
                         readData = true;
                     }
-                    if ((this.dataProvider.Flags & DataProviderFlags.DelayReadToBind) == 0)
+                    if ((this.dataProvider.Flags & DataProviderFlags.DelayReadToBind) == 0 || this.dataProvider.Count > 0)
                     {
                         readData = true;
                     }
