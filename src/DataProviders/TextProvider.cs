@@ -329,7 +329,7 @@ namespace DravoTec.WinForms.DataProviders
                 else if (chr != '\n' || count != 0)
                 {
                     bool append = true;
-                    if ((chr < '0' || chr > '9') && chr != decimalSeparator && chr != '-')
+                    if ((chr < '0' || chr > '9') && chr != decimalSeparator && (chr != '-' || count != 0))
                     {
                         char[] seps = separators;
                         for (int i = 0; i < seps.Length; ++i) 
@@ -413,7 +413,7 @@ namespace DravoTec.WinForms.DataProviders
                             break;
                     }
                 }
-                catch (FormatException) { val = value; }
+                catch (FormatException) { }
                 return val;
             }	
         }
