@@ -171,7 +171,7 @@ namespace DravoTec.WinForms
 			if( pointCount > 0 )
 				Points= pointCount;
 
-			flags&= ~DataFlags.f;
+			flags&= ~( DataFlags.f | DataFlags.c );
 			pendingRandomFlags|= randomFlags;
 			RequestRepaint( RepaintFlags.Axes | RepaintFlags.Data | RepaintFlags.AllocationFlags );
 		}
@@ -373,7 +373,8 @@ namespace DravoTec.WinForms
 			{
 			}
 
-			flags&= ~DataFlags.f;
+			// the sample is loaded (even one that wrote no value), and it is no real data
+			flags= ( flags | DataFlags.b ) & ~( DataFlags.f | DataFlags.c );
 		}
 
 		#endregion
@@ -1048,7 +1049,7 @@ namespace DravoTec.WinForms
 			valuesYFrom.Clear();
 			realTime.ResetBuffer();
 			series= points= 0;
-			flags&= ~( DataFlags.b | DataFlags.f );
+			flags&= ~DataFlags.b;
 			ambient.ResetAxesScale();
 			ambient.Repaint( RepaintFlags.AllocationFlags );			
 		}

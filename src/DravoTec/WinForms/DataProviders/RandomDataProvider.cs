@@ -40,7 +40,7 @@ namespace DravoTec.WinForms.DataProviders
 			{
 				double min = axis.Min;
 				double max = axis.Max;
-				if (!axis.AutoScale || min == double.MaxValue || max == double.MaxValue || min == -double.MaxValue || max == -double.MaxValue)
+				if (axis.AutoScale || min == double.MaxValue || max == double.MaxValue || min == -double.MaxValue || max == -double.MaxValue)
 				{
 					max = 100;
 					min = negativeValues ? -100 : 0;
@@ -223,15 +223,16 @@ namespace DravoTec.WinForms.DataProviders
 				}
 				else
 				{
-					if ((styles & RandomDataStyles.XValues) != 0)
-					{
-						fields.Add(new FieldMap(GetFieldName(fieldIndex++), FieldUsage.XValue));
-					}
-
+					// the label is the first column, as GetItemProperties names them
 					if ((styles & RandomDataStyles.Labels) != 0)
 					{
 						fields.Add(new FieldMap("Label", FieldUsage.Label));
 						fieldIndex++;
+					}
+
+					if ((styles & RandomDataStyles.XValues) != 0)
+					{
+						fields.Add(new FieldMap(GetFieldName(fieldIndex++), FieldUsage.XValue));
 					}
 
 					for (int series = 0; series < seriesCount; series++)

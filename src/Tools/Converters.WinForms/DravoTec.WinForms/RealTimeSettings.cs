@@ -79,7 +79,7 @@ namespace DravoTec.WinForms
 		{
 			if (this._bufferSize == 0)
 			{
-				return index + this._offset;
+				return (this._flags & s.c) != 0 ? index : index + this._offset;
 			}
 			bool full = (this._flags & s.d) != 0;
 			int result = 0;
