@@ -106,10 +106,10 @@ namespace DravoTec.WinForms
 			get
 			{
 				if (this.seriesAttributes == null)
-				{
 					this.seriesAttributes = new SeriesAttributesCollection(this);
+				// the attributes follow a data that grew (Data.Series) before the next commit or paint
+				if (this.seriesAttributes.Count < this.activeDataValues.Series)
 					this.seriesAttributes.SyncWithData(this.activeDataValues);
-				}
 				return this.seriesAttributes;
 			}
 		}
