@@ -365,7 +365,9 @@ namespace DravoTec.WinForms
 			// clustered 3D series stand one behind the other, otherwise (not stacked) they stand side by side
 			int series = Math.Max(scale.m_visibleSeriesCount, 1);
 			bool cluster = attributes.IsFlag(AttributesFlags.Show3D) && attributes.IsFlag(AttributesFlags.Cluster);
-			bool stacked = (scale.m_dwTypeProp & GalleryProp.Stacked) != 0 && attributes.stacked != Stacked.No;
+			// stacked series, and those of a gallery that does not set them side by side (Bar.Overlap), share one slot
+			bool stacked = ((scale.m_dwTypeProp & GalleryProp.Stacked) != 0 && attributes.stacked != Stacked.No)
+				|| (scale.m_dwTypeProp & GalleryProp.SideBySide) == 0;
 			scale.m_nDepth = cluster ? series : 1;
 			scale.m_nSideBySide = cluster || stacked ? 1 : series;
 			scale.m_firstSeries = 0;

@@ -297,6 +297,15 @@ namespace DravoTec.WinForms
 		{
 			subType = 0;
 			int gallery = GetGalleryIndex(galleryType);
+			// a built-in gallery class stands for the first built-in gallery it paints
+			for (Gallery builtIn = Gallery.Lines; gallery == 0 && builtIn <= Gallery.Gantt; builtIn++)
+			{
+				IGalleryType known;
+				IGalleryTypeEx knownEx;
+				this.chart.AllSeries.ResolveGalleryType(builtIn, out known, out knownEx);
+				if (known.GetType() == galleryType.GetType())
+					return subType = (int)builtIn;
+			}
 			if (gallery == 0)
 			{
 				Add(galleryType);

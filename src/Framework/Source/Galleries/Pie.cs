@@ -258,7 +258,8 @@ public sealed class Pie : Internal.IGalleryType, Internal.IGalleryTypeHitTest, I
 			{
 				rcHole = rcPie;
 				rcHole.Inflate(-(radiusX * this.doughnutThickness / 100), -(radiusY * this.doughnutThickness / 100));
-				flags3D |= Internal.Flag3D.PieHole;
+				if( rcHole.Width > 0 && rcHole.Height > 0 )
+					flags3D |= Internal.Flag3D.PieHole;
 			}
 			else
 				rcHole = Rectangle.Empty;

@@ -134,6 +134,7 @@ namespace DravoTec.WinForms
                     m_attributes.flags |= AttributesFlags.Show3D | AttributesFlags.Cluster;
                     if (m_scaleInfo.m_rcControl.Height != 0)
                         m_nDepthVal = AdornmentPainter.a(100, m_scaleInfo.m_rcControl.Width, m_scaleInfo.m_rcControl.Height);
+                    m_scaleInfo.m_zMax = AdornmentPainter.a(m_scaleInfo.m_rcChart.Width, m_nDepthVal, 100);
                     m_bFixedDepthValue = true;
                 }
             }
