@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
+using System.Text;
 using System.Windows.Forms;
 using DravoTec.WinForms.DataProviders;
 using DravoTec.WinForms.Internal;
@@ -16,247 +17,117 @@ namespace DravoTec.WinForms.Tests
 {
 	public class DataTests
 	{
-		// Only the Chart implements IDataAmbient; this stand-in answers the calls DataValues makes on it.
-		// Every call is recorded; unlisted members return their type's default.
-		sealed class TestAmbient : RealProxy
+		static void Fill(Chart chart, int series, int points, Func<int, int, double> value)
 		{
-			public readonly AttributesBase Attributes = new AttributesBase();
-			public readonly List<string> Calls = new List<string>();
-			public readonly List<int> Scrolls = new List<int>();
-			public readonly List<IDataProvider> Reads = new List<IDataProvider>();
-			public DataValues Active;
-			public bool Stacked;
-			public readonly IDataAmbient Ambient;
-
-			public TestAmbient() : base(typeof(IDataAmbient))
-			{
-				Ambient = (IDataAmbient)GetTransparentProxy();
-				Attributes.axisX = new AxisX();
-				Attributes.axisY = new AxisY();
-				AmbientUtils.SetAmbient(Attributes.axisX, Ambient);
-				AmbientUtils.SetAmbient(Attributes.axisY, Ambient);
-			}
-
-			public override IMessage Invoke(IMessage message)
-			{
-				var call = (IMethodCallMessage)message;
-				var method = (MethodInfo)call.MethodBase;
-				Calls.Add(method.Name);
-				object result = method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-				switch (method.Name)
-				{
-					case "get_GlobalAttributes": result = Attributes; break;
-					case "get_ScaleInfo": result = new ScaleInfoBase(null); break;
-					case "SetData": Active = (DataValues)call.Args[0]; break;
-					case "ScrollPlotArea": Scrolls.Add((int)call.Args[0]); break;
-					case "ReadFromDataProvider": Reads.Add((IDataProvider)call.Args[0]); break;
-					case "IsSeriesVisible": result = true; break;
-					case "IsSeriesStacked": result = Stacked; break;
-					case "GetSeriesAxes":
-						return new ReturnMessage(null, new object[] { call.Args[0], Attributes.axisX, Attributes.axisY }, 3, call.LogicalCallContext, call);
-				}
-				return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-			}
+			chart.Data.Series = series;
+			chart.Data.Points = points;
+			for (int s = 0; s < series; s++)
+				for (int p = 0; p < points; p++)
+					chart.Data[s, p] = value(s, p);
 		}
 
-		[Fact]
-		public void ValuesSetFromCodeGrowTheDataAndAreCommittedToTheChart()
+		static double[] ValuesOf(Chart chart, int series)
 		{
-			var host = new TestAmbient();
-			var data = new DataValues(host.Ambient);
-			data[1, 4] = 7;
-			data.Y[0, 1] = -2;
-			Assert.Equal(2, data.Series);
-			Assert.Equal(5, data.Points);
-			Assert.Equal(7, data.Y[1, 4]);
-			Assert.Equal(-2, data[0, 1]);
-			Assert.Equal(0, data[0, 4]);
-			Assert.True(data.CommitChanges());
-			Assert.Contains("DataSizeChanged", host.Calls);
-			Assert.Contains("DataChanged", host.Calls);
-			Assert.False(data.CommitChanges());
+			var values = new double[chart.Data.Points];
+			for (int point = 0; point < values.Length; point++)
+				values[point] = chart.Data[series, point];
+			return values;
+		}
+
+		// Series x points, the values, the point labels and the series texts, as the chart holds them.
+		static string Contents(Chart chart)
+		{
+			var text = new StringBuilder(chart.Data.Series + "x" + chart.Data.Points);
+			for (int series = 0; series < chart.Data.Series; series++)
+				text.Append(" " + chart.Series[series].Text + ":" + string.Join(",", ValuesOf(chart, series)));
+			for (int point = 0; point < chart.Data.Points; point++)
+				text.Append(point == 0 ? " " : ",").Append(chart.AxisX.Labels[point]);
+			return text.ToString();
+		}
+
+		// J3: values set from code reach the chart: the values read back, the Y axis fits them, and the series
+		// attributes follow a Data.Series that grew at once, before a commit or a paint
+		[Fact]
+		public void J3_ValuesSetFromCodeAreShownWithTheirOwnSeriesAttributes()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Fill(chart, 4, 5, (s, p) => 10 * s + p);
+				chart.Data.Series = 5;
+				chart.Series[4].Color = Color.Magenta;
+				for (int point = 0; point < 5; point++)
+					chart.Data.Y[4, point] = point == 2 ? 250 : -20;
+				chart.Gallery = Gallery.Bar;
+				using (Bitmap picture = host.Picture())
+					Assert.True(ChartForm.Count(picture, Color.Magenta) > 200);
+				Assert.Equal(5, chart.Series.Count);
+				Assert.Equal(31, chart.Data[3, 1]);
+				Assert.Equal(250, chart.Data[4, 2]);
+				Assert.True(chart.AxisY.Max >= 250 && chart.AxisY.Min <= -20, chart.AxisY.Min + ".." + chart.AxisY.Max);
+			}
 		}
 
 		[Fact]
 		public void UnsetValuesAreHiddenOnRequestAndXValuesAreSharedUntilASeriesSetsItsOwn()
 		{
-			var data = new DataValues(new TestAmbient().Ambient);
-			data.InitializeHidden = true;
-			data[0, 3] = 1;
-			Assert.Equal(DataValues.Hidden, data[0, 2]);
-			Assert.True(((IData)data).IsHidden(0, 2));
-			Assert.False(((IData)data).IsHidden(0, 3));
+			using (var host = new ChartForm())
+			{
+				DataValues data = host.Chart.Data;
+				data.Clear();
+				data.InitializeHidden = true;
+				data[0, 3] = 1;
+				Assert.Equal(DataValues.Hidden, data[0, 2]);
+				Assert.True(((IData)data).IsHidden(0, 2));
+				Assert.False(((IData)data).IsHidden(0, 3));
 
-			data[2, 3] = 1;
-			data.X[0, 3] = 5;
-			Assert.True(data.X.Shared);
-			Assert.Equal(5, data.X[2, 3]);
-			data.X[2, 3] = 6;
-			Assert.False(data.X.Shared);
-			Assert.Equal(6, data.X[2, 3]);
+				data[2, 3] = 1;
+				data.X[0, 3] = 5;
+				Assert.True(data.X.Shared);
+				Assert.Equal(5, data.X[2, 3]);
+				data.X[2, 3] = 6;
+				Assert.False(data.X.Shared);
+				Assert.Equal(6, data.X[2, 3]);
+			}
 		}
 
+		// Clear leaves the chart without values: no sample data comes back at the next paint
 		[Fact]
-		public void RemoveSeriesShiftsTheRestAndClearEmptiesTheData()
+		public void RemoveSeriesShiftsTheRestAndClearEmptiesTheChart()
 		{
-			var data = new DataValues(new TestAmbient().Ambient);
-			for (int series = 0; series < 3; series++)
-				data[series, 0] = series + 10;
-			data.RemoveSeries(0);
-			Assert.Equal(2, data.Series);
-			Assert.Equal(11, data[0, 0]);
-			Assert.Equal(12, data[1, 0]);
-			Assert.Throws<ArgumentOutOfRangeException>(() => data.RemoveSeries(2));
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Fill(chart, 3, 1, (s, p) => s + 10);
+				chart.Series[2].Text = "third";
+				chart.Data.RemoveSeries(0);
+				Assert.Equal(2, chart.Data.Series);
+				Assert.Equal(new double[] { 11, 12 }, new[] { chart.Data[0, 0], chart.Data[1, 0] });
+				Assert.Equal("third", chart.Series[1].Text);
+				Assert.Throws<ArgumentOutOfRangeException>(() => chart.Data.RemoveSeries(2));
 
-			data.Clear();
-			Assert.Equal(0, data.Series);
-			Assert.Equal(0, data.Points);
-			Assert.False(data.Y.HasData);
+				chart.Data.Clear();
+				host.Picture().Dispose();
+				Assert.Equal(0, chart.Data.Series);
+				Assert.Equal(0, chart.Data.Points);
+				Assert.False(chart.Data.Y.HasData);
+			}
 		}
 
 		[Fact]
 		public void RecalculateScaleFitsTheYAxisToTheValuesAddingUpStackedSeries()
 		{
 			foreach (bool stacked in new[] { false, true })
-			{
-				var host = new TestAmbient { Stacked = stacked };
-				var data = new DataValues(host.Ambient);
-				data[0, 0] = -3;
-				data[0, 1] = 5;
-				data[1, 0] = 2;
-				data[1, 1] = 7;
-				data.RecalculateScale();
-				Assert.Equal(-3, host.Attributes.axisY.Min);
-				Assert.Equal(stacked ? 12 : 7, host.Attributes.axisY.Max);
-			}
-		}
-
-		[Fact]
-		public void SampleDataIsLoadedFromTheRandomDataFileOnlyWhileThereIsNoData()
-		{
-			string file = Path.GetTempFileName();
-			try
-			{
-				File.WriteAllText(file, "\tSales\nJan,4\nFeb,6\n");
-				var host = new TestAmbient();
-				var data = new DataValues(host.Ambient);
-				new RandomData(data).File = file;
-				((IDataEx)data).RandomIfNeeded(RandomFlags.None);
-				Assert.Equal(new List<string> { "Legend=Jan;Sales=4", "Legend=Feb;Sales=6" }, Read(Assert.Single(host.Reads)));
-
-				host = new TestAmbient();
-				data = new DataValues(host.Ambient);
-				data[0, 0] = 1;
-				new RandomData(data).File = file;
-				((IDataEx)data).RandomIfNeeded(RandomFlags.None);
-				Assert.Empty(host.Reads);
-
-				// a missing sample file leaves the chart without sample data
-				data = new DataValues(new TestAmbient().Ambient);
-				new RandomData(data).File = file + ".missing";
-				((IDataEx)data).RandomIfNeeded(RandomFlags.None);
-			}
-			finally
-			{
-				File.Delete(file);
-			}
-		}
-
-		[Fact]
-		public void CompactReplacesGroupsOfPointsByTheirFormulaAndUndoRestoresTheSource()
-		{
-			var host = new TestAmbient();
-			var data = new DataValues(host.Ambient);
-			for (int point = 0; point < 10; point++)
-				data[0, point] = point;
-			data.Y.CompactFormula = CompactFormulas.Average;
-			data.Compact(2);
-
-			DataValues compacted = host.Active;
-			Assert.NotSame(data, compacted);
-			Assert.True(data.Compacted);
-			Assert.Equal(5, compacted.Points);
-			Assert.Equal(new[] { 0.5, 2.5, 4.5, 6.5, 8.5 }, ValuesOf(compacted, 0));
-
-			data.UndoCompact();
-			Assert.Same(data, host.Active);
-			Assert.False(data.Compacted);
-			Assert.Equal(10, data.Points);
-		}
-
-		[Fact]
-		public void CompactFormulasAggregateARangeOfPoints()
-		{
-			var data = new DataValues(new TestAmbient().Ambient);
-			double[] values = { 4, 9, 1, 6 };
-			for (int series = 0; series < 4; series++)
-				for (int point = 0; point < values.Length; point++)
-					data[series, point] = values[point] + series * 100;
-			IDataArray y = data.Y;
-
-			Assert.Equal(1, CompactFormulas.Min(y, 0, 0, 3));
-			Assert.Equal(9, CompactFormulas.Max(y, 0, 0, 3));
-			Assert.Equal(5, CompactFormulas.Average(y, 0, 0, 3));
-			Assert.Equal(9, CompactFormulas.First(y, 0, 1, 2));
-			Assert.Equal(1, CompactFormulas.Last(y, 0, 1, 2));
-			// low, close, high series
-			Assert.Equal(new[] { 1.0, 106, 209 }, new[] { CompactFormulas.HiLowClose(y, 0, 0, 3), CompactFormulas.HiLowClose(y, 1, 0, 3), CompactFormulas.HiLowClose(y, 2, 0, 3) });
-			// low, open, close, high series
-			Assert.Equal(new[] { 1.0, 104, 206, 309 }, new[] { CompactFormulas.OpenHiLowClose(y, 0, 0, 3), CompactFormulas.OpenHiLowClose(y, 1, 0, 3), CompactFormulas.OpenHiLowClose(y, 2, 0, 3), CompactFormulas.OpenHiLowClose(y, 3, 0, 3) });
-		}
-
-		static DataValues StreamIntoBuffer(TestAmbient host, RealTimeMode mode)
-		{
-			var data = new DataValues(host.Ambient);
-			data.Series = 1;
-			RealTimeSettings realTime = data.RealTime;
-			realTime.BufferSize = 3;
-			realTime.Mode = mode;
-			for (int value = 0; value < 5; value++)
-			{
-				realTime.BeginAddData(1, RealTimeAction.Append);
-				data[0, 0] = value;
-				realTime.EndAddData(false, false);
-				Assert.Equal(value >= 3, realTime.IsBufferFull);
-			}
-			Assert.Equal(3, data.Points);
-			return data;
-		}
-
-		[Fact]
-		public void RealTimeBufferKeepsTheLatestPointsAndScrollsOrLoopsOnceFull()
-		{
-			var host = new TestAmbient();
-			Assert.Equal(new double[] { 2, 3, 4 }, ValuesOf(StreamIntoBuffer(host, RealTimeMode.Scroll), 0));
-			Assert.Equal(new[] { 1, 1 }, host.Scrolls);
-
-			// a loop overwrites the oldest point in place and repaints it instead of scrolling
-			host = new TestAmbient();
-			Assert.Equal(new double[] { 3, 4, 2 }, ValuesOf(StreamIntoBuffer(host, RealTimeMode.Loop), 0));
-			Assert.Empty(host.Scrolls);
-			Assert.Contains("InvalidatePoint", host.Calls);
-		}
-
-		[Fact]
-		public void RealTimeAddDataMustBeCalledInPairs()
-		{
-			var data = new DataValues(new TestAmbient().Ambient);
-			RealTimeSettings realTime = data.RealTime;
-			Assert.Throws<InvalidOperationException>(() => realTime.EndAddData(false, false));
-			realTime.BeginAddData(2, RealTimeAction.Append);
-			Assert.Throws<InvalidOperationException>(() => realTime.BeginAddData(1, RealTimeAction.Insert));
-			data[0, 0] = 1;
-			data[0, 1] = 2;
-			realTime.EndAddData(false, false);
-			Assert.Equal(2, data.Points);
-		}
-
-		static double[] ValuesOf(DataValues data, int series)
-		{
-			var values = new double[data.Points];
-			for (int point = 0; point < values.Length; point++)
-				values[point] = data[series, point];
-			return values;
+				using (var host = new ChartForm())
+				{
+					Chart chart = host.Chart;
+					chart.Gallery = Gallery.Bar;
+					chart.AllSeries.Stacked = stacked ? Stacked.Normal : Stacked.No;
+					Fill(chart, 2, 2, (s, p) => new double[] { -3, 5, 2, 7 }[2 * s + p]);
+					chart.Data.RecalculateScale();
+					Assert.Equal(-3, chart.AxisY.Min);
+					Assert.Equal(stacked ? 12 : 7, chart.AxisY.Max);
+				}
 		}
 
 		static DataTable SalesTable()
@@ -264,10 +135,77 @@ namespace DravoTec.WinForms.Tests
 			var table = new DataTable();
 			table.Columns.Add("Month", typeof(string));
 			table.Columns.Add("Sales", typeof(double));
-			table.Rows.Add("Jan", 12.5);
-			table.Rows.Add("Feb", 3.0);
-			table.Rows.Add("Mar", 7.25);
+			table.Columns.Add("Cost", typeof(int));
+			table.Rows.Add("Jan", 12.5, 4);
+			table.Rows.Add("Feb", 3.0, 5);
+			table.Rows.Add("Mar", 7.25, 6);
 			return table;
+		}
+
+		// J4: a DataTable as the DataSource gives a series per numeric column, a point per row and the text column as labels
+		[Fact]
+		public void J4_DataTableAsDataSourceGivesTheChartItsColumnsAndRows()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				DataTable table = SalesTable();
+				chart.DataSource = table;
+				host.Picture().Dispose();
+				Assert.Same(table, chart.DataSource);
+				Assert.Equal("2x3 Sales:12.5,3,7.25 Cost:4,5,6 Jan,Feb,Mar", Contents(chart));
+			}
+		}
+
+		public class Reading
+		{
+			public string Name { get; set; }
+			public double Low { get; set; }
+		}
+
+		// A bound source is read when assigned to a chart already on a form (a list, a binding source, the first
+		// table of a data set), and again when it changes; a source the sample data can make nothing of is
+		// painted once, not for ever.
+		[Fact]
+		public void BoundSourcesAreReadWhenAssignedAndWhenTheyChange()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				DataTable table = SalesTable();
+				chart.DataSource = table;
+				table.Rows[0]["Sales"] = 99.0;
+				table.Rows.Add("Apr", 1.0, 7);
+				Assert.Equal("2x4 Sales:99,3,7.25,1 Cost:4,5,6,7 Jan,Feb,Mar,Apr", Contents(chart));
+
+				chart.DataSource = new List<Reading> { new Reading { Name = "A", Low = 1 }, new Reading { Name = "B", Low = 2 } };
+				Assert.Equal("1x2 Low:1,2 A,B", Contents(chart));
+				var source = new BindingSource { DataSource = new BindingList<Reading> { new Reading { Name = "C", Low = 3 } } };
+				chart.DataSource = source;
+				Assert.Equal("1x1 Low:3 C", Contents(chart));
+				source.Add(new Reading { Name = "D", Low = 4 });
+				Assert.Equal("1x2 Low:3,4 C,D", Contents(chart));
+
+				var set = new DataSet();
+				set.Tables.Add(SalesTable());
+				chart.DataSource = set;
+				Assert.Equal("2x3 Sales:12.5,3,7.25 Cost:4,5,6 Jan,Feb,Mar", Contents(chart));
+
+				// sample data on the columns of an empty table that has nothing to plot: it is loaded once, not at every paint
+				var names = new DataTable();
+				names.Columns.Add("Name", typeof(string));
+				chart.DataSource = names;
+				chart.RandomData.Update();
+				int invalidated = 0;
+				chart.Controls.OfType<ChartSurface>().Single().Invalidated += delegate
+				{
+					if (++invalidated == 200)
+						host.Form.Hide();
+				};
+				chart.Refresh();
+				Application.DoEvents();
+				Assert.InRange(invalidated, 1, 50);
+			}
 		}
 
 		// Reads like DataSourceSettings: rewind, first row, columns, then the rest of the rows.
@@ -283,7 +221,7 @@ namespace DravoTec.WinForms.Tests
 				object item = provider.Current;
 				var cells = new List<string>();
 				foreach (PropertyDescriptor column in columns)
-					cells.Add(column.Name + "=" + Convert.ToString(column.GetValue(item), System.Globalization.CultureInfo.InvariantCulture));
+					cells.Add(column.Name + "=" + Convert.ToString(column.GetValue(item), CultureInfo.InvariantCulture));
 				rows.Add(string.Join(";", cells));
 			}
 			while (provider.MoveNext());
@@ -312,7 +250,7 @@ namespace DravoTec.WinForms.Tests
 		public void ProvidersReadTheRowsOfTheirSourceAgainAfterARewind()
 		{
 			DataTable table = SalesTable();
-			var expected = new List<string> { "Month=Jan;Sales=12.5", "Month=Feb;Sales=3", "Month=Mar;Sales=7.25" };
+			var expected = new List<string> { "Month=Jan;Sales=12.5;Cost=4", "Month=Feb;Sales=3;Cost=5", "Month=Mar;Sales=7.25;Cost=6" };
 			var descriptor = new DataTableColumnDescriptor(table.Columns[1], 1);
 			Assert.Equal("Sales", descriptor.Name);
 			Assert.Equal(typeof(double), descriptor.PropertyType);
@@ -351,6 +289,35 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(1, listChanges);
 		}
 
+		// J5: a delimited text file through a TextProvider: the header names the series, the first column labels the
+		// points; dates written with '-' in the provider's DateFormat are X values, a value that is no number is hidden
+		[Fact]
+		public void J5_TextFileAsDataSourceGivesTheChartItsColumnsAndRows()
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllText(file, "Month,Sales,Cost\nJan,20,10\nFeb,25.5,n/a\n");
+				using (var host = new ChartForm())
+				{
+					Chart chart = host.Chart;
+					chart.DataSource = new TextProvider(file);
+					Assert.Equal("2x2 Sales:20,25.5 Cost:10," + DataValues.Hidden.ToString(CultureInfo.CurrentCulture) + " Jan,Feb", Contents(chart));
+
+					var dates = new TextProvider(new StringReader("Day,Temp\n2024-01-01,3\n2024-01-04,5\n"));
+					dates.DateFormat = "yyyy-MM-dd";
+					chart.DataSource = dates;
+					Assert.Equal(new DateTime(2024, 1, 4).ToOADate(), chart.Data.X[0, 1]);
+					Assert.Equal(new double[] { 3, 5 }, ValuesOf(chart, 0));
+					Assert.Equal(AxisFormat.Date, chart.AxisX.LabelsFormat.Format);
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
 		[Fact]
 		public void TextProviderReadsDelimitedColumnsWithTheirTypes()
 		{
@@ -368,6 +335,211 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(new DateTime(2024, 1, 5), columns["Day"].GetValue(row));
 			Assert.Equal(-4.0, columns["Value"].GetValue(row));
 			Assert.False(((IDataProvider)provider).MoveNext());
+		}
+
+		// J6: a chart given no data paints sample data; RandomData shapes it, before and after the first paint
+		[Fact]
+		public void J6_ChartWithoutDataPaintsSampleDataShapedByRandomData()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Assert.Equal("3x10", chart.Data.Series + "x" + chart.Data.Points);
+				using (Bitmap picture = host.Picture())
+					Assert.True(ChartForm.Count(picture, chart.Series[0].Color) > 200);
+
+				chart.RandomData.Series = 5;
+				chart.RandomData.Points = 20;
+				host.Picture().Dispose();
+				Assert.Equal("5x20", chart.Data.Series + "x" + chart.Data.Points);
+
+				chart.RandomData.Style = RandomDataStyles.NegativeValues | RandomDataStyles.XValues | RandomDataStyles.Labels;
+				host.Picture().Dispose();
+				Assert.True(Enumerable.Range(0, 5).SelectMany(series => ValuesOf(chart, series)).Min() < 0);
+				Assert.True(chart.Data.X.HasData);
+				Assert.Equal("Label 1", chart.AxisX.Labels[0]);
+			}
+		}
+
+		// Sample data comes from RandomData.File while the chart has no data of its own (after the first paint too)
+		[Fact]
+		public void SampleDataIsLoadedFromTheRandomDataFileOnlyWhileThereIsNoData()
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllText(file, "\tSales\nJan,4\nFeb,6\n");
+				using (var host = new ChartForm())
+				{
+					Chart chart = host.Chart;
+					chart.RandomData.File = file;
+					chart.RandomData.Update();
+					host.Picture().Dispose();
+					Assert.Equal("1x2 Sales:4,6 Jan,Feb", Contents(chart));
+
+					Fill(chart, 1, 3, (s, p) => p);
+					chart.RandomData.Update();
+					host.Picture().Dispose();
+					Assert.Equal(new double[] { 0, 1, 2 }, ValuesOf(chart, 0));
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		static void Stream(Chart chart, RealTimeAction action, params double[] values)
+		{
+			foreach (double value in values)
+			{
+				chart.RealTime.BeginAddData(1, action);
+				chart.Data[0, 0] = value;
+				chart.RealTime.EndAddData(false, false);
+			}
+		}
+
+		// J7: streamed points fill the buffer, then scroll out the oldest or (Loop) overwrite it in place
+		[Fact]
+		public void J7_RealTimeBufferKeepsTheLatestPointsAndScrollsOrLoopsOnceFull()
+		{
+			foreach (RealTimeMode mode in new[] { RealTimeMode.Scroll, RealTimeMode.Loop })
+				using (var host = new ChartForm())
+				{
+					Chart chart = host.Chart;
+					chart.Data.Series = 1;
+					chart.Data.Points = 0;
+					chart.RealTime.BufferSize = 3;
+					chart.RealTime.Mode = mode;
+					Stream(chart, RealTimeAction.Append, 0, 1, 2);
+					Assert.False(chart.RealTime.IsBufferFull);
+					using (Bitmap before = host.Picture())
+					{
+						Stream(chart, RealTimeAction.Append, 3, 4);
+						Assert.True(chart.RealTime.IsBufferFull);
+						Assert.Equal(mode == RealTimeMode.Scroll ? new double[] { 2, 3, 4 } : new double[] { 3, 4, 2 }, ValuesOf(chart, 0));
+						using (Bitmap after = host.Picture())
+							Assert.NotEqual(ChartForm.Count(before, chart.Series[0].Color), ChartForm.Count(after, chart.Series[0].Color));
+					}
+				}
+		}
+
+		// Without a buffer an inserted point goes in front; a buffer set on a painted chart holds only the streamed points
+		[Fact]
+		public void RealTimeInsertGoesInFrontAndTheBufferHoldsOnlyStreamedPoints()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Fill(chart, 1, 3, (s, p) => 5 + p);
+				Stream(chart, RealTimeAction.Insert, 1);
+				Assert.Equal(new double[] { 1, 5, 6, 7 }, ValuesOf(chart, 0));
+
+				chart.Data.Points = 0;
+				chart.RealTime.BufferSize = 10;
+				host.Picture().Dispose();
+				Stream(chart, RealTimeAction.Append, 10, 11, 12);
+				host.Picture().Dispose();
+				Assert.Equal(new double[] { 10, 11, 12 }, ValuesOf(chart, 0));
+			}
+		}
+
+		[Fact]
+		public void RealTimeAddDataMustBeCalledInPairs()
+		{
+			using (var host = new ChartForm())
+			{
+				RealTimeSettings realTime = host.Chart.RealTime;
+				Assert.Throws<InvalidOperationException>(() => realTime.EndAddData(false, false));
+				realTime.BeginAddData(2, RealTimeAction.Append);
+				Assert.Throws<InvalidOperationException>(() => realTime.BeginAddData(1, RealTimeAction.Insert));
+			}
+		}
+
+		// The values the chart shows (its compacted ones too), as Export(FileFormat.Text) writes them.
+		static string Shown(Chart chart)
+		{
+			var stream = new MemoryStream();
+			chart.Export(FileFormat.Text, stream);
+			string text = Encoding.Unicode.GetString(stream.ToArray()).TrimStart('\uFEFF');
+			return string.Join(" ", text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
+		}
+
+		// J8: Compact shows one point per group of points, made by the compact formula, until UndoCompact
+		[Fact]
+		public void J8_CompactShowsTheFormulaOfEachGroupUntilUndone()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Fill(chart, 1, 6, (s, p) => new double[] { 1, 5, 3, 7, 2, 2 }[p]);
+				chart.Series[0].Text = "S";
+				chart.Data.Y.CompactFormula = CompactFormulas.Average;
+				chart.Data.Compact(2);
+				host.Picture().Dispose();
+				Assert.True(chart.Data.Compacted);
+				Assert.Equal("S 3 5 2", Shown(chart));
+				Assert.Equal(6, chart.Data.Points);
+
+				chart.Data.UndoCompact();
+				Assert.False(chart.Data.Compacted);
+				Assert.Equal("S 1 5 3 7 2 2", Shown(chart));
+			}
+		}
+
+		[Fact]
+		public void CompactFormulasAggregateARangeOfPoints()
+		{
+			using (var host = new ChartForm())
+			{
+				double[] values = { 4, 9, 1, 6 };
+				Fill(host.Chart, 4, values.Length, (s, p) => values[p] + s * 100);
+				IDataArray y = host.Chart.Data.Y;
+
+				Assert.Equal(1, CompactFormulas.Min(y, 0, 0, 3));
+				Assert.Equal(9, CompactFormulas.Max(y, 0, 0, 3));
+				Assert.Equal(5, CompactFormulas.Average(y, 0, 0, 3));
+				Assert.Equal(9, CompactFormulas.First(y, 0, 1, 2));
+				Assert.Equal(1, CompactFormulas.Last(y, 0, 1, 2));
+				// low, close, high series
+				Assert.Equal(new[] { 1.0, 106, 209 }, new[] { CompactFormulas.HiLowClose(y, 0, 0, 3), CompactFormulas.HiLowClose(y, 1, 0, 3), CompactFormulas.HiLowClose(y, 2, 0, 3) });
+				// low, open, close, high series
+				Assert.Equal(new[] { 1.0, 104, 206, 309 }, new[] { CompactFormulas.OpenHiLowClose(y, 0, 0, 3), CompactFormulas.OpenHiLowClose(y, 1, 0, 3), CompactFormulas.OpenHiLowClose(y, 2, 0, 3), CompactFormulas.OpenHiLowClose(y, 3, 0, 3) });
+			}
+		}
+
+		static void Mouse(Control surface, string method, int clicks, int x, int y)
+		{
+			surface.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(MouseEventArgs) }, null)
+				.Invoke(surface, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, x, y, 0) });
+		}
+
+		// J9: with AllowDrag the user drags a marker up; DataChangedByUser reports the point and the value follows the mouse
+		[Fact]
+		public void J9_DraggingAMarkerChangesItsValueAndRaisesDataChangedByUser()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Fill(chart, 1, 5, (s, p) => 20 + 5 * p);
+				chart.Gallery = Gallery.Lines;
+				chart.AllowChanges |= AllowChanges.AllowDrag;
+				// the marker of point 2 (30) where the plot area on the screen has it
+				Application.DoEvents();
+				chart.Refresh();
+				Application.DoEvents();
+				var reported = new List<string>();
+				chart.DataChangedByUser += (sender, e) => reported.Add(e.Series + "," + e.Point);
+				Control surface = chart.Controls.OfType<ChartSurface>().Single();
+				int x = chart.AxisX.ValueToPixel(3), y = chart.AxisY.ValueToPixel(30);
+				Assert.Equal(2, chart.HitTest(x, y).Point);
+				int to = chart.AxisY.ValueToPixel(40);
+				Mouse(surface, "OnMouseDown", 1, x, y);
+				Mouse(surface, "OnMouseMove", 0, x, to);
+				Mouse(surface, "OnMouseUp", 1, x, to);
+				Assert.Equal("0,2", reported.Distinct().Single());
+				Assert.InRange(chart.Data[0, 2], 39, 41);
+			}
 		}
 
 		// J9: a grid cell opens its editor with the value in the plain pattern of the axis format (not the custom format

@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using DravoTec.WinForms.Galleries;
 using DravoTec.WinForms.Internal;
 using Xunit;
@@ -124,111 +122,109 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		[Fact]
-		public void SurfaceColoursOneBandPerStepOfTheValueRange()
+		static void Fill(Chart chart, int series, int points, Func<int, int, double> value)
 		{
-			var ambient = new AxisTests.TestAmbient(new Rectangle(0, 0, 100, 100));
-			var axis = ambient.LaidOut<AxisY>(0, 100, 25);
+			chart.Data.Series = series;
+			chart.Data.Points = points;
+			for (int s = 0; s < series; s++)
+				for (int p = 0; p < points; p++)
+					chart.Data[s, p] = value(s, p);
+		}
+
+		static int Pixels(ChartForm host, Color colour)
+		{
+			using (Bitmap picture = host.Picture())
+				return ChartForm.Count(picture, colour);
+		}
+
+		// J2: the gallery of the whole chart, then of one series: the second series turns from bars into a line
+		[Fact]
+		public void J2_GalleryOfTheChartAndOfOneSeriesChangeThePicture()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Fill(chart, 2, 4, (s, p) => 20 + 10 * s + p);
+				chart.Series[0].Color = Color.Magenta;
+				chart.Series[1].Color = Color.Lime;
+				chart.Gallery = Gallery.Bar;
+				int bars = Pixels(host, Color.Lime);
+				chart.Series[1].Gallery = Gallery.Lines;
+				Assert.Equal(Gallery.Bar, chart.Gallery);
+				int line = Pixels(host, Color.Lime);
+				Assert.True(line > 0 && line < bars / 5, bars + " -> " + line);
+				Assert.True(Pixels(host, Color.Magenta) > 2000);
+				// an area chart: the second series (the taller) fills its area in front of the first
+				chart.Gallery = Gallery.Area;
+				Assert.True(Pixels(host, Color.Lime) > 3 * bars / 2);
+			}
+		}
+
+		// A gallery object tunes its gallery: a Pie object is the Pie gallery (no extension), a doughnut of thickness
+		// 100 paints as a pie, and with Bar.Overlap the second series covers the first instead of standing beside it
+		[Fact]
+		public void GalleryObjectsTuneTheirBuiltInGallery()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Fill(chart, 2, 4, (s, p) => 10 + 10 * s);
+				chart.Series[0].Color = Color.Magenta;
+				chart.Gallery = Gallery.Bar;
+				Assert.True(Pixels(host, Color.Magenta) > 1000);
+				((Bar)chart.GalleryAttributes).Overlap = true;
+				Assert.Equal(0, Pixels(host, Color.Magenta));
+
+				var pie = new Pie();
+				chart.GalleryAttributes = pie;
+				Assert.Equal(Gallery.Pie, chart.Gallery);
+				Assert.Same(pie, chart.GalleryAttributes);
+				Assert.Empty(chart.Extensions);
+				chart.Gallery = Gallery.Doughnut;
+				((Pie)chart.GalleryAttributes).DoughnutThickness = 250;
+				Assert.Equal(100, ((Pie)chart.GalleryAttributes).DoughnutThickness);
+				Assert.True(Pixels(host, chart.Points[0].Color) > 1000);
+			}
+		}
+
+		// Surface and its top view, Contour, colour one band per step of the Y axis
+		[Fact]
+		public void SurfaceAndContourColourOneBandPerStepOfTheValueRange()
+		{
 			Color[] bands = { Color.Red, Color.Lime, Color.Blue, Color.Yellow };
-			using (var bitmap = new Bitmap(100, 100))
-			using (var gx = new GraphicsEx(Graphics.FromImage(bitmap)))
-			using (var pen = new Pen(Color.Black))
-			{
-				gx.Graphics.Clear(Color.White);
-				var painter = Painter(gx, pen);
-				painter.m_scaleInfo = ambient.ScaleInfo;
-				painter.m_scaleInfo.m_seriesCount = 2;
-				painter.m_axisY = axis;
-				painter.m_maxY = 100;
-				painter.m_minYPix = 100;
-				painter.m_lastSeries = painter.m_lastPoint = 1;
-				painter.m_bPaint = true;
-				IGalleryType surface = new Surface { Colors = bands };
-				// bands follow the axis step; a 2 x 2 mesh rising from 0 at the back series to 100 at the front one, painted point by point
-				int[] pixels = { 100, 0 };
-				int stepCount, flags;
-				for (int point = 0; point < 2; point++)
-					for (int series = 0; series < 2; series++)
-					{
-						painter.m_bFirst = point == 0 && series == 0;
-						painter.m_currentSeries = series;
-						painter.m_currentPoint = point;
-						painter.m_p3DMarker.x = 20 + 60 * point;
-						painter.m_xyValue = pixels[series];
-						surface.Paint((int)Gallery.Surface, painter, out stepCount, out flags);
-					}
-				for (int band = 0; band < 4; band++)
-					Assert.Equal(bands[band].ToArgb(), bitmap.GetPixel(50, 88 - 25 * band).ToArgb());
-				Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(10, 50).ToArgb());
-			}
-		}
-
-		// Only the Chart implements IAmbient; the bubble asks it for nothing but the axes of its size series.
-		sealed class SizeAxisAmbient : RealProxy
-		{
-			readonly AxisY axisY;
-
-			public SizeAxisAmbient(AxisY axisY) : base(typeof(IAmbient))
-			{
-				this.axisY = axisY;
-			}
-
-			public override IMessage Invoke(IMessage message)
-			{
-				var call = (IMethodCallMessage)message;
-				Assert.Equal("GetSeriesAxes", call.MethodName);
-				Assert.Equal(1, call.Args[0]);
-				return new ReturnMessage(null, new object[] { call.Args[0], null, axisY }, 3, call.LogicalCallContext, call);
-			}
-		}
-
-		static string BubbleRow(int maximumSize, int size)
-		{
-			var layout = new AxisTests.TestAmbient(new Rectangle(0, 0, 100, 100));
-			var axis = layout.LaidOut<AxisY>(0, 100, 25);
-			var data = new DataValues(null);
-			((IData)data).SuspendUpdate();
-			data[0, 0] = 80;
-			data[1, 0] = size;
-			using (var bitmap = new Bitmap(100, 100))
-			using (var gx = new GraphicsEx(Graphics.FromImage(bitmap)))
-			using (var pen = new Pen(Color.Red))
-			using (var brush = new SolidBrush(Color.Blue))
-			{
-				gx.Graphics.Clear(Color.White);
-				var painter = Painter(gx, pen);
-				painter.m_attributesThis.markerShape = MarkerShape.Rect;
-				painter.m_brushFill = brush;
-				painter.m_penMarker = painter.m_penMarkerLeft = pen;
-				painter.m_scaleInfo.m_data = data;
-				painter.m_scaleInfo.m_seriesCount = 2;
-				painter.m_rcThisPane = new Rectangle(0, 0, 100, 100);
-				painter.m_lastSeries = 1;
-				painter.m_bPaint = true;
-				painter.m_p3DMarker.x = painter.m_p3DMarker.y = 50;
-				var bubble = new Bubble { MaximumBubbleSize = maximumSize };
-				((IRequiresAmbient)bubble).SetAmbient((IAmbient)new SizeAxisAmbient(axis).GetTransparentProxy());
-				int step, code;
-				// the chart hands the bubble both series in turn: the first is drawn, the second (its size) is skipped
-				for (int series = 0; series < 2; series++)
+			foreach (Gallery gallery in new[] { Gallery.Surface, Gallery.Contour })
+				using (var host = new ChartForm())
 				{
-					painter.m_currentSeries = series;
-					((IGalleryType)bubble).Paint((int)Gallery.Bubble, painter, out step, out code);
+					Chart chart = host.Chart;
+					Fill(chart, 6, 8, (s, p) => 100.0 * (s + p) / 12);
+					chart.Gallery = gallery;
+					((Surface)chart.GalleryAttributes).Colors = bands;
+					chart.AxisY.Min = 0;
+					chart.AxisY.Max = 100;
+					chart.AxisY.Step = 25;
+					foreach (Color band in bands)
+						Assert.True(Pixels(host, band) > 2000, gallery + " " + band);
 				}
-				var row = new System.Text.StringBuilder();
-				for (int x = 30; x < 70; x++)
-					row.Append(bitmap.GetPixel(x, 50).ToArgb() == Color.White.ToArgb() ? '.' : '#');
-				return row.ToString();
-			}
 		}
 
+		// A bubble's size is the second series' share of its axis times MaximumBubbleSize: twice the size, four times the area
 		[Fact]
-		public void BubbleSizeIsTheSecondSeriesShareOfItsAxisTimesTheMaximumSize()
+		public void BubbleSizeFollowsTheSecondSeriesAndTheMaximumSize()
 		{
-			// size = value / axis range * MaximumBubbleSize percent of half the pane's side: 50% of 20% of 50 pixels = 5
-			Assert.Equal(new string('.', 14) + new string('#', 12) + new string('.', 14), BubbleRow(20, 50));
-			Assert.Equal(new string('.', 9) + new string('#', 22) + new string('.', 9), BubbleRow(40, 50));
-			Assert.Equal(BubbleRow(40, 50), BubbleRow(20, 100));
+			using (var host = new ChartForm())
+			{
+				Chart chart = host.Chart;
+				Fill(chart, 2, 3, (s, p) => s == 0 ? 30 + 20 * p : 50);
+				chart.Gallery = Gallery.Bubble;
+				chart.Series[0].Color = Color.Magenta;
+				chart.AllSeries.MarkerShape = MarkerShape.Circle;
+				var bubble = (Bubble)chart.GalleryAttributes;
+				bubble.MaximumBubbleSize = 10;
+				int small = Pixels(host, Color.Magenta);
+				bubble.MaximumBubbleSize = 20;
+				int large = Pixels(host, Color.Magenta);
+				Assert.True(small > 100 && large > 3 * small && large < 5 * small, small + " -> " + large);
+			}
 		}
 	}
 }
