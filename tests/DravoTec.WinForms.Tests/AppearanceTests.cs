@@ -424,13 +424,10 @@ namespace DravoTec.WinForms.Tests
 		}
 
 		// A chart of one magenta series of bars with the values given.
-		static Chart Bars(ChartForm host, params double[] values)
+		internal static Chart Bars(ChartForm host, params double[] values)
 		{
 			Chart chart = host.Chart;
-			chart.Data.Series = 1;
-			chart.Data.Points = values.Length;
-			for (int p = 0; p < values.Length; p++)
-				chart.Data[0, p] = values[p];
+			ChartForm.Fill(chart, 1, values.Length, (s, p) => values[p]);
 			chart.Gallery = Gallery.Bar;
 			chart.Series[0].Color = Color.Magenta;
 			return chart;

@@ -101,19 +101,6 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(1, scale.ResolveTickOffset(25, 100, out aligned, out fixedStep, ref position));
 		}
 
-		// A chart of one magenta series of bars with the values given.
-		static Chart Bars(ChartForm host, params double[] values)
-		{
-			Chart chart = host.Chart;
-			chart.Data.Series = 1;
-			chart.Data.Points = values.Length;
-			for (int p = 0; p < values.Length; p++)
-				chart.Data[0, p] = values[p];
-			chart.Gallery = Gallery.Bar;
-			chart.Series[0].Color = Color.Magenta;
-			return chart;
-		}
-
 		// Pixels that differ between two pictures of the same size.
 		static int Differ(Bitmap a, Bitmap b)
 		{
@@ -131,7 +118,7 @@ namespace DravoTec.WinForms.Tests
 		{
 			using (var host = new ChartForm())
 			{
-				Chart chart = Bars(host, 25, 50, 75);
+				Chart chart = AppearanceTests.Bars(host, 25, 50, 75);
 				Axis axis = chart.AxisY;
 				axis.Min = 0;
 				axis.Max = 100;
@@ -167,7 +154,7 @@ namespace DravoTec.WinForms.Tests
 		{
 			using (var host = new ChartForm())
 			{
-				Chart chart = Bars(host, 10, 20, 30, 40, 50, 60);
+				Chart chart = AppearanceTests.Bars(host, 10, 20, 30, 40, 50, 60);
 				string[] months = { "January", "February", "March", "April", "May", "June" };
 				for (int i = 0; i < months.Length; i++)
 					chart.AxisX.Labels[i] = months[i];
@@ -191,7 +178,7 @@ namespace DravoTec.WinForms.Tests
 		{
 			using (var host = new ChartForm())
 			{
-				Axis axis = Bars(host, 10, 90).AxisY;
+				Axis axis = AppearanceTests.Bars(host, 10, 90).AxisY;
 				axis.Min = 0;
 				axis.Max = 100;
 				axis.Step = 10;
@@ -223,7 +210,7 @@ namespace DravoTec.WinForms.Tests
 		{
 			using (var host = new ChartForm())
 			{
-				Chart chart = Bars(host, 10, 20, 30, 40, 50, 60, 70, 80, 90, 100);
+				Chart chart = AppearanceTests.Bars(host, 10, 20, 30, 40, 50, 60, 70, 80, 90, 100);
 				chart.AxisY.Min = 0;
 				chart.AxisY.Max = 100;
 				chart.AxisX.Zoom(3, 6);
@@ -326,7 +313,7 @@ namespace DravoTec.WinForms.Tests
 		{
 			using (var host = new ChartForm())
 			{
-				Chart chart = Bars(host, 10, 20, 30);
+				Chart chart = AppearanceTests.Bars(host, 10, 20, 30);
 				host.Picture().Dispose();
 				Rectangle whole = chart.Panes[0].BoundingRectangle;
 				Title title = chart.Panes[0].Title;
@@ -345,7 +332,7 @@ namespace DravoTec.WinForms.Tests
 		{
 			using (var host = new ChartForm())
 			{
-				Chart chart = Bars(host, 5, 5, 5);
+				Chart chart = AppearanceTests.Bars(host, 5, 5, 5);
 				chart.AxisY.Min = 0;
 				chart.AxisY.Max = 50;
 				chart.LegendBox.Visible = true;

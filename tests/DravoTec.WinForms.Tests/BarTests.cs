@@ -26,16 +26,10 @@ namespace DravoTec.WinForms.Tests
 		}
 
 		// A chart of two series of bars, red and blue, with the legend and the data grid hidden.
-		static Chart Bars(ChartForm host)
+		internal static Chart Bars(ChartForm host)
 		{
 			Chart chart = host.Chart;
-			chart.Data.Series = 2;
-			chart.Data.Points = 5;
-			for (int p = 0; p < 5; p++)
-			{
-				chart.Data[0, p] = 10 + 3 * p;
-				chart.Data[1, p] = 20 + 2 * p;
-			}
+			ChartForm.Fill(chart, 2, 5, (s, p) => s == 0 ? 10 + 3 * p : 20 + 2 * p);
 			chart.Gallery = Gallery.Bar;
 			chart.Series[0].Color = Color.Red;
 			chart.Series[1].Color = Color.Blue;

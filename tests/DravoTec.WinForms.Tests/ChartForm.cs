@@ -40,6 +40,16 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
+		// Gives the chart series x points values from code, value(series, point) each
+		public static void Fill(Chart chart, int series, int points, Func<int, int, double> value)
+		{
+			chart.Data.Series = series;
+			chart.Data.Points = points;
+			for (int s = 0; s < series; s++)
+				for (int p = 0; p < points; p++)
+					chart.Data[s, p] = value(s, p);
+		}
+
 		// What the chart paints, as Export(FileFormat.Bitmap) hands it to a calling program.
 		public Bitmap Picture()
 		{

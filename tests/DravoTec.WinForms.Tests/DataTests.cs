@@ -17,15 +17,6 @@ namespace DravoTec.WinForms.Tests
 {
 	public class DataTests
 	{
-		static void Fill(Chart chart, int series, int points, Func<int, int, double> value)
-		{
-			chart.Data.Series = series;
-			chart.Data.Points = points;
-			for (int s = 0; s < series; s++)
-				for (int p = 0; p < points; p++)
-					chart.Data[s, p] = value(s, p);
-		}
-
 		static double[] ValuesOf(Chart chart, int series)
 		{
 			var values = new double[chart.Data.Points];
@@ -53,7 +44,7 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				Chart chart = host.Chart;
-				Fill(chart, 4, 5, (s, p) => 10 * s + p);
+				ChartForm.Fill(chart, 4, 5, (s, p) => 10 * s + p);
 				chart.Data.Series = 5;
 				chart.Series[4].Color = Color.Magenta;
 				for (int point = 0; point < 5; point++)
@@ -98,7 +89,7 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				Chart chart = host.Chart;
-				Fill(chart, 3, 1, (s, p) => s + 10);
+				ChartForm.Fill(chart, 3, 1, (s, p) => s + 10);
 				chart.Series[2].Text = "third";
 				chart.Data.RemoveSeries(0);
 				Assert.Equal(2, chart.Data.Series);
@@ -123,7 +114,7 @@ namespace DravoTec.WinForms.Tests
 					Chart chart = host.Chart;
 					chart.Gallery = Gallery.Bar;
 					chart.AllSeries.Stacked = stacked ? Stacked.Normal : Stacked.No;
-					Fill(chart, 2, 2, (s, p) => new double[] { -3, 5, 2, 7 }[2 * s + p]);
+					ChartForm.Fill(chart, 2, 2, (s, p) => new double[] { -3, 5, 2, 7 }[2 * s + p]);
 					chart.Data.RecalculateScale();
 					Assert.Equal(-3, chart.AxisY.Min);
 					Assert.Equal(stacked ? 12 : 7, chart.AxisY.Max);
@@ -377,7 +368,7 @@ namespace DravoTec.WinForms.Tests
 					host.Picture().Dispose();
 					Assert.Equal("1x2 Sales:4,6 Jan,Feb", Contents(chart));
 
-					Fill(chart, 1, 3, (s, p) => p);
+					ChartForm.Fill(chart, 1, 3, (s, p) => p);
 					chart.RandomData.Update();
 					host.Picture().Dispose();
 					Assert.Equal(new double[] { 0, 1, 2 }, ValuesOf(chart, 0));
@@ -431,7 +422,7 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				Chart chart = host.Chart;
-				Fill(chart, 1, 3, (s, p) => 5 + p);
+				ChartForm.Fill(chart, 1, 3, (s, p) => 5 + p);
 				Stream(chart, RealTimeAction.Insert, 1);
 				Assert.Equal(new double[] { 1, 5, 6, 7 }, ValuesOf(chart, 0));
 
@@ -472,7 +463,7 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				Chart chart = host.Chart;
-				Fill(chart, 1, 6, (s, p) => new double[] { 1, 5, 3, 7, 2, 2 }[p]);
+				ChartForm.Fill(chart, 1, 6, (s, p) => new double[] { 1, 5, 3, 7, 2, 2 }[p]);
 				chart.Series[0].Text = "S";
 				chart.Data.Y.CompactFormula = CompactFormulas.Average;
 				chart.Data.Compact(2);
@@ -493,7 +484,7 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				double[] values = { 4, 9, 1, 6 };
-				Fill(host.Chart, 4, values.Length, (s, p) => values[p] + s * 100);
+				ChartForm.Fill(host.Chart, 4, values.Length, (s, p) => values[p] + s * 100);
 				IDataArray y = host.Chart.Data.Y;
 
 				Assert.Equal(1, CompactFormulas.Min(y, 0, 0, 3));
@@ -521,7 +512,7 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				Chart chart = host.Chart;
-				Fill(chart, 1, 5, (s, p) => 20 + 5 * p);
+				ChartForm.Fill(chart, 1, 5, (s, p) => 20 + 5 * p);
 				chart.Gallery = Gallery.Lines;
 				chart.AllowChanges |= AllowChanges.AllowDrag;
 				// the marker of point 2 (30) where the plot area on the screen has it

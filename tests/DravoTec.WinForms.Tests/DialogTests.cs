@@ -51,20 +51,6 @@ namespace DravoTec.WinForms.Tests
 			return null;
 		}
 
-		static Chart Bars(ChartForm host)
-		{
-			Chart chart = host.Chart;
-			chart.Data.Series = 2;
-			chart.Data.Points = 5;
-			for (int p = 0; p < 5; p++)
-			{
-				chart.Data[0, p] = 10 + 3 * p;
-				chart.Data[1, p] = 20 + 2 * p;
-			}
-			chart.Gallery = Gallery.Bar;
-			return chart;
-		}
-
 		// J32: the property dialog opens on the axis page; Apply writes its values to the axis and raises the Apply
 		// command and ChangedByUser, and OK closes it with a true result
 		[Fact]
@@ -72,7 +58,7 @@ namespace DravoTec.WinForms.Tests
 		{
 			using (var host = new ChartForm())
 			{
-				Chart chart = Bars(host);
+				Chart chart = BarTests.Bars(host);
 				var commands = new List<int>();
 				int changes = 0;
 				chart.InternalCommand += (sender, e) => commands.Add(e.CommandId);
@@ -106,7 +92,7 @@ namespace DravoTec.WinForms.Tests
 		{
 			using (var host = new ChartForm())
 			{
-				Chart chart = Bars(host);
+				Chart chart = BarTests.Bars(host);
 				var errors = new List<Exception>();
 				var pages = new List<string>();
 				bool result = WithDialog(() => chart.ShowPropertiesDialog(null, -1), errors,

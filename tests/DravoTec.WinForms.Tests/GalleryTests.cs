@@ -122,15 +122,6 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		static void Fill(Chart chart, int series, int points, Func<int, int, double> value)
-		{
-			chart.Data.Series = series;
-			chart.Data.Points = points;
-			for (int s = 0; s < series; s++)
-				for (int p = 0; p < points; p++)
-					chart.Data[s, p] = value(s, p);
-		}
-
 		static int Pixels(ChartForm host, Color colour)
 		{
 			using (Bitmap picture = host.Picture())
@@ -144,7 +135,7 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				Chart chart = host.Chart;
-				Fill(chart, 2, 4, (s, p) => 20 + 10 * s + p);
+				ChartForm.Fill(chart, 2, 4, (s, p) => 20 + 10 * s + p);
 				chart.Series[0].Color = Color.Magenta;
 				chart.Series[1].Color = Color.Lime;
 				chart.Gallery = Gallery.Bar;
@@ -168,7 +159,7 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				Chart chart = host.Chart;
-				Fill(chart, 2, 4, (s, p) => 10 + 10 * s);
+				ChartForm.Fill(chart, 2, 4, (s, p) => 10 + 10 * s);
 				chart.Series[0].Color = Color.Magenta;
 				chart.Gallery = Gallery.Bar;
 				Assert.True(Pixels(host, Color.Magenta) > 1000);
@@ -196,7 +187,7 @@ namespace DravoTec.WinForms.Tests
 				using (var host = new ChartForm())
 				{
 					Chart chart = host.Chart;
-					Fill(chart, 6, 8, (s, p) => 100.0 * (s + p) / 12);
+					ChartForm.Fill(chart, 6, 8, (s, p) => 100.0 * (s + p) / 12);
 					chart.Gallery = gallery;
 					((Surface)chart.GalleryAttributes).Colors = bands;
 					chart.AxisY.Min = 0;
@@ -214,7 +205,7 @@ namespace DravoTec.WinForms.Tests
 			using (var host = new ChartForm())
 			{
 				Chart chart = host.Chart;
-				Fill(chart, 2, 3, (s, p) => s == 0 ? 30 + 20 * p : 50);
+				ChartForm.Fill(chart, 2, 3, (s, p) => s == 0 ? 30 + 20 * p : 50);
 				chart.Gallery = Gallery.Bubble;
 				chart.Series[0].Color = Color.Magenta;
 				chart.AllSeries.MarkerShape = MarkerShape.Circle;

@@ -18,11 +18,7 @@ namespace DravoTec.WinForms.Tests
 		static Chart Bars(ChartForm host, int points = 6)
 		{
 			Chart chart = host.Chart;
-			chart.Data.Series = 3;
-			chart.Data.Points = points;
-			for (int s = 0; s < 3; s++)
-				for (int p = 0; p < points; p++)
-					chart.Data[s, p] = 10 + 5 * s + 3 * p;
+			ChartForm.Fill(chart, 3, points, (s, p) => 10 + 5 * s + 3 * p);
 			chart.Gallery = Gallery.Bar;
 			chart.Series[0].Color = Color.Red;
 			chart.Series[1].Color = Color.Lime;
