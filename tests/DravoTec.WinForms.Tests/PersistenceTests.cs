@@ -252,27 +252,33 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// Save and load: the docked bars come back: a visible data grid, a legend on the left and a customised toolbar
-		// (Binary); in XML the bar list ends, and a chart with the default Lines gallery loads as Lines and can change gallery
+		// Save and load: the docked bars come back as the chart's own (Binary and XML): a visible data grid, a legend on
+		// the left and a customised toolbar; in XML the bar list ends, and a chart with the default Lines gallery loads as
+		// Lines and can change gallery
 		[Fact]
 		public void BarsAndDefaultGalleryComeBack()
 		{
-			using (var host = new ChartForm())
-			using (var other = new ChartForm())
-			{
-				Chart saved = host.Chart;
-				saved.DataGrid.Visible = true;
-				saved.LegendBox.Visible = true;
-				saved.LegendBox.Dock = DockArea.Left;
-				saved.ToolBar.Insert(0, new ToolBarItem(CommandId.Gallery));
-				Reload(saved, FileFormat.Binary, other.Chart);
-				Assert.True(other.Chart.DataGrid.Visible);
-				Assert.True(other.Chart.LegendBox.Visible);
-				Assert.Equal(DockArea.Left, other.Chart.LegendBox.Dock);
-				Assert.Equal((int)CommandId.Gallery, other.Chart.ToolBar[0].CommandId);
-				using (Bitmap picture = other.Picture())
-					Assert.Equal(other.Chart.Size, picture.Size);
-			}
+			foreach (FileFormat format in new[] { FileFormat.Binary, FileFormat.Xml })
+				using (var host = new ChartForm())
+				using (var other = new ChartForm())
+				{
+					Chart saved = host.Chart, loaded = other.Chart;
+					saved.DataGrid.Visible = true;
+					saved.LegendBox.Visible = true;
+					saved.LegendBox.Dock = DockArea.Left;
+					saved.ToolBar.Insert(0, new ToolBarItem(CommandId.Gallery));
+					Reload(saved, format, loaded);
+					Assert.True(loaded.DataGrid.Visible);
+					Assert.True(loaded.LegendBox.Visible);
+					Assert.Equal(DockArea.Left, loaded.LegendBox.Dock);
+					Assert.Equal((int)CommandId.Gallery, loaded.ToolBar[0].CommandId);
+					other.Picture().Dispose();
+					int left = PlotPixels.Plot(loaded).Left;
+					loaded.LegendBox.Visible = false;	// the legend docked on the left is the chart's LegendBox
+					using (Bitmap picture = other.Picture())
+						Assert.Equal(loaded.Size, picture.Size);
+					Assert.True(PlotPixels.Plot(loaded).Left < left, format.ToString());
+				}
 			using (var host = new ChartForm())
 			using (var other = new ChartForm())
 			{

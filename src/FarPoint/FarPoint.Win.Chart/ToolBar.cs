@@ -52,7 +52,7 @@ namespace DravoTec.WinForms
 				return;
 			}
 			this.toolBarFlags = (ToolBarFlags)persist.Serialize("Flags", (Enum)this.toolBarFlags, (Enum)default(ToolBarFlags));
-			this.commands = (ICommandCollection)persist.Serialize("Commands", this.commands, null, ObjFlags.None);
+			this.commands = (ICommandCollection)persist.Serialize("Commands", this.commands, null, ObjFlags.ByReference);
 			if ((this.toolBarFlags & ToolBarFlags.Dirty) != 0)
 			{
 				this.items = (ToolBarItem[])persist.Serialize("Items", this.items, null, ObjFlags.Shared);

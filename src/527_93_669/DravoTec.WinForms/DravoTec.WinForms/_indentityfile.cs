@@ -47,6 +47,7 @@ namespace DravoTec.WinForms
 		private const DravoTec.WinForms.Internal.ObjFlags ExternalTypeFlag = (DravoTec.WinForms.Internal.ObjFlags)64;
 		private const DravoTec.WinForms.Internal.ObjFlags NoTypeFlag = (DravoTec.WinForms.Internal.ObjFlags)128;
 		private const DravoTec.WinForms.Internal.ObjFlags TypedItems = (DravoTec.WinForms.Internal.ObjFlags)512;
+		private const DravoTec.WinForms.Internal.ObjFlags ByReference = (DravoTec.WinForms.Internal.ObjFlags)1024;
 		private System.IO.TextWriter writer;
 		private DravoTec.WinForms.Internal.PersFlags flags;
 		private int fileContents;
@@ -57,6 +58,7 @@ namespace DravoTec.WinForms
 		private System.Globalization.CultureInfo culture;
 		private string rootName;
 		private XmlPersistWriter.ElementStack elements;
+		private System.Collections.ArrayList written = new System.Collections.ArrayList();	// objects in the order the reader lists them
 		public XmlPersistWriter(System.IO.Stream stream, System.Globalization.CultureInfo culture, DravoTec.WinForms.Internal.PersFlags flags)
 		{
 			this.writer = new System.IO.StreamWriter(stream, System.Text.Encoding.UTF8);
@@ -325,8 +327,15 @@ namespace DravoTec.WinForms
 			bool flag = false;
 			if (value == null)
 			{
+				this.written.Add(null);
 				return null;
 			}
+			if ((flags & ByReference) != 0 && this.written.Contains(value))
+			{
+				this.WriteValue(name, this.written.IndexOf(value), null);
+				return value;
+			}
+			int firstWritten = this.written.Count;
 			if (name != null)
 			{
 				name = name.ToUpper(this.culture);
@@ -388,10 +397,11 @@ namespace DravoTec.WinForms
 			{
 				this.SerializeItems(value, flags | IndexedItems);
 			}
-			if (flag)
+			if (flag && !this.EndElement((flags & ExternalTypeFlag) == 0 && string.IsNullOrEmpty(attributes)))
 			{
-				this.EndElement((flags & ExternalTypeFlag) == 0 && string.IsNullOrEmpty(attributes));
+				this.written.RemoveRange(firstWritten, this.written.Count - firstWritten);	// the reader finds no element, nor what was in it
 			}
+			this.written.Add(value);
 			return value;
 		}
 		private void SerializeItems(object value, DravoTec.WinForms.Internal.ObjFlags flags)

@@ -506,7 +506,7 @@ namespace DravoTec.WinForms.Internal
 
                     ipbObjectOwner.Serialize("_Pos", ref iPos, 0);
 
-                    ipbObjectOwner.Serialize("_Contents", bar, null, ObjFlags.DeserializeWithInit);
+                    ipbObjectOwner.Serialize("_Contents", bar, null, ObjFlags.DeserializeWithInit | ObjFlags.ByReference);
                 }
 
                 // a zero position marks the end of the bar list (written in XML too, where a default is left out)
@@ -523,7 +523,7 @@ namespace DravoTec.WinForms.Internal
                         break;
                     }
 
-                    IDockableBar bar = (IDockableBar)ipbObjectOwner.Serialize("_Contents", null, null, ObjFlags.DeserializeWithInit);
+                    IDockableBar bar = (IDockableBar)ipbObjectOwner.Serialize("_Contents", null, null, ObjFlags.DeserializeWithInit | ObjFlags.ByReference);
                     Add(bar, false);
                 }
             }

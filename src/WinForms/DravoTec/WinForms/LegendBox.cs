@@ -939,13 +939,6 @@ namespace DravoTec.WinForms
 				return DockArea.Top;
 			}
 		}
-		protected override bool DefaultVisible
-		{
-			get
-			{
-				return true;
-			}
-		}
 		[NotifyParentProperty(true)]
 		public Color TextColor
 		{
