@@ -154,7 +154,7 @@ namespace DravoTec.WinForms {
 			} set {
 				cluster = value;
 				EnsureEnabled();
-				Repaint((RepaintFlags)(RepaintFlags.Redraw | RepaintFlags.DoNotAnimate));
+				Repaint((RepaintFlags)(RepaintFlags.Redraw | RepaintFlags.DoNotAnimate | RepaintFlags.View3D));
 			}
 		}
 
@@ -183,7 +183,7 @@ namespace DravoTec.WinForms {
 			} set {
 				rotated = value;
 				EnsureEnabled();
-				Repaint((RepaintFlags)(RepaintFlags.Curves | RepaintFlags.ResetCurves | RepaintFlags.Labels | RepaintFlags.RecalculateScale | RepaintFlags.LegendNeedsUpdate | RepaintFlags.Redraw | RepaintFlags.DoNotAnimate));
+				Repaint((RepaintFlags)(RepaintFlags.Curves | RepaintFlags.ResetCurves | RepaintFlags.Labels | RepaintFlags.RecalculateScale | RepaintFlags.LegendNeedsUpdate | RepaintFlags.Redraw | RepaintFlags.DoNotAnimate | RepaintFlags.View3D));
 			}
 		}
 

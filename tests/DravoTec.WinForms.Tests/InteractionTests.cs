@@ -253,6 +253,27 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
+		// Issue 21: Rotate enables Rotate X, which turns the view; Cluster set from code shows on its button
+		[Fact]
+		public void ToolBarRotateEnablesRotateXAndClusterShowsItsState()
+		{
+			using (var host = new ChartForm())
+			{
+				Chart chart = Bars(host);
+				ToolBar toolBar = chart.ToolBar;
+				toolBar.Visible = true;
+				Application.DoEvents();
+				ClickCommand(chart, toolBar, CommandId.Show3D);
+				ClickCommand(chart, toolBar, CommandId.View3D);
+				Assert.True(chart.Commands[CommandId.View3D].Checked);
+				int angleX = chart.View3D.AngleX;
+				ClickCommand(chart, toolBar, CommandId.RotateX);
+				Assert.NotEqual(angleX, chart.View3D.AngleX);
+				chart.View3D.Cluster = !chart.View3D.Cluster;
+				Assert.Equal(chart.View3D.Cluster, chart.Commands[CommandId.Cluster].Checked);
+			}
+		}
+
 		// The command groups of J16: checking a member of a group unchecks its sibling; a pushed member runs the command of the group head
 		// with its offset; a selector child moves its parent's selection and image
 		[Fact]
