@@ -100,6 +100,7 @@ namespace DravoTec.WinForms
 			if (img != null)
 			{
 				img.Dispose();
+				img = null;
 			}
 			if (length != 0)
 			{
