@@ -81,8 +81,9 @@ namespace DravoTec.WinForms
             {
                 if (__toolBar != value)
                 {
+                    int __id = __command != null ? __command.ID : __commandID;
                     __toolBar = value;
-                    CommandId = __commandID; // Rebinds
+                    CommandId = __id; // Rebinds
                 }
             }
         }
