@@ -310,7 +310,7 @@ namespace DravoTec.WinForms
 			set 
 			{ 
 				m_sharedSeries = value;
-				if (m_data2 != null)
+				if (value && m_data2 != null)
 					SetSize(1, m_pointCount, true);
 			}
 		}
