@@ -265,6 +265,8 @@ namespace DravoTec.WinForms
 		{
 			UpdateText(index, string.Empty);
 			base.RemoveAt(index);
+			if (index <= this.m_widestIndex || index <= this.m_tallestIndex)
+				m_extentValid = false;
 		}
 
 		public override void Clear()
