@@ -137,9 +137,11 @@ namespace DravoTec.WinForms.DataProviders
                 dateFormat = culture.DateTimeFormat.ShortDatePattern;
 
             line = m_reader.ReadLine();
+            if (line == null)
+                return properties = new PropertyDescriptorCollection(new PropertyDescriptor[0]);
 
             // a line starting with a separator has an unnamed first column holding the legends
-            char first = line[0];
+            char first = (line.Length != 0) ? line[0] : '\0';
             char[] seps = separators;
             for (int i = 0; i < seps.Length; ++i)
             {
@@ -182,7 +184,7 @@ namespace DravoTec.WinForms.DataProviders
             if (allStrings || m_bColumnHeaders)
             {
                 line = m_reader.ReadLine();
-                length = line.Length;
+                length = (line != null) ? line.Length : 0;
                 position = 0;
                 index = 0;
                 if (hasLegend)
@@ -190,7 +192,7 @@ namespace DravoTec.WinForms.DataProviders
                     GetValueStr(line, length, ref position, true);
                     index++;
                 }
-                for (; index < m_nFieldCount; index++)
+                for (; line != null && index < m_nFieldCount; index++)
                 {
                     flags = GetValueStr(line, length, ref position, true);
                     Type type = GuessType(flags);
@@ -252,11 +254,15 @@ namespace DravoTec.WinForms.DataProviders
 
         private void Initialize()
         {
-            separators = new char[] { ',', '\t' };
+            if (separators == null)
+                separators = new char[] { ',', '\t' };
             valueString = new StringBuilder();
             m_bColumnHeaders = false;
-            decimalSeparator = '.';
-            culture = new CultureInfo("en-US");
+            if (culture == null)
+            {
+                decimalSeparator = '.';
+                culture = new CultureInfo("en-US");
+            }
             properties = null;
         }
 
