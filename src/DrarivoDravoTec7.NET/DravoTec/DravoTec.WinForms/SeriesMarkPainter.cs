@@ -34,7 +34,7 @@ namespace DravoTec.WinForms
 				if (!IsMulti(MultiFlag.Gallery) && 
 					(m_scaleInfo.m_visibleSeriesCount == seriesCount))
 				{
-					m_currentSeries = p / yv.GetReqSeries();
+					m_currentSeries = p * yv.GetReqSeries();
 				}
 				else
 				{
