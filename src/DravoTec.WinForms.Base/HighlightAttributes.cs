@@ -116,7 +116,7 @@ namespace DravoTec.WinForms
 				HighlightEventArgs e = new HighlightEventArgs();
 				if (source.IsHighlight(m_Chart, new Point(x,y), e))
 				{
-					if (!m_Resolver.Equals(e.Resolver))
+					if (!object.Equals(m_Resolver, e.Resolver))
 					{
 						if ((e.Mode & HighlightModes.Immediate) != 0)
 							HighlightItem (source, e, false);
@@ -350,7 +350,7 @@ namespace DravoTec.WinForms
 		{
 			if (Highlighted_ != null && IsHighlighting)
 			{
-				if (halt && m_Resolver.Equals (e.Resolver))
+				if (halt && object.Equals(m_Resolver, e.Resolver))
 					return;
 
 				// the low flag bits carry the mode bits that are kept between highlights
