@@ -87,12 +87,14 @@ namespace DravoTec.WinForms.Internal {
 				System.Drawing.Rectangle bb;
 				this.GetTextBounds(pt, richChunks.GetSize(), out bb);
 
+				StringAlignment oldAlign=format.Alignment;
 				format.Alignment=StringAlignment.Near;
 				foreach (RichTextFragments.TextFragment tf in richChunks) {
 					bb.Width=tf.width;
 					gx.DrawStringAngle(tf.text, tf.font, tf.brush, bb, format, angle, pt);
 					bb.X += tf.width;
 				}
+				format.Alignment=oldAlign;
 				richChunks.ReleaseFonts();
 				richChunks=null;
 			}
@@ -137,6 +139,7 @@ namespace DravoTec.WinForms.Internal {
 				else gx.DrawStringAngle(tf.text, tf.font, tf.brush, bb, format, angle, rotatePoint);
 				bb.X += tf.width;
 			}
+			format.Alignment=linea;
 			richChunks.ReleaseFonts();
 			richChunks=null;
 		}
