@@ -138,13 +138,13 @@ namespace DravoTec.WinForms
 			{
 				zArea.left=zAreaTmp.left;
 				zArea.right=zAreaTmp.right;
-				zArea.bottom=xyPos;
-				zArea.top=zArea.bottom-nMove;
+				zArea.bottom=Math.Max(xyPos,xyPos-nMove);
+				zArea.top=Math.Min(xyPos,xyPos-nMove);
 			}
 			else
 			{
-				zArea.left=xyPos;
-				zArea.right=xyPos+nMove;
+				zArea.left=Math.Min(xyPos,xyPos+nMove);
+				zArea.right=Math.Max(xyPos,xyPos+nMove);
 				zArea.top=zAreaTmp.top;
 				zArea.bottom=zAreaTmp.bottom;
 			}
