@@ -106,6 +106,7 @@ namespace DravoTec.WinForms
             else if (this.m_penBorder == null || this.m_penBorder.Color.A != 0)
             {
                 pen = new Pen(Color.Transparent);
+                this.m_cachedLine = default(LineInfo);
             }
             if (pen == null)
             {
