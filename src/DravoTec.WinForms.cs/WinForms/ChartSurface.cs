@@ -863,6 +863,7 @@ namespace DravoTec.WinForms
 				credits.Dispose();
 				credits = null;
 			}
+			base.OnHandleDestroyed(e);
 		}
 		#endregion
 
