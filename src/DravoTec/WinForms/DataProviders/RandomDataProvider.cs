@@ -58,6 +58,15 @@ namespace DravoTec.WinForms.DataProviders
 				sorted = sortValues;
 			}
 
+			public void SetCount(int points)
+			{
+				if (points != count)
+				{
+					count = points;
+					samples = null;
+				}
+			}
+
 			public double GetSampleValue(Random random, double previous, int index, bool hasFromValues, bool isFromValue)
 			{
 				if (sorted)
@@ -180,6 +189,7 @@ namespace DravoTec.WinForms.DataProviders
 					pointCount = desiredPoints;
 				}
 			}
+			xValueRange.SetCount(pointCount);
 			position = -1;
 		}
 		#endregion
@@ -388,6 +398,7 @@ namespace DravoTec.WinForms.DataProviders
 			set
 			{
 				pointCount = value;
+				xValueRange.SetCount(pointCount);
 			}
 		}
 		#endregion
