@@ -432,7 +432,7 @@ namespace DravoTec.WinForms.Internal {
 				return true;
 			}
 			else if (destinationType == typeof(InstanceDescriptor)) {
-				return true;
+				return typeof(Color[]).GetConstructor(new Type[] { typeof(Color[]) }) != null;
 			}
 			return base.CanConvertTo(context, destinationType);
 		}
