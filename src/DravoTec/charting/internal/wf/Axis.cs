@@ -154,7 +154,7 @@ namespace DravoTec.WinForms
             if (title != null) {
                 title.Flags &= ~((TitleFlags) 8);
                 if (this.IsFarSide(scaleInfo)) {
-                    title.Dock = IsHorizontal(scaleInfo) ? DockArea.Top : DockArea.Left;
+                    title.Dock = IsHorizontal(scaleInfo) ? DockArea.Top : DockArea.Right;
                 } else if (IsHorizontal(scaleInfo)) {
                     title.Dock = DockArea.Bottom;
                 } else {
