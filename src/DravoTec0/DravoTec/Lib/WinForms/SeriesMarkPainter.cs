@@ -32,7 +32,10 @@ namespace DravoTec.WinForms
                 m_currentPoint -= m_pointSign;
             value = m_scaleInfo.m_data.Y[m_currentSeries, m_currentPoint];
             if (DataValues.IsHiddenValue(value))
+            {
+                m_currentPoint = savedPoint;
                 return;
+            }
             offset = m_labelOffset;
             angle = m_attributesThis.pointLabels.angle * 10;
             styles = DravoTec.WinForms.Internal.DrawTextStyles.NoClipping;
