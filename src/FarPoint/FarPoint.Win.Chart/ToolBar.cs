@@ -281,7 +281,7 @@ namespace DravoTec.WinForms
 			Color backColor = this.BackColor;
 			AdornmentPainter.GetShadeColors(backColor, out backColor, out backColor);
 			commandPaint.painterBack = this;
-			commandPaint.brushBack = new SolidBrush(Color.Red);
+			commandPaint.brushBack = new SolidBrush(backColor);
 			commandPaint.penSeparatorDark = null;
 			commandPaint.penSeparatorLight = null;
 			commandPaint.fontText = this.Font;
@@ -808,6 +808,7 @@ namespace DravoTec.WinForms
 				this.items = new ToolBarItem[position + 1];
 				this.FillEmptyItems(this.items, 0, position + 1);
 				this.items[position] = item;
+				this.SetItems(this.items);
 				return;
 			}
 			int length = this.items.Length;
