@@ -713,7 +713,7 @@ public sealed class Pie : Internal.IGalleryType, Internal.IGalleryTypeHitTest, I
 					return true;
 				}
 
-				if( !show3D || !(angle >= Math.PI) )
+				if( !show3D || !(angle >= 180) )
 					return false;
 
 				pmb.m_currentPoint = point;
