@@ -284,7 +284,7 @@ namespace DravoTec.WinForms
 			else
 			{
 				bool isOrdinal;
-				info.m_pLabel.GetTextExtent( m_gx, m_labelFont, false, out isOrdinal );
+				szTmp = info.m_pLabel.GetTextExtent( m_gx, m_labelFont, false, out isOrdinal );
 			}
 			info.m_szSizeLabel.Width += szTmp.Width;
 		}
