@@ -55,6 +55,7 @@ namespace DravoTec.WinForms {
     uint bits = (uint)flags;
     bits = LayoutHelper.a(pb, "Reload", bits, (uint)LinkFlags.ReloadFlag, false, true);
     bits = LayoutHelper.a(pb, "PostBack", bits, (uint)LinkFlags.PostBackFlag, !((flags & LinkFlags.ExplicitPostBackFlag) == 0), true);
+    flags = (LinkFlags)bits;
     UpdateScriptingFlag();
    }
    else {
