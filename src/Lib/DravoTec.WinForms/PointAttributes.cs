@@ -519,7 +519,11 @@ namespace DravoTec.WinForms
 			}
 			set
 			{
-				AdornmentPainter.DisposeObject(GetAttribute(AttributeCode.PointLabels_Font, usePalette: false));
+				object oldFont = GetAttribute(AttributeCode.PointLabels_Font, usePalette: false);
+				if (oldFont != value)
+				{
+					AdornmentPainter.DisposeObject(oldFont);
+				}
 				SetAttribute(AttributeCode.PointLabels_Font, value);
 				Repaint(RepaintFlags.Data);
 			}
