@@ -308,7 +308,7 @@ namespace DravoTec.WinForms {
 						// Uncheck the sibling that was checked in the parent's list
 						foreach (int subId in parent.SubCommands) {
 							int subIndex = FindIndex(subId);
-							ICommand sibling = commands[subIndex];
+							ICommand sibling = GetCommandByIndex(subIndex);
 							if ((sibling.State & StateChecked) != 0) {
 								oldIndex = subIndex;
 								oldId = subId;
@@ -682,7 +682,7 @@ namespace DravoTec.WinForms {
 		}
 
 		public void CopyTo(Command[] items, int index) {
-			commands.CopyTo(items, index);
+			Array.Copy(commands, 0, items, index, commandCount);
 		}
 
 		public int Count {
@@ -700,7 +700,7 @@ namespace DravoTec.WinForms {
 		#region ICollection Implementation
 
 		void ICollection.CopyTo(Array items, int index) {
-			commands.CopyTo(items, index);
+			Array.Copy(commands, 0, items, index, commandCount);
 		}
 
 		bool ICollection.IsSynchronized {
