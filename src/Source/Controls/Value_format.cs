@@ -43,6 +43,7 @@ namespace DravoTec.WinForms
 				if (!write) {
 					this.customFormat = null;
 					this.separatorIndex = -1;
+					flags &= ~FormatFlags.HasCustomFormat;
 				}
 				data.Serialize("CustomFormat", ref this.customFormat);
 				if (!write && !string.IsNullOrEmpty(this.customFormat)) {
@@ -70,13 +71,13 @@ namespace DravoTec.WinForms
 		}
 
 		internal void UpdateFormat(bool notify) {
-			if ((flags & FormatFlags.HasCustomFormat) != 0)
-				return;
+			bool custom = (flags & FormatFlags.HasCustomFormat) != 0;
 			char origChar = FirstFormatChar();
-			this.customFormat = this.GetDefaultFormat();
+			if (!custom)
+				this.customFormat = this.GetDefaultFormat();
 			if (notify && ambient != null) {
 				RepaintFlags rp = affectedMargins | RepaintFlags.Aspect | RepaintFlags.DesignerNotify;
-				if (FirstFormatChar() != origChar)
+				if (custom || FirstFormatChar() != origChar)
 					rp |= RepaintFlags.ReloadAxisScale;
 				ambient.Repaint(rp);
 			}
