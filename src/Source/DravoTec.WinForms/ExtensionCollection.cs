@@ -48,8 +48,10 @@ namespace DravoTec.WinForms
 			set
 			{
 				Detach(this.items[index]);
+				RemoveGalleryCommands(this.items[index]);
 				this.items[index] = value;
 				Attach(value);
+				AddGalleryCommands(value);
 			}
 		}
 
