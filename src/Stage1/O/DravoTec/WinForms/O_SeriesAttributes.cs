@@ -286,7 +286,7 @@ namespace DravoTec.WinForms
                 attributes.galleryTypeEx = GalleryTypeEx;
                 attributes.galleryType = GalleryType;
                 attributes.typeProp = TypeProp;
-                attributes.galleryIndex = this.galleryIndex;
+                attributes.galleryIndex = GalleryIndex;
 			}
             return changed;
         }
