@@ -267,7 +267,7 @@ namespace DravoTec.WinForms
 							break;
 
 						case 'v' :
-							value = dr.Y[series, point + valueIndex] / ay.ScaleUnit;
+							value = dr.Y[series, (point + valueIndex) % points] / ay.ScaleUnit;
 							valueIndex++;
 							break;
 
