@@ -267,6 +267,8 @@ namespace DravoTec.WinForms
 					int result;
 					this.cmds.PushCommandTree(null, this.pos, this, out result);
 				}
+				if (this.Checked != value)
+					this.state ^= Internal.CommandStates.Checked;
 			}
 		}
 
