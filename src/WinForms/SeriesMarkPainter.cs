@@ -185,8 +185,9 @@ namespace DravoTec.WinForms {
 			if ((yy == null && !pointLabels.borderColor.IsEmpty) || (ys & (MultiFlag.PointLabelBorderColor | MultiFlag.PointLabelBorderWidth)) != 0) {
 				if (yy != null && zi == null) {
 					yy.Dispose();
+					yy = null;
 				}
-				if (!pointLabels.backColor.IsEmpty) {
+				if (!pointLabels.borderColor.IsEmpty) {
 					yy = GeometryUtil.a(pointLabels.borderColor, pointLabels.borderWidth);
 				}
 			}
