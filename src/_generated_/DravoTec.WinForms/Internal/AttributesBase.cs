@@ -281,7 +281,7 @@ namespace DravoTec.WinForms.Internal
                     break;
 
                 case AttributeCode.Pattern:
-                    this.pattern = (HatchStyle) ((short) thisValue);
+                    this.pattern = (HatchStyle) Convert.ToInt32(thisValue);
                     break;
 
                 case AttributeCode.FillMode:
