@@ -32,7 +32,7 @@ namespace DravoTec.WinForms
 
                 if (!IsMulti(MultiFlag.Gallery) && num2 == m_scaleInfo.m_visibleSeriesCount)
                 {
-                    m_currentSeries = cell / ul.GetReqSeries();
+                    m_currentSeries = cell * ul.GetReqSeries();
                 }
                 else
                 {
