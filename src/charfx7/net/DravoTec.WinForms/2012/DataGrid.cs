@@ -76,7 +76,7 @@ namespace DravoTec.WinForms
                     }
                 }
                 if (highlightState != HighlightState.Highlighted) {
-                    styleChanged = this.grid.a(this.graphics, column, row, bounds, ref this.font, ref this.textColor);
+                    styleChanged |= this.grid.a(this.graphics, column, row, bounds, ref this.font, ref this.textColor);
                 }
                 if (text != null) {
                     clientBounds = bounds;
