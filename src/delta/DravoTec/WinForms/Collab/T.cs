@@ -250,9 +250,12 @@ namespace DravoTec.WinForms
 			if((uo == null && !m_attributesThis.pointLabels.borderColor.IsEmpty) || (ui&(Internal.MultiFlag.PointLabelBorderColor|Internal.MultiFlag.PointLabelBorderWidth))!=0)
 			{
 				if(uo != null && uy == null)
+				{
 					uo.Dispose();
+					uo = null;
+				}
 
-				if(!m_attributesThis.pointLabels.backColor.IsEmpty)
+				if(!m_attributesThis.pointLabels.borderColor.IsEmpty)
 					uo = MathHelper.a(m_attributesThis.pointLabels.borderColor, (float) m_attributesThis.pointLabels.borderWidth);
 			}
 		}
