@@ -85,6 +85,7 @@ namespace DravoTec.WinForms
 					bestMode = mode;
 			}
 			ApplyLabelLayoutMode(bestMode);
+			LayoutSteps(scaleInfo, dStepNew, availableSpace, szName, hasLabels);
 
 			if (axisStyles != as_ || nAngle != labelAngle)
 				Repaint(repaintFlags);
