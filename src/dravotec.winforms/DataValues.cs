@@ -843,7 +843,7 @@ namespace DravoTec.WinForms
 			int sourcePoints= sourceData.Points;
 			Axis axisX= ambient.GlobalAttributes.axisX;
 
-			double start= valuesX.HasData ? ( ( IDataArray ) valuesX )[ 0, 0 ] : axisX.Min;
+			double start= sourceData.valuesX.HasData ? ( ( IDataArray ) sourceData.valuesX )[ 0, 0 ] : axisX.Min;
 			if( start == double.MaxValue )
 				start= 0;
 
