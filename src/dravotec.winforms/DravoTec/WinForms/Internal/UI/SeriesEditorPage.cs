@@ -513,6 +513,10 @@ namespace DravoTec.WinForms.Internal.UI
         private void DrawBorderStyleItem(object sender, DrawItemEventArgs e)
         {
             this.DrawItemBackground(sender, e);
+            if (e.Index < 0)
+            {
+                return;
+            }
             Pen pen = this.CreateItemPen(2, (DashStyle) e.Index);
             int y = (e.Bounds.Y + e.Bounds.Bottom) / 2;
             e.Graphics.DrawLine(pen, e.Bounds.X + 2, y, e.Bounds.Right - 2, y);
