@@ -490,7 +490,7 @@ namespace DravoTec.WinForms
 				g.FillRectangle(brush, left, top, wid, hei);
 			if (be == BorderEffect.Shadow)
 				DrawBoxShadow(g, left, top, wid, hei, (flag & Flag3D.Horizontal) != 0);
-			if (pen.Color == Color.Transparent)
+			if (pen != null && pen.Color == Color.Transparent)
 				return;
 
 			if (be == BorderEffect.Raised)
@@ -1392,9 +1392,9 @@ namespace DravoTec.WinForms
 			if (dxh == 0)
 			{
 				count = GetConeSides(sides, xc, pt2.y, zc, halfWidth, halfDepth, bottom, out step, pt2.x);
-				for (i = 0; i < sides; i++)
+				for (i = 0; i < count; i++)
 					top[i] = bottom[i];
-				for (i = 0; i < sides; i++)
+				for (i = 0; i < count; i++)
 					top[i].y = pt1.y;
 			}
 			else
@@ -1504,7 +1504,7 @@ namespace DravoTec.WinForms
 				}
 			}
 
-			if (!m_att.Enabled && (flag & Flag3D.InternalBorder) == 0 && ((int)borderEffect != 0 || pen.Color != Color.Transparent))
+			if (!m_att.Enabled && (flag & Flag3D.InternalBorder) == 0 && ((int)borderEffect != 0 || (pen != null && pen.Color != Color.Transparent)))
 			{
 				if (outline == null)
 				{
