@@ -327,9 +327,15 @@ namespace DravoTec.WinForms
 		{
             this.chart.BeginUpdate();
             this.localFlags |= LocalFlags.Reading;
-            this.ReadAllData();
-            this.localFlags &= ~LocalFlags.Reading;
-            this.chart.EndUpdate();
+            try
+            {
+                this.ReadAllData();
+            }
+            finally
+            {
+                this.localFlags &= ~LocalFlags.Reading;
+                this.chart.EndUpdate();
+            }
         }
 
 		private void ReadAllData()
