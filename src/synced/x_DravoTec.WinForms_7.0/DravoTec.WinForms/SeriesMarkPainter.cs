@@ -27,7 +27,10 @@ namespace DravoTec.WinForms
 
 			double pointValue = m_scaleInfo.m_data.Y[m_currentSeries, m_currentPoint];
 			if (DataValues.b(pointValue))
+			{
+				m_currentPoint = savedPoint;
 				return;
+			}
 
 			Point p = m_labelOffset;
 			int iMarkerAngle = m_attributesThis.pointLabels.angle * 10;
