@@ -90,7 +90,7 @@ namespace DravoTec.WinForms
             for (position = 0; position < total; position++)
             {
                 int listIndex = transposed ? slot * height + line : position;
-                int id = listIndex <= count ? subCommands[listIndex] : -1;
+                int id = listIndex < count ? subCommands[listIndex] : -1;
                 if (id == -1 || (info.Style & CommandStyles.VirtualList) != 0)
                 {
                     subCommand = null;
