@@ -286,6 +286,7 @@ namespace DravoTec.WinForms
 		protected override void OnHandleDestroyed(EventArgs e)
 		{
 			tooltips.DisposeTimer();
+			base.OnHandleDestroyed(e);
 		}
 		#endregion
 
