@@ -357,6 +357,8 @@ namespace DravoTec.WinForms.Internal.UI
         private void OnDrawStyleItem(object A_0, DrawItemEventArgs A_1)
         {
             DrawItemBackground (A_0,A_1);
+            if (A_1.Index < 0)
+                return;
             Pen p = new Pen(gridColor,2);
             p.DashStyle = (DashStyle)A_1.Index;
 
