@@ -28,7 +28,7 @@ namespace DravoTec.WinForms {
 					}
 				}
 				if (state != HighlightState.Highlighted) {
-					styled = this.owner.PaintCell(graphics, row, column, bounds, ref this.currentFont, ref this.highlightColor);
+					styled |= this.owner.PaintCell(graphics, row, column, bounds, ref this.currentFont, ref this.highlightColor);
 				}
 				if (text != null) {
 					Rectangle savedBounds = bounds;
