@@ -339,6 +339,14 @@ namespace DravoTec.WinForms.Tests
 						Assert.True(changed > 5000);
 					}
 				}
+				// a hatch pattern given back as the chart holds it is kept
+				chart.Series[1].Pattern = HatchStyle.Cross;
+				chart.Series[1].Pattern = chart.Series[1].Pattern;
+				using (Bitmap hatched = host.Picture())
+				{
+					Assert.Equal(HatchStyle.Cross, chart.Series[1].Pattern);
+					Assert.True(PlotPixels.Count(hatched, Color.Blue, PlotPixels.Plot(chart)) > 1000);
+				}
 			}
 		}
 

@@ -326,6 +326,14 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(new DateTime(2024, 1, 5), columns["Day"].GetValue(row));
 			Assert.Equal(-4.0, columns["Value"].GetValue(row));
 			Assert.False(((IDataProvider)provider).MoveNext());
+
+			// separators set before Open are kept; a file of a header only has no rows, an empty one no columns
+			provider = new TextProvider();
+			provider.Separators = ";";
+			provider.Open(new StringReader("Day;Value\n"));
+			Assert.Equal(2, ((IDataProvider)provider).GetItemProperties().Count);
+			Assert.False(((IDataProvider)provider).MoveNext());
+			Assert.Empty(((IDataProvider)new TextProvider(new StringReader(""))).GetItemProperties());
 		}
 
 		// J6: a chart given no data paints sample data; RandomData shapes it, before and after the first paint

@@ -250,6 +250,9 @@ namespace DravoTec.WinForms.Tests
 				toolBar.Clear();
 				Assert.Equal(0, toolBar.Length);
 				Assert.Equal(-1, toolBar.FindCommand(CommandId.Gallery));
+				// an item inserted into the empty bar is laid out
+				toolBar.Insert(0, new ToolBarItem((int)CommandId.Show3D));
+				Assert.False(toolBar[0].bounds.IsEmpty);
 			}
 		}
 
