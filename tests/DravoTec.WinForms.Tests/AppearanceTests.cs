@@ -165,7 +165,7 @@ namespace DravoTec.WinForms.Tests
 			public bool PaintRecalc(IGraphicsEx gx, Rectangle r, bool printing) { return false; }
 		}
 
-		// J33: extensions added to the chart get the mouse on the plot in turn until one handles it, and paint over the chart
+		// extensions added to the chart get the mouse on the plot in turn until one handles it, and paint over the chart
 		[Fact]
 		public void ExtensionsGetTheMouseInTurnAndPaintOverTheChart()
 		{
@@ -215,7 +215,7 @@ namespace DravoTec.WinForms.Tests
 			Assert.Null(extensions.a(29952, out subType));
 		}
 
-		// J26: each point takes the attributes of the condition its value (or its position) meets, unless the callback
+		// each point takes the attributes of the condition its value (or its position) meets, unless the callback
 		// takes them away; the conditions with a text join the legend
 		[Fact]
 		public void ConditionalAttributesColourThePointsTheyMatch()
@@ -270,7 +270,7 @@ namespace DravoTec.WinForms.Tests
 			Assert.True(new Condition().Evaluate(double.MaxValue));
 		}
 
-		// J27: PrePaint paints under the chart and PostPaint over it; with ChartStyles.PaintMarker a PrePaintMarker handler
+		// PrePaint paints under the chart and PostPaint over it; with ChartStyles.PaintMarker a PrePaintMarker handler
 		// that sets Handled leaves the point out, and PaintMarker gets the others
 		[Fact]
 		public void PaintHooksDrawUnderAndOverTheChartAndCanLeaveAPointOut()
@@ -307,7 +307,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J24: each series and a single point paint in their own colour, and the 3D view turns the picture
+		// each series and a single point paint in their own colour, and the 3D view turns the picture
 		[Fact]
 		public void SeriesAndPointColoursAndThe3DViewShowInThePicture()
 		{
@@ -350,7 +350,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J24: a border colour set on all series, or on one, is drawn instead of the border effect they inherit
+		// a border colour set on all series, or on one, is drawn instead of the border effect they inherit
 		[Fact]
 		public void BorderColourIsDrawnInsteadOfTheInheritedEffect()
 		{
@@ -375,7 +375,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J24: horizontal bars lie across the plot, a row a point from the bottom up, as long as the Y axis maps their value
+		// horizontal bars lie across the plot, a row a point from the bottom up, as long as the Y axis maps their value
 		[Fact]
 		public void HorizontalBarsLieAcrossThePlotOneRowAPoint()
 		{
@@ -405,7 +405,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J25: point labels show the values above the points; with Notify on the Y axis GetPointLabel gets each label and
+		// point labels show the values above the points; with Notify on the Y axis GetPointLabel gets each label and
 		// can drop it
 		[Fact]
 		public void PointLabelsShowTheValuesAndTheEventCanDropThem()

@@ -112,7 +112,7 @@ namespace DravoTec.WinForms.Tests
 			return count;
 		}
 
-		// J10: the scale set on the Y axis places the bars, the axis converts both ways, and its labels come in its format
+		// the scale set on the Y axis places the bars, the axis converts both ways, and its labels come in its format
 		[Fact]
 		public void AxisScaleAndLabelFormatShapeThePaintedChart()
 		{
@@ -148,7 +148,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J10: a label angle and staggered labels set on the X axis stay through the layouts and turn the labels
+		// a label angle and staggered labels set on the X axis stay through the layouts and turn the labels
 		[Fact]
 		public void LabelAngleAndStaggeredStayThroughThePaint()
 		{
@@ -268,7 +268,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J11: a second pane takes its share of the plot by proportion, and the series put on it is drawn there by its axis
+		// a second pane takes its share of the plot by proportion, and the series put on it is drawn there by its axis
 		[Fact]
 		public void SecondPaneTakesItsShareOfThePlotAndShowsItsSeries()
 		{
@@ -307,7 +307,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J11: reading the title of a lone pane leaves it the whole plot area; a title with text takes its room
+		// reading the title of a lone pane leaves it the whole plot area; a title with text takes its room
 		[Fact]
 		public void LonePaneKeepsThePlotUntilItsTitleHasText()
 		{
@@ -325,7 +325,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J12: a section colours the band of its range and a custom grid line is drawn at its value; those with a text
+		// a section colours the band of its range and a custom grid line is drawn at its value; those with a text
 		// join the legend
 		[Fact]
 		public void SectionsAndCustomGridLinesAreDrawnAtTheirValuesAndListed()

@@ -36,7 +36,7 @@ namespace DravoTec.WinForms.Tests
 			return chart;
 		}
 
-		// J13: titles are drawn on the side they are docked to and take their room from the plot; an empty one takes none
+		// titles are drawn on the side they are docked to and take their room from the plot; an empty one takes none
 		[Fact]
 		public void TitlesAreDrawnWhereDockedAndTakeTheirRoom()
 		{
@@ -61,7 +61,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J14: the legend docks beside the plot with a swatch per series and its custom items, lies across it at the
+		// the legend docks beside the plot with a swatch per series and its custom items, lies across it at the
 		// bottom, keeps a width given by hand and fits its items again on SizeToFit
 		[Fact]
 		public void LegendListsTheSeriesBesideThePlotAndFitsItsItems()
@@ -97,7 +97,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J15: the data grid shows under the plot in its colours, and a cell takes the colour set on it
+		// the data grid shows under the plot in its colours, and a cell takes the colour set on it
 		[Fact]
 		public void DataGridShowsTheValuesInItsColours()
 		{

@@ -36,10 +36,10 @@ namespace DravoTec.WinForms.Tests
 			return text.ToString();
 		}
 
-		// J3: values set from code reach the chart: the values read back, the Y axis fits them, and the series
+		// values set from code reach the chart: the values read back, the Y axis fits them, and the series
 		// attributes follow a Data.Series that grew at once, before a commit or a paint
 		[Fact]
-		public void J3_ValuesSetFromCodeAreShownWithTheirOwnSeriesAttributes()
+		public void ValuesSetFromCodeAreShownWithTheirOwnSeriesAttributes()
 		{
 			using (var host = new ChartForm())
 			{
@@ -133,9 +133,9 @@ namespace DravoTec.WinForms.Tests
 			return table;
 		}
 
-		// J4: a DataTable as the DataSource gives a series per numeric column, a point per row and the text column as labels
+		// a DataTable as the DataSource gives a series per numeric column, a point per row and the text column as labels
 		[Fact]
-		public void J4_DataTableAsDataSourceGivesTheChartItsColumnsAndRows()
+		public void DataTableAsDataSourceGivesTheChartItsColumnsAndRows()
 		{
 			using (var host = new ChartForm())
 			{
@@ -280,10 +280,10 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal(1, listChanges);
 		}
 
-		// J5: a delimited text file through a TextProvider: the header names the series, the first column labels the
+		// a delimited text file through a TextProvider: the header names the series, the first column labels the
 		// points; dates written with '-' in the provider's DateFormat are X values, a value that is no number is hidden
 		[Fact]
-		public void J5_TextFileAsDataSourceGivesTheChartItsColumnsAndRows()
+		public void TextFileAsDataSourceGivesTheChartItsColumnsAndRows()
 		{
 			string file = Path.GetTempFileName();
 			try
@@ -336,9 +336,9 @@ namespace DravoTec.WinForms.Tests
 			Assert.Empty(((IDataProvider)new TextProvider(new StringReader(""))).GetItemProperties());
 		}
 
-		// J6: a chart given no data paints sample data; RandomData shapes it, before and after the first paint
+		// a chart given no data paints sample data; RandomData shapes it, before and after the first paint
 		[Fact]
-		public void J6_ChartWithoutDataPaintsSampleDataShapedByRandomData()
+		public void ChartWithoutDataPaintsSampleDataShapedByRandomData()
 		{
 			using (var host = new ChartForm())
 			{
@@ -398,9 +398,9 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J7: streamed points fill the buffer, then scroll out the oldest or (Loop) overwrite it in place
+		// streamed points fill the buffer, then scroll out the oldest or (Loop) overwrite it in place
 		[Fact]
-		public void J7_RealTimeBufferKeepsTheLatestPointsAndScrollsOrLoopsOnceFull()
+		public void RealTimeBufferKeepsTheLatestPointsAndScrollsOrLoopsOnceFull()
 		{
 			foreach (RealTimeMode mode in new[] { RealTimeMode.Scroll, RealTimeMode.Loop })
 				using (var host = new ChartForm())
@@ -464,9 +464,9 @@ namespace DravoTec.WinForms.Tests
 			return string.Join(" ", text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
 		}
 
-		// J8: Compact shows one point per group of points, made by the compact formula, until UndoCompact
+		// Compact shows one point per group of points, made by the compact formula, until UndoCompact
 		[Fact]
-		public void J8_CompactShowsTheFormulaOfEachGroupUntilUndone()
+		public void CompactShowsTheFormulaOfEachGroupUntilUndone()
 		{
 			using (var host = new ChartForm())
 			{
@@ -513,9 +513,9 @@ namespace DravoTec.WinForms.Tests
 				.Invoke(surface, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, x, y, 0) });
 		}
 
-		// J9: with AllowDrag the user drags a marker up; DataChangedByUser reports the point and the value follows the mouse
+		// with AllowDrag the user drags a marker up; DataChangedByUser reports the point and the value follows the mouse
 		[Fact]
-		public void J9_DraggingAMarkerChangesItsValueAndRaisesDataChangedByUser()
+		public void DraggingAMarkerChangesItsValueAndRaisesDataChangedByUser()
 		{
 			using (var host = new ChartForm())
 			{
@@ -541,7 +541,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J9: a grid cell opens its editor with the value in the plain pattern of the axis format (not the custom format
+		// a grid cell opens its editor with the value in the plain pattern of the axis format (not the custom format
 		// of the labels), and the edited text is read back into a value with the same format
 		[Fact]
 		public void GridCellEditorShowsThePlainPatternAndReadsItBack()

@@ -51,7 +51,7 @@ namespace DravoTec.WinForms.Tests
 			return null;
 		}
 
-		// J32: the property dialog opens on the axis page; Apply writes its values to the axis and raises the Apply
+		// the property dialog opens on the axis page; Apply writes its values to the axis and raises the Apply
 		// command and ChangedByUser, and OK closes it with a true result
 		[Fact]
 		public void AxisPageAppliesItsScaleAndOkReturnsTrue()
@@ -86,7 +86,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J32: page -1 opens the whole dialog on its first page; its other pages open and paint their owner-drawn lists
+		// page -1 opens the whole dialog on its first page; its other pages open and paint their owner-drawn lists
 		[Fact]
 		public void WholeDialogOpensOnItsFirstPageAndItsPagesPaint()
 		{

@@ -128,9 +128,9 @@ namespace DravoTec.WinForms.Tests
 				return ChartForm.Count(picture, colour);
 		}
 
-		// J2: the gallery of the whole chart, then of one series: the second series turns from bars into a line
+		// the gallery of the whole chart, then of one series: the second series turns from bars into a line
 		[Fact]
-		public void J2_GalleryOfTheChartAndOfOneSeriesChangeThePicture()
+		public void GalleryOfTheChartAndOfOneSeriesChangeThePicture()
 		{
 			using (var host = new ChartForm())
 			{

@@ -5,7 +5,7 @@ namespace DravoTec.WinForms.Tests
 {
 	public class HostingTests
 	{
-		// J1: a chart docked on a shown form paints its data in the colours it was given
+		// a chart docked on a shown form paints its data in the colours it was given
 		[Fact]
 		public void ChartOnAFormPaintsItsBars()
 		{
@@ -26,7 +26,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J1: a font set on the chart sizes its texts; ResetFont goes back to the font of the form and the chart paints on
+		// a font set on the chart sizes its texts; ResetFont goes back to the font of the form and the chart paints on
 		[Fact]
 		public void ResetFontGoesBackToTheFormFont()
 		{

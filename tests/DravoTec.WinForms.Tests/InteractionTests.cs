@@ -176,7 +176,7 @@ namespace DravoTec.WinForms.Tests
 			return menu.MenuItems.Cast<MenuItem>().First(i => ItemText(i) == text);
 		}
 
-		// J16: the toolbar and the menu bar are docked with the default commands; a click on a button runs the
+		// the toolbar and the menu bar are docked with the default commands; a click on a button runs the
 		// predefined command (InternalCommand, Handled cancels it) or an added one (UserCommand); a disabled one none
 		[Fact]
 		public void ToolBarButtonsRunPredefinedAndUserCommands()
@@ -222,7 +222,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// Issue 15 (4, 5): the two-state buttons show the state of the chart, whether a click or the code changed it;
+		// the two-state buttons show the state of the chart, whether a click or the code changed it;
 		// a cleared toolbar has no items
 		[Fact]
 		public void ToolBarButtonsFollowTheChartAndClearLeavesNoItems()
@@ -256,7 +256,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// Issue 21: Rotate enables Rotate X, which turns the view; Cluster set from code shows on its button
+		// Rotate enables Rotate X, which turns the view; Cluster set from code shows on its button
 		[Fact]
 		public void ToolBarRotateEnablesRotateXAndClusterShowsItsState()
 		{
@@ -277,7 +277,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// The command groups of J16: checking a member of a group unchecks its sibling; a pushed member runs the command of the group head
+		// The command groups of the toolbar: checking a member of a group unchecks its sibling; a pushed member runs the command of the group head
 		// with its offset; a selector child moves its parent's selection and image
 		[Fact]
 		public void CommandGroupsCheckOneMemberAndReportTheHead()
@@ -308,7 +308,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J17: a right click on a bar opens the series menu; its items act on that series only; without
+		// a right click on a bar opens the series menu; its items act on that series only; without
 		// ContextMenus no menu opens
 		[Fact]
 		public void RightClickOnABarOpensTheMenuOfItsSeries()
@@ -334,7 +334,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// Issue 15 (2, 3): the Color item of the series menu draws the colour of the series; a custom grid line opens
+		// the Color item of the series menu draws the colour of the series; a custom grid line opens
 		// its own menu, whose Color item colours the line
 		[Fact]
 		public void SeriesAndGridLineMenusShowAndApplyTheirColour()
@@ -362,7 +362,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J18: HitTest finds the bar, the axis and the title under a point; the mouse events carry the same hit
+		// HitTest finds the bar, the axis and the title under a point; the mouse events carry the same hit
 		[Fact]
 		public void HitTestAndMouseEventsFindTheElementUnderTheMouse()
 		{
@@ -391,7 +391,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J19: over a bar the plot area gives the tooltip in ToolTipFormat, which GetTip may replace; the tooltip
+		// over a bar the plot area gives the tooltip in ToolTipFormat, which GetTip may replace; the tooltip
 		// helper shows it when its delay has passed; without ToolTips there is none
 		[Fact]
 		public void TooltipOverABarShowsItsFormattedValue()
@@ -424,7 +424,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J20 and issue 15 (1): a drag with Zoom on zooms the axes to the box and raises UserZooming and UserZoom;
+		// a drag with Zoom on zooms the axes to the box and raises UserZooming and UserZoom;
 		// a click on the arrow of the scroll bar scrolls one step; Zoom off shows the whole scale again
 		[Fact]
 		public void RubberBandDragZoomsAndTheScrollBarArrowScrollsOneStep()
@@ -467,7 +467,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J21 and issue 15 (1): a drag with Crosshairs on draws lines through the mouse and a tip with the values of
+		// a drag with Crosshairs on draws lines through the mouse and a tip with the values of
 		// the axes there, in their formats; the release erases both
 		[Fact]
 		public void CrosshairDragShowsTheValuesUnderTheMouseUntilTheRelease()
@@ -501,7 +501,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J22 and issue 15 (6): HighlightItem of a hit element, a series or a point raises Highlighting and dims the
+		// HighlightItem of a hit element, a series or a point raises Highlighting and dims the
 		// other series; ClearHighlight gives them their colours back
 		[Fact]
 		public void HighlightingASeriesDimsTheOthers()
@@ -536,7 +536,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J23 and issue 15 (7, 8): a click on a title, a bar of all series or of one series with a link raises
+		// a click on a title, a bar of all series or of one series with a link raises
 		// ProcessUrl with the url and its macros expanded for the element clicked
 		[Fact]
 		public void ClickOnALinkedElementRaisesProcessUrlWithItsMacrosExpanded()
@@ -586,7 +586,7 @@ namespace DravoTec.WinForms.Tests
 			Assert.True(PumpUntil(() => (Control.ModifierKeys == (Keys.Control | Keys.Shift | Keys.Alt)) == press, 1000));
 		}
 
-		// J35: a right press with Ctrl, Shift and Alt held shows the credits over a watermark; the balls roll in on
+		// a right press with Ctrl, Shift and Alt held shows the credits over a watermark; the balls roll in on
 		// the banner's timer; the next press hides them
 		[Fact]
 		public void ControlShiftAltRightPressShowsTheCredits()

@@ -11,7 +11,7 @@ namespace DravoTec.WinForms.Tests
 {
 	public class OutputTests
 	{
-		// J29: the chart exports a bitmap of the asked size with its border, background and bars, and its data as
+		// the chart exports a bitmap of the asked size with its border, background and bars, and its data as
 		// tab separated text: values in the format of their axis, a hidden value as an empty cell
 		[Fact]
 		public void ChartIsExportedAsBitmapAndText()
@@ -80,7 +80,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J30: the print settings a calling program sets are kept in the chart's file, and the page handler paints the
+		// the print settings a calling program sets are kept in the chart's file, and the page handler paints the
 		// chart inside the margins of the page
 		[Fact]
 		public void PrintSettingsAreKeptAndThePageIsPaintedInsideTheMargins()

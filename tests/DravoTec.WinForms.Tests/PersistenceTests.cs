@@ -161,7 +161,7 @@ namespace DravoTec.WinForms.Tests
 			into.Import(format, stream);
 		}
 
-		// J28: a chart saved as Binary and as XML loads into a second chart with its data, gallery, titles, colours and Y scale
+		// a chart saved as Binary and as XML loads into a second chart with its data, gallery, titles, colours and Y scale
 		[Fact]
 		public void SavedChartLoadsIntoAnotherChart()
 		{
@@ -292,7 +292,7 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// J31: personal settings are saved, loaded and restored to the default taken before the user changed the chart
+		// personal settings are saved, loaded and restored to the default taken before the user changed the chart
 		[Fact]
 		public void PersonalSettingsAreSavedLoadedAndRestored()
 		{

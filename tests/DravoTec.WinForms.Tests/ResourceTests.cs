@@ -57,7 +57,7 @@ namespace DravoTec.WinForms.Tests
 			Assert.Equal("3D view", check.Text);
 		}
 
-		// J34: a chart's culture and string table go with its file: a de-DE chart saved as XML loads its numbers in an
+		// a chart's culture and string table go with its file: a de-DE chart saved as XML loads its numbers in an
 		// invariant chart, which takes the culture and the overridden message (Binary carries the table too)
 		[Fact]
 		public void CultureAndStringTableTravelWithTheFile()
