@@ -20,15 +20,15 @@ namespace DravoTec.WinForms
 		private Control _owner;
 		private IContentProvider _text;
 
-		public TooltipController(Control owner, IContentProvider text, int initial, int reshow)
+		public TooltipController(Control owner, IContentProvider text, int initial, int autoPop)
 		{
 			_owner = owner;
 			_text = text;
 			toolTip = new ToolTip();
 			toolTip.Active = true;
 			toolTip.ShowAlways = true;
-			if (reshow > 0)
-				toolTip.AutoPopDelay = reshow;
+			if (autoPop > 0)
+				toolTip.AutoPopDelay = autoPop;
 			if (initial < 0)
 				initial = toolTip.InitialDelay;
 			// setup

@@ -18,7 +18,7 @@ namespace DravoTec.WinForms.Internal
 			Set(sName);
 		}
 
-		void IPersistable.Serialize(bool bLoading,IPersistBase pb)
+		void IPersistable.Serialize(bool saving,IPersistBase pb)
 		{
 			pb.Serialize("User",ref m_bUser,false);
 			if (m_bUser)
@@ -30,7 +30,7 @@ namespace DravoTec.WinForms.Internal
 			}
 
 			pb.Serialize("Name",ref m_sName);
-			if (bLoading)
+			if (saving)
 				return;
 
 			m_sName = FixPaletteName(m_sName);

@@ -284,7 +284,7 @@ namespace DravoTec.WinForms
 
 		#region IPersistable Members
 
-		void IPersistable.Serialize(bool bLoading, IPersistBase persist)
+		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
 			persist.Serialize("Series", ref m_Series, -3);
 			persist.Serialize("Point", ref m_Point, -3);

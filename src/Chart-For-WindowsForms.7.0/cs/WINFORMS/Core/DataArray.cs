@@ -72,13 +72,13 @@ namespace DravoTec.WinForms
 
 		#region IPersistable Members
 
-		void IPersistable.Serialize(bool bLoading, IPersistBase persist)
+		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
 			m_data2 = (double[][])persist.Serialize("Data", m_data2, null, ObjFlags.NoNull);
 
 			persist.Serialize("IsXValue", ref m_XValue, false);
 			persist.Serialize("Shared", ref m_sharedSeries, false);
-			if (!bLoading)
+			if (!saving)
 			{
 				if (m_data2 != null && m_data2.Length > 0)
 				{
