@@ -49,15 +49,15 @@ namespace DravoTec.WinForms {
 
 		public void			Dispose () {
 			ClearElements ();
-			if (aStyle != null)
-				aStyle.Dispose ();
+			if (defaultsPersist != null)
+				defaultsPersist.Dispose ();
 		}
 
 		protected string GetCurrentName () {
-			return file;
+			return namePrefix;
 		}
 
-		protected CultureInfo h () {
+		protected CultureInfo GetCulture () {
 			return culture;
 		}
 
@@ -475,10 +475,10 @@ namespace DravoTec.WinForms {
 					if ((objRet != null) && ((flags & PersFlags.Reading) == 0)) {
 						o = objRet as IPersistable;
 						if (o != null) {
-							if (aStyle == null)
-								aStyle = new PersistSerializer (PersFlags.None);
+							if (defaultsPersist == null)
+								defaultsPersist = new PersistSerializer (PersFlags.None);
 
-							o.Serialize (false, aStyle);
+							o.Serialize (false, defaultsPersist);
 						}
 					}
 
@@ -526,20 +526,20 @@ namespace DravoTec.WinForms {
 
 				o = objRet as IPersistable;
 				if (o != null) {
-					string FileNameTmp = null;
+					string savedPrefix = null;
 
 					if ((objFlags & ObjFlags.Prefixed) != 0) {
-						FileNameTmp = file;
-						if (FileNameTmp == null)
-							file = path;
+						savedPrefix = namePrefix;
+						if (savedPrefix == null)
+							namePrefix = path;
 						else
-							file += path;
+							namePrefix += path;
 					}
 
 					o.Serialize (false, this);
 
 					if ((objFlags & ObjFlags.Prefixed) != 0)
-						file = FileNameTmp;
+						namePrefix = savedPrefix;
 				}
 			}
 
@@ -565,9 +565,9 @@ namespace DravoTec.WinForms {
 		int                     		fileVersion;
 		EventHandler		    		createObjectDelegate;
 
-		PersistSerializer				aStyle;
+		PersistSerializer				defaultsPersist;
 		CultureInfo             		culture;
-		string			        		file;
+		string			        		namePrefix;
 
 		Stack			        		depthStack;
 		ArrayList				        indexList;

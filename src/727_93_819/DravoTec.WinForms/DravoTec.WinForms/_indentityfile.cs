@@ -54,7 +54,7 @@ namespace DravoTec.WinForms
 				while (enumerator.MoveNext())
 				{
 					xmlNode = (System.Xml.XmlNode)enumerator.Current;
-					if (string.Compare(text, xmlNode.Name, true, base.h()) == 0)
+					if (string.Compare(text, xmlNode.Name, true, base.GetCulture()) == 0)
 					{
 						if (result == null)
 						{
