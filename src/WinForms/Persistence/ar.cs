@@ -85,10 +85,10 @@ namespace DravoTec.WinForms
             }
 
             writer.Write((System.Int16)(-1));
-            writer.Write((byte)value.A);
-            writer.Write((byte)value.R);
-            writer.Write((byte)value.G);
-            writer.Write((byte)value.B);
+            writer.Write(value.A);
+            writer.Write(value.R);
+            writer.Write(value.G);
+            writer.Write(value.B);
             return true;
         }
 
@@ -102,7 +102,7 @@ namespace DravoTec.WinForms
         bool Internal.IPersistBase.Serialize(string name, ref Image value)
         {
             if (value == null) {
-                writer.Write((int)0);
+                writer.Write(0);
                 return true;
             }
 
@@ -172,12 +172,12 @@ namespace DravoTec.WinForms
 
         public bool Start(object root, string header, DravoTec.WinForms.Internal.PersFlags flags)
         {
-            System.UInt16 v1 = 0;
-            System.Int32 v2 = 0;
+            System.UInt16 magic = 0;
+            System.Int32 instanceLength = 0;
             
             writer.Write(header.ToCharArray());
-            writer.Write(v1);
-            writer.Write(v2);
+            writer.Write(magic);
+            writer.Write(instanceLength);
             Type type = root.GetType();
             rootAssembly = type.Assembly;
             writer.Write(GetAssemblyName(rootAssembly));
@@ -254,8 +254,8 @@ namespace DravoTec.WinForms
 
         private bool WriteType (Type type)
         {
-            long num;
-            return WriteType(type, out num, DravoTec.WinForms.Internal.ObjFlags.none);
+            long id;
+            return WriteType(type, out id, DravoTec.WinForms.Internal.ObjFlags.none);
         }
 
         private void WriteCollection(Type type, object value)
@@ -307,26 +307,26 @@ namespace DravoTec.WinForms
                     WriteType(elementType);
             }
 
-            writer.Write((int)1);
-            int num = array.GetLength(0);
-            writer.Write(num);
+            writer.Write(1);
+            int length = array.GetLength(0);
+            writer.Write(length);
             switch (typeCode) {
                 case TypeCode.Int32: {
                     int[] numArray = (int[])value;
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < length; i++)
                         writer.Write(numArray[i]);
                     return;
                 }
                 case TypeCode.Double: {
                     double[] numArray = (double[])value;
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < length; i++)
                         writer.Write(numArray[i]);
                     return;
                 }
             }
 
-            foreach (object obj2 in array)
-                WriteValue(obj2, elementType, null, hasElementType);
+            foreach (object element in array)
+                WriteValue(element, elementType, null, hasElementType);
         }
 
         private void WriteObject (object value, Internal.ObjFlags flags)
@@ -395,10 +395,10 @@ namespace DravoTec.WinForms
                     }
 
                     if (value is Point) {
-                        Point point1 = (Point)value;
+                        Point point = (Point)value;
                         writer.Write((byte)4);
-                        writer.Write(point1.X);
-                        writer.Write(point1.Y);
+                        writer.Write(point.X);
+                        writer.Write(point.Y);
                         return;
                     }
 
@@ -485,8 +485,8 @@ namespace DravoTec.WinForms
                 }
 
                 case TypeCode.DateTime: {
-                    DateTime dateTime1 = (DateTime)value;
-                    writer.Write(LayoutHelper.a(dateTime1));
+                    DateTime dateTime = (DateTime)value;
+                    writer.Write(LayoutHelper.a(dateTime));
                     return;
                 }
 
