@@ -95,11 +95,11 @@ namespace DravoTec.WinForms
 			}
 			if (persist.FileVersion >= 4)
 			{
-				bool flag = base.PlotAreaOnly;
-				persist.Serialize("PlotAreaOnly", ref flag, true);
+				bool plotAreaOnly = base.PlotAreaOnly;
+				persist.Serialize("PlotAreaOnly", ref plotAreaOnly, true);
 				if (!saving)
 				{
-					this.PlotAreaOnly = flag;
+					this.PlotAreaOnly = plotAreaOnly;
 				}
 			}
 			if (persist.FileVersion >= 10)
@@ -164,10 +164,10 @@ namespace DravoTec.WinForms
 				Size sizeAvail = barBestSize.sizeAvail;
 				Rectangle r = new Rectangle(0, 0, sizeAvail.Width, sizeAvail.Height);
 				this.RecalcLayout(barBestSize.gx, ref r, barBestSize.printing);
-				int i = this.ambient.ScaleInfo.LogicalToPhysical(this.marginX * 2);
-				int j = this.ambient.ScaleInfo.LogicalToPhysical(this.marginY * 2);
-				sizeAvail.Width -= i;
-				sizeAvail.Height -= j;
+				int marginWidth = this.ambient.ScaleInfo.LogicalToPhysical(this.marginX * 2);
+				int marginHeight = this.ambient.ScaleInfo.LogicalToPhysical(this.marginY * 2);
+				sizeAvail.Width -= marginWidth;
+				sizeAvail.Height -= marginHeight;
 				int rows;
 				int columns;
 				this.CalcRowsColumns(barBestSize.nDockPos, ref sizeAvail, out rows, out columns, false);
@@ -213,9 +213,9 @@ namespace DravoTec.WinForms
 		}
 		private Size CalcSize(int columns, int rows)
 		{
-			int i2 = this.ambient.ScaleInfo.LogicalToPhysical(this.marginX * 2);
-			int j = this.ambient.ScaleInfo.LogicalToPhysical(this.marginY * 2);
-			return new Size(columns * this.itemWidth + i2 + 1, rows * this.itemHeight + j - this.lineGap + 1);
+			int marginWidth = this.ambient.ScaleInfo.LogicalToPhysical(this.marginX * 2);
+			int marginHeight = this.ambient.ScaleInfo.LogicalToPhysical(this.marginY * 2);
+			return new Size(columns * this.itemWidth + marginWidth + 1, rows * this.itemHeight + marginHeight - this.lineGap + 1);
 		}
 		void IUIObjPaint.GetPaintLocation(out object control, out Rectangle rect)
 		{
@@ -279,10 +279,10 @@ namespace DravoTec.WinForms
 		{
 			ILegendItemCollection legendItemCollection;
 			ILegendBoxItem legendBoxItem;
-			int num;
-			if (this.HitTestItem(new Point(x, y), out legendItemCollection, out legendBoxItem, out num))
+			int itemIndex;
+			if (this.HitTestItem(new Point(x, y), out legendItemCollection, out legendBoxItem, out itemIndex))
 			{
-				this.hitIndex = new SeriesPointIndex(num, 0);
+				this.hitIndex = new SeriesPointIndex(itemIndex, 0);
 			}
 			else
 			{
@@ -310,28 +310,27 @@ namespace DravoTec.WinForms
 		}
 		int IUIObject.GetCommandMenu()
 		{
-			CommandId iD = (CommandId)(29540 + (int)base.Dock);
-			ICommand command = this.ambient.GetCommand(iD);
+			CommandId dockCommand = (CommandId)(29540 + (int)base.Dock);
+			ICommand command = this.ambient.GetCommand(dockCommand);
 			command.Checked = true;
 			return 99;
 		}
 		void IUIObject.OnCommandEvent(object sender, CommandsEventArgs args, ref bool handled)
 		{
-			CommandId nID = (CommandId)args.nID;
-			if (nID == CommandId.Font)
+			CommandId commandId = (CommandId)args.nID;
+			if (commandId == CommandId.Font)
 			{
 				this.Font = AdornmentPainter.a(this.Font, ref handled);
 				return;
 			}
-			if (nID == CommandId.ToolLeft)
+			if (commandId == CommandId.ToolLeft)
 			{
 				base.Dock = (DockArea)args.nID2;
 			}
 		}
 		string IUIObject.GetString(UIString which)
 		{
-			UIString uIString = which;
-			if (uIString != UIString.Id)
+			if (which != UIString.Id)
 			{
 				return null;
 			}
@@ -353,9 +352,9 @@ namespace DravoTec.WinForms
 			}
 			Rectangle clipRect = rect;
 			ScaleInfoBase scaleInfo = this.ambient.ScaleInfo;
-			int num = scaleInfo.LogicalToPhysical(this.marginX);
-			int num2 = scaleInfo.LogicalToPhysical(this.marginY);
-			rect.Inflate(-num, -num2);
+			int physicalMarginX = scaleInfo.LogicalToPhysical(this.marginX);
+			int physicalMarginY = scaleInfo.LogicalToPhysical(this.marginY);
+			rect.Inflate(-physicalMarginX, -physicalMarginY);
 			this.itemsRect = rect;
 			SeriesMarkPainter paintHelper = new SeriesMarkPainter(this.ambient as Chart, gx);
 			paintHelper.AttributesGlobal.markerSize = (short)this.markerSize;
@@ -439,7 +438,7 @@ namespace DravoTec.WinForms
 				return detected;
 			}
 			DrawText drawText = new DrawText(color, stringAlignment, lineAlignment, textStyles);
-			DrawText drawText2 = new DrawText(color, StringAlignment.Near, StringAlignment.Near);
+			DrawText keyDrawText = new DrawText(color, StringAlignment.Near, StringAlignment.Near);
 			painter.m_flags |= PaintMarkFlags.NoHighlightAttr;
 			IGraphicsEx gx = painter.m_gx;
 			string key;
@@ -487,10 +486,9 @@ namespace DravoTec.WinForms
 				}
 				else
 				{
-					SizeF sizeF = gx.MeasureString(text, font);
-					Size size = sizeF.ToSize();
-					Rectangle rect = AdornmentPainter.a(ref textRect, ref size, stringAlignment, lineAlignment, false, stringAlignment == StringAlignment.Far);
-					gx.FillRectangle(painter.m_brushFill, rect);
+					Size textSize = gx.MeasureString(text, font).ToSize();
+					Rectangle textBounds = AdornmentPainter.a(ref textRect, ref textSize, stringAlignment, lineAlignment, false, stringAlignment == StringAlignment.Far);
+					gx.FillRectangle(painter.m_brushFill, textBounds);
 				}
 				if (collection.HasKeyLegends)
 				{
@@ -514,14 +512,13 @@ namespace DravoTec.WinForms
 					}
 					if (!painter.m_bDetecting)
 					{
-						drawText2.DrawString(gx, font, key, ref keyRect, itemColor);
+						keyDrawText.DrawString(gx, font, key, ref keyRect, itemColor);
 					}
 					else
 					{
-						SizeF sizeF2 = gx.MeasureString(key, font);
-						Size size2 = sizeF2.ToSize();
-						Rectangle rect2 = AdornmentPainter.a(ref keyRect, ref size2, StringAlignment.Near, StringAlignment.Near, false, stringAlignment == StringAlignment.Far);
-						gx.FillRectangle(painter.m_brushFill, rect2);
+						Size keySize = gx.MeasureString(key, font).ToSize();
+						Rectangle keyBounds = AdornmentPainter.a(ref keyRect, ref keySize, StringAlignment.Near, StringAlignment.Near, false, stringAlignment == StringAlignment.Far);
+						gx.FillRectangle(painter.m_brushFill, keyBounds);
 					}
 				}
 				else if ((this.style & LegendBoxStyles.NoColor) == 0)
@@ -576,7 +573,7 @@ namespace DravoTec.WinForms
 			collection.AfterLoop(painter);
 			painter.ReleaseResources();
 			drawText.Dispose();
-			drawText2.Dispose();
+			keyDrawText.Dispose();
 			if (fontCreated)
 			{
 				baseFont.Dispose();
@@ -598,11 +595,11 @@ namespace DravoTec.WinForms
 			this.ambient.UpdateScaleInfo(gx, printing, mainRect);
 			ScaleInfoBase scaleInfo = this.ambient.ScaleInfo;
 			this.state &= ~LegendStateFlags.a;
-			bool flag = false;
+			bool graphicsCreated = false;
 			if (gx == null)
 			{
 				gx = this.CreateGraphics();
-				flag = true;
+				graphicsCreated = true;
 			}
 			Rectangle rectangle;
 			if (rect.IsEmpty)
@@ -613,16 +610,16 @@ namespace DravoTec.WinForms
 			{
 				rectangle = rect;
 			}
-			int i = scaleInfo.LogicalToPhysical(this.MarginX * 2);
-			int j = scaleInfo.LogicalToPhysical(this.MarginY * 2);
-			Size size = new Size(rectangle.Width - i, rectangle.Height - j);
+			int marginWidth = scaleInfo.LogicalToPhysical(this.MarginX * 2);
+			int marginHeight = scaleInfo.LogicalToPhysical(this.MarginY * 2);
+			Size size = new Size(rectangle.Width - marginWidth, rectangle.Height - marginHeight);
 			Font font = this.Font;
 			int fontHeight = (int)gx.GetFontHeight(font);
 			this.itemHeight = fontHeight;
 			this.lineGap = (int)((double)fontHeight * (this.lineSpacing - 1.0));
 			this.markerSize = fontHeight / 2;
-			Size size2 = gx.MeasureString("o", font).ToSize();
-			this.gapWidth = Math.Max(size2.Width, 8);
+			Size charSize = gx.MeasureString("o", font).ToSize();
+			this.gapWidth = Math.Max(charSize.Width, 8);
 			this.itemCount = 0;
 			this.itemWidth = 0;
 			this.keyWidth = 0;
@@ -633,15 +630,15 @@ namespace DravoTec.WinForms
 			this.itemWidth += this.keyWidth;
 			this.itemHeight += this.lineGap;
 			this.CalcRowsColumns(base.Dock, ref size, out this.rowCount, out this.columnCount, true);
-			if (flag)
+			if (graphicsCreated)
 			{
 				((IDisposable)gx).Dispose();
 			}
 		}
 		private void MeasureCollection(ILegendItemCollection collection, IGraphicsEx gx, bool printing)
 		{
-			int num = this.CountItems(collection);
-			if (num == 0)
+			int count = this.CountItems(collection);
+			if (count == 0)
 			{
 				return;
 			}
@@ -665,19 +662,19 @@ namespace DravoTec.WinForms
 			{
 				textWidth += this.gapWidth;
 			}
-			int num2;
+			int keyAreaWidth;
 			if (collection.HasKeyLegends)
 			{
-				num2 = keyTextWidth;
+				keyAreaWidth = keyTextWidth;
 			}
 			else
 			{
-				num2 = this.markerSize * 3;
+				keyAreaWidth = this.markerSize * 3;
 			}
-			num2 += this.gapWidth / 2;
-			this.itemCount += num;
+			keyAreaWidth += this.gapWidth / 2;
+			this.itemCount += count;
 			this.itemWidth = Math.Max(this.itemWidth, textWidth);
-			this.keyWidth = Math.Max(this.keyWidth, num2);
+			this.keyWidth = Math.Max(this.keyWidth, keyAreaWidth);
 			this.itemHeight = Math.Max(this.itemHeight, textSize.Height);
 		}
 		private void CalcRowsColumns(DockArea dock, ref Size size, out int rows, out int columns, bool final)
@@ -790,16 +787,16 @@ namespace DravoTec.WinForms
 				{
 					continue;
 				}
-				bool flag = true;
+				bool visible = true;
 				if (this.itemAttributes != null)
 				{
 					LegendItemAttributes legendItemAttributes = this.itemAttributes.Find((ILegendBoxItemCollection)legendItemCollection);
 					if (legendItemAttributes != null && !legendItemAttributes.Visible)
 					{
-						flag = false;
+						visible = false;
 					}
 				}
-				if (flag)
+				if (visible)
 				{
 					arrayList.Add(legendItemCollection);
 				}
@@ -812,25 +809,25 @@ namespace DravoTec.WinForms
 		}
 		private int CountItems(ILegendItemCollection collection)
 		{
-			int num = collection.CountVisible();
+			int count = collection.CountVisible();
 			if (this.itemAttributes != null)
 			{
 				ILabelCollection labels = collection.Labels;
-				int num2 = 0;
-				while (labels != null && num2 < labels.Count)
+				int labelIndex = 0;
+				while (labels != null && labelIndex < labels.Count)
 				{
-					if (!string.IsNullOrEmpty(labels[num2]))
+					if (!string.IsNullOrEmpty(labels[labelIndex]))
 					{
-						LegendItemAttributes legendItemAttributes = this.itemAttributes.Find((ILegendBoxItemCollection)collection, num2);
+						LegendItemAttributes legendItemAttributes = this.itemAttributes.Find((ILegendBoxItemCollection)collection, labelIndex);
 						if (legendItemAttributes != null && !legendItemAttributes.Visible)
 						{
-							num--;
+							count--;
 						}
 					}
-					num2++;
+					labelIndex++;
 				}
 			}
-			return num;
+			return count;
 		}
 		private static void ApplyItemAttributes(LegendItemAttributes attributes, ref Color color, ref Font font)
 		{
@@ -856,26 +853,26 @@ namespace DravoTec.WinForms
 			int cellWidth;
 			int cellHeight;
 			this.GetCellSize(this.itemsRect, out cellWidth, out cellHeight);
-			int num = 0;
+			int column = 0;
 			if (this.columnCount > 1)
 			{
-				num = (point.X - this.itemsRect.Left) / cellWidth;
+				column = (point.X - this.itemsRect.Left) / cellWidth;
 			}
-			int num2 = 0;
+			int row = 0;
 			if (this.rowCount > 1)
 			{
-				num2 = (point.Y - this.itemsRect.Top) / cellHeight;
+				row = (point.Y - this.itemsRect.Top) / cellHeight;
 			}
-			int num3 = num2 * this.columnCount + num;
+			int remaining = row * this.columnCount + column;
 			foreach (ILegendItemCollection current in this.GetVisibleCollections())
 			{
-				int num4 = this.CountItems(current);
-				if (num4 > num3)
+				int itemsInCollection = this.CountItems(current);
+				if (itemsInCollection > remaining)
 				{
 					collection = current;
 					break;
 				}
-				num3 -= num4;
+				remaining -= itemsInCollection;
 			}
 			if (collection == null)
 			{
@@ -893,33 +890,33 @@ namespace DravoTec.WinForms
 			SeriesMarkPainter paintHelper = new SeriesMarkPainter(this.ambient as Chart, new GraphicsEx(null));
 			paintHelper.m_bDetecting = true;
 			paintHelper.InitializePaintRange(false);
-			bool flag = false;
-			collection.BeforeLoop(paintHelper, inverted, true, ref flag);
-			string s;
-			string s2;
+			bool drawMarker = false;
+			collection.BeforeLoop(paintHelper, inverted, true, ref drawMarker);
+			string key;
+			string text;
 			ILegendBoxItem legendBoxItem;
-			int num6;
-			while (collection.NextItem(paintHelper, false, out s, out s2, out legendBoxItem, out num6))
+			int itemIndex;
+			while (collection.NextItem(paintHelper, false, out key, out text, out legendBoxItem, out itemIndex))
 			{
-				if (string.IsNullOrEmpty(s2))
+				if (string.IsNullOrEmpty(text))
 				{
 					continue;
 				}
 				if (this.itemAttributes != null)
 				{
-					LegendItemAttributes legendItemAttributes = this.itemAttributes.Find((ILegendBoxItemCollection)collection, num6);
+					LegendItemAttributes legendItemAttributes = this.itemAttributes.Find((ILegendBoxItemCollection)collection, itemIndex);
 					if (legendItemAttributes != null && !legendItemAttributes.Visible)
 					{
 						continue;
 					}
 				}
-				if (num3 == 0)
+				if (remaining == 0)
 				{
 					break;
 				}
-				num3--;
+				remaining--;
 			}
-			index = num6;
+			index = itemIndex;
 			collection.AfterLoop(paintHelper);
 			item = legendBoxItem;
 			paintHelper.ReleaseResources();
