@@ -28,7 +28,7 @@ namespace DravoTec.WinForms
 			series = Math.Max(series, 0);
 			point = Math.Max(point, 0);
 
-			IData dr = activeDataValues;
+			IData data = activeDataValues;
 
 			SeriesAttributes sa = GetSeriesAttributes2(series);
 			Axis ax = sa.AxisX;
@@ -41,8 +41,8 @@ namespace DravoTec.WinForms
 			ValueFormat formatY = ay.GetValueFormat();
 			string realFormat = "N" + formatY.Decimals.ToString(CultureInfo.InvariantCulture);
 
-			bool useIniValues = dr.YFrom.HasData && ((galTypeProps & GalleryProp.UseIniValues) != 0);
-			bool hasX = dr.X.HasData;
+			bool useIniValues = data.YFrom.HasData && ((galTypeProps & GalleryProp.UseIniValues) != 0);
+			bool hasX = data.X.HasData;
 
 			// Get the gallery's default format string
 			if (format == null)
@@ -78,12 +78,12 @@ namespace DravoTec.WinForms
 				}
 			}
 
-			object reqSerObj = sa.GalleryType.GetAttr(
+			object requiredSeriesAttr = sa.GalleryType.GetAttr(
 					(int)sa.Gallery,
 					GalleryAttribute.NumSeriesPaint,
 					null, null);
 
-			int requiredSeries = (reqSerObj != null) ? (int)reqSerObj : sa.RequiredSeries;
+			int requiredSeries = (requiredSeriesAttr != null) ? (int)requiredSeriesAttr : sa.RequiredSeries;
 
 			double seriesTotal = Hidden;
 			double pointTotal = Hidden;
@@ -95,39 +95,39 @@ namespace DravoTec.WinForms
 			int legendIndex = 0;
 			int legendValuesIndex = 0;
 
-			int ii = 0;
-			int cnt = format.Length;
+			int pos = 0;
+			int length = format.Length;
 			bool multiGallery = globalAttributes.HasMultiFlag(MultiFlag.Gallery);
-			int points = dr.Points;
+			int points = data.Points;
 			int firstSeries = -1;
 			int originalSeries = series;
 
-			StringBuilder u = new StringBuilder(128);
+			StringBuilder result = new StringBuilder(128);
 
-			while (ii < cnt)
+			while (pos < length)
 			{
 				bool skipSeparators = false;
-				char cc = format[ii];
+				char ch = format[pos];
 
-				if (cc != '%')
+				if (ch != '%')
 				{
-					if (lineBreak != null && cc == '\n')
-						u.Append(lineBreak);
+					if (lineBreak != null && ch == '\n')
+						result.Append(lineBreak);
 					else
-						u.Append(cc);
+						result.Append(ch);
 				}
 				else
 				{
-					ii++;
-					cc = (ii < cnt) ? format[ii] : '\0';
+					pos++;
+					ch = (pos < length) ? format[pos] : '\0';
 
-					bool isHexDigit = (cc >= '0' && cc <= '9') || (cc >= 'a' && cc <= 'f');
+					bool isHexDigit = (ch >= '0' && ch <= '9') || (ch >= 'a' && ch <= 'f');
 					series = originalSeries;
 
 					// A digit after the code selects a series relative to the first series of the group
-					if (!isHexDigit && (ii + 1 < cnt) && char.IsDigit(format[ii + 1]))
+					if (!isHexDigit && (pos + 1 < length) && char.IsDigit(format[pos + 1]))
 					{
-						char cc1 = format[ii + 1];
+						char seriesDigit = format[pos + 1];
 
 						if (firstSeries == -1)
 						{
@@ -143,10 +143,10 @@ namespace DravoTec.WinForms
 							}
 						}
 
-						int offset = cc1 - '1';
-						ii++;
+						int offset = seriesDigit - '1';
+						pos++;
 						if (offset >= requiredSeries)
-							return u.ToString();
+							return result.ToString();
 
 						series = firstSeries + offset;
 						valueIndex = 0;
@@ -156,45 +156,45 @@ namespace DravoTec.WinForms
 						legendValuesIndex = 0;
 					}
 
-					string s = null;
+					string label = null;
 					double value = Hidden;
 					ValueFormat valueFormat = formatY;
 					bool isText = false;
 					ILabelCollection labels;
 
-					switch (cc)
+					switch (ch)
 					{
 						case '%' :
-							u.Append('%');
+							result.Append('%');
 							break;
 
 						case 'L' :
 							if (pointAttributes != null)
 							{
-								PointAttributes pr = pointAttributes.a(series, point);
-								if (pr != null)
-									s = pr.Text;
+								PointAttributes pointAttr = pointAttributes.a(series, point);
+								if (pointAttr != null)
+									label = pointAttr.Text;
 
-								if (s == null)
+								if (label == null)
 								{
-									pr = pointAttributes.a(-1, point);
-									if (pr != null)
-										s = pr.Text;
+									pointAttr = pointAttributes.a(-1, point);
+									if (pointAttr != null)
+										label = pointAttr.Text;
 								}
 							}
 							isText = true;
 							break;
 
 						case 'N' :
-							u.Append(point);
+							result.Append(point);
 							break;
 
 						case 'P' :
 						case 'T' :
 							if (DataValues.IsHiddenValue(pointTotal))
-								pointTotal = dr.GetPointTotal(point, out pointAspectY, out pointAspectX);
+								pointTotal = data.GetPointTotal(point, out pointAspectY, out pointAspectX);
 
-							if (cc == 'T')
+							if (ch == 'T')
 							{
 								value = pointTotal;
 							}
@@ -204,46 +204,46 @@ namespace DravoTec.WinForms
 								if (pointTotal == 0d)
 									percent = 0d;
 								else
-									percent = dr.Y[series, point] / pointTotal * 100d;
+									percent = data.Y[series, point] / pointTotal * 100d;
 
-								u.Append(percent.ToString(realFormat, culture));
+								result.Append(percent.ToString(realFormat, culture));
 							}
 							break;
 
 						case 'S' :
-							u.Append(series);
+							result.Append(series);
 							break;
 
 						case 'i' :
 							if (useIniValues)
 							{
-								value = dr.YFrom[series, (point + iniIndex) % points] / ay.ScaleUnit;
+								value = data.YFrom[series, (point + iniIndex) % points] / ay.ScaleUnit;
 								iniIndex++;
 							}
 							break;
 
 						case 'k' :
 							isText = true;
-							labels = dr.GetValuesLegend(true);
+							labels = data.GetValuesLegend(true);
 							if (labels != null)
-								s = labels[(point + legendValuesIndex) % points];
+								label = labels[(point + legendValuesIndex) % points];
 							legendValuesIndex++;
 							break;
 
 						case 'l' :
 							isText = true;
-							labels = dr.GetValuesLegend(false);
+							labels = data.GetValuesLegend(false);
 							if (labels != null)
-								s = labels[(point + legendIndex) % points];
+								label = labels[(point + legendIndex) % points];
 							legendIndex++;
 							break;
 
 						case 'p' :
 						case 't' :
 							if (DataValues.IsHiddenValue(seriesTotal))
-								seriesTotal = dr.GetSeriesTotal(series, out seriesAspectY, out seriesAspectX);
+								seriesTotal = data.GetSeriesTotal(series, out seriesAspectY, out seriesAspectX);
 
-							if (cc == 't')
+							if (ch == 't')
 							{
 								value = seriesTotal;
 							}
@@ -253,28 +253,28 @@ namespace DravoTec.WinForms
 								if (seriesTotal == 0d)
 									percent = 0d;
 								else
-									percent = dr.Y[series, point] / seriesTotal * 100d;
+									percent = data.Y[series, point] / seriesTotal * 100d;
 
-								u.Append(percent.ToString(realFormat, culture));
+								result.Append(percent.ToString(realFormat, culture));
 							}
 							break;
 
 						case 's' :
 							isText = true;
-							labels = dr.GetSeriesAttributes();
+							labels = data.GetSeriesAttributes();
 							if (labels != null)
-								s = labels[series];
+								label = labels[series];
 							break;
 
 						case 'v' :
-							value = dr.Y[series, (point + valueIndex) % points] / ay.ScaleUnit;
+							value = data.Y[series, (point + valueIndex) % points] / ay.ScaleUnit;
 							valueIndex++;
 							break;
 
 						case 'x' :
 							if (hasX)
 							{
-								value = dr.X[series, (point + xIndex) % points] / ax.ScaleUnit;
+								value = data.X[series, (point + xIndex) % points] / ax.ScaleUnit;
 								valueFormat = formatX;
 								xIndex++;
 							}
@@ -282,43 +282,43 @@ namespace DravoTec.WinForms
 
 						default:
 							// Not a code: keep the percent sign and read the digit again as text
-							if (cc >= '0' && cc <= '9')
+							if (ch >= '0' && ch <= '9')
 							{
-								u.Append('%');
-								ii--;
+								result.Append('%');
+								pos--;
 							}
 							break;
 					}
 
 					if (isText)
 					{
-						if (!string.IsNullOrEmpty(s))
-							u.Append(DravoTec.WinForms.AdornmentPainter.a(culture, s, flags));
+						if (!string.IsNullOrEmpty(label))
+							result.Append(DravoTec.WinForms.AdornmentPainter.a(culture, label, flags));
 						else
 							skipSeparators = true;
 					}
 					else if (!DataValues.IsHiddenValue(value))
 					{
-						u.Append(valueFormat.FormatNumber(value));
+						result.Append(valueFormat.FormatNumber(value));
 					}
 				}
 
-				ii++;
+				pos++;
 
 				// An empty text drops the separators that follow it
 				if (skipSeparators)
 				{
-					while (ii < cnt)
+					while (pos < length)
 					{
-						cc = format[ii];
-						if ((cc != '\n') && (cc != ' ') && (cc != '-'))
+						ch = format[pos];
+						if ((ch != '\n') && (ch != ' ') && (ch != '-'))
 							break;
-						ii++;
+						pos++;
 					}
 				}
 			}
 
-			return u.ToString();
+			return result.ToString();
 		}
 
 		internal string CheckLicense(out string licInfo)
