@@ -16,7 +16,7 @@ namespace DravoTec.WinForms
 		{
 			isVertical = vertical;
 			valueFormat = new ValueFormat(Ambient);
-			labelSpacing = labelValue = 1.0;
+			scaleUnit = labelValue = 1.0;
 			axisStyles = AxisStyles.Default;
 			scaleMin = minValue = double.MaxValue;
 			scaleMax = maxValue = double.MinValue;
@@ -26,9 +26,9 @@ namespace DravoTec.WinForms
 			ambientFont = default(AmbientFont);
 			axisLine = new Line(ElementColor.AxisLine);
 			index = -1;
-			heightScale = 1.5;
+			lineSpacing = 1.5;
 			contextValue = double.NaN;
-			labelHeight = 100;
+			maxSizePercentage = 100;
 			labelTrimming = StringTrimming.None;
 		}
 
@@ -71,10 +71,10 @@ namespace DravoTec.WinForms
 		[Browsable(false)]
 		public double LineSpacing
 		{
-			get { return heightScale; }
+			get { return lineSpacing; }
 			set
 			{
-				heightScale = value;
+				lineSpacing = value;
 				Repaint(repaintFlags | RepaintFlags.MarginChanged);
 			}
 		}
@@ -86,10 +86,10 @@ namespace DravoTec.WinForms
 		[DesignerSerializationVisibility (DesignerSerializationVisibility.Hidden)]
 		public int MaxSizePercentage
 		{
-			get { return labelHeight; }
+			get { return maxSizePercentage; }
 			set
 			{
-				labelHeight = value;
+				maxSizePercentage = value;
 				Repaint(repaintFlags | RepaintFlags.MarginChanged);
 			}
 		}
@@ -170,7 +170,7 @@ namespace DravoTec.WinForms
 			}
 			minViewValue = ToLogScale(min);
 			maxViewValue = ToLogScale(max);
-			autoScrollExtent = 0;
+			scrollPixelsPerUnit = 0;
 			calculateFromMinMax = true;
 			RepaintFlags flags = RepaintFlags.AxisMinMax;
 			if (IsScrollEnabled() && ((ILegendItemCollection)this).ShowInLegend)
@@ -196,10 +196,10 @@ namespace DravoTec.WinForms
 		///</summary>
 		public void Zoom(double min, double max)
 		{
-			if (!isScrolling)
+			if (!isZoomed)
 			{
-				isScrolling = true;
-				pixelsPerUnitBeforeZoom = autoScrollExtent;
+				isZoomed = true;
+				pixelsPerUnitBeforeZoom = scrollPixelsPerUnit;
 			}
 			SetScrollView(min, max);
 			AdjustScaleRange();
@@ -210,10 +210,10 @@ namespace DravoTec.WinForms
 		///</summary>
 		public void ZoomOff()
 		{
-			if (!isScrolling)
+			if (!isZoomed)
 				return;
-			autoScrollExtent = pixelsPerUnitBeforeZoom;
-			isScrolling = false;
+			scrollPixelsPerUnit = pixelsPerUnitBeforeZoom;
+			isZoomed = false;
 			RepaintFlags flags = RepaintFlags.Zoom | RepaintFlags.AxisMinMax;
 			if (IsScrollEnabled())
 				flags |= RepaintFlags.Scrollbar;
@@ -278,10 +278,10 @@ namespace DravoTec.WinForms
 				axisLine = (Line)persist.Serialize("Line", axisLine, "Line", ObjFlags.Existing);
 				position = (AxisPosition)persist.Serialize("Position", position, IsPrimary() ? AxisPosition.Near : AxisPosition.Far);
 				persist.Serialize("Separation", ref separation, 4);
-				persist.Serialize("LineSpacing", ref heightScale, 1.5);
+				persist.Serialize("LineSpacing", ref lineSpacing, 1.5);
 				if (persist.FileVersion >= 5)
 				{
-					persist.Serialize("MaxSizePercentage", ref labelHeight, 100);
+					persist.Serialize("MaxSizePercentage", ref maxSizePercentage, 100);
 					labelTrimming = (StringTrimming)persist.Serialize("LabelTrimming", labelTrimming, StringTrimming.None);
 				}
 			}
@@ -314,11 +314,11 @@ namespace DravoTec.WinForms
 					persist.Serialize("Min", ref minValue, double.MaxValue);
 					persist.Serialize("Max", ref maxValue, double.MinValue);
 				}
-				persist.Serialize("Step", ref labelSize, labelSize >= 0 ? 0.0 : labelSize);
+				persist.Serialize("Step", ref majorStep, majorStep >= 0 ? 0.0 : majorStep);
 				persist.Serialize("MinorStep", ref minorStep, minorStep >= 0 ? 0.0 : minorStep);
-				persist.Serialize("ScaleUnit", ref labelSpacing, 1.0);
+				persist.Serialize("ScaleUnit", ref scaleUnit, 1.0);
 				persist.Serialize("LabelValue", ref labelValue, 1.0);
-				persist.Serialize("PixelsPerUnit", ref autoScrollExtent, 0.0);
+				persist.Serialize("PixelsPerUnit", ref scrollPixelsPerUnit, 0.0);
 				if (!saving && customStepValues == null && ((int)persist.Flags & 2) != 0)
 					customStepValues = new double[0];
 				customStepValues = (double[])persist.Serialize("CustomSteps", customStepValues, string.Empty, ObjFlags.Array);
@@ -333,8 +333,8 @@ namespace DravoTec.WinForms
 
 			if ((contents & FileContents.ScrollZoomInfo) != 0)
 			{
-				persist.Serialize("ScrollPosition", ref minScrollExtent, 0);
-				persist.Serialize("Zoomed", ref isScrolling, false);
+				persist.Serialize("ScrollPosition", ref scrollPosition, 0);
+				persist.Serialize("Zoomed", ref isZoomed, false);
 				persist.Serialize("PixelsPerUnitBeforeZoom", ref pixelsPerUnitBeforeZoom, 0.0);
 			}
 
@@ -467,14 +467,14 @@ namespace DravoTec.WinForms
 		///<summary>
 		///Gets the distance from the current axis to the pane's first pixel.
 		///</summary>
-		protected int PaneOffsetFromMin { get { return bottomMargin; } }
+		protected int PaneOffsetFromMin { get { return marginBefore; } }
 
 		///<summary>
 		///Sets the size of the scroll view of this axis.
 		///</summary>
 		protected void UpdateScrollSize(int value)
 		{
-			scrollExtent = value;
+			scrollSize = value;
 		}
 
 		internal void LayoutAxis(ScaleInfoBase scaleInfo, IGraphicsEx graphics, int width, int height, int marginStart, int marginEnd)
@@ -485,7 +485,7 @@ namespace DravoTec.WinForms
 			UpdateScaleData(scaleInfo);
 			SetMargins(marginStart, marginEnd);
 			size = IsHorizontal(scaleInfo) ? width : height;
-			size -= bottomMargin + marginAfter;
+			size -= marginBefore + marginAfter;
 			if (Visible)
 			{
 				CalculateStep(scaleInfo, graphics, size, false);
@@ -503,7 +503,7 @@ namespace DravoTec.WinForms
 
 		void UpdateScaleData(ScaleInfoBase scaleInfo)
 		{
-			axisLayout = CreateScaleData(scaleInfo, null);
+			scaleData = CreateScaleData(scaleInfo, null);
 		}
 
 		internal AxisLabelFormatter CreateScaleData(ScaleInfoBase scaleInfo, IData data)

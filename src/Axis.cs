@@ -42,28 +42,28 @@ namespace DravoTec.WinForms
 		private double minViewValue;
 		private double maxViewValue;
 		private double pixelsPerUnit;
-		private double autoScrollExtent;
+		private double scrollPixelsPerUnit;
 		private double logBase;
-		private AxisLabelFormatter axisLayout;
-		private double labelSize;
+		private AxisLabelFormatter scaleData;
+		private double majorStep;
 		private double minorStep;
 		private double minStep;
 		private double[] customStepValues;
-		private int scrollExtent;
-		private int minScrollExtent;
+		private int scrollSize;
+		private int scrollPosition;
 		private EmbeddedScrollBar embeddedScrollBar;
-		private bool isScrolling;
+		private bool isZoomed;
 		private double pixelsPerUnitBeforeZoom;
 
 		private ValueFormat valueFormat;
 		private ValueFormat altValueFormat;
 
 		private double labelValue;
-		private double labelSpacing;
+		private double scaleUnit;
 		private int firstLabel;
 		private short labelAngle;
-		private double heightScale;
-		private int labelHeight;
+		private double lineSpacing;
+		private int maxSizePercentage;
 		private StringTrimming labelTrimming;
 
 		private Title title;
@@ -71,10 +71,10 @@ namespace DravoTec.WinForms
 		private ILabelCollection labelCollection;
 		private AxisSectionCollection sections;
 		private CustomGridLineCollection customGridLines;
-		private int bottomMargin;
+		private int marginBefore;
 		private int marginAfter;
 		private Rectangle axisRect;
-		private bool hasHighlight;
+		private bool scrollBarHit;
 		private double contextValue;
 
 		#region Internal Members
@@ -85,7 +85,7 @@ namespace DravoTec.WinForms
 			double v, x;
 			if (UsesGalleryScale(scale))
 			{
-				x = scale.LogicalToPhysical(autoScrollExtent);
+				x = scale.LogicalToPhysical(scrollPixelsPerUnit);
 				v = (padding / x);
 				if (v < default_size)
 					return v;
@@ -103,7 +103,7 @@ namespace DravoTec.WinForms
 				range = Math.Abs(ToLogScale(scaleMax) - ToLogScale(scaleMin));
 				if (step != 0)
 				{
-					x = scale.LogicalToPhysical(autoScrollExtent);
+					x = scale.LogicalToPhysical(scrollPixelsPerUnit);
 					size = (int)GeometryHelper.CeilingWithTolerance((range - margin / x) / step);
 					size = Math.Max(size, 0);
 				}
@@ -114,7 +114,7 @@ namespace DravoTec.WinForms
 
 		private bool HasScrollBar(ScaleInfoBase scaleInfo) {
 			return (!scaleInfo.IsPrinting) && scaleInfo.IsStyle(ChartStyles.ScrollBars) &&
-				(scrollExtent != 0);
+				(scrollSize != 0);
 		}
 		#endregion
 		#region Internal Members - Scroll
@@ -127,8 +127,8 @@ namespace DravoTec.WinForms
 			flags = EmbeddedScrollBar.Flags.DrawBox;
 			if (IsHorizontal(scaleInfo))
 				flags |= EmbeddedScrollBar.Flags.Horz;
-			embeddedScrollBar.Position = minScrollExtent;
-			embeddedScrollBar.Initialize(barWidth, (maxViewValue - minViewValue) / (scaleMax - scaleMin), this.scrollExtent, flags);
+			embeddedScrollBar.Position = scrollPosition;
+			embeddedScrollBar.Initialize(barWidth, (maxViewValue - minViewValue) / (scaleMax - scaleMin), this.scrollSize, flags);
 		}
 
 		private void PaintEmbeddedScrollBar(SeriesMarkPainter painter, Rectangle mp, ref AxisPaintInfo pi) {
@@ -139,11 +139,11 @@ namespace DravoTec.WinForms
 
 			si = painter.m_scaleInfo;
 			if (si.m_bHorizontal) {
-				mp.X += this.bottomMargin;
-				mp.Width -= this.bottomMargin + this.marginAfter;
+				mp.X += this.marginBefore;
+				mp.Width -= this.marginBefore + this.marginAfter;
 			} else {
 				mp.Y += this.marginAfter;
-				mp.Height -= (this.bottomMargin + this.marginAfter);
+				mp.Height -= (this.marginBefore + this.marginAfter);
 			}
 			xy = pi.xyAxis;
 			if (pi.bEmbeddedScroll)
@@ -271,7 +271,7 @@ namespace DravoTec.WinForms
 		}
 
 		HitType IHitTestElement.HitType {
-			get { return this.hasHighlight ? HitType.ScrollBar : HitType.Axis; }
+			get { return this.scrollBarHit ? HitType.ScrollBar : HitType.Axis; }
 		}
 
 		object IHitTestElement.ContextData {
@@ -371,7 +371,7 @@ namespace DravoTec.WinForms
 		}
 
 		bool IUIObject.MouseTrack(int x, int y) {
-			return this.hasHighlight;
+			return this.scrollBarHit;
 		}
 		#endregion UI
 
@@ -387,7 +387,7 @@ namespace DravoTec.WinForms
 
 		void IUIObjectTrack.EndMouseTrack(int x, int y) {
 			this.embeddedScrollBar.EndTrack();
-			hasHighlight = false;
+			scrollBarHit = false;
 		}
 		bool IHighlightObject.IsHighlight(Chart chart, object hitDataObject, HighlightEventArgs eventArgs) {
 			double v;
@@ -395,7 +395,7 @@ namespace DravoTec.WinForms
 			double min, max;
 			int count, point;
 
-			if (hasHighlight)
+			if (scrollBarHit)
 				return false;
 			if (eventArgs.MouseButton != System.Windows.Forms.MouseButtons.None) {
 				eventArgs.Resolver = new AxisResolver(this);

@@ -25,19 +25,19 @@ namespace DravoTec.WinForms
 
 			if (logBase != 0)
 			{
-				labelSize = -Math.Pow(logBase, Math.Floor(ToLogScale(scaleMin)));
+				majorStep = -Math.Pow(logBase, Math.Floor(ToLogScale(scaleMin)));
 				return;
 			}
 
 			if (processPane)
 			{
-				availableSpace -= bottomMargin + marginAfter;
+				availableSpace -= marginBefore + marginAfter;
 			}
 
-			if (axisLayout == null)
+			if (scaleData == null)
 				UpdateScaleData(scaleInfo);
 
-			if (axisLayout.IsEnabled() && !calculateFromMinMax)
+			if (scaleData.IsEnabled() && !calculateFromMinMax)
 			{
 				if (!IsValidValue(maxValue) || !IsValidValue(minValue))
 					return;
@@ -50,14 +50,14 @@ namespace DravoTec.WinForms
 
 			if (availableSpace < 0)
 			{
-				labelSize = -Math.Abs(dStepNew);
+				majorStep = -Math.Abs(dStepNew);
 				return;
 			}
 
 			dStepNew = ComputeTickStep(scaleInfo, dStepNew, availableSpace);
 			if (dStepNew == 0)
 			{
-				labelSize = 0;
+				majorStep = 0;
 				return;
 			}
 
@@ -78,10 +78,10 @@ namespace DravoTec.WinForms
 			LabelLayoutMode bestMode = LabelLayoutMode.Level0;
 			for (LabelLayoutMode mode = LabelLayoutMode.Level1; mode < LabelLayoutMode.Level4; mode++)
 			{
-				double previousSize = Math.Abs(labelSize);
+				double previousSize = Math.Abs(majorStep);
 				ApplyLabelLayoutMode(mode);
 				LayoutSteps(scaleInfo, dStepNew, availableSpace, szName, hasLabels);
-				if (Math.Abs(labelSize) < previousSize)
+				if (Math.Abs(majorStep) < previousSize)
 					bestMode = mode;
 			}
 			ApplyLabelLayoutMode(bestMode);
@@ -106,7 +106,7 @@ namespace DravoTec.WinForms
 			}
 
 			szName.Width += dFontX;
-			szName.Height = (int)(szName.Height * heightScale);
+			szName.Height = (int)(szName.Height * lineSpacing);
 
 			if (labelAngle != 0)
 				RotateSize(horizontal, ref szName, labelAngle);
@@ -141,21 +141,21 @@ namespace DravoTec.WinForms
 			double labelStep = step;
 
 			if (!b && (axisStyles & AxisStyles.RoundStep) != 0)
-				axisLayout.ComputeMajorStep(d, ref labelStep, ref step);
+				scaleData.ComputeMajorStep(d, ref labelStep, ref step);
 
 			if (labelStep == 0)
 			{
-				minorStep = labelSize = -1;
+				minorStep = majorStep = -1;
 				return;
 			}
 
-			if (labelSpacing != 1)
-				labelStep = GeometryHelper.CeilingWithTolerance(labelStep / labelSpacing) * labelSpacing;
+			if (scaleUnit != 1)
+				labelStep = GeometryHelper.CeilingWithTolerance(labelStep / scaleUnit) * scaleUnit;
 
 			if (b || labelValue != 1)
 				step = labelStep = GeometryHelper.CeilingWithTolerance(labelStep / labelValue) * labelValue;
 
-			labelSize = -labelStep;
+			majorStep = -labelStep;
 			if (minorStep <= 0)
 				minorStep = -step;
 		}
@@ -307,7 +307,7 @@ namespace DravoTec.WinForms
 		void SetScaleFactor(int availableSpace, bool processPane)
 		{
 			if (processPane == true)
-				availableSpace -= bottomMargin + marginAfter;
+				availableSpace -= marginBefore + marginAfter;
 			if (scaleMin == double.MaxValue || maxViewValue == minViewValue)
 				pixelsPerUnit = 1;
 			else
@@ -325,7 +325,7 @@ namespace DravoTec.WinForms
 				value = (1 << 30) - 1;
 			else if (value < -1 << 30)
 				value = -1 << 30;
-			value += bottomMargin;
+			value += marginBefore;
 			if (isVertical)
 				return scaleInfo.m_minYPix + scaleInfo.m_ySign * (int)value;
 			return scaleInfo.m_minXPix + scaleInfo.m_xSign * (int)value;
@@ -341,9 +341,9 @@ namespace DravoTec.WinForms
 		{
 			double val;
 			if (isVertical == true)
-				val = (xyPixel - scaleInfo.m_minYPix - scaleInfo.m_ySign * bottomMargin) / (pixelsPerUnit * scaleInfo.m_ySign) + minViewValue;
+				val = (xyPixel - scaleInfo.m_minYPix - scaleInfo.m_ySign * marginBefore) / (pixelsPerUnit * scaleInfo.m_ySign) + minViewValue;
 			else
-				val = (xyPixel - scaleInfo.m_minXPix + scaleInfo.m_ySign * bottomMargin) / (pixelsPerUnit * scaleInfo.m_xSign) + minViewValue;
+				val = (xyPixel - scaleInfo.m_minXPix + scaleInfo.m_ySign * marginBefore) / (pixelsPerUnit * scaleInfo.m_xSign) + minViewValue;
 			return FromLogScale(val);
 		}
 
@@ -397,9 +397,9 @@ namespace DravoTec.WinForms
 				altValueFormat.AffectedMargins = repaintFlags;
 		}
 
-		private void SetMargins(int marginBefore, int marginAfterValue)
+		private void SetMargins(int marginBeforeValue, int marginAfterValue)
 		{
-			bottomMargin = marginBefore;
+			marginBefore = marginBeforeValue;
 			marginAfter = marginAfterValue;
 		}
 
@@ -489,7 +489,7 @@ namespace DravoTec.WinForms
 			if (!IsValidValue(d))
 				return new Size(0, 0);
 
-			String str = format.FormatNumber(d * labelValue / labelSpacing);
+			String str = format.FormatNumber(d * labelValue / scaleUnit);
 			SizeF sz = gx.MeasureString(str, font);
 			return sz.ToSize();
 		}

@@ -97,7 +97,7 @@ namespace DravoTec.WinForms
 				val_1-=rShift;
 			}
 
-			bool bMajor=(minorStep==labelSize || minorStep==0d);
+			bool bMajor=(minorStep==majorStep || minorStep==0d);
 			bool bPending=true;
 			while (bPending)
 			{
@@ -109,7 +109,7 @@ namespace DravoTec.WinForms
 				{
 					bShowLabels=((axisStyles & AxisStyles.HideText)==0) && ((paint & AxisPaint.Labels)!=0);
 					nFirst=this.firstLabel;
-					rStep=labelSize;
+					rStep=majorStep;
 					grid=this.Grids.Major;
 					bPending=false;
 				}
@@ -157,7 +157,7 @@ namespace DravoTec.WinForms
 				double val=bBreakZero ? 0d : val_0+rShift;
 				bool bCentered=bMajor && ((axisStyles & AxisStyles.Centered)!=0);
 				double rStart=this.ToLogScale(bBreakZero ? 0d : axisInfo.paintMin+rShift);
-				rStep=Math.Max(axisLayout.NextTickPosition(this.ToLogScale(val), rStart, rStep, ref bCentered), 0d);
+				rStep=Math.Max(scaleData.NextTickPosition(this.ToLogScale(val), rStart, rStep, ref bCentered), 0d);
 
 				bool bClampEnds=((axisStyles & AxisStyles.ShowEnds)!=0) || bCentered;
 				int tick=axisInfo.nTick;
@@ -199,7 +199,7 @@ namespace DravoTec.WinForms
 				axisInfo.dataOffset=0d;
 				if (bScroll && nRealTimeOffset!=0)
 				{
-					double rMajor=Math.Abs(labelSize);
+					double rMajor=Math.Abs(majorStep);
 					axisInfo.dataOffset=nRealTimeOffset-axisInfo.labelOffset-GeometryHelper.FloorWithTolerance((nRealTimeOffset-axisInfo.labelOffset)/rMajor)*rMajor;
 					int nRemainder=(int)(nRealTimeOffset-GeometryHelper.FloorWithTolerance(nRealTimeOffset/rMajor)*rMajor);
 					if (nRemainder!=0)
@@ -263,8 +263,8 @@ namespace DravoTec.WinForms
 					double rLabelValue=val+axisInfo.labelOffset+axisInfo.dataOffset;
 					bool bOutside;
 					bool bPaintLabel;
-					double rNextStep=nDirection*Math.Max(axisLayout.ResolveTickOffset(val, val_1, out bOutside, out bPaintLabel, ref rLabelValue), 0d);
-					rLabelValue=rLabelValue*labelValue/this.labelSpacing;
+					double rNextStep=nDirection*Math.Max(scaleData.ResolveTickOffset(val, val_1, out bOutside, out bPaintLabel, ref rLabelValue), 0d);
+					rLabelValue=rLabelValue*labelValue/this.scaleUnit;
 
 					if (this.sections!=null)
 						axisInfo.axisSection=this.sections.ResolveSection(p, this, bMajor, rLabelValue, ref sectionAttributes);
@@ -314,7 +314,7 @@ namespace DravoTec.WinForms
 						{
 							if (bNoClip || yAct>rects[axisInfo.nRectangleIndex].Top+this.marginAfter+1)
 							{
-								if (bInverse || yAct<rects[axisInfo.nRectangleIndex].Bottom-this.bottomMargin-1)
+								if (bInverse || yAct<rects[axisInfo.nRectangleIndex].Bottom-this.marginBefore-1)
 									PaintTicks(p, ref axisInfo, yAct, ref sectionAttributes, tick);
 							}
 						}

@@ -38,7 +38,7 @@ namespace DravoTec.WinForms
 					int iCount = this.Ambient.ScaleInfo.m_nNumMark;
 					for (int i = 0; i <= this.Ambient.ScaleInfo.m_nNumMark; i++)
 					{
-						if (this.labelCollection[minScrollExtent + i].Length == 0)
+						if (this.labelCollection[scrollPosition + i].Length == 0)
 							iCount--;
 					}
 					return iCount;
@@ -202,11 +202,11 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return this.labelSpacing;
+				return this.scaleUnit;
 			}
 			set
 			{
-				this.labelSpacing = value == 0 ? 1 : value;
+				this.scaleUnit = value == 0 ? 1 : value;
 				this.Repaint(this.repaintFlags | RepaintFlags.Gp | RepaintFlags.For);
 			}
 		}
@@ -220,11 +220,11 @@ namespace DravoTec.WinForms
 			{
 				if (this.IsAutoStep && this.Ambient != null && this.Ambient.DesignMode)
 					return 0;
-				return this.labelSize;
+				return this.majorStep;
 			}
 			set
 			{
-				this.labelSize = value;
+				this.majorStep = value;
 				if (value >=0)
 					this.Repaint(RepaintFlags.Gp | RepaintFlags.For);
 			}
@@ -300,7 +300,7 @@ namespace DravoTec.WinForms
 			}
 			set
 			{
-				this.autoScrollExtent = value;
+				this.scrollPixelsPerUnit = value;
 				this.Repaint(RepaintFlags.Gp | RepaintFlags.For);
 			}
 		}
@@ -311,14 +311,14 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return this.autoScrollExtent != 0;
+				return this.scrollPixelsPerUnit != 0;
 			}
 			set
 			{
 				if (!value)
-					this.autoScrollExtent = 0;
-				else if (this.autoScrollExtent == 0)
-					this.autoScrollExtent = 40;
+					this.scrollPixelsPerUnit = 0;
+				else if (this.scrollPixelsPerUnit == 0)
+					this.scrollPixelsPerUnit = 40;
 				this.Repaint(this.repaintFlags | RepaintFlags.For);
 			}
 		}
@@ -480,7 +480,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return this.minScrollExtent;
+				return this.scrollPosition;
 			}
 			set
 			{
@@ -489,11 +489,11 @@ namespace DravoTec.WinForms
 				{
 					num = 0;
 				}
-				if (num == this.minScrollExtent)
+				if (num == this.scrollPosition)
 				{
 					return;
 				}
-				this.minScrollExtent = num;
+				this.scrollPosition = num;
 				if (this.RepaintDisable == 0)
 				{
 					this.ComputeScrollPosition(this.Ambient.ScaleInfo);
@@ -509,7 +509,7 @@ namespace DravoTec.WinForms
 			get
 			{
 				this.Ambient.UpdateScaleInfo(null, false, Rectangle.Empty);
-				return this.scrollExtent;
+				return this.scrollSize;
 			}
 		}
 

@@ -193,7 +193,7 @@ namespace DravoTec.WinForms
 				if (swap)
 					AdornmentPainter.Swap(ref minValue, ref maxValue);
 				UpdateScaleData(Ambient.ScaleInfo);
-				axisLayout.ClearRange(ref minValue, ref maxValue);
+				scaleData.ClearRange(ref minValue, ref maxValue);
 				if (swap)
 					AdornmentPainter.Swap(ref minValue, ref maxValue);
 				Repaint(repaintFlags | RepaintFlags.ScaleInfo);

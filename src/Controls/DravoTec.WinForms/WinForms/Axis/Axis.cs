@@ -82,7 +82,7 @@ namespace DravoTec.WinForms
             if (!HasValidRange())
                 return AxisPaint.None;
 
-            if ((labelSize) == 0)
+            if ((majorStep) == 0)
                 return AxisPaint.None;
            
             calculateFromMinMax = false;
@@ -105,7 +105,7 @@ namespace DravoTec.WinForms
             {
                 if (embeddedScrollBar != null)
                 {
-                    if (!hasHighlight)
+                    if (!scrollBarHit)
                         embeddedScrollBar = null;
                 }
             }
@@ -163,7 +163,7 @@ namespace DravoTec.WinForms
 
                 //LABELS
                 var flags =           ApplyLabelLayout(painter, rects, ref info, out dts);
-                var extent = this.ComputeLabelSize(labelSize, info.clipped, info.bHorz, info.useTwoLevels, info.szLabel);
+                var extent = this.ComputeLabelSize(majorStep, info.clipped, info.bHorz, info.useTwoLevels, info.szLabel);
                 info.rcLabel = AlignLabelRectangle(info.alignment, info.lineAlignment, extent);
 
                 if ((axisStyles & AxisStyles.SingleLine) == 0 && info.hasLabels && !info.useTwoLevels)

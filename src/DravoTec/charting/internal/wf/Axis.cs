@@ -196,7 +196,7 @@ namespace DravoTec.WinForms
         }
 
         internal IUIObject HitTest(SeriesMarkPainter painter, int x, int y, Rectangle[] rects, ref RepaintFlags flags, bool customGridOnly) {
-            this.hasHighlight = false;
+            this.scrollBarHit = false;
             if (customGridOnly) {
                 if (customGridLines == null) return null;
                 return customGridLines.FindHitObject(painter, this, false);
@@ -207,13 +207,13 @@ namespace DravoTec.WinForms
             if ((axisPaint & AxisPaint.Detected) == 0) {
                 if ((axisPaint & AxisPaint.After) != 0) return this.title;
                 if ((axisPaint & AxisPaint.Before) == 0) return null;
-                this.hasHighlight = true;
+                this.scrollBarHit = true;
                 return this;
             }
             int pixel = IsHorizontal(painter.m_scaleInfo) ? x : y;
             double value = PixelToValue(pixel);
             if (this.ShouldScrollLabels(painter.m_scaleInfo.m_bUseXData)) value -= 0.5;
-            double step = (minorStep != 0) ? minorStep : labelSize;
+            double step = (minorStep != 0) ? minorStep : majorStep;
             double snapped = (int) ((value - scaleMin) / step);
             snapped *= step;
             snapped += scaleMin;

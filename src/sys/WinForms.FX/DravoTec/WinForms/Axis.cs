@@ -231,7 +231,7 @@ namespace DravoTec.WinForms
 		}
 		void ClipLabels(Rectangle[] plotRectangle, ref AxisPaintInfo info)
 		{
-			if (labelHeight == 100)
+			if (maxSizePercentage == 100)
 				return;
 			Rectangle rect = plotRectangle[4];
 			int width;
@@ -239,7 +239,7 @@ namespace DravoTec.WinForms
 				width = rect.Height;
 			else
 				width = rect.Width;
-			int temp = width * labelHeight / 100;
+			int temp = width * maxSizePercentage / 100;
 			if (info.szLabel.Width > temp)
 			{
 				info.szLabel.Width = temp;
@@ -356,7 +356,7 @@ namespace DravoTec.WinForms
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
 		public double StepCore
 		{
-			get { return labelSize; }
+			get { return majorStep; }
 		}
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
 		public Drawing.Rectangle DrawingArea
@@ -366,20 +366,20 @@ namespace DravoTec.WinForms
 
 		internal bool IsAutoStep
 		{
-			get { return labelSize <= 0; }
+			get { return majorStep <= 0; }
 		}
 
 		internal double CurrentStep
 		{
-			get { return Math.Abs(labelSize); }
+			get { return Math.Abs(majorStep); }
 		}
 
 		bool UsesGalleryScale(ScaleInfoBase scaleInfo)
 		{
 			if ((scaleInfo.m_dwTypeProp & GalleryProp.Axis) == 0)
 				return false;
-			if (scaleInfo.IsStyle(ChartStyles.AllowScroll) || isScrolling)
-				return autoScrollExtent != 0.0;
+			if (scaleInfo.IsStyle(ChartStyles.AllowScroll) || isZoomed)
+				return scrollPixelsPerUnit != 0.0;
 			return false;
 		}
 
@@ -387,7 +387,7 @@ namespace DravoTec.WinForms
 
 		internal bool Zoomed
 		{
-			get { return isScrolling; }
+			get { return isZoomed; }
 		}
 
 		internal bool CalculateScrollFromMinMax
@@ -415,28 +415,28 @@ namespace DravoTec.WinForms
 			int oldExtent;
 
 			if (applyMargins)
-				physicalLength -= bottomMargin + marginAfter;
+				physicalLength -= marginBefore + marginAfter;
 			if (physicalLength <= 0)
 			{
-				minScrollExtent = scrollExtent = 0;
+				scrollPosition = scrollSize = 0;
 				return;
 			}
 			dStep = GetMinStep();
 			if (dStep == 0)
 				return;
-			oldExtent = scrollExtent;
+			oldExtent = scrollSize;
 			if (calculateFromMinMax)
 			{
-				minScrollExtent = (int)GeometryHelper.FloorWithTolerance(Math.Abs((minViewValue - ToLogScale(scaleMin)) / ToLogScale(dStep)));
-				scrollExtent = minScrollExtent + (int)GeometryHelper.CeilingWithTolerance(Math.Abs(ToLogScale(scaleMax) - maxViewValue) / ToLogScale(dStep));
-				autoScrollExtent = (physicalLength - 8) / Math.Abs(maxViewValue - minViewValue);
+				scrollPosition = (int)GeometryHelper.FloorWithTolerance(Math.Abs((minViewValue - ToLogScale(scaleMin)) / ToLogScale(dStep)));
+				scrollSize = scrollPosition + (int)GeometryHelper.CeilingWithTolerance(Math.Abs(ToLogScale(scaleMax) - maxViewValue) / ToLogScale(dStep));
+				scrollPixelsPerUnit = (physicalLength - 8) / Math.Abs(maxViewValue - minViewValue);
 			}
 			else
 			{
-				scrollExtent = CountVisibleLabels(scaleInfo, physicalLength, dStep);
-				minScrollExtent = Math.Min(minScrollExtent, scrollExtent);
+				scrollSize = CountVisibleLabels(scaleInfo, physicalLength, dStep);
+				scrollPosition = Math.Min(scrollPosition, scrollSize);
 			}
-			if ((scrollExtent != 0) != (oldExtent != 0))
+			if ((scrollSize != 0) != (oldExtent != 0))
 				Repaint(repaintFlags);
 		}
 
@@ -453,8 +453,8 @@ namespace DravoTec.WinForms
 				maxViewValue = ToLogScale(scaleMax);
 				return;
 			}
-			minViewValue = ToLogScale(scaleMin) + minScrollExtent * ToLogScale(scaleIncrement);
-			maxViewValue = ToLogScale(scaleMax) - (scrollExtent - minScrollExtent) * ToLogScale(scaleIncrement);
+			minViewValue = ToLogScale(scaleMin) + scrollPosition * ToLogScale(scaleIncrement);
+			maxViewValue = ToLogScale(scaleMax) - (scrollSize - scrollPosition) * ToLogScale(scaleIncrement);
 			if (ShouldScrollLabels(scaleInfo.m_bUseXData))
 				scaleInfo.ScrollDataTo((int)(minViewValue - scaleMin));
 		}
@@ -463,7 +463,7 @@ namespace DravoTec.WinForms
 		{
 			double dStep = Math.Abs(minorStep);
 			if (dStep == 0)
-				dStep = Math.Abs(labelSize);
+				dStep = Math.Abs(majorStep);
 			return dStep;
 		}
 

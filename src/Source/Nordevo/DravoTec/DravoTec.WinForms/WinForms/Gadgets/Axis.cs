@@ -50,7 +50,7 @@ namespace DravoTec.WinForms {
 
 			double num4=value+info.labelOffset+info.dataOffset;
 
-			string text=axisLayout.FormatValue(num4, GetValueFormat());
+			string text=scaleData.FormatValue(num4, GetValueFormat());
 
 			// After these initializations, the popup width can be computed
 			SizeF popupSize=info.gx.MeasureString(text,Font);
@@ -133,7 +133,7 @@ namespace DravoTec.WinForms {
 				}
 				measure=false;
 			} else {
-				text=axisLayout.FormatValue(labelNumber, valueFormat);
+				text=scaleData.FormatValue(labelNumber, valueFormat);
 				measure=(!info.clipped && checkUnclipped) || checkOverlap;
 			}
 
@@ -284,8 +284,8 @@ namespace DravoTec.WinForms {
 					p.Y+=height;
 				}
 				p.Height-=height;
-				axisRect.X+=bottomMargin;
-				axisRect.Width-=bottomMargin+marginAfter;
+				axisRect.X+=marginBefore;
+				axisRect.Width-=marginBefore+marginAfter;
 			} else {
 				int width=Math.Min(info.adjustedSize,p.Width);
 				if (info.bAxis2) {
@@ -296,7 +296,7 @@ namespace DravoTec.WinForms {
 				}
 				p.Width-=width;
 				axisRect.Y+=marginAfter;
-				axisRect.Height-=bottomMargin+marginAfter;
+				axisRect.Height-=marginBefore+marginAfter;
 			}
 			rects[info.nRectangleIndex]=p;
 		}
@@ -304,9 +304,9 @@ namespace DravoTec.WinForms {
 		void DrawAxisLine(SeriesMarkPainter painter,Rectangle [] rects,ref AxisPaintInfo info) {
 			using (Pen line=painter.CreatePen(axisLine,ElementColor.Clear)) {
 				if (info.bHorz) {
-					painter.m_engine3D.DrawLine( painter.m_gx,line,rects[info.nRectangleIndex].Left+bottomMargin,info.xyAxis-info.iDir,info.zAxis,rects[info.nRectangleIndex].Right-marginAfter-1,info.xyAxis-info.iDir,info.zAxis);
+					painter.m_engine3D.DrawLine( painter.m_gx,line,rects[info.nRectangleIndex].Left+marginBefore,info.xyAxis-info.iDir,info.zAxis,rects[info.nRectangleIndex].Right-marginAfter-1,info.xyAxis-info.iDir,info.zAxis);
 				} else {
-					painter.m_engine3D.DrawLine( painter.m_gx,line,info.xyAxis+info.iDir,rects[info.nRectangleIndex].Top+marginAfter+1,info.zAxis,info.xyAxis+info.iDir,rects[info.nRectangleIndex].Bottom-bottomMargin,info.zAxis);
+					painter.m_engine3D.DrawLine( painter.m_gx,line,info.xyAxis+info.iDir,rects[info.nRectangleIndex].Top+marginAfter+1,info.zAxis,info.xyAxis+info.iDir,rects[info.nRectangleIndex].Bottom-marginBefore,info.zAxis);
 				}
 			}
 		}
