@@ -79,37 +79,37 @@ namespace DravoTec.WinForms
 
 		#region Internal Members
 
-		private double ComputeTickStep(ScaleInfoBase scale, double default_size, int padding)
+		private double ComputeTickStep(ScaleInfoBase scale, double step, int availableSpace)
 		{
 
-			double v, x;
+			double visibleRange, physicalPixelsPerUnit;
 			if (UsesGalleryScale(scale))
 			{
-				x = scale.LogicalToPhysical(scrollPixelsPerUnit);
-				v = (padding / x);
-				if (v < default_size)
-					return v;
+				physicalPixelsPerUnit = scale.LogicalToPhysical(scrollPixelsPerUnit);
+				visibleRange = (availableSpace / physicalPixelsPerUnit);
+				if (visibleRange < step)
+					return visibleRange;
 			}
-			return default_size;
+			return step;
 
 		}
-		private int CountVisibleLabels(ScaleInfoBase scale, int margin, double step)
+		private int CountVisibleLabels(ScaleInfoBase scale, int physicalLength, double step)
 		{
-			int size = 0;
+			int count = 0;
 
 			if (UsesGalleryScale(scale))
 			{
-				double range, x;
+				double range, physicalPixelsPerUnit;
 				range = Math.Abs(ToLogScale(scaleMax) - ToLogScale(scaleMin));
 				if (step != 0)
 				{
-					x = scale.LogicalToPhysical(scrollPixelsPerUnit);
-					size = (int)GeometryHelper.CeilingWithTolerance((range - margin / x) / step);
-					size = Math.Max(size, 0);
+					physicalPixelsPerUnit = scale.LogicalToPhysical(scrollPixelsPerUnit);
+					count = (int)GeometryHelper.CeilingWithTolerance((range - physicalLength / physicalPixelsPerUnit) / step);
+					count = Math.Max(count, 0);
 				}
 			}
 
-			return size;
+			return count;
 		}
 
 		private bool HasScrollBar(ScaleInfoBase scaleInfo) {
@@ -131,41 +131,41 @@ namespace DravoTec.WinForms
 			embeddedScrollBar.Initialize(barWidth, (maxViewValue - minViewValue) / (scaleMax - scaleMin), this.scrollSize, flags);
 		}
 
-		private void PaintEmbeddedScrollBar(SeriesMarkPainter painter, Rectangle mp, ref AxisPaintInfo pi) {
-			ScaleInfoBase si;
+		private void PaintEmbeddedScrollBar(SeriesMarkPainter painter, Rectangle bounds, ref AxisPaintInfo pi) {
+			ScaleInfoBase scaleInfo;
 			int xy;
 			bool farSide;
-			Rectangle rc;
+			Rectangle barRect;
 
-			si = painter.m_scaleInfo;
-			if (si.m_bHorizontal) {
-				mp.X += this.marginBefore;
-				mp.Width -= this.marginBefore + this.marginAfter;
+			scaleInfo = painter.m_scaleInfo;
+			if (scaleInfo.m_bHorizontal) {
+				bounds.X += this.marginBefore;
+				bounds.Width -= this.marginBefore + this.marginAfter;
 			} else {
-				mp.Y += this.marginAfter;
-				mp.Height -= (this.marginBefore + this.marginAfter);
+				bounds.Y += this.marginAfter;
+				bounds.Height -= (this.marginBefore + this.marginAfter);
 			}
 			xy = pi.xyAxis;
 			if (pi.bEmbeddedScroll)
 				xy += pi.bHorz ? pi.nWall : -pi.nWall;
-			farSide = IsFarSide(si);
+			farSide = IsFarSide(scaleInfo);
 			if (farSide) {
-				mp.Offset(si.m_zDesp, -si.m_zDesp);
+				bounds.Offset(scaleInfo.m_zDesp, -scaleInfo.m_zDesp);
 				if (pi.bHorz)
-					xy -= si.m_zDesp;
+					xy -= scaleInfo.m_zDesp;
 				else
-					xy += si.m_zDesp;
+					xy += scaleInfo.m_zDesp;
 			}
 			if (pi.bHorz)
-				rc = farSide ? new Rectangle(mp.X, xy + 1, mp.Width, 8) : new Rectangle(mp.X, xy - 8 - 1, mp.Width, 8);
+				barRect = farSide ? new Rectangle(bounds.X, xy + 1, bounds.Width, 8) : new Rectangle(bounds.X, xy - 8 - 1, bounds.Width, 8);
 			else
-				rc = farSide ? new Rectangle(xy - 8 - 1, mp.Y, 8, mp.Height) : new Rectangle(xy + 1, mp.Y, 8, mp.Height);
+				barRect = farSide ? new Rectangle(xy - 8 - 1, bounds.Y, 8, bounds.Height) : new Rectangle(xy + 1, bounds.Y, 8, bounds.Height);
 
-			Color screen = ((IAmbientDisplay)this.Ambient).GetElementColor(ElementColor.ActiveBorder);
-			if (screen.A == 0)
-				screen = ((IAmbientDisplay)this.Ambient).GetElementColor(ElementColor.Background);
-			Color frame = (this.axisLine != null ? this.axisLine.Color : ((IAmbientDisplay)this.Ambient).GetElementColor(ElementColor.Dark));
-			this.embeddedScrollBar.Paint(painter.m_gx, screen, frame, ref rc);
+			Color backColor = ((IAmbientDisplay)this.Ambient).GetElementColor(ElementColor.ActiveBorder);
+			if (backColor.A == 0)
+				backColor = ((IAmbientDisplay)this.Ambient).GetElementColor(ElementColor.Background);
+			Color frameColor = (this.axisLine != null ? this.axisLine.Color : ((IAmbientDisplay)this.Ambient).GetElementColor(ElementColor.Dark));
+			this.embeddedScrollBar.Paint(painter.m_gx, backColor, frameColor, ref barRect);
 		}
 
 		void IScrollBarContainer.UpdateScrollPosition(DravoTec.WinForms.Internal.EmbeddedScrollBar scroll) {
@@ -390,8 +390,8 @@ namespace DravoTec.WinForms
 			scrollBarHit = false;
 		}
 		bool IHighlightObject.IsHighlight(Chart chart, object hitDataObject, HighlightEventArgs eventArgs) {
-			double v;
-			IGalleryType g;
+			double value;
+			IGalleryType galleryType;
 			double min, max;
 			int count, point;
 
@@ -402,19 +402,19 @@ namespace DravoTec.WinForms
 			} else {
 				if (hitDataObject == null)
 					return false;
-				v = (double)hitDataObject;
+				value = (double)hitDataObject;
 				if (!ShouldScrollLabels(this.Ambient.ScaleInfo.m_bUseXData)) {
-					eventArgs.Resolver = new AxisValueResolver(chart, this, v,
+					eventArgs.Resolver = new AxisValueResolver(chart, this, value,
 						((axisStyles & AxisStyles.HighlightValues) != 0) ? HighlightCondition.Equal : HighlightCondition.Between, true);
 				} else {
-					g = chart.GalleryAttributes as IGalleryType;
+					galleryType = chart.GalleryAttributes as IGalleryType;
 					GetOrderedRange(out min, out max, true);
 					count = (int)max;
-					if ((g.GetProperties(0) & GalleryProp.Connected) != 0) {
-						v -= 0.5;
+					if ((galleryType.GetProperties(0) & GalleryProp.Connected) != 0) {
+						value -= 0.5;
 						count--;
 					}
-					point = (int)GeometryHelper.CeilingWithTolerance(v) - 1;
+					point = (int)GeometryHelper.CeilingWithTolerance(value) - 1;
 					if (point < 0 || point >= count)
 						return false;
 					eventArgs.Resolver = new SeriesPointResolver(chart, -1, point, null, true, true);
