@@ -35,13 +35,13 @@ namespace DravoTec.WinForms
 			{
 				if (this.Ambient.ScaleInfo.m_nNumMark != this.Ambient.ScaleInfo.m_pointCount)
 				{
-					int iCount = this.Ambient.ScaleInfo.m_nNumMark;
+					int count = this.Ambient.ScaleInfo.m_nNumMark;
 					for (int i = 0; i <= this.Ambient.ScaleInfo.m_nNumMark; i++)
 					{
 						if (this.labelCollection[scrollPosition + i].Length == 0)
-							iCount--;
+							count--;
 					}
-					return iCount;
+					return count;
 				}
 				return this.labelCollection.CountNotEmpty;
 			}
@@ -134,11 +134,11 @@ namespace DravoTec.WinForms
 				text = keyText;
 			if (text == null)
 			{
-				string pals = Ambient.GetStringFromTable("LegMask.Values");
-				System.Globalization.CultureInfo pCulture = Ambient.Culture;
-				text = string.Format(pCulture, pals, painter.m_currentPoint + 1); 
+				string mask = Ambient.GetStringFromTable("LegMask.Values");
+				System.Globalization.CultureInfo culture = Ambient.Culture;
+				text = string.Format(culture, mask, painter.m_currentPoint + 1); 
 				if (keyText == null)
-					keyText = (painter.m_currentPoint + 1).ToString(pCulture);
+					keyText = (painter.m_currentPoint + 1).ToString(culture);
 			}
 			return true;
 		}
@@ -151,8 +151,8 @@ namespace DravoTec.WinForms
 			else
 			{
 				uniform = true;
-				string s = ((int)this.scaleMax).ToString(Ambient.Culture);
-				keySize = graphics.MeasureString(s, font).ToSize();
+				string maxText = ((int)this.scaleMax).ToString(Ambient.Culture);
+				keySize = graphics.MeasureString(maxText, font).ToSize();
 			}
 
 			if( this.HasLegends)
@@ -164,8 +164,8 @@ namespace DravoTec.WinForms
 				return this.MeasureLabels(graphics, font, true);
 			}
 			uniform = true;
-			string pals = Ambient.GetStringFromTable("LegMask.Values");
-			string valueText = string.Format(Ambient.Culture, pals, (int)this.scaleMax);
+			string mask = Ambient.GetStringFromTable("LegMask.Values");
+			string valueText = string.Format(Ambient.Culture, mask, (int)this.scaleMax);
 			return graphics.MeasureString(valueText, font).ToSize();
 		}
 
@@ -484,16 +484,16 @@ namespace DravoTec.WinForms
 			}
 			set
 			{
-				int num = value;
-				if (num < 0)
+				int position = value;
+				if (position < 0)
 				{
-					num = 0;
+					position = 0;
 				}
-				if (num == this.scrollPosition)
+				if (position == this.scrollPosition)
 				{
 					return;
 				}
-				this.scrollPosition = num;
+				this.scrollPosition = position;
 				if (this.RepaintDisable == 0)
 				{
 					this.ComputeScrollPosition(this.Ambient.ScaleInfo);
