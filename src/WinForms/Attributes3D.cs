@@ -55,7 +55,7 @@ namespace DravoTec.WinForms {
 				Rotated = true;
 		}
 
-		void IPersistable.Serialize(bool reading, IPersistBase persist) {
+		void IPersistable.Serialize(bool saving, IPersistBase persist) {
 			persist.Serialize("Enabled", ref enabled, false);
 			persist.Serialize("Rotated", ref rotated, false);
 			persist.Serialize("AngleX", ref angleXStep, DefaultAngle / AngleStep);
@@ -154,7 +154,7 @@ namespace DravoTec.WinForms {
 			} set {
 				cluster = value;
 				EnsureEnabled();
-				Repaint((RepaintFlags)(RepaintFlags.Redraw | RepaintFlags.DoNotAnimate | RepaintFlags.View3D));
+				Repaint(RepaintFlags.Redraw | RepaintFlags.DoNotAnimate | RepaintFlags.View3D);
 			}
 		}
 
@@ -183,7 +183,7 @@ namespace DravoTec.WinForms {
 			} set {
 				rotated = value;
 				EnsureEnabled();
-				Repaint((RepaintFlags)(RepaintFlags.Curves | RepaintFlags.ResetCurves | RepaintFlags.Labels | RepaintFlags.RecalculateScale | RepaintFlags.LegendNeedsUpdate | RepaintFlags.Redraw | RepaintFlags.DoNotAnimate | RepaintFlags.View3D));
+				Repaint(RepaintFlags.Curves | RepaintFlags.ResetCurves | RepaintFlags.Labels | RepaintFlags.RecalculateScale | RepaintFlags.LegendNeedsUpdate | RepaintFlags.Redraw | RepaintFlags.DoNotAnimate | RepaintFlags.View3D);
 			}
 		}
 
@@ -229,7 +229,7 @@ namespace DravoTec.WinForms {
 			} set {
 				perspective = value;
 				EnsureRotated();
-				Repaint((RepaintFlags)(RepaintFlags.ResetCurves | RepaintFlags.Curves | RepaintFlags.Redraw));
+				Repaint(RepaintFlags.ResetCurves | RepaintFlags.Curves | RepaintFlags.Redraw);
 			}
 		}
 

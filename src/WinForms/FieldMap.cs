@@ -26,7 +26,7 @@ namespace DravoTec.WinForms
 		{
 		}
 
-		void IPersistable.Serialize (bool reading, IPersistBase pb)
+		void IPersistable.Serialize (bool saving, IPersistBase pb)
 		{
 			pb.Serialize ("Name", ref m_name);
 			pb.Serialize ("DisplayName", ref m_displayName);
