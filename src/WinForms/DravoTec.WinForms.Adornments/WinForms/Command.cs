@@ -20,7 +20,7 @@ namespace DravoTec.WinForms
 		}
 
 		object IEnumerator.Current {
-			get { return (object)this.cmds.GetCommandByIndex(this.pos); }
+			get { return this.cmds.GetCommandByIndex(this.pos); }
 		}
 
 		public bool MoveNext()
@@ -42,10 +42,10 @@ namespace DravoTec.WinForms
 	{
 		string text;
 
-		int iIcon, pos, id, nParentIndex;
+		int imageIndex, pos, id, parentIndex;
 		Internal.CommandStates state;
 		SubCommandCollection subCommands = null;
-		CommandStyles nStyle;
+		CommandStyles style;
 
 		CommandCollection cmds;
 		string script;
@@ -68,30 +68,30 @@ namespace DravoTec.WinForms
 			this.cmds = cmds;
 		}
 
-		internal Command(CommandCollection cmds, ref Internal.ResourceBundle file, int pos, int index, int nBaseID, int scale)
+		internal Command(CommandCollection cmds, ref Internal.ResourceBundle file, int pos, int index, int baseId, int scale)
 		{
 			this.cmds = cmds;
 
 			this.pos = pos;
-			this.id = nBaseID + index;
+			this.id = baseId + index;
 
 			file.Buffer.Position = 4 + index * 4 * 4;
 
-			this.iIcon = file.Reader.ReadInt32();
-			if (this.iIcon != -1)
+			this.imageIndex = file.Reader.ReadInt32();
+			if (this.imageIndex != -1)
 			{
-				this.iIcon += scale;
+				this.imageIndex += scale;
 			}
 
-			this.nStyle = (CommandStyles)file.Reader.ReadInt32();
+			this.style = (CommandStyles)file.Reader.ReadInt32();
 			int ptr = file.Reader.ReadInt32();
 
 			int count = file.Reader.ReadInt32();
 			if (count != 0)
 			{
-				if ((this.nStyle & CommandStyles.SelectorChild) != 0)
+				if ((this.style & CommandStyles.SelectorChild) != 0)
 				{
-					this.nParentIndex = count;
+					this.parentIndex = count;
 				}
 				else if (count >= 0)
 				{
@@ -103,7 +103,7 @@ namespace DravoTec.WinForms
 						int id = file.Reader.ReadInt32();
 						if (id != -1)
 						{
-							id += nBaseID;
+							id += baseId;
 						}
 						subCommands.SetCommandId(i, id);
 					}
@@ -117,24 +117,24 @@ namespace DravoTec.WinForms
 
 		// ------------------------------------------------------------
 		#region Interface IPersistable
-		void Internal.IPersistable.Serialize(bool bWriting, IPersistBase file)
+		void Internal.IPersistable.Serialize(bool bWriting, IPersistBase persist)
 		{
-			file.Serialize("Pos", ref this.pos, 0);
+			persist.Serialize("Pos", ref this.pos, 0);
 
 			if (this.pos <= 0)
 				return;
 
-			file.Serialize("ID", ref this.id, 0);
-			file.Serialize("Text", ref this.text);
-			file.Serialize("Picture", ref this.iIcon, 0);
-			file.Serialize("Script", ref this.script);
+			persist.Serialize("ID", ref this.id, 0);
+			persist.Serialize("Text", ref this.text);
+			persist.Serialize("Picture", ref this.imageIndex, 0);
+			persist.Serialize("Script", ref this.script);
 
-			this.state = (Internal.CommandStates)file.Serialize("State", (Enum)this.state, Internal.CommandStates.Normal);
-			this.nStyle = (CommandStyles)file.Serialize("Style", (Enum)this.nStyle, CommandStyles.None);
-			this.subCommands = (SubCommandCollection) file.Serialize("SubCommands", subCommands, "SubCommandCollection");
+			this.state = (Internal.CommandStates)persist.Serialize("State", (Enum)this.state, Internal.CommandStates.Normal);
+			this.style = (CommandStyles)persist.Serialize("Style", (Enum)this.style, CommandStyles.None);
+			this.subCommands = (SubCommandCollection) persist.Serialize("SubCommands", subCommands, "SubCommandCollection");
 
-			if (file.FileVersion >= 2)
-				file.Serialize("GeneratePostBack", ref this._generatePostBack, false);
+			if (persist.FileVersion >= 2)
+				persist.Serialize("GeneratePostBack", ref this._generatePostBack, false);
 
 			if (!bWriting && this.subCommands != null)
 			{
@@ -180,7 +180,7 @@ namespace DravoTec.WinForms
 
 		Internal.ISubCommandList Internal.ICommand.SubCommands
 		{
-			get { return (Internal.ISubCommandList)this.subCommands; }
+			get { return this.subCommands; }
 		}
 
 		Internal.ICommandCollection Internal.ICommand.Commands
@@ -190,8 +190,8 @@ namespace DravoTec.WinForms
 
 		int Internal.ICommand.ParentIndex
 		{
-			get { return this.nParentIndex; }
-			set { this.nParentIndex = value; }
+			get { return this.parentIndex; }
+			set { this.parentIndex = value; }
 		}
 
 		int Internal.ICommand.Position {
@@ -199,8 +199,8 @@ namespace DravoTec.WinForms
 		}
 
 		int Internal.ICommand.ImageIndex {
-			get { return this.iIcon; }
-			set	{ this.iIcon = value; }
+			get { return this.imageIndex; }
+			set	{ this.imageIndex = value; }
 		}
 
 		string Internal.ICommand.Text
@@ -285,10 +285,10 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public int ImageIndex
 		{
-			get { return this.iIcon; }
+			get { return this.imageIndex; }
 
 			set {
-				this.iIcon = value;
+				this.imageIndex = value;
 				UpdateState(Internal.CommandStates.Normal);
 			}
 		}
@@ -310,9 +310,9 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public CommandStyles Style
 		{
-			get { return this.nStyle; }
+			get { return this.style; }
 			set {
-				this.nStyle = value;
+				this.style = value;
 				UpdateState(Internal.CommandStates.Normal);
 			}
 		}
@@ -363,17 +363,17 @@ namespace DravoTec.WinForms
 		#region Interface IPersistable
 
 		// ------------------------------------------------------------
-		void Internal.IPersistable.Serialize(bool bWriting, IPersistBase file)
+		void Internal.IPersistable.Serialize(bool bWriting, IPersistBase persist)
 		{
-			file.Serialize("VirtualCount", ref this.virtualCount, -1);
+			persist.Serialize("VirtualCount", ref this.virtualCount, -1);
 			if (bWriting)
 			{
 				int[] tmp = (int[])this.itemsList.ToArray(typeof(int));
-				file.Serialize("Items", tmp, null, Internal.ObjFlags.NoCreate);
+				persist.Serialize("Items", tmp, null, Internal.ObjFlags.NoCreate);
 			}
 			else
 			{
-				int[] tmp = (int[])file.Serialize("Items", null, null, Internal.ObjFlags.NoCreate);
+				int[] tmp = (int[])persist.Serialize("Items", null, null, Internal.ObjFlags.NoCreate);
 				this.itemsList.AddRange(tmp);
 			}
 		}
@@ -427,9 +427,9 @@ namespace DravoTec.WinForms
 			}
 		}
 
-		internal void SetVirtualCount(int _virtualList)
+		internal void SetVirtualCount(int count)
 		{
-			virtualCount = _virtualList;
+			virtualCount = count;
 			itemsList.Clear();
 			selected = 0;
 		}
@@ -452,17 +452,17 @@ namespace DravoTec.WinForms
 			if ((parent.Style & CommandStyles.Selector) == 0)
 				return;
 
-			int n = ((Internal.ICommandCollection)commands).GetCommandIndexFromID(this.commandId);
-			AssignParentIndex(n);
+			int parentIndex = ((Internal.ICommandCollection)commands).GetCommandIndexFromID(this.commandId);
+			AssignParentIndex(parentIndex);
 			commands[commandId].Style |= (CommandStyles.Group|CommandStyles.SelectorChild);
 		}
 
-		internal void AssignParentIndex(int n)
+		internal void AssignParentIndex(int parentIndex)
 		{
 			foreach (int id in itemsList)
 			{
 				Internal.ICommand cmd = commands[id];
-				cmd.ParentIndex = n;
+				cmd.ParentIndex = parentIndex;
 				cmd.State |= Internal.CommandStates.SubCommand;
 			}
 		}
@@ -643,8 +643,8 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public int IndexOf(int commandId)
 		{
-			int n = itemsList.Count;
-			for (int i = 0; i < n; i++)
+			int count = itemsList.Count;
+			for (int i = 0; i < count; i++)
 			{
 				if (commandId == (int)itemsList[i])
 					return i;
