@@ -22,9 +22,9 @@ namespace DravoTec.WinForms.Internal
         private IScrollBarContainer container;
         private bool isTracking;
         private int oldPosition;
-        private Point last;
-        private System.Windows.Forms.Timer tracker;
-        private ScrollButton track;
+        private Point trackStart;
+        private System.Windows.Forms.Timer repeatTimer;
+        private ScrollButton pressedButton;
         private const int StartDelayMS = 500; // 0.5 seconds
         private const int TrackDelayMS = 100; // 0.1 seconds
         public const int SizeInPixels = 8;
@@ -48,18 +48,18 @@ namespace DravoTec.WinForms.Internal
         }
 		public void Dispose() 
         {
-            if (tracker != null)
-                tracker.Dispose();
+            if (repeatTimer != null)
+                repeatTimer.Dispose();
 		}
 
         /// <summary>Determines whether a point hits us.</summary>
         public bool IsHit(int x, int y)
         {
-            ScrollButton track = null;
+            ScrollButton button = null;
             bool hitInSlot = false;
             int i = 0;
 
-            this.track = null;
+            this.pressedButton = null;
             for (;;) 
             {
                 // Thumb?
@@ -70,10 +70,10 @@ namespace DravoTec.WinForms.Internal
                 
                 for (i = 0; i < parts.Length; i++)  
                 {
-                    track = parts[i];
-                    if (track.HitTest(x, y))
+                    button = parts[i];
+                    if (button.HitTest(x, y))
                     {
-                        this.track = track;
+                        this.pressedButton = button;
                         hitInSlot = true;					
                         break;
                     }
@@ -130,15 +130,15 @@ namespace DravoTec.WinForms.Internal
         /// </summary>
         private void HandleAlarmClick(object sender, EventArgs e)		
         {
-            if (track == null)
+            if (pressedButton == null)
                 return;
 
             // Check if the mouse in over the thumb...
-            if (track.IsInTrackRegion && this.thumb.Contains(last))
+            if (pressedButton.IsInTrackRegion && this.thumb.Contains(trackStart))
                 return;
 
             ScrollTrack();
-            tracker.Interval = TrackDelayMS;
+            repeatTimer.Interval = TrackDelayMS;
         }
 
         /// <summary>Starts tracking.</summary>	
@@ -146,17 +146,17 @@ namespace DravoTec.WinForms.Internal
         {
             this.oldPosition = position;
             this.isTracking = true;
-            this.last = new System.Drawing.Point(x, y);
+            this.trackStart = new System.Drawing.Point(x, y);
 
             // Is it a button?
-            if (track != null)       
+            if (pressedButton != null)       
             {
                 // Yes, also set the timer...                
-                tracker = new System.Windows.Forms.Timer();
-                tracker.Interval = StartDelayMS;
-                tracker.Tick += new EventHandler(this.HandleAlarmClick);
+                repeatTimer = new System.Windows.Forms.Timer();
+                repeatTimer.Interval = StartDelayMS;
+                repeatTimer.Tick += new EventHandler(this.HandleAlarmClick);
                 ScrollTrack( );
-                tracker.Start();
+                repeatTimer.Start();
 
                 return UITrackDirection.Up;
             }
@@ -171,33 +171,33 @@ namespace DravoTec.WinForms.Internal
         public void Track(int x, int y)
         {
             int hwSize;
-            bool flag;
-            int i;
+            bool horizontal;
+            int newPosition;
 
             // Button?
-            if (track != null)
+            if (pressedButton != null)
                 return;
             
-            flag = (flags & Flags.Horz) != 0;
-            hwSize = flag ? box.Width : box.Height;
-            if (flag)
+            horizontal = (flags & Flags.Horz) != 0;
+            hwSize = horizontal ? box.Width : box.Height;
+            if (horizontal)
             {
-                i = oldPosition + (x - last.X) * size / (hwSize - 3 - this.thumbSize);
+                newPosition = oldPosition + (x - trackStart.X) * size / (hwSize - 3 - this.thumbSize);
             }
             else
             {
-                int sy = last.Y - y;
+                int dy = trackStart.Y - y;
                 if ((flags & Flags.Top2Bottom) != 0) 
-                    sy = -sy;
-                i = oldPosition + sy * size / (hwSize - 3 - this.thumbSize);
+                    dy = -dy;
+                newPosition = oldPosition + dy * size / (hwSize - 3 - this.thumbSize);
             }
 
-            i = Math.Min(i, size);
-            i = Math.Max(i, 0);
-            bool flagChanged = i != position;
-            position = i;
+            newPosition = Math.Min(newPosition, size);
+            newPosition = Math.Max(newPosition, 0);
+            bool changed = newPosition != position;
+            position = newPosition;
 
-            if (!flagChanged) return;
+            if (!changed) return;
 
             // Do we want immediate feedback?
             if ((flags & Flags.DelayMove) != 0) return;
@@ -216,11 +216,11 @@ namespace DravoTec.WinForms.Internal
             this.isTracking = false;
 
             // Stop tracking?
-            if (tracker != null) 
+            if (repeatTimer != null) 
             {
-                tracker.Stop();
-                tracker.Dispose();
-                tracker = null;
+                repeatTimer.Stop();
+                repeatTimer.Dispose();
+                repeatTimer = null;
             }
         }
 
@@ -228,9 +228,9 @@ namespace DravoTec.WinForms.Internal
         public bool CancelTrack()
         {
             EndTrack();
-            bool flag = position != oldPosition;
+            bool moved = position != oldPosition;
             position = oldPosition;					
-            return flag;
+            return moved;
         }
 
         /// <summary>Returns true if tracking.</summary>
@@ -243,11 +243,11 @@ namespace DravoTec.WinForms.Internal
         {
             int step;
             // Arrows?
-            if (track == null) 
+            if (pressedButton == null) 
                 return;
 
-            step = track.GetStepDirection(!((flags & Flags.Top2Bottom) == 0));
-            if (track.IsInTrackRegion)
+            step = pressedButton.GetStepDirection(!((flags & Flags.Top2Bottom) == 0));
+            if (pressedButton.IsInTrackRegion)
                 step *= pixelsPerScroll;
 
             position += step;
@@ -331,39 +331,39 @@ namespace DravoTec.WinForms.Internal
         {
             System.Drawing.Pen pen;
             System.Drawing.Brush brush;
-            int secSpace;
+            int trackSpace;
             int offset;
-            int eX;
-            int eY;
+            int thumbX;
+            int thumbY;
             
             // Nothing is painted when disabled or hidden...
             if (!IsActive)
                 return;
 
-            bool isHoriz,was2bottom;
+            bool isHoriz,topToBottom;
                 
             isHoriz = (flags & Flags.Horz) != 0;
-            was2bottom = (flags & Flags.Top2Bottom) != 0;
+            topToBottom = (flags & Flags.Top2Bottom) != 0;
 
             if (this.thumbSize < 8)
                 this.thumbSize = 8;
 
             if (isHoriz) 
             {
-                secSpace = box.Width - 18 - 2;
-                offset = 10 + (secSpace - this.thumbSize) * this.position / size;
-                eX = box.X + offset;
-                this.thumb = new System.Drawing.Rectangle(eX, box.Y + 2, this.thumbSize, 5);
+                trackSpace = box.Width - 18 - 2;
+                offset = 10 + (trackSpace - this.thumbSize) * this.position / size;
+                thumbX = box.X + offset;
+                this.thumb = new System.Drawing.Rectangle(thumbX, box.Y + 2, this.thumbSize, 5);
             }
             else 
             {
-                secSpace = box.Height - 18 - 2;
-                offset = 10 + (secSpace - this.thumbSize) * this.position / size;
-                if (was2bottom)
-                    eY = box.Top + offset;
+                trackSpace = box.Height - 18 - 2;
+                offset = 10 + (trackSpace - this.thumbSize) * this.position / size;
+                if (topToBottom)
+                    thumbY = box.Top + offset;
                 else
-                    eY = box.Bottom - this.thumbSize - offset;
-                this.thumb = new System.Drawing.Rectangle(box.X + 2, eY, 5, this.thumbSize);
+                    thumbY = box.Bottom - this.thumbSize - offset;
+                this.thumb = new System.Drawing.Rectangle(box.X + 2, thumbY, 5, this.thumbSize);
             }
 
             SmoothFlags smoothFlags = gx.Smooth;
@@ -573,10 +573,10 @@ namespace DravoTec.WinForms.Internal
                         break;
                     }
                 }                
-                SmoothFlags sMoothflags = gx.Smooth;
+                SmoothFlags smoothFlags = gx.Smooth;
                 gx.Smooth = 0;
                 gx.FillRectangle(brush,r);                
-                gx.Smooth = sMoothflags;
+                gx.Smooth = smoothFlags;
                 gx.FillPolygon(brush,pts);
             }
 
@@ -605,7 +605,7 @@ namespace DravoTec.WinForms.Internal
             }
 
             /// <summary>
-            /// Indicates if the last hit was in the track region beside the thumb.
+            /// Indicates if the trackStart hit was in the pressedButton region beside the thumb.
             /// </summary>
             public bool IsInTrackRegion
             {
