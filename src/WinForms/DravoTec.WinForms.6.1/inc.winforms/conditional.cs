@@ -6,18 +6,18 @@ using DravoTec.WinForms.Internal;
 namespace DravoTec.WinForms
 {
 	public class ConditionalAttributesCollection : PointAttributesAwareCollection, ILegendItemCollection, IRequiresAmbient, IPersistable {
-		private PointAttributesCollection main;
-		private int suspense;
+		private PointAttributesCollection pointAttributes;
+		private int suspendCount;
 		private bool showInLegend;
 
 		public ConditionalAttributesCollection()
 			: this( null, null ) {
 		}
 
-		internal ConditionalAttributesCollection( IAmbient ambient, PointAttributesCollection main )
+		internal ConditionalAttributesCollection( IAmbient ambient, PointAttributesCollection pointAttributes )
 			: base( ambient, RepaintFlags.Series | RepaintFlags.ConditionalValues | RepaintFlags.DataLegends ) {
 			showInLegend = true;
-			this.main = main;
+			this.pointAttributes = pointAttributes;
 		}
 		void IPersistable.Serialize( bool fWrite, IPersistBase pers ) {
 			Serialize(fWrite);
@@ -53,18 +53,18 @@ namespace DravoTec.WinForms
 
 		bool Active {
 			get {
-				return suspense == 0 && Count > 0;
+				return suspendCount == 0 && Count > 0;
 			}
 		}
 
-		void Find( IData data, ConditionalAttributesEventArgs ea ) {
-			int first = ea.Series;
-			int last = ea.Point;
+		void Find( IData data, ConditionalAttributesEventArgs args ) {
+			int first = args.Series;
+			int last = args.Point;
 			int index = 0;
 
-			foreach( ConditionalAttributes ca in this ) {
-				if( ca.MatchesData( data, first, last ) ) {
-					ea.Attributes = index;
+			foreach( ConditionalAttributes condition in this ) {
+				if( condition.MatchesData( data, first, last ) ) {
+					args.Attributes = index;
 					return;
 				}
 				index++;
@@ -74,26 +74,26 @@ namespace DravoTec.WinForms
 		internal void UpdatePointAttributes( IData data, int first, int last ) {
 			if( !Active ) return;
 
-			ConditionalAttributesEventArgs ea = new ConditionalAttributesEventArgs( first, last );
-			Find( data, ea );
-			((Chart)Ambient).OnConditionalAttributes( ea );
+			ConditionalAttributesEventArgs args = new ConditionalAttributesEventArgs( first, last );
+			Find( data, args );
+			((Chart)Ambient).OnConditionalAttributes( args );
 
-			int index = ea.Attributes;
+			int index = args.Attributes;
 
-			first = ea.Series;
-			last = data.GetPointIndex( ea.Point );
+			first = args.Series;
+			last = data.GetPointIndex( args.Point );
 
 			if( index >= 0 ) {
 				if( index < Count ) {
-					main[ first, last ] = this[ index ];
+					pointAttributes[ first, last ] = this[ index ];
 					return;
 				}
 			}
 
-			main[ first, last ] = null;
+			pointAttributes[ first, last ] = null;
 		}
 
-		private void InvalidateNotAff() {
+		private void RepaintSeriesAndLegends() {
 			Repaint( RepaintFlags.Series | RepaintFlags.DataLegends );
 		}
 
@@ -109,7 +109,7 @@ namespace DravoTec.WinForms
 			}
 			set {
 				showInLegend = value;
-				InvalidateNotAff();
+				RepaintSeriesAndLegends();
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace DravoTec.WinForms
 			if( !Active ) return;
 			if( Ambient == null ) return;
 			if( Ambient.ScaleInfo.m_data!=null ) {
-				main.Clear();
+				pointAttributes.Clear();
 				IData data = Ambient.ScaleInfo.m_data;
 				int series = data.Series;
 				int points = data.Points;
@@ -127,7 +127,7 @@ namespace DravoTec.WinForms
 					}
 				}
 				if( showInLegend )
-					InvalidateNotAff();
+					RepaintSeriesAndLegends();
 				Repaint( RepaintFlags.DataLegends );
 			}
 		}
@@ -136,7 +136,7 @@ namespace DravoTec.WinForms
 
 		internal void BindPoints() {
 			if( Ambient == null ) return;
-			main = ((Chart)Ambient).Points;
+			pointAttributes = ((Chart)Ambient).Points;
 		}
 
 		#endregion
@@ -144,10 +144,10 @@ namespace DravoTec.WinForms
 		#region Suspend/ResumeUpdate
 
 		public void SuspendUpdate() {
-			suspense++;
+			suspendCount++;
 		}
 		public void ResumeUpdate() {
-			suspense--;
+			suspendCount--;
 		}
 
 		#endregion
@@ -155,8 +155,8 @@ namespace DravoTec.WinForms
 		public override void Clear() {
 			base.Clear();
 			Repaint( RepaintFlags.Points );
-			if( main != null )
-				main.Clear();
+			if( pointAttributes != null )
+				pointAttributes.Clear();
 		}
 
 		public override void RemoveAt(int index) {
@@ -164,8 +164,8 @@ namespace DravoTec.WinForms
 			Repaint( RepaintFlags.Points );
 			if( Count>0 ) {
 				Recalculate();
-			} else if( main != null ) {
-				main.Clear();
+			} else if( pointAttributes != null ) {
+				pointAttributes.Clear();
 			}
 		}
 
@@ -174,8 +174,8 @@ namespace DravoTec.WinForms
 			Repaint( RepaintFlags.Points );
 			if( Count>0 ) {
 				Recalculate();
-			} else if( main != null ) {
-				main.Clear();
+			} else if( pointAttributes != null ) {
+				pointAttributes.Clear();
 			}
 		}
 

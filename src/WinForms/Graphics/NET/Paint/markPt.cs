@@ -105,22 +105,22 @@ namespace DravoTec.WinForms
 
 			if (this.m_currentPoint != - 1)
 			{
-				object objAttr = this.m_attributesThis.galleryType.GetAttr(
+				object dynamicSeries = this.m_attributesThis.galleryType.GetAttr(
 					this.m_attributesThis.galleryIndex,
 					GalleryAttribute.DynamicSeries, 0, this);
 
-				if (objAttr == null &&
+				if (dynamicSeries == null &&
 					this.m_attributesThis.galleryType != this.m_seriesAttributes.galleryType && 
 					this.m_attributesThis.galleryIndex != this.m_seriesAttributes.galleryIndex)
 				{
-					objAttr = this.m_seriesAttributes.galleryType.GetAttr(
+					dynamicSeries = this.m_seriesAttributes.galleryType.GetAttr(
 						this.m_seriesAttributes.galleryIndex,
 						GalleryAttribute.DynamicSeriesOnMainGallery, 0, this);
 				}
 
-				if (objAttr != null && (int) objAttr != iSeries)
+				if (dynamicSeries != null && (int) dynamicSeries != iSeries)
 				{
-					iSeries = (int) objAttr;
+					iSeries = (int) dynamicSeries;
 					this.PrepareSeries(iSeries);
 				}
 			}
@@ -132,9 +132,9 @@ namespace DravoTec.WinForms
 		
 		public override bool SelectPoint(int point, int figure, bool bSeeThrough)
 		{
-			MultiFlag muFirst = 0;
+			MultiFlag previousMultiMask = 0;
 			if (this.m_attributesThis != this.m_defaultAttributes)
-				muFirst = this.m_attributesThis.multiMask;
+				previousMultiMask = this.m_attributesThis.multiMask;
 
 			int iPointSource = figure;
 			figure = this.m_scaleInfo.m_data.GetPointIndex(figure);
@@ -206,7 +206,7 @@ namespace DravoTec.WinForms
 			this.ApplyMonochromeStyle(this.m_attributesThis);
 
 			if (this.m_attributesThis != this.m_defaultAttributes)
-				m_changedFlags |= muFirst | this.m_attributesThis.multiMask;
+				m_changedFlags |= previousMultiMask | this.m_attributesThis.multiMask;
 
 			if (bPointChanged)
 				this.ApplyPointLabelLayout(false);
@@ -287,9 +287,9 @@ namespace DravoTec.WinForms
 
 				if (this.m_scaleInfo.m_bHorizontal)
 				{
-					StringAlignment im_labelsAlignment = this.m_labelsAlignment;
+					StringAlignment labelsAlignment = this.m_labelsAlignment;
 					this.m_labelsAlignment = this.InvertAlignment(this.m_labelsLineAlignment);
-					this.m_labelsLineAlignment = this.InvertAlignment(im_labelsAlignment);
+					this.m_labelsLineAlignment = this.InvertAlignment(labelsAlignment);
 				}
 
 				if (this.m_scaleInfo.m_bHorizontal)
