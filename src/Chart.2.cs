@@ -271,8 +271,8 @@ namespace DravoTec.WinForms
 		/// </summary>
 		protected override bool IsInputKey(Keys keyData)
 		{
-			bool flag = base.IsInputKey(keyData);
-			return ((flag || (keyData == Keys.Home)) || ((((keyData == Keys.End) || (keyData == Keys.Left)) || ((keyData == Keys.Right) || (keyData == Keys.Up))) || (((keyData == Keys.Down) || (keyData == Keys.Next)) || (keyData == Keys.Prior))));
+			bool isInputKey = base.IsInputKey(keyData);
+			return ((isInputKey || (keyData == Keys.Home)) || ((((keyData == Keys.End) || (keyData == Keys.Left)) || ((keyData == Keys.Right) || (keyData == Keys.Up))) || (((keyData == Keys.Down) || (keyData == Keys.Next)) || (keyData == Keys.Prior))));
 		}
 		protected override void OnBindingContextChanged(EventArgs e)
 		{
@@ -373,9 +373,9 @@ namespace DravoTec.WinForms
 				this.Export(FileFormat.BinaryTemplate, stream);
 				stream.Flush();
 				byte[] buffer = stream.ToArray();
-				string str = Convert.ToBase64String(buffer);
+				string template = Convert.ToBase64String(buffer);
 				stream.Close();
-				return str;
+				return template;
 			}
 			set
 			{
@@ -383,8 +383,8 @@ namespace DravoTec.WinForms
 				{
 					return;
 				}
-				byte[] inArray = Convert.FromBase64String(value);
-				MemoryStream stream = new MemoryStream(inArray);
+				byte[] buffer = Convert.FromBase64String(value);
+				MemoryStream stream = new MemoryStream(buffer);
 				this.Import(FileFormat.BinaryTemplate, stream);
 				stream.Close();
 			}
