@@ -348,7 +348,7 @@ namespace DravoTec.WinForms
 					sections.Axis = this;
 			}
 
-			if ((persist.FileContents & 32768) != 0)
+			if (((FileContents)persist.FileContents & FileContents.CustomGridlines) != 0)
 			{
 				customGridLines = (CustomGridLineCollection)persist.Serialize("CustomGridlines", customGridLines, "CustomGridLineCollection", ObjFlags.Collection);
 				if (!saving && customGridLines != null)

@@ -60,12 +60,12 @@ namespace DravoTec.WinForms
 			base.Dock = DockArea.Top;
 			base.Compact = true;
 			base.Border = DockBorder.Bottom;
-			base.ExternalGap = 10;
+			base.ExternalGap = DefaultExternalGap;
 			base.Flags |= BarFlags.SupportTitles;
-			this.marginX = 5;
-			this.marginY = 7;
+			this.marginX = DefaultMarginX;
+			this.marginY = DefaultMarginY;
 			base.ZOrder = 30;
-			this.lineSpacing = 2;
+			this.lineSpacing = DefaultLineSpacing;
 		}
 		void IRequiresAmbient.SetAmbient(IAmbient ambient)
 		{
@@ -86,8 +86,8 @@ namespace DravoTec.WinForms
 			{
 				this.highlight = (HighlightLegendAttributes)persist.Serialize("Highlight", this.highlight, "HighlightLegendAttributes", ObjFlags.None);
 			}
-			persist.Serialize("MarginX", ref this.marginX, 5);
-			persist.Serialize("MarginY", ref this.marginY, 7);
+			persist.Serialize("MarginX", ref this.marginX, DefaultMarginX);
+			persist.Serialize("MarginY", ref this.marginY, DefaultMarginY);
 			this.itemAttributes = (LegendItemAttributesCollection)persist.Serialize("ItemAttributes", this.itemAttributes, "LegendItemAttributesCollection", ObjFlags.CopyValues);
 			if (persist.FileVersion >= 3)
 			{
@@ -104,7 +104,7 @@ namespace DravoTec.WinForms
 			}
 			if (persist.FileVersion >= 10)
 			{
-				persist.Serialize("LineSpacing", ref this.lineSpacing, 2d);
+				persist.Serialize("LineSpacing", ref this.lineSpacing, DefaultLineSpacing);
 			}
 			if (!saving)
 			{
