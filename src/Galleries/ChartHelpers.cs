@@ -72,7 +72,7 @@ namespace DravoTec.WinForms
 
 		public static void a(ref Point first, ref Point second)
 		{
-			LayoutHelper.a(ref first, ref second);
+			LayoutHelper.Swap(ref first, ref second);
 		}
 
 		#endregion

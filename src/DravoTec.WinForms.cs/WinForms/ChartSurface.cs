@@ -368,7 +368,7 @@ namespace DravoTec.WinForms
 				return ;
 			IUIObject hit = GetObjectAt(e.X,e.Y);
 			HitTestEventArgs e2 = new HitTestEventArgs(e,this,hit);
-			int num = LayoutHelper.b(e);
+			int num = LayoutHelper.ClickCount(e);
 			chart.OnMouseDown(e2);
 			if (e2.Handled)
 			    return;
@@ -600,7 +600,7 @@ namespace DravoTec.WinForms
 			if (mouseAction == TrackMode.Splitter && chart.ToolTips)
 			{
 				if (scale.m_bHorizontal)
-					LayoutHelper.a(ref x, ref y);
+					LayoutHelper.SwapInts(ref x, ref y);
 				string text = string.Format(chart.Culture, "{0}, {1}",
 					chart.AxisX.GetValueFormat().FormatNumber(chart.AxisX.PixelToValue(x)),
 					chart.AxisY.GetValueFormat().FormatNumber(chart.AxisY.PixelToValue(y)));
@@ -708,14 +708,14 @@ namespace DravoTec.WinForms
 					rc.Width += labelSize;
 					rc.Height -= margin;
 					rc.Y = rc.Bottom - length + 1;
-					LayoutHelper.a(this, 0, -scroll, rc, RedrawMode.Invalidate | RedrawMode.Erase);
+					LayoutHelper.ScrollArea(this, 0, -scroll, rc, RedrawMode.Invalidate | RedrawMode.Erase);
 				}
 				else
 				{
 					rc.Height += labelSize;
 					rc.X += margin + 1;
 					rc.Width = length - 1;
-					LayoutHelper.a(this, scroll, 0, rc, RedrawMode.Invalidate | RedrawMode.Erase);
+					LayoutHelper.ScrollArea(this, scroll, 0, rc, RedrawMode.Invalidate | RedrawMode.Erase);
 					Rectangle rect = rc;
 					int markerSize;
 					if ((scale.m_dwTypeProp & GalleryProp.Marker) != 0)

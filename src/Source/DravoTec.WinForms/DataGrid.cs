@@ -536,7 +536,7 @@ namespace DravoTec.WinForms {
             }
             Color editBackColor;
             Color unused;
-            LayoutHelper.b(backColor, out editBackColor, out unused);
+            LayoutHelper.GetEditColors(backColor, out editBackColor, out unused);
             box.CausesValidation = false;
             box.ForeColor = textColor;
             if (editBackColor.A == 255) {
@@ -580,7 +580,7 @@ namespace DravoTec.WinForms {
                 series *= 2;
             }
             if (isVertical) {
-                LayoutHelper.a(ref point, ref series);
+                LayoutHelper.SwapInts(ref point, ref series);
             }
             column = point + 1;
             row = showHeader ? series + 1 : series;
@@ -591,7 +591,7 @@ namespace DravoTec.WinForms {
             series = ToPhysicalIndex(index, true);
             point = ToPhysicalIndex(column - 1, false);
             if (isVertical) {
-                LayoutHelper.a(ref point, ref series);
+                LayoutHelper.SwapInts(ref point, ref series);
             }
             if (showSeriesLabels && series > 0) {
                 series = series / 2;
@@ -669,9 +669,9 @@ namespace DravoTec.WinForms {
             if (e.Button != MouseButtons.Left) {
                 return false;
             }
-            int hitZone = LayoutHelper.b(e);
+            int clicks = LayoutHelper.ClickCount(e);
 
-            if (hitZone == 1) {
+            if (clicks == 1) {
                 if (rowScroll.scrollBar != null && rowScroll.scrollBar.IsHit(x, y)) {
                     activeScrollBar = rowScroll.scrollBar;
                     activeScrollBar.BeginTrack(x, y);
@@ -683,7 +683,7 @@ namespace DravoTec.WinForms {
                 }
                 return true;
             }
-            if (hitZone != 2 || readOnly || !usingRawDataSource) {
+            if (clicks != 2 || readOnly || !usingRawDataSource) {
                 return false;
             }
             if (!HitTestCell(x, y, out columnScroll.hoverIndex, out rowScroll.hoverIndex)) {
@@ -761,8 +761,8 @@ namespace DravoTec.WinForms {
                 }
                 case BarEvent.BestSize: {
                     BarBestSize best = (BarBestSize)param;
-                    bool bVert = LayoutHelper.b(best.nDockPos);
-                    bool bPredefined = LayoutHelper.a(best.nDockPos);
+                    bool dockedTopOrBottom = LayoutHelper.IsHorizontalDock(best.nDockPos);
+                    bool dockedLeftOrRight = LayoutHelper.IsVertical(best.nDockPos);
                     int w = best.rTotal.Width;
                     int h = best.rTotal.Height;
 
@@ -771,9 +771,9 @@ namespace DravoTec.WinForms {
                         h = h * maxSizePercentage / 100;
                     }
                     Rectangle bounds;
-                    if (bVert) {
+                    if (dockedTopOrBottom) {
                         bounds = new Rectangle(0, 0, best.sizeAvail.Width, h);
-                    } else if (bPredefined) {
+                    } else if (dockedLeftOrRight) {
                         bounds = new Rectangle(0, 0, w, best.sizeAvail.Height);
                     } else {
                         bounds = new Rectangle(0, 0, best.sizeAvail.Width, best.sizeAvail.Height);
@@ -877,7 +877,7 @@ namespace DravoTec.WinForms {
         void IUIObject.OnCommandEvent(object sender, CommandsEventArgs e, ref bool handled) {
             CommandId cmdId = (CommandId)e.nID;
             if (cmdId == CommandId.Font) {
-                Font = LayoutHelper.a(Font, ref handled);
+                Font = LayoutHelper.ShowFontDialog(Font, ref handled);
             } else if (cmdId == CommandId.ToolLeft) {
                 Dock = (DockArea)e.nID2;
             }
@@ -953,7 +953,7 @@ namespace DravoTec.WinForms {
                 gx.FillRectangle(gridBrush, plotArea.X, contentBounds.Y, plotArea.Width, 1);
             }
             for (int i = 0; i < columnScroll.visibleCount; i++) {
-                cell.Height = plotArea.Y + LayoutHelper.a(i + 1, plotArea.Height, columnScroll.visibleCount) - cell.Y;
+                cell.Height = plotArea.Y + LayoutHelper.MulDiv(i + 1, plotArea.Height, columnScroll.visibleCount) - cell.Y;
                 line.Y = cell.Y;
                 bool alternate = interlaced == Interlaced.Horizontal && (i + columnScroll.offset) % 2 == 1;
                 if (alternate) {
@@ -983,7 +983,7 @@ namespace DravoTec.WinForms {
             line.Height = plotArea.Height + (plotArea.Y - contentBounds.Y);
             Rectangle cell = new Rectangle(plotArea.X, contentBounds.Y, cellWidth, rowHeight);
             for (int i = 0; i < rowScroll.visibleCount; i++) {
-                cell.Width = plotArea.X + LayoutHelper.a(i + 1, plotArea.Width, rowScroll.visibleCount) - cell.X;
+                cell.Width = plotArea.X + LayoutHelper.MulDiv(i + 1, plotArea.Width, rowScroll.visibleCount) - cell.X;
                 line.X = cell.X;
                 if (interlaced == Interlaced.Vertical && (i + rowScroll.offset) % 2 == 0) {
                     gx.FillRectangle(fillBrush, line.X + 1, plotArea.Y + 1, cellWidth, plotArea.Height - 1);
@@ -1026,7 +1026,7 @@ namespace DravoTec.WinForms {
             int row = columnScroll.offset;
             Rectangle cell = new Rectangle(contentBounds.X, plotArea.Y, columnScroll.headerSize, rowHeight);
             while (row < end) {
-                cell.Height = plotArea.Y + LayoutHelper.a(row - columnScroll.offset + 1, plotArea.Height, columnScroll.visibleCount) - cell.Y;
+                cell.Height = plotArea.Y + LayoutHelper.MulDiv(row - columnScroll.offset + 1, plotArea.Height, columnScroll.visibleCount) - cell.Y;
                 if (!paired || (row & 1) == 0) {
                     string label;
                     string alternateLabel;
@@ -1065,7 +1065,7 @@ namespace DravoTec.WinForms {
             }
             Rectangle cell = new Rectangle(plotArea.X, contentBounds.Y, cellWidth, rowHeight);
             while (column < end) {
-                cell.Width = plotArea.X + LayoutHelper.a(column - rowScroll.offset + 1, plotArea.Width, rowScroll.visibleCount) - cell.X;
+                cell.Width = plotArea.X + LayoutHelper.MulDiv(column - rowScroll.offset + 1, plotArea.Width, rowScroll.visibleCount) - cell.X;
                 if (!paired || (column & 1) == 0) {
                     string label;
                     string alternateLabel;
@@ -1098,7 +1098,7 @@ namespace DravoTec.WinForms {
             Rectangle cell = plotArea;
             int row = columnScroll.offset;
             while (row < rowEnd) {
-                cell.Height = plotArea.Y + LayoutHelper.a(row - columnScroll.offset + 1, height, columnScroll.visibleCount) - cell.Y;
+                cell.Height = plotArea.Y + LayoutHelper.MulDiv(row - columnScroll.offset + 1, height, columnScroll.visibleCount) - cell.Y;
                 if (cell.Bottom >= contentBounds.Y) {
                     if (cell.Y > contentBounds.Bottom) {
                         return;
@@ -1113,7 +1113,7 @@ namespace DravoTec.WinForms {
                     cell.X = plotArea.X;
                     int column = rowScroll.offset;
                     while (column < columnEnd) {
-                        cell.Width = plotArea.X + LayoutHelper.a(column - rowScroll.offset + 1, width, rowScroll.visibleCount) - cell.X;
+                        cell.Width = plotArea.X + LayoutHelper.MulDiv(column - rowScroll.offset + 1, width, rowScroll.visibleCount) - cell.X;
                         if (cell.Right >= contentBounds.X) {
                             if (cell.X > contentBounds.Right) {
                                 break;
@@ -1294,7 +1294,7 @@ namespace DravoTec.WinForms {
             series = row;
             point = column;
             if (isVertical) {
-                LayoutHelper.a(ref series, ref point);
+                LayoutHelper.SwapInts(ref series, ref point);
             }
             bool isX;
             if (showSeriesLabels) {
@@ -1372,10 +1372,10 @@ namespace DravoTec.WinForms {
                 AxisY axisY;
                 ambient.GetSeriesAxes(series, out axisX, out axisY);
                 Size size = axisY.MeasureLabels(gx, font, true);
-                LayoutHelper.a(size, ref maxSize);
+                LayoutHelper.GrowToFit(size, ref maxSize);
                 if (showSeriesLabels) {
                     size = axisX.MeasureLabels(gx, font, true);
-                    LayoutHelper.a(size, ref maxSize);
+                    LayoutHelper.GrowToFit(size, ref maxSize);
                 }
                 series++;
                 count++;
@@ -1517,8 +1517,8 @@ namespace DravoTec.WinForms {
         }
 
         private void SwapScrollStates() {
-            LayoutHelper.a(ref rowScroll.gap, ref columnScroll.gap);
-            LayoutHelper.a(ref rowScroll.totalCount, ref columnScroll.totalCount);
+            LayoutHelper.SwapInts(ref rowScroll.gap, ref columnScroll.gap);
+            LayoutHelper.SwapInts(ref rowScroll.totalCount, ref columnScroll.totalCount);
             ILegendItemCollection items = columnScroll.labelItems;
             columnScroll.labelItems = rowScroll.labelItems;
             rowScroll.labelItems = items;

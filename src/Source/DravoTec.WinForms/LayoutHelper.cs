@@ -12,7 +12,7 @@ namespace DravoTec.WinForms
 	{
 		#region Arithmetic and swapping
 
-		public static int a(int number, int numerator, int denominator)
+		public static int MulDiv(int number, int numerator, int denominator)
 		{
 			return AdornmentPainter.MulDiv(number, numerator, denominator);
 		}
@@ -22,12 +22,12 @@ namespace DravoTec.WinForms
 			AdornmentPainter.Swap(ref a, ref b);
 		}
 
-		public static void a(ref int first, ref int second)
+		public static void SwapInts(ref int first, ref int second)
 		{
 			AdornmentPainter.Swap(ref first, ref second);
 		}
 
-		public static void a(ref Point first, ref Point second)
+		public static void Swap(ref Point first, ref Point second)
 		{
 			Point temp = first;
 			first = second;
@@ -37,7 +37,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Grows <paramref name="maxSize"/> so that it also holds <paramref name="size"/>.
 		/// </summary>
-		public static void a(Size size, ref Size maxSize)
+		public static void GrowToFit(Size size, ref Size maxSize)
 		{
 			maxSize.Width = Math.Max(maxSize.Width, size.Width);
 			maxSize.Height = Math.Max(maxSize.Height, size.Height);
@@ -57,7 +57,7 @@ namespace DravoTec.WinForms
 			return AdornmentPainter.DoubleToDate(value);
 		}
 
-		public static double a(DateTime date)
+		public static double DateToDouble(DateTime date)
 		{
 			return AdornmentPainter.MakeDateTime(date);
 		}
@@ -76,7 +76,7 @@ namespace DravoTec.WinForms
 			return SerializeStyleBit(persist, name, bits, bit, defaultValue, positive);
 		}
 
-		public static uint a(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
+		public static uint SerializeBit(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
 		{
 			return SerializeStyleBit(persist, name, bits, bit, defaultValue, positive);
 		}
@@ -121,13 +121,13 @@ namespace DravoTec.WinForms
 		/// Gets the colors of an edit box over a cell of <paramref name="backColor"/>:
 		/// the fill (the cell color) and a text color that contrasts with it.
 		/// </summary>
-		public static void b(Color backColor, out Color fillColor, out Color textColor)
+		public static void GetEditColors(Color backColor, out Color fillColor, out Color textColor)
 		{
 			fillColor = backColor;
 			textColor = backColor.GetBrightness() < 0.5f ? Color.White : Color.Black;
 		}
 
-		public static Font a(Font font, ref bool handled)
+		public static Font ShowFontDialog(Font font, ref bool handled)
 		{
 			return AdornmentPainter.ShowFontDialog(font, ref handled);
 		}
@@ -136,12 +136,12 @@ namespace DravoTec.WinForms
 
 		#region Layout
 
-		public static bool a(DockArea dock)
+		public static bool IsVertical(DockArea dock)
 		{
 			return AdornmentPainter.IsVertical(dock);
 		}
 
-		public static bool b(DockArea dock)
+		public static bool IsHorizontalDock(DockArea dock)
 		{
 			return AdornmentPainter.IsHorizontalDock(dock);
 		}
@@ -166,7 +166,7 @@ namespace DravoTec.WinForms
 		/// Scrolls the area <paramref name="rect"/> of the surface by (<paramref name="dx"/>, <paramref name="dy"/>).
 		/// The bits are not moved: the area is repainted, which gives the same picture.
 		/// </summary>
-		public static void a(ChartSurface surface, int dx, int dy, Rectangle rect, RedrawMode mode)
+		public static void ScrollArea(ChartSurface surface, int dx, int dy, Rectangle rect, RedrawMode mode)
 		{
 			if ((dx == 0 && dy == 0) || rect.IsEmpty)
 				return;
@@ -191,7 +191,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// The number of clicks of a mouse-down: 1 for a single click, 2 for a double click.
 		/// </summary>
-		public static int b(MouseEventArgs e)
+		public static int ClickCount(MouseEventArgs e)
 		{
 			return e.Clicks;
 		}

@@ -486,7 +486,7 @@ namespace DravoTec.WinForms
 
                 case TypeCode.DateTime: {
                     DateTime dateTime = (DateTime)value;
-                    writer.Write(LayoutHelper.a(dateTime));
+                    writer.Write(LayoutHelper.DateToDouble(dateTime));
                     return;
                 }
 

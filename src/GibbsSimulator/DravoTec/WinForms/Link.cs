@@ -53,8 +53,8 @@ namespace DravoTec.WinForms {
    pb.Serialize("OnContextMenu", ref onContextMenu);
    if ((pb.Flags & Cfx.PersistFlags.Programmatic) != 0) {
     uint bits = (uint)flags;
-    bits = LayoutHelper.a(pb, "Reload", bits, (uint)LinkFlags.ReloadFlag, false, true);
-    bits = LayoutHelper.a(pb, "PostBack", bits, (uint)LinkFlags.PostBackFlag, !((flags & LinkFlags.ExplicitPostBackFlag) == 0), true);
+    bits = LayoutHelper.SerializeBit(pb, "Reload", bits, (uint)LinkFlags.ReloadFlag, false, true);
+    bits = LayoutHelper.SerializeBit(pb, "PostBack", bits, (uint)LinkFlags.PostBackFlag, !((flags & LinkFlags.ExplicitPostBackFlag) == 0), true);
     flags = (LinkFlags)bits;
     UpdateScriptingFlag();
    }

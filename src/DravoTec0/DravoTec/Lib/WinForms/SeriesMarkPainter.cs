@@ -225,7 +225,7 @@ namespace DravoTec.WinForms
             int y;
             if (count >= 2 || segment.right == segment.left)
                 return;
-            y = segment.top + LayoutHelper.a(segment.bottom - segment.top, x - segment.left, segment.right - segment.left);
+            y = segment.top + LayoutHelper.MulDiv(segment.bottom - segment.top, x - segment.left, segment.right - segment.left);
             if (y < clip.top || y > clip.bottom)
                 return;
             points[count++] = new System.Drawing.Point(x, y);
@@ -236,7 +236,7 @@ namespace DravoTec.WinForms
             int x;
             if (count >= 2 || segment.top == segment.bottom)
                 return;
-            x = segment.left + LayoutHelper.a(segment.right - segment.left, y - segment.top, segment.bottom - segment.top);
+            x = segment.left + LayoutHelper.MulDiv(segment.right - segment.left, y - segment.top, segment.bottom - segment.top);
             if (x < clip.left || x > clip.right)
                 return;
             points[count++] = new System.Drawing.Point(x, y);
@@ -290,7 +290,7 @@ namespace DravoTec.WinForms
                 }
             }
             if (count == 2 && System.Math.Abs(points[0].X - segment.left) > System.Math.Abs(points[1].X - segment.left))
-                LayoutHelper.a(ref points[0], ref points[1]);
+                LayoutHelper.Swap(ref points[0], ref points[1]);
             points[count].X = segment.right;
             points[count].Y = segment.bottom;
             count = count + 1;

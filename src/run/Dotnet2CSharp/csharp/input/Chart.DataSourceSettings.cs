@@ -243,7 +243,7 @@ namespace DravoTec.WinForms
                 case TypeCode.Char:
                     return (char)value;
                 case TypeCode.DateTime:
-                    return LayoutHelper.a((DateTime)value);
+                    return LayoutHelper.DateToDouble((DateTime)value);
                 case TypeCode.Decimal:
                     return decimal.ToDouble((decimal)value);
                 case TypeCode.Double:
