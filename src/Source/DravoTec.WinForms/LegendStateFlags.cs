@@ -4,7 +4,7 @@ namespace DravoTec.WinForms
 	{
 		Flag1 = 1,
 		Flag2 = 2,
-		a = Flag1,
-		b = Flag2
+		NeedsLayout = Flag1,
+		DockChanged = Flag2
 	}
 }

@@ -50,7 +50,7 @@ namespace DravoTec.WinForms
 			this.contentLayout = ContentLayout.Center;
 			this.textColor = new AmbientColor(ElementColor.LegendText);
 			this.font = default(AmbientFont);
-			this.state = LegendStateFlags.a;
+			this.state = LegendStateFlags.NeedsLayout;
 			if (this.ambient != null)
 			{
 				this.InitHighlight();
@@ -73,7 +73,7 @@ namespace DravoTec.WinForms
 			this.InitHighlight();
 			AmbientUtils.SetAmbient(this.itemAttributes, ambient);
 			AmbientUtils.SetAmbient(this.customItems, ambient);
-			this.state |= LegendStateFlags.a;
+			this.state |= LegendStateFlags.NeedsLayout;
 		}
 		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
@@ -142,13 +142,13 @@ namespace DravoTec.WinForms
 			switch (barEvent)
 			{
 			case BarEvent.ChangeDock:
-				this.state |= (LegendStateFlags.a | LegendStateFlags.b);
+				this.state |= (LegendStateFlags.NeedsLayout | LegendStateFlags.DockChanged);
 				break;
 			case BarEvent.ChangeClient:
-				if ((bool)param || (this.state & LegendStateFlags.b) != 0)
+				if ((bool)param || (this.state & LegendStateFlags.DockChanged) != 0)
 				{
-					this.state |= LegendStateFlags.a;
-					this.state &= ~LegendStateFlags.b;
+					this.state |= LegendStateFlags.NeedsLayout;
+					this.state &= ~LegendStateFlags.DockChanged;
 				}
 				break;
 			case BarEvent.SizeChanged:
@@ -156,7 +156,7 @@ namespace DravoTec.WinForms
 				{
 					base.Repaint();
 				}
-				this.state |= LegendStateFlags.a;
+				this.state |= LegendStateFlags.NeedsLayout;
 				break;
 			case BarEvent.BestSize:
 			{
@@ -174,7 +174,7 @@ namespace DravoTec.WinForms
 				barBestSize.size = this.CalcSize(columns, rows);
 				if (rows != this.rowCount || columns != this.columnCount)
 				{
-					this.state |= LegendStateFlags.a;
+					this.state |= LegendStateFlags.NeedsLayout;
 				}
 				break;
 			}
@@ -196,7 +196,7 @@ namespace DravoTec.WinForms
 		}
 		protected override bool PaintClient(PaintBar paint, ref PaintInfo paintInfo)
 		{
-			if ((this.state & LegendStateFlags.a) != 0 && ((int)paint & 1) != 0)
+			if ((this.state & LegendStateFlags.NeedsLayout) != 0 && ((int)paint & 1) != 0)
 			{
 				this.RecalcLayout(paintInfo.gx, ref paintInfo.rClient, (paint & Internal.PaintBar.Invalidated) != Internal.PaintBar.None, ref paintInfo.rMain);
 			}
@@ -204,7 +204,7 @@ namespace DravoTec.WinForms
 		}
 		protected override Size GetCompactDisplaySizeAndLayout(IGraphicsEx gx, Rectangle r, out ContentLayout layout)
 		{
-			if ((this.state & LegendStateFlags.a) != 0)
+			if ((this.state & LegendStateFlags.NeedsLayout) != 0)
 			{
 				this.RecalcLayout(gx, ref r, false);
 			}
@@ -594,7 +594,7 @@ namespace DravoTec.WinForms
 			}
 			this.ambient.UpdateScaleInfo(gx, printing, mainRect);
 			ScaleInfoBase scaleInfo = this.ambient.ScaleInfo;
-			this.state &= ~LegendStateFlags.a;
+			this.state &= ~LegendStateFlags.NeedsLayout;
 			bool graphicsCreated = false;
 			if (gx == null)
 			{
@@ -986,7 +986,7 @@ namespace DravoTec.WinForms
 			{
 				this.contentLayout = value;
 				base.Compact = (this.contentLayout != ContentLayout.Spread);
-				this.state |= LegendStateFlags.a;
+				this.state |= LegendStateFlags.NeedsLayout;
 				base.Repaint();
 			}
 		}
@@ -1078,7 +1078,7 @@ namespace DravoTec.WinForms
 			set
 			{
 				this.lineSpacing = value;
-				this.state |= LegendStateFlags.a;
+				this.state |= LegendStateFlags.NeedsLayout;
 				base.RecalcFrameLayout(true);
 			}
 		}
