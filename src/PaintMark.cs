@@ -417,7 +417,7 @@ namespace DravoTec.WinForms
             }
             if (this.ud.ShouldSerializeTitles())
             {
-                result = this.ud.Titles.a(this, margins);
+                result = this.ud.Titles.HitTestInMargins(this, margins);
                 if (result != null)
                 {
                     return result;

@@ -16,8 +16,8 @@ namespace DravoTec.WinForms{
 		// IRequiresFrameAmbient Members
 		void IRequiresFrameAmbient.SetAmbient( IFrameAmbient frameAmbient ) {
             amb = frameAmbient;
-            foreach( var ob in this )
-                AmbientUtils.SetFrameAmbient( ob, frameAmbient );
+            foreach( var title in this )
+                AmbientUtils.SetFrameAmbient( title, frameAmbient );
 		}
         public new TitleDockable this[int index] {
             get { return (TitleDockable)base[index]; }
@@ -60,12 +60,12 @@ namespace DravoTec.WinForms{
         }
 
         // The chart paints and hit tests its titles in the margins under these names
-        internal void b(SeriesMarkPainter painter, System.Drawing.Rectangle[] clipRects)
+        internal void PaintInMargins(SeriesMarkPainter painter, System.Drawing.Rectangle[] clipRects)
         {
             PaintTitles(painter, clipRects);
         }
 
-        internal IUIObject a(SeriesMarkPainter painter, System.Drawing.Rectangle[] clipRects)
+        internal IUIObject HitTestInMargins(SeriesMarkPainter painter, System.Drawing.Rectangle[] clipRects)
         {
             return FindHighlightedTitle(painter, clipRects);
         }

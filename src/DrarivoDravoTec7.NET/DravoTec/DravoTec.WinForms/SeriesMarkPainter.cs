@@ -113,7 +113,7 @@ namespace DravoTec.WinForms
 			}
 			if (!filter && yn.ShouldSerializeTitles())
 			{
-				r = yn.Titles.a(this, margins);
+				r = yn.Titles.HitTestInMargins(this, margins);
 				if (r != null)
 					return r;
 			}

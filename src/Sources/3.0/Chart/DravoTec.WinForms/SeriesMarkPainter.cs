@@ -341,7 +341,7 @@ namespace DravoTec.WinForms
             }
 
             if (m_ch.ShouldSerializeTitles())
-                m_ch.Titles.b(this, rcMargins);
+                m_ch.Titles.PaintInMargins(this, rcMargins);
 
             if (m_ch.ShouldSerializeExtensions())
             {

@@ -118,7 +118,7 @@ namespace DravoTec.WinForms
             }
             if (!detailed && ud.ShouldSerializeTitles())
             {
-                uIObject = ud.Titles.a(this, marginsArray);
+                uIObject = ud.Titles.HitTestInMargins(this, marginsArray);
                 return uIObject;
             }
             return null;
