@@ -405,7 +405,7 @@ namespace DravoTec.WinForms
                 {
                     return result;
                 }
-                result = this.ud.Panes.a(this, margins, x, y, false);
+                result = this.ud.Panes.HitTest(this, margins, x, y, false);
                 if (result != null)
                 {
                     return result;

@@ -463,7 +463,7 @@ namespace DravoTec.WinForms
 			{
 				if (pane != null)
 					RestoreCursor();
-				pane = chart.Panes.a(e.X, e.Y);
+				pane = chart.Panes.SplitterAt(e.X, e.Y);
 				if (pane != null)
 				{
 					UpdateSplitCursor();

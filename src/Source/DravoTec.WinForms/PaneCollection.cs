@@ -172,7 +172,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Paints the background of every pane.
 		/// </summary>
-		internal void a(SeriesMarkPainter painter, IAdornment background, bool insideMargins)
+		internal void PaintBackgrounds(SeriesMarkPainter painter, IAdornment background, bool insideMargins)
 		{
 			foreach (Pane pane in this)
 				pane.PaintBackground(painter, background, insideMargins);
@@ -181,7 +181,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Resolves what the axes of every pane paint (<paramref name="flags"/>) and returns what is left to paint.
 		/// </summary>
-		internal AxisPaint a(SeriesMarkPainter painter, Rectangle[] margins, AxisPaint flags)
+		internal AxisPaint ResolveAxisPaint(SeriesMarkPainter painter, Rectangle[] margins, AxisPaint flags)
 		{
 			AxisPaint result = AxisPaint.None;
 			foreach (Pane pane in this)
@@ -192,7 +192,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// The pane element (an axis, a pane or a pane title) at (<paramref name="x"/>, <paramref name="y"/>), or null.
 		/// </summary>
-		internal IUIObject a(SeriesMarkPainter painter, Rectangle[] margins, int x, int y, bool alsoBorder)
+		internal IUIObject HitTest(SeriesMarkPainter painter, Rectangle[] margins, int x, int y, bool alsoBorder)
 		{
 			foreach (Pane pane in this)
 			{
@@ -206,7 +206,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// The splitter between two panes at (<paramref name="x"/>, <paramref name="y"/>), or null.
 		/// </summary>
-		internal ChartPane a(int x, int y)
+		internal ChartPane SplitterAt(int x, int y)
 		{
 			IAmbient ambient = Ambient;
 			if (ambient == null || Count < 2)

@@ -107,7 +107,7 @@ namespace DravoTec.WinForms
 				r = yn.AxesX.a(this, margins, xPos, yPos, false);
 				if (r != null)
 					return r;
-				r = yn.Panes.a(this, margins, xPos, yPos, false);
+				r = yn.Panes.HitTest(this, margins, xPos, yPos, false);
 				if (r != null)
 					return r;
 			}
@@ -130,7 +130,7 @@ namespace DravoTec.WinForms
 				r = yn.AxesX.a(this, margins, xPos, yPos, true);
 				if (r != null)
 					return r;
-				r = yn.Panes.a(this, margins, xPos, yPos, true);
+				r = yn.Panes.HitTest(this, margins, xPos, yPos, true);
 				if (r != null)
 					return r;
 			}

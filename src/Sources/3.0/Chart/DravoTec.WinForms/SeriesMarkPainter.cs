@@ -311,7 +311,7 @@ namespace DravoTec.WinForms
 
             if (bAxis && !IsStyle(ChartStyles.OnlyChart))
             {
-                m_ch.Panes.a(this, m_ch.PlotAreaBackground, !m_bFixedDepthValue);
+                m_ch.Panes.PaintBackgrounds(this, m_ch.PlotAreaBackground, !m_bFixedDepthValue);
                 m_ch.AxesX.a(this);
 
                 AxisPaint apxPaint = m_bFixedDepthValue ? (AxisPaint)0x8000 : (AxisPaint)0x801F;
@@ -331,7 +331,7 @@ namespace DravoTec.WinForms
                     flags &= ~(AxisPaint)0x4;
                 }
 
-                xType = m_ch.Panes.a(this, rcMargins, apxPaint);
+                xType = m_ch.Panes.ResolveAxisPaint(this, rcMargins, apxPaint);
                 xType |= m_ch.AxesX.a(this, rcMargins, flags);
 
                 if (show3D && IsFlag(AttributesFlags.Cluster))
@@ -363,7 +363,7 @@ namespace DravoTec.WinForms
                 {
                     Rectangle[] rcMargins = m_scaleInfo.GetMarginsArray();
                     m_ch.AxesX.a(this, rcMargins, apxPaint);
-                    m_ch.Panes.a(this, rcMargins, m_bFixedDepthValue ? AxisPaint.None : apxPaint);
+                    m_ch.Panes.ResolveAxisPaint(this, rcMargins, m_bFixedDepthValue ? AxisPaint.None : apxPaint);
                 }
 
                 DrawScrollMarkers();

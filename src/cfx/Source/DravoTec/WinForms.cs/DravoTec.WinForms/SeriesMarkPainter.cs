@@ -110,7 +110,7 @@ namespace DravoTec.WinForms
                 {
                     return uIObject;
                 }
-                uIObject = ud.Panes.a(this, marginsArray, x, y, false);
+                uIObject = ud.Panes.HitTest(this, marginsArray, x, y, false);
                 if (uIObject != null)
                 {
                     return uIObject;
@@ -134,7 +134,7 @@ namespace DravoTec.WinForms
                 {
                     return uIObject;
                 }
-                uIObject = ud.Panes.a(this, marginsArray, x, y, true);
+                uIObject = ud.Panes.HitTest(this, marginsArray, x, y, true);
                 if (uIObject != null)
                 {
                     return uIObject;
