@@ -207,12 +207,12 @@ namespace DravoTec.WinForms.Tests
 			var extensions = new ExtensionCollection();
 			var gallery = new Galleries.Bubble();
 			extensions.Add(gallery);
-			extensions.a(29952, gallery, 1);
+			extensions.RegisterGalleryCommand(29952, gallery, 1);
 			int subType;
-			Assert.Same(gallery, extensions.a(29952, out subType));
+			Assert.Same(gallery, extensions.FindGalleryCommand(29952, out subType));
 			Assert.Equal(1, subType);
 			extensions.Remove(gallery);
-			Assert.Null(extensions.a(29952, out subType));
+			Assert.Null(extensions.FindGalleryCommand(29952, out subType));
 		}
 
 		// each point takes the attributes of the condition its value (or its position) meets, unless the callback

@@ -364,7 +364,7 @@ namespace DravoTec.WinForms
 			if (!HandleCreditsClick(e))
 				return ;
 			if (chart.ShouldSerializeExtensions() &&
-				chart.Extensions.a(ExtensionHook.Mouse, IMouseXMethod.MouseDown, new object[] { e }))
+				chart.Extensions.Call(ExtensionHook.Mouse, IMouseXMethod.MouseDown, new object[] { e }))
 				return ;
 			IUIObject hit = GetObjectAt(e.X,e.Y);
 			HitTestEventArgs e2 = new HitTestEventArgs(e,this,hit);
@@ -403,7 +403,7 @@ namespace DravoTec.WinForms
 			if (trackObject != null && e.Button != MouseButtons.Left)
 				return ;
 			if (chart.ShouldSerializeExtensions() &&
-				chart.Extensions.a(ExtensionHook.Mouse, IMouseXMethod.MouseUp, new object[] { e }))
+				chart.Extensions.Call(ExtensionHook.Mouse, IMouseXMethod.MouseUp, new object[] { e }))
 				return ;
 			tooltipActive = false;
 			HitTestEventArgs e2 = new HitTestEventArgs(e,this,currentHit);
@@ -439,7 +439,7 @@ namespace DravoTec.WinForms
 		{
 			base.OnMouseMove(e);
 			if (chart.ShouldSerializeExtensions() &&
-				chart.Extensions.a(ExtensionHook.Mouse, IMouseXMethod.MouseMove, new object[] { e }))
+				chart.Extensions.Call(ExtensionHook.Mouse, IMouseXMethod.MouseMove, new object[] { e }))
 			{
 				tooltipActive = true;
 				return ;

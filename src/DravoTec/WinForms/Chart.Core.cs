@@ -579,7 +579,7 @@ namespace DravoTec.WinForms
 			if (gallery > FirstGalleryCommand && gallery <= FirstGalleryCommand + (int)Gallery.Gantt)
 				gallery -= FirstGalleryCommand;
 			else if (gallery >= FirstCommand)
-				galleryType = this.Extensions.a(gallery, out subType);
+				galleryType = this.Extensions.FindGalleryCommand(gallery, out subType);
 			else if (gallery > (int)Gallery.Gantt)
 				galleryType = this.Extensions.GetGalleryType(gallery, out subType);
 

@@ -334,7 +334,7 @@ namespace DravoTec.WinForms
 				if (this.extensions == null)
 				{
 					this.extensions = new ExtensionCollection();
-					this.extensions.a(this);
+					this.extensions.AttachTo(this);
 				}
 				return this.extensions;
 			}

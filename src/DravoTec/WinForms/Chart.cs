@@ -285,13 +285,13 @@ namespace DravoTec.WinForms {
 			flags |= ChartStateFlags.n;
 			globalAttributes.ActivateGallery(false);
 			if(extensions != null)
-				extensions.a(null);
+				extensions.AttachTo(null);
 		}
 
 		private void RestoreAmbientLink() {
 			flags &= ~ChartStateFlags.n;
 			if(extensions != null)
-				extensions.a(this);
+				extensions.AttachTo(this);
 			globalAttributes.ActivateGallery(true);
 		}
 

@@ -171,7 +171,7 @@ namespace DravoTec.WinForms
 		/// Attaches the extensions to <paramref name="target"/>: a <see cref="Chart"/> (or null to detach them)
 		/// or the <see cref="CommandCollection"/> the extensions add their commands to.
 		/// </summary>
-		internal void a(object target)
+		internal void AttachTo(object target)
 		{
 			CommandCollection commands = target as CommandCollection;
 			if (commands != null)
@@ -335,7 +335,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Registers the command <paramref name="commandId"/> that selects sub type <paramref name="subType"/> of a gallery.
 		/// </summary>
-		internal void a(int commandId, IGalleryType galleryType, int subType)
+		internal void RegisterGalleryCommand(int commandId, IGalleryType galleryType, int subType)
 		{
 			if (this.galleryCommands == null)
 				this.galleryCommands = new Hashtable();
@@ -345,7 +345,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// The gallery (and its sub type) selected by the command <paramref name="commandId"/>, or null.
 		/// </summary>
-		internal IGalleryType a(int commandId, out int subType)
+		internal IGalleryType FindGalleryCommand(int commandId, out int subType)
 		{
 			subType = 0;
 			if (this.galleryCommands == null || !this.galleryCommands.ContainsKey(commandId))
@@ -391,7 +391,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Calls a mouse method of the extensions until one handles it.
 		/// </summary>
-		internal bool a(ExtensionHook hook, IMouseXMethod method, object[] args)
+		internal bool Call(ExtensionHook hook, IMouseXMethod method, object[] args)
 		{
 			System.Windows.Forms.MouseEventArgs e = (System.Windows.Forms.MouseEventArgs)args[0];
 			foreach (object extension in this.items.ToArray())
@@ -421,7 +421,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Lets the extensions paint at a stage of the chart painting.
 		/// </summary>
-		internal void a(ExtensionHook hook, IPaintXMethod method, IGraphicsEx gx, Rectangle bounds, bool printing, int logX, int logY)
+		internal void Call(ExtensionHook hook, IPaintXMethod method, IGraphicsEx gx, Rectangle bounds, bool printing, int logX, int logY)
 		{
 			foreach (object extension in this.items.ToArray())
 			{

@@ -39,7 +39,7 @@ namespace DravoTec.WinForms.Internal
 			chart.RequestRepaint((RepaintFlags)983040);
 			if (chart.ShouldSerializeExtensions() && !skipExtensions)
 			{
-				chart.Extensions.a(commands);
+				chart.Extensions.AttachTo(commands);
 			}
 		}
 
@@ -145,7 +145,7 @@ namespace DravoTec.WinForms.Internal
 				commands.Add(command);
 				command.ImageIndex = imageIndex++;
 				command.Text = texts[i];
-				chart.Extensions.a(commandId, galleryType, i);
+				chart.Extensions.RegisterGalleryCommand(commandId, galleryType, i);
 				ids[i] = commandId;
 				commandId++;
 			}

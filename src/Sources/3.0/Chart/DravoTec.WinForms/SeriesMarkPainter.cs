@@ -346,7 +346,7 @@ namespace DravoTec.WinForms
             if (m_ch.ShouldSerializeExtensions())
             {
                 ExtensionCollection exts = m_ch.Extensions;
-                exts.a(ExtensionHook.XMethod, IPaintXMethod.PaintBefore, m_gx, (Rectangle)m_scaleInfo.m_rcControl, m_scaleInfo.IsPrinting, m_scaleInfo.m_nLogX, m_scaleInfo.m_nLogY);
+                exts.Call(ExtensionHook.XMethod, IPaintXMethod.PaintBefore, m_gx, (Rectangle)m_scaleInfo.m_rcControl, m_scaleInfo.IsPrinting, m_scaleInfo.m_nLogX, m_scaleInfo.m_nLogY);
             }
 
             return xType;
@@ -372,7 +372,7 @@ namespace DravoTec.WinForms
             if (m_ch.ShouldSerializeExtensions())
             {
                 ExtensionCollection exts = m_ch.Extensions;
-                exts.a(ExtensionHook.XMethod, IPaintXMethod.PaintAfter, m_gx, (Rectangle)m_scaleInfo.m_rcControl,
+                exts.Call(ExtensionHook.XMethod, IPaintXMethod.PaintAfter, m_gx, (Rectangle)m_scaleInfo.m_rcControl,
                     m_scaleInfo.IsPrinting, m_scaleInfo.m_nLogX, m_scaleInfo.m_nLogY);
             }
         }

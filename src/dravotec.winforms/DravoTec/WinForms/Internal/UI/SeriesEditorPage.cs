@@ -427,7 +427,7 @@ namespace DravoTec.WinForms.Internal.UI
             }
             else
             {
-                gallery = this.chart.Extensions.a((int) this.currentGallery, out num);
+                gallery = this.chart.Extensions.FindGalleryCommand((int) this.currentGallery, out num);
             }
             this.galleryProps = gallery.GetProperties(num);
         }
