@@ -52,14 +52,14 @@ namespace DravoTec.WinForms
 			m_index = index;
 		}
 
-		internal Pane(IAmbient a)
+		internal Pane(IAmbient ambient)
 		{
-			m_ambient=a;
+			m_ambient=ambient;
 			m_index = -1;
 			m_separation = -1;
 			m_proportion = 1;
 			m_sizeTitle=-1;
-			m_axes=new AxisYCollection(a, this);
+			m_axes=new AxisYCollection(ambient, this);
 			m_ambientBackColor=new AmbientColor(ElementColor.PlotAreaColor);
 			m_visible=true;
 		}
@@ -146,9 +146,9 @@ namespace DravoTec.WinForms
 			return MENU_PANE;
 		}
 
-		void IUIObject.OnCommandEvent(object sender, CommandsEventArgs a, ref bool addContinue)
+		void IUIObject.OnCommandEvent(object sender, CommandsEventArgs e, ref bool addContinue)
 		{
-			switch ((CommandId)a.nID)
+			switch ((CommandId)e.nID)
 			{
 				case CommandId.EditTitle:
 					addContinue = false;
@@ -156,7 +156,7 @@ namespace DravoTec.WinForms
 					break;
 				case CommandId.Color:
 					Color cBefore=this.BackColor;
-					Color cPalette=m_ambient.GetPaletteColor(a.nID2);
+					Color cPalette=m_ambient.GetPaletteColor(e.nID2);
 					if (cBefore.A==0)
 					{
 						((Chart)m_ambient).BackColor=cPalette;
@@ -165,7 +165,7 @@ namespace DravoTec.WinForms
 					{
 						Chart chart=(Chart)m_ambient;
 						Color cPlotArea=chart.PlotAreaColor;
-						chart.PlotAreaColor=AdornmentPainter.ApplyAlpha(cPlotArea.A, m_ambient.GetPaletteColor(a.nID2));
+						chart.PlotAreaColor=AdornmentPainter.ApplyAlpha(cPlotArea.A, m_ambient.GetPaletteColor(e.nID2));
 					}
 					else
 					{
@@ -175,7 +175,7 @@ namespace DravoTec.WinForms
 					}
 					break;
 				default:
-					a.bContinue=true;
+					e.bContinue=true;
 					break;
 			}
 		}
@@ -284,29 +284,29 @@ namespace DravoTec.WinForms
 				axisY.LayoutAxis(scaleInfo, gx, nOffsetX, nOffsetY, m_offsetFromMin, m_offsetFromMax);
 		}
 
-		internal AxisPaint ResolveAxisPaint(SeriesMarkPainter a, Rectangle [] rcAxesY, AxisPaint flagsAxes)
+		internal AxisPaint ResolveAxisPaint(SeriesMarkPainter painter, Rectangle [] rcAxesY, AxisPaint flagsAxes)
 		{
 			if (!m_visible)		return AxisPaint.None;
 			if ((flagsAxes & AxisPaint.Before) != 0)
-				PaintAxisSeparator(a);
-			flagsAxes = m_axes.GetAxisPaint(a, rcAxesY, flagsAxes);
+				PaintAxisSeparator(painter);
+			flagsAxes = m_axes.GetAxisPaint(painter, rcAxesY, flagsAxes);
 			return flagsAxes;
 		}
 
-		internal void PaintBackground(SeriesMarkPainter a, IAdornment background, bool bInsideMargins)
+		internal void PaintBackground(SeriesMarkPainter painter, IAdornment background, bool bInsideMargins)
 		{
 			if (!m_visible)		return;
-			PaintMarkBase paintMark=(PaintMarkBase)a;
+			PaintMarkBase paintMark=(PaintMarkBase)painter;
 			if (paintMark.IsFlag(AttributesFlags.Show3D))
 				PaintBorder3D(paintMark);
 			else
 				PaintBorderDirect(paintMark, background);
 			if (bInsideMargins)
-				((AxisCollection)m_axes).InitializeAxes(a);
+				((AxisCollection)m_axes).InitializeAxes(painter);
 		}
 		#endregion Internal
 		#region Private
-		private void PaintBorderDirect(PaintMarkBase a, IAdornment background)
+		private void PaintBorderDirect(PaintMarkBase painter, IAdornment background)
 		{
 			Color cr;
 			bool hasBackground;
@@ -316,7 +316,7 @@ namespace DravoTec.WinForms
 			Color cBack;
 			Axis axisY, axisX;
 
-			if (a.IsStyle(ChartStyles.Monochrome))
+			if (painter.IsStyle(ChartStyles.Monochrome))
 				cBack=Color.Transparent;
 			else
 				cBack=BackColor;
@@ -325,25 +325,25 @@ namespace DravoTec.WinForms
 				background=m_background;
 
 			hasBackground=(cBack!=Color.Transparent) || background!=null;
-			rc=GetInnerBounds(a.m_scaleInfo);
-			if (hasBackground && ((int)a.m_wPaintBar & PAINTBAR_BACKGROUND)!=0)
+			rc=GetInnerBounds(painter.m_scaleInfo);
+			if (hasBackground && ((int)painter.m_wPaintBar & PAINTBAR_BACKGROUND)!=0)
 			{
-				a.m_gx.CurrentObject=this;
-				AdornmentPainter.PaintBackground(a.m_gx, ref rc, background, cBack);
-				a.m_gx.CurrentObject=null;
+				painter.m_gx.CurrentObject=this;
+				AdornmentPainter.PaintBackground(painter.m_gx, ref rc, background, cBack);
+				painter.m_gx.CurrentObject=null;
 			}
 
-			switch (a.m_axesStyle)
+			switch (painter.m_axesStyle)
 			{
 				case AxesStyle.Frame3D:
-					if (!a.IsStyle(ChartStyles.Monochrome))
+					if (!painter.IsStyle(ChartStyles.Monochrome))
 					{
 						rc.Width+=1;
 						rc.Height+=1;
 						Color cFrame=BackColor;
 						if (cFrame.A==0)
 							cFrame=((IAmbientDisplay)Ambient).GetElementColor(ElementColor.Background);
-						SimpleBorderCore.DrawEdge(a.m_gx, ref rc, BorderCoreType.Sunken, BorderCoreFlag.Rect, cFrame, false);
+						SimpleBorderCore.DrawEdge(painter.m_gx, ref rc, BorderCoreType.Sunken, BorderCoreFlag.Rect, cFrame, false);
 						return;
 					}
 					break;
@@ -354,13 +354,13 @@ namespace DravoTec.WinForms
 					return;
 			}
 
-			if (a.m_axesStyle!=AxesStyle.Math)
+			if (painter.m_axesStyle!=AxesStyle.Math)
 			{
 				bAxisYL=bAxisYR=bAxisXT=bAxisXB=true;
 			}
 			else
 			{
-				if (a.m_scaleInfo.m_bHorizontal)
+				if (painter.m_scaleInfo.m_bHorizontal)
 				{
 					marginLeft=UsedMargins.Bottom;
 					marginRight=UsedMargins.Top;
@@ -374,83 +374,83 @@ namespace DravoTec.WinForms
 					marginBottom=UsedMargins.Bottom;
 					marginTop=UsedMargins.Top;
 				}
-				bAxisYL=(0 != (a.m_scaleInfo.m_usedMargins&marginLeft));
-				bAxisYR=(0 != (a.m_scaleInfo.m_usedMargins&marginRight));
-				bAxisXB=(0 != (a.m_scaleInfo.m_usedMargins&marginBottom));
-				bAxisXT=(0 != (a.m_scaleInfo.m_usedMargins&marginTop));
+				bAxisYL=(0 != (painter.m_scaleInfo.m_usedMargins&marginLeft));
+				bAxisYR=(0 != (painter.m_scaleInfo.m_usedMargins&marginRight));
+				bAxisXB=(0 != (painter.m_scaleInfo.m_usedMargins&marginBottom));
+				bAxisXT=(0 != (painter.m_scaleInfo.m_usedMargins&marginTop));
 			}
 
-			if (a.IsStyle(ChartStyles.Monochrome))
+			if (painter.IsStyle(ChartStyles.Monochrome))
 				cr=Color.Black;
 			else
 				cr=Color.Empty;
 
-			axisY=a.m_axisY;
+			axisY=painter.m_axisY;
 			using (Pen penAxisY=axisY.Line.CreatePen(cr))
 			{
 				if (bAxisYL)
 				{
 					if ((axisY.Style & AxisStyles.Inverted) != 0)
-						a.m_gx.DrawLine(penAxisY, rc.Left, rc.Top, rc.Left, rc.Bottom);
+						painter.m_gx.DrawLine(penAxisY, rc.Left, rc.Top, rc.Left, rc.Bottom);
 					else
-						a.m_gx.DrawLine(penAxisY, rc.Left, rc.Bottom, rc.Left, rc.Top);
+						painter.m_gx.DrawLine(penAxisY, rc.Left, rc.Bottom, rc.Left, rc.Top);
 				}
 				if (bAxisYR)
 				{
 					if ((axisY.Style & AxisStyles.Inverted) != 0)
-						a.m_gx.DrawLine(penAxisY, rc.Right, rc.Top, rc.Right, rc.Bottom);
+						painter.m_gx.DrawLine(penAxisY, rc.Right, rc.Top, rc.Right, rc.Bottom);
 					else
-						a.m_gx.DrawLine(penAxisY, rc.Right, rc.Bottom, rc.Right, rc.Top);
+						painter.m_gx.DrawLine(penAxisY, rc.Right, rc.Bottom, rc.Right, rc.Top);
 				}
 			}
 
-			axisX=a.m_axisX;
+			axisX=painter.m_axisX;
 			using (Pen penAxisX=axisX.Line.CreatePen(cr))
 			{
 				if (bAxisXT)
 				{
 					if ((axisX.Style & AxisStyles.Inverted) != 0)
-						a.m_gx.DrawLine(penAxisX, rc.Right, rc.Top, rc.Left, rc.Top);
+						painter.m_gx.DrawLine(penAxisX, rc.Right, rc.Top, rc.Left, rc.Top);
 					else
-						a.m_gx.DrawLine(penAxisX, rc.Left, rc.Top, rc.Right, rc.Top);
+						painter.m_gx.DrawLine(penAxisX, rc.Left, rc.Top, rc.Right, rc.Top);
 				}
 				if (bAxisXB)
 				{
 					if ((axisX.Style & AxisStyles.Inverted) != 0)
-						a.m_gx.DrawLine(penAxisX, rc.Right, rc.Bottom, rc.Left, rc.Bottom);
+						painter.m_gx.DrawLine(penAxisX, rc.Right, rc.Bottom, rc.Left, rc.Bottom);
 					else
-						a.m_gx.DrawLine(penAxisX, rc.Left, rc.Bottom, rc.Right, rc.Bottom);
+						painter.m_gx.DrawLine(penAxisX, rc.Left, rc.Bottom, rc.Right, rc.Bottom);
 				}
 			}
 		}
 
-		private void PaintBorder3D(PaintMarkBase a)
+		private void PaintBorder3D(PaintMarkBase painter)
 		{
-			ScaleInfoBase scaleInfo=a.m_scaleInfo;
+			ScaleInfoBase scaleInfo=painter.m_scaleInfo;
 			bool hasFloor=scaleInfo.HasFloor;
 
 			Color cr;
-			if (a.IsStyle(ChartStyles.Monochrome))
+			if (painter.IsStyle(ChartStyles.Monochrome))
 				cr=Color.Transparent;
 			else
 				cr=BackColor;	
 			Color cBack=cr;
-			int pixelsWall=a.m_scaleInfo.LogicalToPhysical(scaleInfo.m_wallWidth);
+			int pixelsWall=painter.m_scaleInfo.LogicalToPhysical(scaleInfo.m_wallWidth);
 			Rectangle rc=GetInnerBounds(scaleInfo);
-			a.m_gx.CurrentObject=null;
+			painter.m_gx.CurrentObject=null;
 
-			if (a.m_axesStyle==AxesStyle.Frame3D || a.m_axesStyle==AxesStyle.FlatFrame)
+			if (painter.m_axesStyle==AxesStyle.Frame3D || painter.m_axesStyle==AxesStyle.FlatFrame)
 			{
-				if (!a.IsStyle(ChartStyles.Monochrome) && cBack.A==0)
+				if (!painter.IsStyle(ChartStyles.Monochrome) && cBack.A==0)
 					cBack=((IAmbientDisplay)Ambient).GetElementColor(ElementColor.Background);
 				bool dispose;
-				Pen pen=a.CreateBorderPen(cBack, BorderEffect.Opposite, out dispose);
-				SolidBrush bb=new SolidBrush(cBack);
-				a.m_engine3D.SelectColor(a.m_gx, bb, cBack, BorderEffect.None);
+				Pen pen=painter.CreateBorderPen(cBack, BorderEffect.Opposite, out dispose);
+				SolidBrush wallBrush=new SolidBrush(cBack);
+				painter.m_engine3D.SelectColor(painter.m_gx, wallBrush, cBack, BorderEffect.None);
 				bool hasScroll=scaleInfo.IsStyle(ChartStyles.ScrollBars) && scaleInfo.IsStyle(ChartStyles.AllowScroll);
-				int marginHorizontal=(hasScroll && a.m_axisY.AutoScroll) ? Math.Max(pixelsWall, 8) : pixelsWall;
-				int marginVertical=(hasScroll && a.m_axisX.AutoScroll) ? Math.Max(pixelsWall, 8) : pixelsWall;
-				a.m_gx.CurrentObject=this;
+				int marginHorizontal=(hasScroll && painter.m_axisY.AutoScroll) ? Math.Max(pixelsWall, 8) : pixelsWall;
+				int marginVertical=(hasScroll && painter.m_axisX.AutoScroll) ? Math.Max(pixelsWall, 8) : pixelsWall;
+				painter.m_gx.CurrentObject=this;
 				Point3D p3a=new Point3D(), p3b=new Point3D();
 				p3a.x=scaleInfo.m_xWall;
 				p3b.x=scaleInfo.m_xWall+marginHorizontal*scaleInfo.m_x3DSig;
@@ -462,15 +462,15 @@ namespace DravoTec.WinForms
 				p3b.z=scaleInfo.m_zSig>0 
 					? scaleInfo.m_zMax+pixelsWall
 					: scaleInfo.m_zMax;
-				a.m_engine3D.Cuboid(a.m_gx,
-					p3a, p3b, bb, pen,
+				painter.m_engine3D.Cuboid(painter.m_gx,
+					p3a, p3b, wallBrush, pen,
 					null, Face.All, Flag3D.None);
 				p3a.x=rc.Left;
 				p3b.x=rc.Right;
 				p3a.z=scaleInfo.m_zWall;
 				p3b.z=scaleInfo.m_zWall+pixelsWall*scaleInfo.m_zSig;
-				a.m_engine3D.Cuboid(a.m_gx, 
-					p3a, p3b, bb, pen,
+				painter.m_engine3D.Cuboid(painter.m_gx, 
+					p3a, p3b, wallBrush, pen,
 					null, Face.All, Flag3D.None);
 				if (hasFloor)
 				{
@@ -480,43 +480,43 @@ namespace DravoTec.WinForms
 					p3b.y=rc.Bottom+marginVertical;
 					p3a.z=0;
 					p3b.z=scaleInfo.m_zMax;
-					a.m_engine3D.Cuboid(a.m_gx, 
-						p3a, p3b, bb, pen,
+					painter.m_engine3D.Cuboid(painter.m_gx, 
+						p3a, p3b, wallBrush, pen,
 						null, Face.All, Flag3D.None);
 				}
-				bb.Dispose();
+				wallBrush.Dispose();
 				if (dispose)
 					pen.Dispose();
-				a.m_gx.CurrentObject=null;
+				painter.m_gx.CurrentObject=null;
 			}
-			else if (a.m_axesStyle==AxesStyle.Math)
+			else if (painter.m_axesStyle==AxesStyle.Math)
 			{
-				Color pixelColor= a.IsStyle(ChartStyles.Monochrome)?
+				Color pixelColor= painter.IsStyle(ChartStyles.Monochrome)?
 					Color.Black : 
 					Color.Empty;
-				using (Pen pen=a.m_axisY.Line.CreatePen(pixelColor))
-					a.m_engine3D.DrawLine(a.m_gx, pen, scaleInfo.m_xWall, rc.Y-1, 0, scaleInfo.m_xWall, rc.Bottom, 0);
-				using (Pen pen=a.m_axisX.Line.CreatePen(pixelColor))
+				using (Pen pen=painter.m_axisY.Line.CreatePen(pixelColor))
+					painter.m_engine3D.DrawLine(painter.m_gx, pen, scaleInfo.m_xWall, rc.Y-1, 0, scaleInfo.m_xWall, rc.Bottom, 0);
+				using (Pen pen=painter.m_axisX.Line.CreatePen(pixelColor))
 				{
-					a.m_engine3D.DrawLine(a.m_gx, pen, rc.Left, rc.Bottom, 0, rc.Right+1, rc.Bottom, 0);
-					a.m_engine3D.DrawLine(a.m_gx, pen, scaleInfo.m_xWall, rc.Bottom, 0, scaleInfo.m_xWall, rc.Bottom, scaleInfo.m_zMax);
+					painter.m_engine3D.DrawLine(painter.m_gx, pen, rc.Left, rc.Bottom, 0, rc.Right+1, rc.Bottom, 0);
+					painter.m_engine3D.DrawLine(painter.m_gx, pen, scaleInfo.m_xWall, rc.Bottom, 0, scaleInfo.m_xWall, rc.Bottom, scaleInfo.m_zMax);
 				}
 			}
 		}
 
-		private void PaintAxisSeparator(SeriesMarkPainter a)
+		private void PaintAxisSeparator(SeriesMarkPainter painter)
 		{
 			Rectangle rc;
 			HighlightState hls;
 
-			ScaleInfoBase scaleInfo=a.m_scaleInfo;
-			if (HasPanelTitle(a))	
+			ScaleInfoBase scaleInfo=painter.m_scaleInfo;
+			if (HasPanelTitle(painter))	
 			{
 				rc=PanelTitleRectangle(scaleInfo);
 				hls=HighlightState.Never;
-				if (a.m_modeHighlight!=0)
-					hls=a.m_highlightManager.Resolver.GetState(HighlightType.Pane, this);
-				m_title.DrawElement(a, null, ref rc, true, hls);
+				if (painter.m_modeHighlight!=0)
+					hls=painter.m_highlightManager.Resolver.GetState(HighlightType.Pane, this);
+				m_title.DrawElement(painter, null, ref rc, true, hls);
 			}
 		}
         #endregion Private	
@@ -527,18 +527,18 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Hit test on pane
 		/// </summary>
-		internal IUIObject HitTest(SeriesMarkPainter a, Rectangle[] rectangles, int x, int y, bool alsoBorder)
+		internal IUIObject HitTest(SeriesMarkPainter painter, Rectangle[] rectangles, int x, int y, bool alsoBorder)
 		{
-			IUIObject hit=m_axes.HitTestAxis(a, rectangles, x, y, alsoBorder);
+			IUIObject hit=m_axes.HitTestAxis(painter, rectangles, x, y, alsoBorder);
 			if (hit!=null)
 				return hit;
 			if (!alsoBorder)
 			{
-				Rectangle rc=GetInnerBounds(a.m_scaleInfo);
+				Rectangle rc=GetInnerBounds(painter.m_scaleInfo);
 				if (rc.Contains(x, y))
 					return this;
 			}
-			if (HasPanelTitle(a) && PanelTitleRectangle(a.m_scaleInfo).Contains(x, y))
+			if (HasPanelTitle(painter) && PanelTitleRectangle(painter.m_scaleInfo).Contains(x, y))
 				return m_title;
 
 			return null;
@@ -584,19 +584,19 @@ namespace DravoTec.WinForms
 
 		#region PanelTitlePlacement
 
-		private bool HasPanelTitle(PaintMarkBase a)
+		private bool HasPanelTitle(PaintMarkBase painter)
 		{
-			return m_title!=null && !a.m_rotatedView;
+			return m_title!=null && !painter.m_rotatedView;
 		}
 
 		#endregion PanelTitlePlacement	
 
 		#region Position
 
-		internal void UpdateTitleDock(ScaleInfoBase a)
+		internal void UpdateTitleDock(ScaleInfoBase scaleInfo)
 		{
 			if (m_title!=null)
-				m_title.Dock=a.m_bHorizontal?DockArea.Left:DockArea.Top;
+				m_title.Dock=scaleInfo.m_bHorizontal?DockArea.Left:DockArea.Top;
 		}
 
 		internal void ComputeOffsets(int size, double total, double remaining, ref int offsetFromMin, ref int offsetFromMax)
