@@ -884,8 +884,7 @@ namespace DravoTec.WinForms {
         }
 
         string IUIObject.GetString(UIString which) {
-            UIString ui = which;
-            if (ui == UIString.Name) {
+            if (which == UIString.Name) {
                 return GetId();
             }
             return null;
