@@ -83,34 +83,34 @@ namespace DravoTec.WinForms {
 
 		#endregion
 
-		void IPersistable.Serialize(bool writing, IPersistBase s) {
+		void IPersistable.Serialize(bool writing, IPersistBase persist) {
 			const string PERSIST = "Command";
-			if (((int)s.Flags & PersistSkipMask) != 0)
+			if (((int)persist.Flags & PersistSkipMask) != 0)
 				return;
-			flags = (CommandFlags)s.Serialize("Flags", flags, CommandFlags.Interactive);
+			flags = (CommandFlags)persist.Serialize("Flags", flags, CommandFlags.Interactive);
 			if ((flags & (CommandFlags.HasSelection | CommandFlags.OutOfRange)) != 0) {
 				if (writing) {
 					int end = commandCount;
 					int start = (flags & CommandFlags.HasSelection) != 0 ? 0 : resourceCommandCount;
-					s.Serialize("CommandCount", ref commandCount, 0);
+					persist.Serialize("CommandCount", ref commandCount, 0);
 					for (int i = start; i < end; ++i) {
 						ICommand command = commands[i];
 						if (command == null || (command.State & StateModified) == 0)
 							continue;
-						s.Serialize(PERSIST, command, null, 0);
+						persist.Serialize(PERSIST, command, null, 0);
 					}
 					// Terminates the list of commands
 					ICommand terminator = new Command(this, -1, 0);
-					s.Serialize(PERSIST, terminator, null, 0);
+					persist.Serialize(PERSIST, terminator, null, 0);
 				} else {
 					int count = 0;
-					s.Serialize("CommandCount", ref count, 0);
+					persist.Serialize("CommandCount", ref count, 0);
 					if (count > commandCount)
 						Resize(count);
 					commandCount = count;
 					while (true) {
 						ICommand command = new Command(this);
-						s.Serialize(PERSIST, command, PERSIST, 0);
+						persist.Serialize(PERSIST, command, PERSIST, 0);
 						if (command.Position == -1)
 							break;
 						commands[command.Position] = (Command)command;
@@ -118,7 +118,7 @@ namespace DravoTec.WinForms {
 				}
 			}
 			if ((flags & CommandFlags.ImageChanged) != 0)
-				s.Serialize("Picture", ref image);
+				persist.Serialize("Picture", ref image);
 		}
 
 		Image LoadImage(string prop) {
@@ -175,14 +175,14 @@ namespace DravoTec.WinForms {
 		void ICommandCollection.Init(ResourceSet set, int imageWidth, int firstId, int lastId, int reserveStart, ILinkHost link) {
 			ResourceSet oldSet = storage.Resources;
 			storage.Resources = set;
-			object o = storage.Resources.GetObject("Commands");
-			string str = o as string;
-			byte[] v;
+			object resource = storage.Resources.GetObject("Commands");
+			string str = resource as string;
+			byte[] data;
 			if (str != null)
-				v = Convert.FromBase64String(str);
+				data = Convert.FromBase64String(str);
 			else
-				v = (byte[])o;
-			storage.Buffer = new MemoryStream(v, false);
+				data = (byte[])resource;
+			storage.Buffer = new MemoryStream(data, false);
 			storage.Reader = new BinaryReader(storage.Buffer);
 			if (oldSet != null && firstId == -1) {
 				// Only the texts are refreshed from the new resources
@@ -213,19 +213,19 @@ namespace DravoTec.WinForms {
 			MemoryStream oldBuffer = storage.Buffer;
 			BinaryReader oldReader = storage.Reader;
 			storage.Resources = set;
-			object o = storage.Resources.GetObject("Commands");
-			byte[] v;
-			if (o is string)
-				v = Convert.FromBase64String((string)o);
+			object resource = storage.Resources.GetObject("Commands");
+			byte[] data;
+			if (resource is string)
+				data = Convert.FromBase64String((string)resource);
 			else
-				v = (byte[])o;
-			storage.Buffer = new MemoryStream(v, false);
+				data = (byte[])resource;
+			storage.Buffer = new MemoryStream(data, false);
 			storage.Reader = new BinaryReader(storage.Buffer);
-			Image si = LoadImage("Image");
-			int imageStart = AppendImage(si);
-			si.Dispose();
+			Image mergedImage = LoadImage("Image");
+			int imageStart = AppendImage(mergedImage);
+			mergedImage.Dispose();
 			int idStart = ((ICommandCollection)this).ReserveCommands(count);
-			int n = commandCount;
+			int firstNew = commandCount;
 			Resize(commandCount + count);
 			for (int i = 0; i < count; i++) {
 				Command commandNew = new Command(this, ref storage, commandCount, i, idStart, imageStart);
@@ -237,9 +237,9 @@ namespace DravoTec.WinForms {
 			storage.Buffer = oldBuffer;
 			storage.Reader = oldReader;
 			for (int i = 0; i < count; i++) {
-				Command command = commands[n + i];
+				Command command = commands[firstNew + i];
 				if ((command.Style & CommandStyles.Selector) != 0)
-					command.SubCommands.AssignParentIndex(n + i);
+					command.SubCommands.AssignParentIndex(firstNew + i);
 			}
 			return idStart;
 		}
@@ -289,7 +289,7 @@ namespace DravoTec.WinForms {
 		}
 
 		internal int PushCommandTree(object context, int position, ICommand nev, out int marker) {
-			int n = nev.ID;
+			int id = nev.ID;
 			bool isNew = false;
 			int oldIndex = -1;
 			int oldId = -1;
@@ -300,7 +300,7 @@ namespace DravoTec.WinForms {
 				isNew = true;
 				result = -position;
 			} else {
-				result = n;
+				result = id;
 				if ((nev.Style & (CommandStyles.TwoState | CommandStyles.Group)) != 0) {
 					bool grouped = (nev.Style & CommandStyles.Group) != 0;
 					ICommand parent = nev.ParentIndex != 0 ? GetCommandByIndex(nev.ParentIndex) : null;
@@ -317,7 +317,7 @@ namespace DravoTec.WinForms {
 							}
 						}
 						nev.State |= StateChecked;
-						marker = n;
+						marker = id;
 						result = parent.ID;
 					} else if ((nev.State & StateChecked) != 0 && !grouped) {
 						nev.State &= ~StateChecked;
@@ -358,14 +358,14 @@ namespace DravoTec.WinForms {
 					}
 					isNew = true;
 					if (parent != null && (parent.Style & CommandStyles.Selector) != 0) {
-						parent.SubCommands.SelectedIndex = parent.SubCommands.IndexOf(n);
+						parent.SubCommands.SelectedIndex = parent.SubCommands.IndexOf(id);
 						if ((parent.Style & CommandStyles.ChildImage) != 0)
 							parent.ImageIndex = nev.ImageIndex;
 					}
 				}
 			}
 			if (isNew && isClient && commandChange != null)
-				OnCommandChange(context, nev.Position, n, oldIndex, oldId);
+				OnCommandChange(context, nev.Position, id, oldIndex, oldId);
 			return result;
 		}
 
@@ -373,14 +373,14 @@ namespace DravoTec.WinForms {
 			if (nev == null)
 				return false;
 			int marker;
-			int n = PushCommandTree(context, position, nev, out marker);
+			int eventId = PushCommandTree(context, position, nev, out marker);
 			ISubCommandList subCommands = nev.SubCommands;
 			if (subCommands == null || subCommands.Count == 0) {
-				RaiseCommandEvent(n, marker, uiObject);
+				RaiseCommandEvent(eventId, marker, uiObject);
 				return false;
 			}
 			if (notify) {
-				RaiseCommandEvent(nev.ID, n, uiObject);
+				RaiseCommandEvent(nev.ID, eventId, uiObject);
 				return false;
 			}
 			return true;
@@ -587,12 +587,12 @@ namespace DravoTec.WinForms {
 			order = 0;
 			int index = FindIndex(command.ID);
 			for (int i = index; i >= 0; --i) {
-				Command obj = GetCommandByIndex(i);
-				if ((obj.Style & CommandStyles.GroupHead) != CommandStyles.GroupHead) {
+				Command sibling = GetCommandByIndex(i);
+				if ((sibling.Style & CommandStyles.GroupHead) != CommandStyles.GroupHead) {
 					continue;
 				}
 				order = index - i;
-				return obj.ID;
+				return sibling.ID;
 			}
 			return -1;
 		}
