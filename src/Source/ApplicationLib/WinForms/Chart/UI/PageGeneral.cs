@@ -12,7 +12,7 @@ namespace DravoTec.WinForms.Internal.UI
 	/// </summary>
 	internal sealed class ChartSettingsPanel : ChartTabPageBase
     {
-        private System.Resources.ResourceSet rs;
+        private System.Resources.ResourceSet resources;
         private Chart chart;
         private IAmbient MyAmbient;
         private GroupBox groupEffects;
@@ -45,9 +45,9 @@ namespace DravoTec.WinForms.Internal.UI
         private int diaBall;
         private bool mouseTrue = false;
 
-        public ChartSettingsPanel(ResourceSet rs)
+        public ChartSettingsPanel(ResourceSet resources)
         {
-            this.rs = rs;
+            this.resources = resources;
         }
 
         #region Override methods
@@ -78,21 +78,21 @@ namespace DravoTec.WinForms.Internal.UI
             SuspendLayout();
             
             // Get localized strings
-            ResourceLookup resHelper = new ResourceLookup(rs, typeof(ChartSettingsPanel));
+            ResourceLookup resHelper = new ResourceLookup(resources, typeof(ChartSettingsPanel));
 
             // Get localized info for each control
-            CommandCollection CC = chart.Commands;
-            cbAxes = SettingsDialog.CreateCommandComboBox(resHelper, "cbAxes", CC, -1, 64, -1);
+            CommandCollection commands = chart.Commands;
+            cbAxes = SettingsDialog.CreateCommandComboBox(resHelper, "cbAxes", commands, -1, 64, -1);
             lbAxes = SettingsDialog.CreateLabel(resHelper, "lbAxes");
-            cbStacked = SettingsDialog.CreateCommandComboBox(resHelper, "cbStacked", CC, -1, 61, -1);
+            cbStacked = SettingsDialog.CreateCommandComboBox(resHelper, "cbStacked", commands, -1, 61, -1);
             lbStacked = SettingsDialog.CreateLabel(resHelper, "lbStacked");
             checkCluster = SettingsDialog.CreateCheckBox(resHelper, "checkCluster");
             check3D = SettingsDialog.CreateCheckBox(resHelper, "check3D");
             checkRotated = SettingsDialog.CreateCheckBox(resHelper, "checkRotated");
             lbInsideColor = SettingsDialog.CreateLabel(resHelper, "lbInsideColor");
-            cbBackColor = SettingsDialog.CreateCommandPanel(resHelper, "cbBackColor", CC, 19, chart.BackColor.ToArgb());
+            cbBackColor = SettingsDialog.CreateCommandPanel(resHelper, "cbBackColor", commands, 19, chart.BackColor.ToArgb());
             lbBackColor = SettingsDialog.CreateLabel(resHelper, "lbBackColor");
-            cbInsideColor = SettingsDialog.CreateCommandPanel(resHelper, "cbInsideColor", CC, 19, chart.PlotAreaColor.ToArgb());
+            cbInsideColor = SettingsDialog.CreateCommandPanel(resHelper, "cbInsideColor", commands, 19, chart.PlotAreaColor.ToArgb());
             lbPalette = SettingsDialog.CreateLabel(resHelper, "lbPalette");
             cbPalette = SettingsDialog.CreateComboBox(resHelper, "cbPalette");
             lbXAngle = SettingsDialog.CreateLabel(resHelper, "lbXAngle");
