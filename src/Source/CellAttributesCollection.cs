@@ -84,8 +84,8 @@ namespace DravoTec.WinForms
 		void IRequiresAmbient.SetAmbient(IAmbient value) 
 		{
 			this.ambient = value;
-			foreach(DictionaryEntry de in hash)
-				((IRequiresAmbient)de.Value).SetAmbient(value);
+			foreach(DictionaryEntry entry in hash)
+				((IRequiresAmbient)entry.Value).SetAmbient(value);
 		}
 		#endregion
 		
