@@ -25,17 +25,17 @@ namespace DravoTec.WinForms {
 			attributes.ReadLineInfo(painter, Grids.Major, Grids.Major.TickMark, true, HighlightState.Always);
 
 			double value=axisValue.Value;
-			int num=ValueToPixel(value+info.gridOffset);
+			int pixel=ValueToPixel(value+info.gridOffset);
 			SmoothFlags last=lnGx.Smooth;
 			if ((attributes.dashLine)) {
 				lnGx.Smooth=SmoothFlags.AliasNormal;
 			}
 
 			if (info.bHorz) {
-				x=num;
+				x=pixel;
 				PaintInverseTicks(painter, ref info, x, ref attributes, info.nTick);
 			} else {
-				y=num;
+				y=pixel;
 				PaintTicks(painter, ref info, y, ref attributes, info.nTick);
 			}
 
@@ -48,9 +48,9 @@ namespace DravoTec.WinForms {
 				return;
 			}
 
-			double num4=value+info.labelOffset+info.dataOffset;
+			double labelValue=value+info.labelOffset+info.dataOffset;
 
-			string text=scaleData.FormatValue(num4, GetValueFormat());
+			string text=scaleData.FormatValue(labelValue, GetValueFormat());
 
 			// After these initializations, the popup width can be computed
 			SizeF popupSize=info.gx.MeasureString(text,Font);
@@ -207,22 +207,22 @@ namespace DravoTec.WinForms {
 			int ret=labelAngle*10;
 			bool center=info.bHorz;
 			if ( painter.m_rotatedView && info.bHorz && (axisStyles & AxisStyles.RotateText)!=0 ) {
-				Point3D p=new Point3D();
+				Point3D centerPoint=new Point3D();
 				int wx=(rects[5].Right+rects[5].Left)/2;
 				int wy=(rects[5].Bottom+rects[5].Top)/2;
-				p.x=wx;
-				p.y=wy;
-				p.z=0;
-				painter.m_engine3D.Transform(ref p);
-				Point3D s=new Point3D();
-				s.x=rects[5].Right;
-				s.y=wy;
-				s.z=0;
-				painter.m_engine3D.Transform(ref s);
+				centerPoint.x=wx;
+				centerPoint.y=wy;
+				centerPoint.z=0;
+				painter.m_engine3D.Transform(ref centerPoint);
+				Point3D edgePoint=new Point3D();
+				edgePoint.x=rects[5].Right;
+				edgePoint.y=wy;
+				edgePoint.z=0;
+				painter.m_engine3D.Transform(ref edgePoint);
 				if (painter.m_engine3D.AngleY>=3*90 || painter.m_engine3D.AngleY<=90) {
-					ret+= (int) (GeometryHelper.RadiansToDegrees(Math.Atan2((double)p.y-s.y,(double)s.x-p.x))*10);
+					ret+= (int) (GeometryHelper.RadiansToDegrees(Math.Atan2((double)centerPoint.y-edgePoint.y,(double)edgePoint.x-centerPoint.x))*10);
 				} else {
-					ret+=(int) (GeometryHelper.RadiansToDegrees(Math.Atan2((double)s.y-p.y,(double)p.x-s.x)) * 10);
+					ret+=(int) (GeometryHelper.RadiansToDegrees(Math.Atan2((double)edgePoint.y-centerPoint.y,(double)centerPoint.x-edgePoint.x)) * 10);
 				}
 			} else if (painter.m_rotatedView) {
 				center=false;
