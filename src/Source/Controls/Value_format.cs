@@ -37,8 +37,8 @@ namespace DravoTec.WinForms
 			this.axisFormat = (AxisFormat)data.Serialize("Format", this.axisFormat, AxisFormat.None);
 			data.Serialize("Decimals", ref this.decimals, 0);
 			if (write && (flags & FormatFlags.HasCustomFormat) == 0) {
-				string cf = null;
-				data.Serialize("CustomFormat", ref cf);
+				string noFormat = null;
+				data.Serialize("CustomFormat", ref noFormat);
 			} else {
 				if (!write) {
 					this.customFormat = null;
@@ -76,10 +76,10 @@ namespace DravoTec.WinForms
 			if (!custom)
 				this.customFormat = this.GetDefaultFormat();
 			if (notify && ambient != null) {
-				RepaintFlags rp = affectedMargins | RepaintFlags.Aspect | RepaintFlags.DesignerNotify;
+				RepaintFlags repaint = affectedMargins | RepaintFlags.Aspect | RepaintFlags.DesignerNotify;
 				if (custom || FirstFormatChar() != origChar)
-					rp |= RepaintFlags.ReloadAxisScale;
-				ambient.Repaint(rp);
+					repaint |= RepaintFlags.ReloadAxisScale;
+				ambient.Repaint(repaint);
 			}
 		}
 
