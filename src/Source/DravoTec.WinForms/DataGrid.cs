@@ -1401,15 +1401,15 @@ namespace DravoTec.WinForms {
 
         private void MeasureLabels(IGraphicsEx gx, ScaleInfoBase scaleInfo, Font font) {
             int padding = scaleInfo.LogicalToPhysical(1);
-            bool flag;
+            bool freshSize;
             Size labelSize;
-            Size size = rowScroll.labelItems.GetTextExtent(gx, font, out flag, out labelSize);
+            Size size = rowScroll.labelItems.GetTextExtent(gx, font, out freshSize, out labelSize);
             hasLabelSize = !labelSize.IsEmpty;
             if (hasLabelSize) {
                 size = labelSize;
             }
             int headerWidth = size.Width;
-            size = columnScroll.labelItems.GetTextExtent(gx, font, out flag, out labelSize);
+            size = columnScroll.labelItems.GetTextExtent(gx, font, out freshSize, out labelSize);
             columnScroll.headerSize = size.Width;
             headerWidth += rowScroll.gap + padding * 4;
             columnScroll.headerSize += columnScroll.gap + padding * 4;
