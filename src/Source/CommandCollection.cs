@@ -284,27 +284,27 @@ namespace DravoTec.WinForms {
 			return command;
 		}
 
-		int ICommandCollection.ProcessPush(object context, int position, ICommand nev, out int marker) {
-			return PushCommandTree(context, position, nev, out marker);
+		int ICommandCollection.ProcessPush(object context, int position, ICommand command, out int marker) {
+			return PushCommandTree(context, position, command, out marker);
 		}
 
-		internal int PushCommandTree(object context, int position, ICommand nev, out int marker) {
-			int id = nev.ID;
+		internal int PushCommandTree(object context, int position, ICommand command, out int marker) {
+			int id = command.ID;
 			bool isNew = false;
 			int oldIndex = -1;
 			int oldId = -1;
 			int result;
 			marker = 0;
-			if ((nev.Style & CommandStyles.VirtualList) != 0) {
-				nev.SubCommands.SelectedIndex = -position;
+			if ((command.Style & CommandStyles.VirtualList) != 0) {
+				command.SubCommands.SelectedIndex = -position;
 				isNew = true;
 				result = -position;
 			} else {
 				result = id;
-				if ((nev.Style & (CommandStyles.TwoState | CommandStyles.Group)) != 0) {
-					bool grouped = (nev.Style & CommandStyles.Group) != 0;
-					ICommand parent = nev.ParentIndex != 0 ? GetCommandByIndex(nev.ParentIndex) : null;
-					if ((nev.State & StateInSubList) != 0) {
+				if ((command.Style & (CommandStyles.TwoState | CommandStyles.Group)) != 0) {
+					bool grouped = (command.Style & CommandStyles.Group) != 0;
+					ICommand parent = command.ParentIndex != 0 ? GetCommandByIndex(command.ParentIndex) : null;
+					if ((command.State & StateInSubList) != 0) {
 						// Uncheck the sibling that was checked in the parent's list
 						foreach (int subId in parent.SubCommands) {
 							int subIndex = FindIndex(subId);
@@ -316,11 +316,11 @@ namespace DravoTec.WinForms {
 								break;
 							}
 						}
-						nev.State |= StateChecked;
+						command.State |= StateChecked;
 						marker = id;
 						result = parent.ID;
-					} else if ((nev.State & StateChecked) != 0 && !grouped) {
-						nev.State &= ~StateChecked;
+					} else if ((command.State & StateChecked) != 0 && !grouped) {
+						command.State &= ~StateChecked;
 					} else {
 						if (grouped) {
 							// Search back to the group head
@@ -353,50 +353,50 @@ namespace DravoTec.WinForms {
 								}
 							}
 						}
-						nev.State |= StateChecked;
-						result = commands[nev.Position - marker].ID;
+						command.State |= StateChecked;
+						result = commands[command.Position - marker].ID;
 					}
 					isNew = true;
 					if (parent != null && (parent.Style & CommandStyles.Selector) != 0) {
 						parent.SubCommands.SelectedIndex = parent.SubCommands.IndexOf(id);
 						if ((parent.Style & CommandStyles.ChildImage) != 0)
-							parent.ImageIndex = nev.ImageIndex;
+							parent.ImageIndex = command.ImageIndex;
 					}
 				}
 			}
 			if (isNew && isClient && commandChange != null)
-				OnCommandChange(context, nev.Position, id, oldIndex, oldId);
+				OnCommandChange(context, command.Position, id, oldIndex, oldId);
 			return result;
 		}
 
-		bool ICommandCollection.PushCommand(object context, int position, ICommand nev, bool notify, IUIObject uiObject) {
-			if (nev == null)
+		bool ICommandCollection.PushCommand(object context, int position, ICommand command, bool notify, IUIObject uiObject) {
+			if (command == null)
 				return false;
 			int marker;
-			int eventId = PushCommandTree(context, position, nev, out marker);
-			ISubCommandList subCommands = nev.SubCommands;
+			int eventId = PushCommandTree(context, position, command, out marker);
+			ISubCommandList subCommands = command.SubCommands;
 			if (subCommands == null || subCommands.Count == 0) {
 				RaiseCommandEvent(eventId, marker, uiObject);
 				return false;
 			}
 			if (notify) {
-				RaiseCommandEvent(nev.ID, eventId, uiObject);
+				RaiseCommandEvent(command.ID, eventId, uiObject);
 				return false;
 			}
 			return true;
 		}
 
-		void ICommandCollection.PushCommand(object context, int position, ICommand nev, Point location, CommandEventHandler callback, CommandMenuFlags flags) {
+		void ICommandCollection.PushCommand(object context, int position, ICommand command, Point location, CommandEventHandler callback, CommandMenuFlags flags) {
 			ICommandCollection collection = this;
-			if (!collection.PushCommand(context, position, nev, false, null))
+			if (!collection.PushCommand(context, position, command, false, null))
 				return;
-			collection.ShowCommandMenu(nev, position, context, location, callback, flags, null);
+			collection.ShowCommandMenu(command, position, context, location, callback, flags, null);
 		}
 
-		void ICommandCollection.ShowCommandMenu(ICommand nev, int index, object context, Point location, CommandEventHandler callback, CommandMenuFlags flags, IUIObject uiObject) {
-			if (nev == null)
-				nev = GetCommandByIndex(index);
-			commandUI.ShowMenu(context, location, this, nev, callback, flags, commandEvent, uiObject);
+		void ICommandCollection.ShowCommandMenu(ICommand command, int index, object context, Point location, CommandEventHandler callback, CommandMenuFlags flags, IUIObject uiObject) {
+			if (command == null)
+				command = GetCommandByIndex(index);
+			commandUI.ShowMenu(context, location, this, command, callback, flags, commandEvent, uiObject);
 		}
 
 		int ICommandCollection.ReserveCommands(int count) {
