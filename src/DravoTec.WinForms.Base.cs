@@ -135,7 +135,7 @@ namespace DravoTec.WinForms
                     paintInfo.adornmentInfo.ptOffset = offset;
                     paintInfo.adornmentInfo.host = ud;
                     paintInfo.paintBar = paintBar;
-                    AdornmentPainter.a(ref paintInfo, ref rectangle, adornment, d);
+                    AdornmentPainter.FillRectangle(ref paintInfo, ref rectangle, adornment, d);
                 }
             }
             m_engine3D.EraseBkgnd(m_gx, BackColor);
@@ -206,7 +206,7 @@ namespace DravoTec.WinForms
                     string text = ulabelCollection[i];
                     if (flag)
                     {
-                        point3D.z = num2 * i + AdornmentPainter.a(num2, i, series);
+                        point3D.z = num2 * i + AdornmentPainter.MulDiv(num2, i, series);
                     }
                     else
                     {
@@ -378,7 +378,7 @@ namespace DravoTec.WinForms
             Internal.IUIObject result = null;
             if (this.InitializePaintRange(true))
             {
-                m_penBorder = AdornmentPainter.a(Color.Black, (float)Math.Max(3, (int)uk.border.width));
+                m_penBorder = AdornmentPainter.CreatePen(Color.Black, (float)Math.Max(3, (int)uk.border.width));
                 m_brushFill = Brushes.Black;
                 m_penMarker = Pens.Black;
                 m_penMarkerLeft = Pens.Black;

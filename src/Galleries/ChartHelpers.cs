@@ -125,7 +125,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public static void a(ref Rectangle rect, out int cx, out int cy, out int rx, out int ry, bool square)
 		{
-			AdornmentPainter.a(ref rect, out cx, out cy, out rx, out ry, square);
+			AdornmentPainter.GetInscribedEllipse(ref rect, out cx, out cy, out rx, out ry, square);
 		}
 
 		#endregion

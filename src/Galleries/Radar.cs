@@ -103,7 +103,7 @@ namespace DravoTec.WinForms.Galleries
 			int centerY;
 			int radiusX;
 			int radiusY;
-			AdornmentPainter.a(ref rcChart, out centerX, out centerY, out radiusX, out radiusY, true);
+			AdornmentPainter.GetInscribedEllipse(ref rcChart, out centerX, out centerY, out radiusX, out radiusY, true);
 			radiusX = Math.Max(radiusX, 1);
 			radiusY = Math.Max(radiusY, 1);
 			bool useXData = (mark.m_flags & PaintMarkFlags.UseXData) != 0;

@@ -71,7 +71,7 @@ namespace DravoTec.WinForms {
 				return false;
 			}
 
-			AdornmentPainter.a (s, out value);
+			AdornmentPainter.ParseBoolean (s, out value);
 			return true;
 		}
 		bool    IPersistBase.Serialize (string  path, ref  int       value, int dflt) {
@@ -141,7 +141,7 @@ namespace DravoTec.WinForms {
 				return false;
 			}
 
-			value = AdornmentPainter.e (s);
+			value = AdornmentPainter.RGBColor (s);
 			return true;
 		}
 		bool    IPersistBase.Serialize (string  path, ref  Point     value) {
@@ -152,7 +152,7 @@ namespace DravoTec.WinForms {
 				return false;
 			}
 
-			value = AdornmentPainter.d (s);
+			value = AdornmentPainter.ParsePoint (s);
 			return true;
 		}
 

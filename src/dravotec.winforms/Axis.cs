@@ -190,8 +190,8 @@ namespace DravoTec.WinForms
 
 		private void NormalizeRanges()
 		{
-			AdornmentPainter.a(ref minValue, ref maxValue);
-			AdornmentPainter.a(ref scaleMin, ref scaleMax);
+			AdornmentPainter.Swap(ref minValue, ref maxValue);
+			AdornmentPainter.Swap(ref scaleMin, ref scaleMax);
 		}
 
 		/// <summary>
@@ -379,7 +379,7 @@ namespace DravoTec.WinForms
 				else if (logBase == Math.E)
 					return Math.Log(d);
 				else
-					return AdornmentPainter.a(d, logBase);
+					return AdornmentPainter.Log(d, logBase);
 			}
 			return d;
 		}
@@ -409,7 +409,7 @@ namespace DravoTec.WinForms
 			if ((repaintFlags & flags) != 0)
 			{
 				ApplyScaleRange(scaleInfo);
-				AdornmentPainter.a(ref availableRect, repaintFlags, MeasureSize(scaleInfo, gx));
+				AdornmentPainter.RemoveMargin(ref availableRect, repaintFlags, MeasureSize(scaleInfo, gx));
 
 				if (customGridLines != null)
 					customGridLines.MeasureLabelBounds(scaleInfo, this, flags, ref availableRect, gx);

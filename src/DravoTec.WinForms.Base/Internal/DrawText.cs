@@ -306,7 +306,7 @@ namespace DravoTec.WinForms.Internal {
 										brushStack.Push(br);
 										fontStack.Push(startFont);
 										if (c != null) try {
-											Color color = AdornmentPainter.e(c);
+											Color color = AdornmentPainter.RGBColor(c);
 											br = new SolidBrush(color);
 										} catch (XmlException) { }
 										string face = r.GetAttribute("face");

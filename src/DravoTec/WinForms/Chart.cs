@@ -52,7 +52,7 @@ namespace DravoTec.WinForms {
 
 		void IAdornmentHost.PaintBackground(ref PaintInfo pi, ref Rectangle bounds, DockBorder inflate) {
 			if(frame != null)
-				AdornmentPainter.a(ref pi, ref bounds, frame.Background, BackColor);
+				AdornmentPainter.FillRectangle(ref pi, ref bounds, frame.Background, BackColor);
 		}
 
 		IFrameAmbient IAdornmentHost.FrameAmbient {
@@ -232,7 +232,7 @@ namespace DravoTec.WinForms {
 			conditionalAttributes = (ConditionalAttributesCollection)persist.Serialize("ConditionalAttributes", conditionalAttributes, "ConditionalAttributesCollection", ObjFlags.Ambient);
 
 			if(!saving && (persist.Flags & PersFlags.Merge) == 0) {
-				DravoTec.WinForms.AdornmentPainter.a(globalAttributes);
+				DravoTec.WinForms.AdornmentPainter.DisposeObject(globalAttributes);
 				globalAttributes.InitializeAmbient(this);
 			}
 			globalAttributes = (GlobalAttributes)persist.Serialize("AllSeries", globalAttributes, "GlobalAttributes", ObjFlags.None);

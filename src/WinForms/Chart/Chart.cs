@@ -293,7 +293,7 @@ namespace DravoTec.WinForms
 					if (isText)
 					{
 						if (!string.IsNullOrEmpty(label))
-							result.Append(DravoTec.WinForms.AdornmentPainter.a(culture, label, flags));
+							result.Append(DravoTec.WinForms.AdornmentPainter.EncodeInfoString(culture, label, flags));
 						else
 							skipSeparators = true;
 					}

@@ -96,7 +96,7 @@ namespace DravoTec.WinForms
 			if (inverted)
 			{
 				painter.m_pointSign = -1;
-				AdornmentPainter.a(ref painter.m_firstPoint, ref painter.m_lastPoint);
+				AdornmentPainter.Swap(ref painter.m_firstPoint, ref painter.m_lastPoint);
 			}
 			else
 				painter.m_pointSign = 1;

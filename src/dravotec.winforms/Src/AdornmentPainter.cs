@@ -162,11 +162,6 @@ namespace DravoTec.WinForms
 			return GetEffectColor(effect, color);
 		}
 
-		public static Color a(BorderEffect effect, Color color)
-		{
-			return GetEffectColor(effect, color);
-		}
-
 		/// <summary>
 		/// Colour given by the effect opposite to <paramref name="effect"/> (light for dark and dark for light;
 		/// the other effects are their own opposite).
@@ -210,11 +205,6 @@ namespace DravoTec.WinForms
 				return (hex.Length == 6) ? Color.FromArgb(255, Color.FromArgb(value)) : Color.FromArgb(value);
 			return Color.Empty;
 		}
-
-		public static Color e(string text)
-		{
-			return RGBColor(text);
-		}
 		#endregion
 
 		#region Pens
@@ -232,11 +222,6 @@ namespace DravoTec.WinForms
 		public static Pen CreatePen(Color color, float width)
 		{
 			return new Pen(color, width);
-		}
-
-		public static Pen a(Color color, float width)
-		{
-			return CreatePen(color, width);
 		}
 
 		/// <summary>
@@ -278,16 +263,6 @@ namespace DravoTec.WinForms
 			b = t;
 		}
 
-		public static void a(ref int first, ref int second)
-		{
-			Swap(ref first, ref second);
-		}
-
-		public static void a(ref double first, ref double second)
-		{
-			Swap(ref first, ref second);
-		}
-
 		/// <summary>
 		/// <paramref name="number"/> * <paramref name="numerator"/> / <paramref name="denominator"/> with a 64 bit product,
 		/// rounded half away from zero; -1 when <paramref name="denominator"/> is 0 (as the Win32 MulDiv).
@@ -302,15 +277,10 @@ namespace DravoTec.WinForms
 			return (int)(((product < 0) != (denominator < 0)) ? -quotient : quotient);
 		}
 
-		public static int a(int number, int numerator, int denominator)
-		{
-			return MulDiv(number, numerator, denominator);
-		}
-
 		/// <summary>
 		/// Logarithm of <paramref name="value"/> in base <paramref name="logBase"/>.
 		/// </summary>
-		public static double a(double value, double logBase)
+		public static double Log(double value, double logBase)
 		{
 			return Math.Log(value, logBase);
 		}
@@ -369,11 +339,6 @@ namespace DravoTec.WinForms
 			return box;
 		}
 
-		public static Rectangle a(ref Rectangle rect, ref Size size, StringAlignment alignment, StringAlignment lineAlignment, bool vertical, bool clip)
-		{
-			return RectTranslate(ref rect, ref size, alignment, lineAlignment, vertical, clip);
-		}
-
 		static StringAlignment Mirror(StringAlignment alignment)
 		{
 			if (alignment == StringAlignment.Near)
@@ -399,7 +364,7 @@ namespace DravoTec.WinForms
 		/// Center and radii of the ellipse inscribed in <paramref name="rect"/>; with <paramref name="circle"/>
 		/// both radii are the smaller one and <paramref name="rect"/> becomes the square around the circle.
 		/// </summary>
-		public static void a(ref Rectangle rect, out int centerX, out int centerY, out int radiusX, out int radiusY, bool circle)
+		public static void GetInscribedEllipse(ref Rectangle rect, out int centerX, out int centerY, out int radiusX, out int radiusY, bool circle)
 		{
 			centerX = rect.X + rect.Width / 2;
 			centerY = rect.Y + rect.Height / 2;
@@ -443,11 +408,6 @@ namespace DravoTec.WinForms
 				rect.Height -= size;
 		}
 
-		public static void a(ref Rectangle rect, RepaintFlags sides, int size)
-		{
-			RemoveMargin(ref rect, sides, size);
-		}
-
 		/// <summary>
 		/// Splits the band between <paramref name="outer"/> and <paramref name="inner"/> into the areas of the titles,
 		/// one per <see cref="DockArea"/> (indexed by its value).
@@ -482,16 +442,6 @@ namespace DravoTec.WinForms
 		{
 			return dock == DockArea.Top || dock == DockArea.Bottom;
 		}
-
-		public static bool a(DockArea dock)
-		{
-			return IsVertical(dock);
-		}
-
-		public static bool b(DockArea dock)
-		{
-			return IsHorizontalDock(dock);
-		}
 		#endregion
 
 		#region Persistence
@@ -524,7 +474,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Reads a persisted boolean: "true"/"false" (any case), "yes"/"on", or a number (true when not 0).
 		/// </summary>
-		public static void a(string text, out bool value)
+		public static void ParseBoolean(string text, out bool value)
 		{
 			text = text.Trim();
 			if (bool.TryParse(text, out value))
@@ -539,7 +489,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Reads a persisted point: the first two integers of the text ("{X=10,Y=-4}", "10, -4").
 		/// </summary>
-		public static Point d(string text)
+		public static Point ParsePoint(string text)
 		{
 			int[] values = new int[2];
 			int count = 0;
@@ -570,7 +520,7 @@ namespace DravoTec.WinForms
 		/// <see cref="GetInfoStringFlag.EncodeWhite"/> turns spaces into &amp;nbsp; and <see cref="GetInfoStringFlag.EncodeNewLine"/>
 		/// turns line breaks into &lt;br&gt; (into &amp;#10; with <see cref="GetInfoStringFlag.Title"/>).
 		/// </remarks>
-		public static string a(CultureInfo culture, string text, GetInfoStringFlag flags)
+		public static string EncodeInfoString(CultureInfo culture, string text, GetInfoStringFlag flags)
 		{
 			if ((flags & GetInfoStringFlag.Url) != 0)
 				return Uri.EscapeDataString(text);
@@ -626,16 +576,6 @@ namespace DravoTec.WinForms
 		{
 			return DateTime.FromOADate(value);
 		}
-
-		public static double a(DateTime date)
-		{
-			return MakeDateTime(date);
-		}
-
-		public static DateTime a(double value)
-		{
-			return DoubleToDate(value);
-		}
 		#endregion
 
 		#region Fonts
@@ -666,11 +606,6 @@ namespace DravoTec.WinForms
 		}
 
 		public static Font SelectFont(Font font, ref bool changed)
-		{
-			return ShowFontDialog(font, ref changed);
-		}
-
-		public static Font a(Font font, ref bool changed)
 		{
 			return ShowFontDialog(font, ref changed);
 		}
@@ -709,16 +644,6 @@ namespace DravoTec.WinForms
 			IDisposable disposable = obj as IDisposable;
 			if (disposable != null)
 				disposable.Dispose();
-		}
-
-		public static void a(GlobalAttributes attributes)
-		{
-			DisposeObject(attributes);
-		}
-
-		public static void a(CustomLegendItemCollection items)
-		{
-			DisposeObject(items);
 		}
 
 		public static void a(ContainerControl container)
@@ -804,7 +729,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Fills <paramref name="combo"/> with the values of the enumeration <paramref name="enumType"/>.
 		/// </summary>
-		public static void a(ComboBox combo, Type enumType)
+		public static void FillWithEnumValues(ComboBox combo, Type enumType)
 		{
 			combo.Items.Clear();
 			foreach (object value in Enum.GetValues(enumType))
@@ -814,7 +739,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Fills <paramref name="combo"/> with the integers <paramref name="first"/> to <paramref name="last"/>.
 		/// </summary>
-		public static void a(ComboBox combo, int first, int last)
+		public static void FillWithNumbers(ComboBox combo, int first, int last)
 		{
 			combo.Items.Clear();
 			for (int i = first; i <= last; i++)
@@ -825,7 +750,7 @@ namespace DravoTec.WinForms
 		/// Fills <paramref name="combo"/> with the <paramref name="count"/> strings of the chart string table whose keys are
 		/// <paramref name="keyFormat"/> formatted with 0, 1, ...
 		/// </summary>
-		public static void a(ComboBox combo, IAmbient ambient, string keyFormat, int count)
+		public static void FillFromStringTable(ComboBox combo, IAmbient ambient, string keyFormat, int count)
 		{
 			combo.Items.Clear();
 			for (int i = 0; i < count; i++)
@@ -835,7 +760,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Arguments to paint command <paramref name="index"/> in the list item of <paramref name="e"/> (its index is the sub-index).
 		/// </summary>
-		public static DrawItemCmdEventArgs a(DrawItemEventArgs e, Font font, int index)
+		public static DrawItemCmdEventArgs CreateDrawItemArgs(DrawItemEventArgs e, Font font, int index)
 		{
 			DrawItemCmdState state = DrawItemCmdState.None;
 			DrawItemState itemState = e.State;
@@ -859,7 +784,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Arguments to measure command <paramref name="index"/> for the list item of <paramref name="e"/>.
 		/// </summary>
-		public static MeasureItemCmdEventArgs a(MeasureItemEventArgs e, Font font, int index, int subIndex)
+		public static MeasureItemCmdEventArgs CreateMeasureItemArgs(MeasureItemEventArgs e, Font font, int index, int subIndex)
 		{
 			MeasureItemCmdEventArgs args = new MeasureItemCmdEventArgs(e.Graphics, (font != null) ? font : GetDefaultFont(), index, subIndex);
 			args.ItemWidth = e.ItemWidth;
@@ -885,11 +810,6 @@ namespace DravoTec.WinForms
 				return;
 			using (SolidBrush brush = new SolidBrush(color))
 				paintInfo.gx.FillRectangle(brush, rect);
-		}
-
-		public static void a(ref PaintInfo paintInfo, ref Rectangle rect, IAdornment adornment, Color color)
-		{
-			FillRectangle(ref paintInfo, ref rect, adornment, color);
 		}
 
 		/// <summary>
@@ -966,7 +886,7 @@ namespace DravoTec.WinForms
 		/// Draws the frame of an edit box over <paramref name="client"/> (window background when enabled, control
 		/// background when not) and returns the area inside the frame.
 		/// </summary>
-		public static Rectangle a(Graphics graphics, Rectangle client, bool enabled)
+		public static Rectangle DrawEditFrame(Graphics graphics, Rectangle client, bool enabled)
 		{
 			graphics.FillRectangle(enabled ? SystemBrushes.Window : SystemBrushes.Control, client);
 			ControlPaint.DrawBorder3D(graphics, client, Border3DStyle.Sunken);

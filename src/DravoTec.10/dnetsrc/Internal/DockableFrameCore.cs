@@ -351,7 +351,7 @@ namespace DravoTec.WinForms.Internal
 
                 if (adFrame == null)
                 {
-                    DravoTec.WinForms.AdornmentPainter.a(ref info, ref rectBack, m_adBack, c);
+                    DravoTec.WinForms.AdornmentPainter.FillRectangle(ref info, ref rectBack, m_adBack, c);
                 }
                 else if (fLineBorder)
                 {
@@ -363,7 +363,7 @@ namespace DravoTec.WinForms.Internal
                     }
                     info.adornmentInfo.ptOffset = info.adornmentInfo.rBack.Location;
                     info.paintBar |= PaintBar.LineBorder | PaintBar.ParentImage;
-                    DravoTec.WinForms.AdornmentPainter.a(ref info, ref rectBack, m_adBack, c);
+                    DravoTec.WinForms.AdornmentPainter.FillRectangle(ref info, ref rectBack, m_adBack, c);
                     info.paintBar &= ~(PaintBar.Contents | PaintBar.ParentImage);
                 }
             }

@@ -381,7 +381,7 @@ public sealed class Pie : Internal.IGalleryType, Internal.IGalleryTypeHitTest, I
 						GeometryHelper.NormalizeAngleDouble(ref fromAngle);
 						GeometryHelper.NormalizeAngleDouble(ref toAngle);
 						if( sweep < 0 )
-							AdornmentPainter.a(ref fromAngle, ref toAngle);
+							AdornmentPainter.Swap(ref fromAngle, ref toAngle);
 
 						double tanFrom = Math.Tan(GeometryHelper.DegreesToRadians(fromAngle));
 						double tanTo = Math.Tan(GeometryHelper.DegreesToRadians(toAngle));

@@ -150,7 +150,7 @@ namespace DravoTec.WinForms
 				case CommandId.Font:
 				{
 					Font pFontOld = (Font) this.GetAttribute(AttributeCode.PointLabels_Font);
-					Font pFontNew = AdornmentPainter.a(pFontOld, ref handled);
+					Font pFontNew = AdornmentPainter.ShowFontDialog(pFontOld, ref handled);
 					if (pFontOld != pFontNew)
 					{
 						this.SetAttribute(AttributeCode.PointLabels_Font, pFontNew);
@@ -255,7 +255,7 @@ namespace DravoTec.WinForms
 			ScaleInfoBase scaleInfo = this.ambient.ScaleInfo;
 			if (scaleInfo.m_bHorizontal)
 			{
-				AdornmentPainter.a(ref x, ref y);
+				AdornmentPainter.Swap(ref x, ref y);
 			}
 			AxisX xaxis;
 			AxisY yaxis;
@@ -285,7 +285,7 @@ namespace DravoTec.WinForms
 			string s;
 			if (scaleInfo.m_bHorizontal)
 			{
-				AdornmentPainter.a(ref x, ref y);
+				AdornmentPainter.Swap(ref x, ref y);
 			}
 			AxisX xaxis;
 			AxisY yaxis;

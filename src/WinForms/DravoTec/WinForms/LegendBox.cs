@@ -128,7 +128,7 @@ namespace DravoTec.WinForms
 		{
 			base.Dispose(disposing);
 			this.font.Dispose();
-			AdornmentPainter.a(this.customItems);
+			AdornmentPainter.DisposeObject(this.customItems);
 		}
 		private void RequestRepaint(RepaintFlags flags)
 		{
@@ -320,7 +320,7 @@ namespace DravoTec.WinForms
 			CommandId commandId = (CommandId)args.nID;
 			if (commandId == CommandId.Font)
 			{
-				this.Font = AdornmentPainter.a(this.Font, ref handled);
+				this.Font = AdornmentPainter.ShowFontDialog(this.Font, ref handled);
 				return;
 			}
 			if (commandId == CommandId.ToolLeft)
@@ -487,7 +487,7 @@ namespace DravoTec.WinForms
 				else
 				{
 					Size textSize = gx.MeasureString(text, font).ToSize();
-					Rectangle textBounds = AdornmentPainter.a(ref textRect, ref textSize, stringAlignment, lineAlignment, false, stringAlignment == StringAlignment.Far);
+					Rectangle textBounds = AdornmentPainter.RectTranslate(ref textRect, ref textSize, stringAlignment, lineAlignment, false, stringAlignment == StringAlignment.Far);
 					gx.FillRectangle(painter.m_brushFill, textBounds);
 				}
 				if (collection.HasKeyLegends)
@@ -517,7 +517,7 @@ namespace DravoTec.WinForms
 					else
 					{
 						Size keySize = gx.MeasureString(key, font).ToSize();
-						Rectangle keyBounds = AdornmentPainter.a(ref keyRect, ref keySize, StringAlignment.Near, StringAlignment.Near, false, stringAlignment == StringAlignment.Far);
+						Rectangle keyBounds = AdornmentPainter.RectTranslate(ref keyRect, ref keySize, StringAlignment.Near, StringAlignment.Near, false, stringAlignment == StringAlignment.Far);
 						gx.FillRectangle(painter.m_brushFill, keyBounds);
 					}
 				}
@@ -696,7 +696,7 @@ namespace DravoTec.WinForms
 			}
 			int maxColumns = Math.Min(this.itemCount, size.Width / this.itemWidth);
 			int maxRows = Math.Min(this.itemCount, height / this.itemHeight);
-			if (!AdornmentPainter.a(dock))
+			if (!AdornmentPainter.IsVertical(dock))
 			{
 				if (maxColumns == 0)
 				{
@@ -755,12 +755,12 @@ namespace DravoTec.WinForms
 		private void GetCellSize(Rectangle rect, out int width, out int height)
 		{
 			height = this.itemHeight;
-			if (AdornmentPainter.b(base.Dock) || this.contentLayout == ContentLayout.Spread)
+			if (AdornmentPainter.IsHorizontalDock(base.Dock) || this.contentLayout == ContentLayout.Spread)
 			{
 				height = Math.Max(height, rect.Height / this.rowCount);
 			}
 			width = this.itemWidth;
-			if (AdornmentPainter.a(base.Dock) || this.contentLayout == ContentLayout.Spread)
+			if (AdornmentPainter.IsVertical(base.Dock) || this.contentLayout == ContentLayout.Spread)
 			{
 				width = Math.Max(width, rect.Width / this.columnCount);
 			}

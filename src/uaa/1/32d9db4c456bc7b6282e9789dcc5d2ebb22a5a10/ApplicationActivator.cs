@@ -134,7 +134,7 @@ namespace DravoTec.WinForms
             {
                 flags |= DravoTec.WinForms.Internal.CommandPaintFlags.IndentText;
             }
-            this.info.Collection.Painter.OnDrawItem(this.info.Collection, AdornmentPainter.a(e, null, this.commandIndex), flags, this.command, this.commandIndex);
+            this.info.Collection.Painter.OnDrawItem(this.info.Collection, AdornmentPainter.CreateDrawItemArgs(e, null, this.commandIndex), flags, this.command, this.commandIndex);
         }
 
         void GetPaintTarget(out DravoTec.WinForms.Internal.ICommand target, out int targetIndex)
@@ -156,7 +156,7 @@ namespace DravoTec.WinForms
             DravoTec.WinForms.Internal.ICommand target;
             int targetIndex;
             this.GetPaintTarget(out target, out targetIndex);
-            DravoTec.WinForms.Internal.MeasureItemCmdEventArgs measure = AdornmentPainter.a(e, null, targetIndex, e.Index);
+            DravoTec.WinForms.Internal.MeasureItemCmdEventArgs measure = AdornmentPainter.CreateMeasureItemArgs(e, null, targetIndex, e.Index);
             DravoTec.WinForms.Internal.CommandPaintFlags flags = this.info.PaintFlags;
             if (this.indent != 0)
             {

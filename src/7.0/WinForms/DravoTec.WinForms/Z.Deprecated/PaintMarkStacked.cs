@@ -173,12 +173,12 @@ namespace DravoTec.WinForms {
 				int height = m_scaleInfo.m_rcChart.Height;
 				int column = position % columns;
 				int row = position / columns;
-				int marginX = AdornmentPainter.a(width, 100 - volume, 200 * columns);
-				marginY = AdornmentPainter.a(height, 100 - volume, 200 * rows);
-				rcView = new RECT(m_scaleInfo.m_rcChart.left + AdornmentPainter.a(width, column, columns),
-					m_scaleInfo.m_rcChart.top + AdornmentPainter.a(height, row, rows),
-					m_scaleInfo.m_rcChart.left + AdornmentPainter.a(width, column + 1, columns),
-					m_scaleInfo.m_rcChart.top + AdornmentPainter.a(height, row + 1, rows));
+				int marginX = AdornmentPainter.MulDiv(width, 100 - volume, 200 * columns);
+				marginY = AdornmentPainter.MulDiv(height, 100 - volume, 200 * rows);
+				rcView = new RECT(m_scaleInfo.m_rcChart.left + AdornmentPainter.MulDiv(width, column, columns),
+					m_scaleInfo.m_rcChart.top + AdornmentPainter.MulDiv(height, row, rows),
+					m_scaleInfo.m_rcChart.left + AdornmentPainter.MulDiv(width, column + 1, columns),
+					m_scaleInfo.m_rcChart.top + AdornmentPainter.MulDiv(height, row + 1, rows));
 				m_rcChart = (Rectangle) rcView;
 				m_rcChart.Inflate(-marginX, -marginY);
 			}
@@ -190,7 +190,7 @@ namespace DravoTec.WinForms {
 			m_scaleInfo.m_zDesp = 0;
 
 			if(IsFlag(AttributesFlags.Show3D)) {
-				m_scaleInfo.m_zMax = AdornmentPainter.a(m_rcChart.Width, m_nDepthVal, 100);
+				m_scaleInfo.m_zMax = AdornmentPainter.MulDiv(m_rcChart.Width, m_nDepthVal, 100);
 				if(!m_engine3D.Rotated) {
 					m_scaleInfo.m_zMax = (int) (m_scaleInfo.m_zMax / 1.35355);
 					m_scaleInfo.m_zDesp = (int) (m_scaleInfo.m_zMax * 0.35355);

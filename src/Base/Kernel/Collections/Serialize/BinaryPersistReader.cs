@@ -707,7 +707,7 @@ namespace DravoTec.WinForms
 				case TypeCode.DateTime:
 					{
 						double d2 = m_reader.ReadDouble();
-						return AdornmentPainter.a(d2);
+						return AdornmentPainter.DoubleToDate(d2);
 					}
 				case TypeCode.String:
 					{

@@ -133,9 +133,9 @@ namespace DravoTec.WinForms
                     m_engine3D = new Renderer3D(attr);
                     m_attributes.flags |= AttributesFlags.Show3D | AttributesFlags.Cluster;
                     if (m_scaleInfo.m_rcControl.Height != 0)
-                        m_nDepthVal = AdornmentPainter.a(100, m_scaleInfo.m_rcControl.Width, m_scaleInfo.m_rcControl.Height);
+                        m_nDepthVal = AdornmentPainter.MulDiv(100, m_scaleInfo.m_rcControl.Width, m_scaleInfo.m_rcControl.Height);
                     // the top view is as deep as its value, and its series stand one behind the other
-                    m_scaleInfo.m_zMax = AdornmentPainter.a(m_scaleInfo.m_rcChart.Width, m_nDepthVal, 100);
+                    m_scaleInfo.m_zMax = AdornmentPainter.MulDiv(m_scaleInfo.m_rcChart.Width, m_nDepthVal, 100);
                     m_nDepth = Math.Max(m_scaleInfo.m_visibleSeriesCount, 1);
                     m_bFixedDepthValue = true;
                 }

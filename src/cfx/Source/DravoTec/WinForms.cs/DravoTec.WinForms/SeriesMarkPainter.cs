@@ -289,7 +289,7 @@ namespace DravoTec.WinForms
                     num10 = 3;
                     if (this.m_scaleInfo.m_bHorizontal)
                     {
-                        AdornmentPainter.a(ref num9, ref num10);
+                        AdornmentPainter.Swap(ref num9, ref num10);
                     }
                 }
                 trackRect = new System.Drawing.Rectangle(point2.X - num9, point2.Y - num10, num9 * 2, num10 * 2);

@@ -171,12 +171,12 @@ namespace DravoTec.WinForms.Internal.UI
                 this.cbBorderStyle, this.cbBorderColor, this.lbBorderWeight, this.lbBorderStyle, this.lbBorderColor,
                 this.cbBorderWeight, this.lbBorderEffect, this.cbBorderEffect, this.checkBorder
             });
-            AdornmentPainter.a((ComboBox) this.cbMarkerShape, typeof (MarkerShape));
-            AdornmentPainter.a((ComboBox) this.cbPattern, typeof (HatchStyle));
-            AdornmentPainter.a((ComboBox) this.cbBorderStyle, typeof (DashStyle));
+            AdornmentPainter.FillWithEnumValues((ComboBox) this.cbMarkerShape, typeof (MarkerShape));
+            AdornmentPainter.FillWithEnumValues((ComboBox) this.cbPattern, typeof (HatchStyle));
+            AdornmentPainter.FillWithEnumValues((ComboBox) this.cbBorderStyle, typeof (DashStyle));
             this.cbBorderStyle.Items.RemoveAt(this.cbBorderStyle.Items.Count - 1);
-            AdornmentPainter.a((ComboBox) this.cbBorderWeight, 1, 5);
-            AdornmentPainter.a((ComboBox) this.cbBorderEffect, typeof (BorderEffect));
+            AdornmentPainter.FillWithNumbers((ComboBox) this.cbBorderWeight, 1, 5);
+            AdornmentPainter.FillWithEnumValues((ComboBox) this.cbBorderEffect, typeof (BorderEffect));
             this.cbMarkerShape.DrawMode = DrawMode.OwnerDrawFixed;
             this.cbPattern.DrawMode = DrawMode.OwnerDrawFixed;
             this.cbBorderStyle.DrawMode = DrawMode.OwnerDrawFixed;
@@ -497,7 +497,7 @@ namespace DravoTec.WinForms.Internal.UI
             }
             if (this.borderEffect != BorderEffect.None)
             {
-                color = AdornmentPainter.a(this.borderEffect, color);
+                color = AdornmentPainter.GetEffectColor(this.borderEffect, color);
             }
             else
             {

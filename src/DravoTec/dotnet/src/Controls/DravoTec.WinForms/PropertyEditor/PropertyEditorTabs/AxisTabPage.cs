@@ -127,11 +127,11 @@ namespace DravoTec.WinForms.Internal.UI
             
             this.labelsGroup = SettingsDialog.CreateGroupBox (lookup,"groupLabels",new Control[]{twoLevelsCheck,labelAngleLabel,labelAngleCombo});
 
-            AdornmentPainter.a(gridStyleCombo,typeof(DashStyle));
+            AdornmentPainter.FillWithEnumValues(gridStyleCombo,typeof(DashStyle));
             gridStyleCombo.Items.RemoveAt(gridStyleCombo.Items.Count-1);
-            AdornmentPainter.a(gridWeightCombo,1,5);
-            AdornmentPainter.a(tickmarkCombo,typeof(TickMark));
-            AdornmentPainter.a(labelAngleCombo,(IAmbient)chart,"Label{0}",3);
+            AdornmentPainter.FillWithNumbers(gridWeightCombo,1,5);
+            AdornmentPainter.FillWithEnumValues(tickmarkCombo,typeof(TickMark));
+            AdornmentPainter.FillFromStringTable(labelAngleCombo,(IAmbient)chart,"Label{0}",3);
 
             gridStyleCombo.DrawMode = gridWeightCombo.DrawMode = formatCombo.DrawMode = labelAngleCombo.DrawMode = tickmarkCombo.DrawMode = DrawMode.OwnerDrawFixed;
             gridStyleCombo.DrawItem += new DrawItemEventHandler(OnDrawStyleItem);
@@ -208,8 +208,8 @@ namespace DravoTec.WinForms.Internal.UI
 
             ValueFormat vf = axis.LabelsFormat;
             bool isDate = vf.IsDateTime;
-            if(isDate) AdornmentPainter.a(formatCombo,5,8); 
-            else AdornmentPainter.a(formatCombo,0,4);
+            if(isDate) AdornmentPainter.FillWithNumbers(formatCombo,5,8); 
+            else AdornmentPainter.FillWithNumbers(formatCombo,0,4);
 
             formatCombo.SelectedIndexChanged -= new EventHandler(this.OnFormatChanged);
 

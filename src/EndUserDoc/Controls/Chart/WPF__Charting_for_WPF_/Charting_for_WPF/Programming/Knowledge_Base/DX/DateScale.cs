@@ -189,7 +189,7 @@ namespace DravoTec.WinForms {
             }
 
             // Align the first label on the calendar
-            DateTime dateTime = AdornmentPainter.a(start);
+            DateTime dateTime = AdornmentPainter.DoubleToDate(start);
             if (this.monthSteps) {
                 if (this.quarterSteps) {
                     int mon = (dateTime.Month + 2) / 3 * 3;
@@ -218,10 +218,10 @@ namespace DravoTec.WinForms {
                 dateTime = new DateTime(dateTime.Year, 12, DateTime.DaysInMonth(dateTime.Year, 12));
             }
             else {
-                dateTime = AdornmentPainter.a(Math.Ceiling(start / this.mr) * this.mr);
+                dateTime = AdornmentPainter.DoubleToDate(Math.Ceiling(start / this.mr) * this.mr);
             }
 
-            double t = AdornmentPainter.a(dateTime);
+            double t = AdornmentPainter.MakeDateTime(dateTime);
             return this.a(true, t - start, ref t);
         }
 
@@ -244,7 +244,7 @@ namespace DravoTec.WinForms {
         /// <param name="value">Value to advance, time</param>
         /// <returns>Next value, time</returns>
         protected override double AdvanceDate(double value) {
-            DateTime dateTime = AdornmentPainter.a(value);
+            DateTime dateTime = AdornmentPainter.DoubleToDate(value);
             if (this.monthSteps) {
                 dateTime = dateTime.AddMonths((int)(this.mr / 30));
                 if (this.snapToMonthEnd) {
@@ -274,7 +274,7 @@ namespace DravoTec.WinForms {
                 return value + this.mr;
             }
 
-            return AdornmentPainter.a(dateTime);
+            return AdornmentPainter.MakeDateTime(dateTime);
         }
         /// Returns string representation of current value
         public string FormatValue(double value, ValueFormat format) {
@@ -282,7 +282,7 @@ namespace DravoTec.WinForms {
                 return format.FormatNumber(value);
             }
 
-            DateTime dateTime = AdornmentPainter.a(value);
+            DateTime dateTime = AdornmentPainter.DoubleToDate(value);
             int num = dateTime.Year;
             CultureInfo cultureInfo = format.Culture;
             string text;
