@@ -8,8 +8,8 @@ namespace DravoTec.WinForms {
 	internal sealed partial class SeriesMarkPainter: PaintMarkBase {
 		private void ComputeLayout(int series) {
 			if (m_bAxis) {
-				m_axisY.a(out m_minY, out m_maxY, true);
-				m_axisX.a(out m_minX, out m_maxX, true);
+				m_axisY.GetRange(out m_minY, out m_maxY, true);
+				m_axisX.GetRange(out m_minX, out m_maxX, true);
 				var min = m_axisY.Min;
 				var max = m_axisY.Max;
 				if (min > max) {

@@ -64,8 +64,8 @@ namespace DravoTec.WinForms
 			Size szName;
 			ILabelCollection labels = MeasureLabels(gx, false, out szName);
 			bool hasLabels = !labels.IsEmpty;
-			AxisStyles as_ = axisStyles;
-			int nAngle = labelAngle;
+			AxisStyles previousStyles = axisStyles;
+			int previousAngle = labelAngle;
 
 			if ((axisStyles & AxisStyles.AutoLabelLayout) != 0)
 				ApplyLabelLayoutMode(LabelLayoutMode.Level0);
@@ -87,11 +87,11 @@ namespace DravoTec.WinForms
 			ApplyLabelLayoutMode(bestMode);
 			LayoutSteps(scaleInfo, dStepNew, availableSpace, szName, hasLabels);
 
-			if (axisStyles != as_ || nAngle != labelAngle)
+			if (axisStyles != previousStyles || previousAngle != labelAngle)
 				Repaint(repaintFlags);
 		}
 
-		void LayoutSteps(ScaleInfoBase scaleInfo, double d, int availableSpace, Size szName, bool b)
+		void LayoutSteps(ScaleInfoBase scaleInfo, double range, int availableSpace, Size szName, bool hasLabels)
 		{
 			int dFontX;
 			int nDivider;
@@ -136,12 +136,12 @@ namespace DravoTec.WinForms
 				nDivider = availableSpace / (horizontal ? szName.Width : szName.Height);
 			}
 
-			double step = Math.Abs(d / Math.Max(nDivider, 1));
+			double step = Math.Abs(range / Math.Max(nDivider, 1));
 			step = Math.Max(step, minStep);
 			double labelStep = step;
 
-			if (!b && (axisStyles & AxisStyles.RoundStep) != 0)
-				scaleData.ComputeMajorStep(d, ref labelStep, ref step);
+			if (!hasLabels && (axisStyles & AxisStyles.RoundStep) != 0)
+				scaleData.ComputeMajorStep(range, ref labelStep, ref step);
 
 			if (labelStep == 0)
 			{
@@ -152,7 +152,7 @@ namespace DravoTec.WinForms
 			if (scaleUnit != 1)
 				labelStep = GeometryHelper.CeilingWithTolerance(labelStep / scaleUnit) * scaleUnit;
 
-			if (b || labelValue != 1)
+			if (hasLabels || labelValue != 1)
 				step = labelStep = GeometryHelper.CeilingWithTolerance(labelStep / labelValue) * labelValue;
 
 			majorStep = -labelStep;
@@ -209,7 +209,7 @@ namespace DravoTec.WinForms
 		/// </returns>
 		internal bool ExpandRange(double dValue)
 		{
-			bool b = false;
+			bool expanded = false;
 			if ((axisStyles & AxisStyles.AutoScale) == 0 || DataValues.IsHiddenValue(dValue))
 				return false;
 
@@ -220,12 +220,12 @@ namespace DravoTec.WinForms
 				if (dValue < maxValue)
 				{
 					maxValue = dValue;
-					b = true;
+					expanded = true;
 				}
 				if (dValue > minValue)
 				{
 					minValue = dValue;
-					b = true;
+					expanded = true;
 				}
 			}
 			else
@@ -233,25 +233,20 @@ namespace DravoTec.WinForms
 				if (dValue < minValue)
 				{
 					minValue = dValue;
-					b = true;
+					expanded = true;
 				}
 				if (dValue > maxValue)
 				{
 					maxValue = dValue;
-					b = true;
+					expanded = true;
 				}
 			}
-			return b;
+			return expanded;
 		}
 
 		internal ValueFormat GetValueFormat()
 		{
 			return altValueFormat ?? valueFormat;
-		}
-
-		internal ValueFormat ak()
-		{
-			return GetValueFormat();
 		}
 
 		/// <summary>
@@ -260,16 +255,6 @@ namespace DravoTec.WinForms
 		internal void GetRange(out double min, out double max, bool includeInverted)
 		{
 			GetOrderedRange(out min, out max, includeInverted);
-		}
-
-		internal void a(out double min, out double max, bool includeInverted)
-		{
-			GetOrderedRange(out min, out max, includeInverted);
-		}
-
-		internal Size a(IGraphicsEx gx, Font font, bool is3D)
-		{
-			return MeasureLabels(gx, font, is3D);
 		}
 
 		/// <summary>
@@ -350,38 +335,38 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Converts from transformed scale to Real value si display
 		/// </summary>
-		/// <param name="d"></param>
+		/// <param name="value"></param>
 		/// <returns></returns>
-		internal double FromLogScale(double d)
+		internal double FromLogScale(double value)
 		{
 			if (this.logBase != 0.0)
 			{
 				if (logBase == Math.E)
-					return Math.Exp(d);
-				return Math.Pow(logBase, d);
+					return Math.Exp(value);
+				return Math.Pow(logBase, value);
 			}
-			return d;
+			return value;
 		}
 
 		/// <summary>
 		/// Converts Value from real scale to transformed (n-th base)
 		/// </summary>
-		/// <param name="d"></param>
+		/// <param name="value"></param>
 		/// <returns></returns>
-		internal double ToLogScale(double d)
+		internal double ToLogScale(double value)
 		{
 			if (logBase != 0.0)
 			{
-				if (d <= 0)
+				if (value <= 0)
 					return -valueFormat.Decimals;
 				if (logBase == 10.0)
-					return Math.Log10(d);
+					return Math.Log10(value);
 				else if (logBase == Math.E)
-					return Math.Log(d);
+					return Math.Log(value);
 				else
-					return AdornmentPainter.Log(d, logBase);
+					return AdornmentPainter.Log(value, logBase);
 			}
-			return d;
+			return value;
 		}
 
 		internal void ApplyAffectedMargins(ScaleInfoBase scaleInfo)
@@ -461,35 +446,35 @@ namespace DravoTec.WinForms
 		private ILabelCollection MeasureLabels(IGraphicsEx gx, bool horz, out Size size)
 		{
 			ILabelCollection labels = this.GetLabels();
-			Size size_;
+			Size extent;
 			bool bStagger;
 			if (labels.IsEmpty == false)
 			{
-				size_ = labels.GetTextExtent(gx, Font, true, out bStagger);
+				extent = labels.GetTextExtent(gx, Font, true, out bStagger);
 			}
 			else
 			{
-				size_ = MeasureLabels(gx, Font, horz);
+				extent = MeasureLabels(gx, Font, horz);
 			}
-			size = new System.Drawing.Size(size_.Width + 2, size_.Height + 1);
+			size = new System.Drawing.Size(extent.Width + 2, extent.Height + 1);
 			return labels;
 		}
 
 		/// <summary>
 		/// Measures the text of a value formatted with the given format.
 		/// </summary>
-		/// <param name="d"></param>
-		/// <param name="dl"></param>
+		/// <param name="value"></param>
+		/// <param name="fallback"></param>
 		/// <param name="format"></param>
 		/// <returns></returns>
-		Size MeasureValue(IGraphicsEx gx, Font font, double d, double dl, ValueFormat format)
+		Size MeasureValue(IGraphicsEx gx, Font font, double value, double fallback, ValueFormat format)
 		{
-			if (!IsValidValue(d))
-				d = dl;
-			if (!IsValidValue(d))
+			if (!IsValidValue(value))
+				value = fallback;
+			if (!IsValidValue(value))
 				return new Size(0, 0);
 
-			String str = format.FormatNumber(d * labelValue / scaleUnit);
+			String str = format.FormatNumber(value * labelValue / scaleUnit);
 			SizeF sz = gx.MeasureString(str, font);
 			return sz.ToSize();
 		}

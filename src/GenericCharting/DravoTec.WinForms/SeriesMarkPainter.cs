@@ -244,7 +244,7 @@ namespace DravoTec.WinForms
 				m_scaleInfo.m_zMax = 0;
 			}
 
-			m_axisY.a( out m_minY, out m_maxY, true );
+			m_axisY.GetRange( out m_minY, out m_maxY, true );
 
 			return marginHeight;
 		}
@@ -278,7 +278,7 @@ namespace DravoTec.WinForms
 			{
 				if( m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared )
 				{
-					szTmp = m_axisX.a( m_gx, m_labelFont, true );
+					szTmp = m_axisX.MeasureLabels( m_gx, m_labelFont, true );
 				}
 			}
 			else

@@ -179,7 +179,7 @@ namespace DravoTec.WinForms
 			{
 				m_scaleInfo.m_zMax = 0;
 			}
-			m_axisY.a(out m_minY, out m_maxY, true);
+			m_axisY.GetRange(out m_minY, out m_maxY, true);
 			return nMarginV;
 		}
 		//
@@ -205,7 +205,7 @@ namespace DravoTec.WinForms
 				justT=m_labelInfo.m_pLabel.GetTextExtent(graphics,m_labelFont, false, out nIrrelevantVar);
 			}
 			else if(m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared)
-				justT= m_axisX.a(graphics,m_labelFont,true);
+				justT= m_axisX.MeasureLabels(graphics,m_labelFont,true);
 			m_labelInfo.m_szSizeLabel.Width+=justT.Width;
 		}
 		public override string GetPercentageLabel(PercLabelInfo labelInfo,double value)

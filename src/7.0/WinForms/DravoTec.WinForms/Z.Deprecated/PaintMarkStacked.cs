@@ -202,7 +202,7 @@ namespace DravoTec.WinForms {
 			else
 				m_scaleInfo.m_zMax = 0;
 
-			m_axisY.a(out m_minY, out m_maxY, true);
+			m_axisY.GetRange(out m_minY, out m_maxY, true);
 			return marginY;
 		}
 
@@ -214,7 +214,7 @@ namespace DravoTec.WinForms {
 
 			//numeric format
 
-			percInfo.m_sFormat = "f"+m_axisY.ak().Decimals;
+			percInfo.m_sFormat = "f"+m_axisY.GetValueFormat().Decimals;
 
 			//X labels
 
@@ -242,7 +242,7 @@ namespace DravoTec.WinForms {
 				    szLabel = percInfo.m_pLabel.GetTextExtent(m_gx, m_labelFont, false, out lineBreak);
 			}
 			else if(m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared)
-				szLabel = m_axisX.a(m_gx, m_labelFont, true);
+				szLabel = m_axisX.MeasureLabels(m_gx, m_labelFont, true);
 		
 			percInfo.m_szSizeLabel.Width += szLabel.Width;
 		}
@@ -265,7 +265,7 @@ namespace DravoTec.WinForms {
 					stringBuilder.Append(cl.m_pLabel[i]);
 				}
 				else if(m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared)
-					stringBuilder.Append(m_axisX.ak().FormatNumber(m_scaleInfo.m_data.X[i]));
+					stringBuilder.Append(m_axisX.GetValueFormat().FormatNumber(m_scaleInfo.m_data.X[i]));
 			}
 
 			if(m_attributesThis.pointLabels.visible) {

@@ -11,8 +11,8 @@ namespace DravoTec.WinForms
 		{
 			if(m_bAxis)
 			{
-				m_axisY.a(out m_minY, out m_maxY, true);
-				m_axisX.a(out m_minX, out m_maxX, true);
+				m_axisY.GetRange(out m_minY, out m_maxY, true);
+				m_axisX.GetRange(out m_minX, out m_maxX, true);
 
 				double d1 = m_axisY.Min;
 				double d2 = m_axisY.Max;
