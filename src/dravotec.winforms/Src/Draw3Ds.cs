@@ -257,16 +257,16 @@ namespace DravoTec.WinForms
 
 		public bool IsPlaneVisible(ref Point3D[] pts, out Point3D rvl)
 		{
-			Point3D[] PtsAux = new Point3D[3];
+			Point3D[] transformed = new Point3D[3];
 			for (int i = 0; i < 3; i++)
 			{
-				PtsAux[i] = pts[i];
-				Transform(ref PtsAux[i]);
+				transformed[i] = pts[i];
+				Transform(ref transformed[i]);
 			}
 
-			rvl.x = (PtsAux[0].y) * (PtsAux[1].z - PtsAux[2].z) + (PtsAux[1].y) * (PtsAux[2].z - PtsAux[0].z) + (PtsAux[2].y) * (PtsAux[0].z - PtsAux[1].z);
-			rvl.y = (PtsAux[0].z) * (PtsAux[1].x - PtsAux[2].x) + (PtsAux[1].z) * (PtsAux[2].x - PtsAux[0].x) + (PtsAux[2].z) * (PtsAux[0].x - PtsAux[1].x);
-			rvl.z = (PtsAux[0].x) * (PtsAux[2].y - PtsAux[1].y) + (PtsAux[1].x) * (PtsAux[0].y - PtsAux[2].y) + (PtsAux[2].x) * (PtsAux[1].y - PtsAux[0].y);
+			rvl.x = (transformed[0].y) * (transformed[1].z - transformed[2].z) + (transformed[1].y) * (transformed[2].z - transformed[0].z) + (transformed[2].y) * (transformed[0].z - transformed[1].z);
+			rvl.y = (transformed[0].z) * (transformed[1].x - transformed[2].x) + (transformed[1].z) * (transformed[2].x - transformed[0].x) + (transformed[2].z) * (transformed[0].x - transformed[1].x);
+			rvl.z = (transformed[0].x) * (transformed[2].y - transformed[1].y) + (transformed[1].x) * (transformed[0].y - transformed[2].y) + (transformed[2].x) * (transformed[1].y - transformed[0].y);
 
 			return (rvl.z < 0);
 		}
@@ -305,7 +305,7 @@ namespace DravoTec.WinForms
 				return;
 			}
 
-			if ((int)m_att.Shadow == 0)
+			if (m_att.Shadow == Shadow.None)
 			{
 				m_brushX = new SolidBrush(clr);
 				m_ptFaceX = AdornmentPainter.CreatePen(m_brushX);
@@ -314,24 +314,24 @@ namespace DravoTec.WinForms
 
 			if ((m_att.Shadow != Shadow.Fixed) && m_att.Rotated)
 			{
-				int a = clr.R;
-				int b = clr.G;
-				int c = clr.B;
-				int d = clr.A;
+				int red = clr.R;
+				int green = clr.G;
+				int blue = clr.B;
+				int alpha = clr.A;
 
 				Point3D pt; 
 
 				IsVisible(50, 0, 0, out pt);
 				pt.z = Math.Abs(pt.z) + 50;
-				m_brushX = new SolidBrush(AdornmentPainter.MakeColor(d, a * pt.z / 100, b * pt.z / 100, c * pt.z / 100));
+				m_brushX = new SolidBrush(AdornmentPainter.MakeColor(alpha, red * pt.z / 100, green * pt.z / 100, blue * pt.z / 100));
 				
 				IsVisible(0, -50, 0, out pt);
 				pt.z = Math.Abs(pt.z) + 50;
-				m_brushY = new SolidBrush(AdornmentPainter.MakeColor(d, a * pt.z / 100, b * pt.z / 100, c * pt.z / 100));
+				m_brushY = new SolidBrush(AdornmentPainter.MakeColor(alpha, red * pt.z / 100, green * pt.z / 100, blue * pt.z / 100));
 
 				IsVisible(0, 0, -50, out pt);
 				pt.z = Math.Abs(pt.z) + 50;
-				m_brushZ = new SolidBrush(AdornmentPainter.MakeColor(d, a * pt.z / 100, b * pt.z / 100, c * pt.z / 100));
+				m_brushZ = new SolidBrush(AdornmentPainter.MakeColor(alpha, red * pt.z / 100, green * pt.z / 100, blue * pt.z / 100));
 
 				m_ptInterior = AdornmentPainter.CreatePen(m_brushZ);
 			}
@@ -713,7 +713,7 @@ namespace DravoTec.WinForms
 					if (IsPlaneVisible(ref pts, out rvl))
 					{
 						DrawFaceWithBorders(g, pts, 4, faceBrush, facePen, penBorder, face);
-						face &= ~(Face)0x4000000;
+						face &= ~Face.RightBorder;
 					}
 				}
 				if ((face & Face.Left) != 0)
@@ -726,7 +726,7 @@ namespace DravoTec.WinForms
 					if (rvl.z > 0)
 					{
 						DrawFaceWithBorders(g, pts, 4, faceBrush, facePen, penBorder, face);
-						face &= ~(Face)0x2000000;
+						face &= ~Face.LeftBorder;
 					}
 				}
 			}
@@ -821,20 +821,20 @@ namespace DravoTec.WinForms
 
 		#endregion IEngine3D Implementation
 
-		private static void Swap(ref Point3D p, int center, int height)
+		private static void RotateQuarterTurn(ref Point3D p, int centerX, int centerY)
 		{
 			int x = p.x;
 			int y = p.y;
-			p.x = center + (height - y);
-			p.y = height - (center - x);
+			p.x = centerX + (centerY - y);
+			p.y = centerY - (centerX - x);
 		}
 
-		private static void Swap(ref Point p, int center, int height)
+		private static void RotateQuarterTurn(ref Point p, int centerX, int centerY)
 		{
 			int x = p.X;
 			int y = p.Y;
-			p.X = center + (height - y);
-			p.Y = height - (center - x);
+			p.X = centerX + (centerY - y);
+			p.Y = centerY - (centerX - x);
 		}
 
 		internal void ApplyPerspective(ref Point3D pt)
@@ -905,9 +905,9 @@ namespace DravoTec.WinForms
 			}
 		}
 
-		private static bool InRange(int value, int a, int b)
+		private static bool InRange(int value, int first, int second)
 		{
-			return value >= Math.Min(a, b) && value <= Math.Max(a, b);
+			return value >= Math.Min(first, second) && value <= Math.Max(first, second);
 		}
 
 		internal static int ClipPolygonToBand(Point3D[] src, Point3D[] dst, int minY, int maxY, int count)
@@ -1071,8 +1071,8 @@ namespace DravoTec.WinForms
 				topVisible = IsVisible(inverted ? -100 : 100, 0, 0, out rvl);
 			else
 				topVisible = IsVisible(0, inverted ? -100 : 100, 0, out rvl);
-			Face topFace = (Face)(inverted ? 0x200000 : 0x100000);
-			Face bottomFace = (Face)(inverted ? 0x100000 : 0x200000);
+			Face topFace = inverted ? Face.Bottom : Face.Top;
+			Face bottomFace = inverted ? Face.Top : Face.Bottom;
 
 			if (rvl.z != 0)
 			{
@@ -1313,8 +1313,8 @@ namespace DravoTec.WinForms
 			if (GeometryHelper.DistanceBetweenPoints(p0, p1) <= 2.0)
 				return brush;
 
-			Color c0, c1, c2, c3;
-			AdornmentPainter.GetLighterAndDarkerColors(m_clr, out c0, out c1, out c2, out c3);
+			Color lighter, darker, darkest, lightest;
+			AdornmentPainter.GetLighterAndDarkerColors(m_clr, out lighter, out darker, out darkest, out lightest);
 			if (m_shBlend == null)
 			{
 				m_shBlend = new Blend(3);
@@ -1325,7 +1325,7 @@ namespace DravoTec.WinForms
 				m_shBlend.Positions[1] = 0.5f;
 				m_shBlend.Positions[2] = 1f;
 			}
-			LinearGradientBrush lgb = new LinearGradientBrush(p0, p1, c1, m_clr);
+			LinearGradientBrush lgb = new LinearGradientBrush(p0, p1, darker, m_clr);
 			lgb.Blend = m_shBlend;
 			return lgb;
 		}
@@ -1368,8 +1368,8 @@ namespace DravoTec.WinForms
 			bool pointsOdd = ((pt1.x + pt2.x) & 1) != 0;
 			if (hor)
 			{
-				Swap(ref pt1, xc, yc);
-				Swap(ref pt2, xc, yc);
+				RotateQuarterTurn(ref pt1, xc, yc);
+				RotateQuarterTurn(ref pt2, xc, yc);
 				if (pt1.x > pt2.x)
 					AdornmentPainter.Swap(ref pt1.x, ref pt2.x);
 				if (pointsOdd)
@@ -1420,21 +1420,21 @@ namespace DravoTec.WinForms
 			}
 			int index = start;
 
-			bool shaded = m_att.Enabled && (int)m_att.Shadow != 0 && (flag & Flag3D.NoShadow) == 0;
+			bool shaded = m_att.Enabled && m_att.Shadow != Shadow.None && (flag & Flag3D.NoShadow) == 0;
 			Color color = m_clr;
-			int r, gr, b, a, divisor;
+			int red, green, blue, alpha, divisor;
 			if (shaded)
 			{
-				r = color.R;
-				gr = color.G;
-				b = color.B;
-				a = color.A;
+				red = color.R;
+				green = color.G;
+				blue = color.B;
+				alpha = color.A;
 				divisor = count * ((apex || dxh != 0) ? 3 : 2);
 			}
 			else
 			{
-				b = gr = r = 0;
-				a = 255;
+				blue = green = red = 0;
+				alpha = 255;
 				divisor = 1;
 			}
 			int half = count / 2;
@@ -1462,7 +1462,7 @@ namespace DravoTec.WinForms
 				if (hor)
 				{
 					for (i = 0; i < outlineCount; i++)
-						Swap(ref outline[i], xc, yc);
+						RotateQuarterTurn(ref outline[i], xc, yc);
 				}
 			}
 
@@ -1478,13 +1478,13 @@ namespace DravoTec.WinForms
 					if (hor)
 					{
 						for (i = 0; i < outlineCount; i++)
-							Swap(ref facePts[i], xc, yc);
+							RotateQuarterTurn(ref facePts[i], xc, yc);
 					}
 					if (IsPlaneVisible(ref facePts, out rvl))
 					{
 						if (shaded)
 						{
-							color = GetGradientColor(n, a, r, gr, b, count, half, divisor);
+							color = GetGradientColor(n, alpha, red, green, blue, count, half, divisor);
 							SolidBrush faceBrush = new SolidBrush(color);
 							Pen facePen = new Pen(color);
 							DrawFaceWithBorders(g, facePts, outlineCount, faceBrush, facePen, internalPen, (Face)0);
@@ -1504,7 +1504,7 @@ namespace DravoTec.WinForms
 				}
 			}
 
-			if (!m_att.Enabled && (flag & Flag3D.InternalBorder) == 0 && ((int)borderEffect != 0 || (pen != null && pen.Color != Color.Transparent)))
+			if (!m_att.Enabled && (flag & Flag3D.InternalBorder) == 0 && (borderEffect != BorderEffect.None || (pen != null && pen.Color != Color.Transparent)))
 			{
 				if (outline == null)
 				{
@@ -1515,7 +1515,7 @@ namespace DravoTec.WinForms
 					Pen edgePen;
 					if (borderEffect == BorderEffect.Raised)
 					{
-						color = GetGradientColor(count / 4, a, r, gr, b, count, half, divisor);
+						color = GetGradientColor(count / 4, alpha, red, green, blue, count, half, divisor);
 						edgePen = AdornmentPainter.CreateBorderPen(pen, color, borderEffect);
 					}
 					else
@@ -1541,8 +1541,8 @@ namespace DravoTec.WinForms
 				capBrush = (stdBrush != null) ? stdBrush : m_brushY;
 			else
 				capBrush = brush;
-			Face topFace = (Face)(inverted ? 0x200000 : 0x100000);
-			Face bottomFace = (Face)(inverted ? 0x100000 : 0x200000);
+			Face topFace = inverted ? Face.Bottom : Face.Top;
+			Face bottomFace = inverted ? Face.Top : Face.Bottom;
 
 			bool topVisible;
 			if (hor)
@@ -1550,7 +1550,7 @@ namespace DravoTec.WinForms
 				topVisible = IsVisible(inverted ? -100 : 100, 0, 0, out rvl);
 				Point3D[] cap = topVisible ? top : bottom;
 				for (i = 0; i < count; i++)
-					Swap(ref cap[i], xc, yc);
+					RotateQuarterTurn(ref cap[i], xc, yc);
 			}
 			else
 			{
@@ -1639,10 +1639,10 @@ namespace DravoTec.WinForms
 			facePts[3].z = top[index].z;
 		}
 
-		static Color GetGradientColor(int index, int a, int r, int g, int b, int count, int half, int divisor)
+		static Color GetGradientColor(int index, int alpha, int red, int green, int blue, int count, int half, int divisor)
 		{
 			int offset = (index < half) ? index : (count - index);
-			return AdornmentPainter.MakeColor(a, r - (offset * r * 4) / divisor, g - (offset * g * 4) / divisor, b - (offset * b * 4) / divisor);
+			return AdornmentPainter.MakeColor(alpha, red - (offset * red * 4) / divisor, green - (offset * green * 4) / divisor, blue - (offset * blue * 4) / divisor);
 		}
 
 		public void Sphere(IGraphicsEx g, Point3D pt, int dia, Brush brush, Pen pen)
@@ -1651,9 +1651,9 @@ namespace DravoTec.WinForms
 				return;
 
 			Point mpt = Project(ref pt);
-			bool ff = (m_brushY != null);
+			bool shaded = (m_brushY != null);
 
-			DrawSphereShaded(g, mpt.X - dia, mpt.Y - dia, dia * 2, dia * 2, brush, pen, ff, m_clr);
+			DrawSphereShaded(g, mpt.X - dia, mpt.Y - dia, dia * 2, dia * 2, brush, pen, shaded, m_clr);
 		}
 
 		public static void DrawSphereShaded(IGraphicsEx g, int x, int y, int dx, int dy, Brush brush, Pen pen, bool draw3D, Color color)
@@ -1665,19 +1665,19 @@ namespace DravoTec.WinForms
 				return;
 			}
 
-			GraphicsPath ptpath = new GraphicsPath();
-			ptpath.AddEllipse(x, y, dx, dy);
-			PathGradientBrush b = new PathGradientBrush(ptpath);
-			ptpath.Dispose();
-			Color c0, c1, c2, c3;
-			AdornmentPainter.GetLighterAndDarkerColors(color, out c1, out c0, out c2, out c3);
+			GraphicsPath path = new GraphicsPath();
+			path.AddEllipse(x, y, dx, dy);
+			PathGradientBrush gradient = new PathGradientBrush(path);
+			path.Dispose();
+			Color lighter, darker, darkest, lightest;
+			AdornmentPainter.GetLighterAndDarkerColors(color, out lighter, out darker, out darkest, out lightest);
 
-			b.CenterColor = c3;
-			b.CenterPoint = new Point(x + dx / 2, y + dy / 3);
-			b.SurroundColors = new Color[] { c0 };
-			g.FillEllipse(b, x, y, dx, dy);
+			gradient.CenterColor = lightest;
+			gradient.CenterPoint = new Point(x + dx / 2, y + dy / 3);
+			gradient.SurroundColors = new Color[] { darker };
+			g.FillEllipse(gradient, x, y, dx, dy);
 			g.DrawEllipse(pen, x, y, dx, dy);
-			b.Dispose();
+			gradient.Dispose();
 		}
 
 		private static GraphicsPath Draw3DPieAux(IGraphicsEx g, ref Rectangle area, double angle1, double angle2, Pen pen, Brush brush, Flag3D flag, ref Rectangle area2)
@@ -1727,8 +1727,8 @@ namespace DravoTec.WinForms
 		{
 			GraphicsPath path;
 			Blend blend;
-			Color c0, c1, c2, c3;
-			AdornmentPainter.GetLighterAndDarkerColors(m_clr, out c0, out c1, out c2, out c3);
+			Color lighter, darker, darkest, lightest;
+			AdornmentPainter.GetLighterAndDarkerColors(m_clr, out lighter, out darker, out darkest, out lightest);
 			pen.Alignment = PenAlignment.Inset;
 
 			if (!m_att.Enabled)
@@ -1770,7 +1770,7 @@ namespace DravoTec.WinForms
 					blend.Positions[4] = 1f;
 				}
 				pgb.Blend = blend;
-				pgb.CenterColor = c1;
+				pgb.CenterColor = darker;
 				pgb.SurroundColors = new Color[] { m_clr };
 				path = Draw3DPieAux(g, ref area, angle1, angle2, pen, pgb, flag, ref area2);
 				pgb.Dispose();
@@ -1778,24 +1778,24 @@ namespace DravoTec.WinForms
 				return;
 			}
 
-			double sa = angle1;
-			double ea = angle1 + angle2;
-			GeometryHelper.NormalizeAngleDouble(ref sa);
-			GeometryHelper.NormalizeAngleDouble(ref ea);
+			double startAngle = angle1;
+			double endAngle = angle1 + angle2;
+			GeometryHelper.NormalizeAngleDouble(ref startAngle);
+			GeometryHelper.NormalizeAngleDouble(ref endAngle);
 			LinearGradientBrush lgb = null;
 			Brush sideBrush;
-			if ((int)m_att.Shadow == 0)
+			if (m_att.Shadow == Shadow.None)
 			{
 				sideBrush = m_brushX;
 			}
 			else
 			{
-				lgb = new LinearGradientBrush(area, c1, m_clr, LinearGradientMode.Horizontal);
+				lgb = new LinearGradientBrush(area, darker, m_clr, LinearGradientMode.Horizontal);
 				sideBrush = lgb;
 			}
 
 			// inner side of the hole
-			if ((flag & Flag3D.PieHole) != 0 && (sa > 180 || ea > 180 || Math.Abs(angle2) > 180))
+			if ((flag & Flag3D.PieHole) != 0 && (startAngle > 180 || endAngle > 180 || Math.Abs(angle2) > 180))
 			{
 				if (lgb != null)
 				{
@@ -1827,7 +1827,7 @@ namespace DravoTec.WinForms
 			}
 
 			// outer side
-			if (sa < 180 || ea < 180 || Math.Abs(angle2) > 180)
+			if (startAngle < 180 || endAngle < 180 || Math.Abs(angle2) > 180)
 			{
 				if (lgb != null)
 				{
@@ -1843,7 +1843,7 @@ namespace DravoTec.WinForms
 				Rectangle areaBottom = new Rectangle(new Point(area.Left, area.Top + heightPie), area.Size);
 				int parts = 1;
 				bool split = false;
-				if (Math.Abs(angle2) > 180 && sa < 180 && ea < 180)
+				if (Math.Abs(angle2) > 180 && startAngle < 180 && endAngle < 180)
 				{
 					parts = 2;
 					split = true;
@@ -1851,8 +1851,8 @@ namespace DravoTec.WinForms
 				int yMid = 0;
 				while (parts-- != 0)
 				{
-					float start = (float)sa;
-					float end = (float)ea;
+					float start = (float)startAngle;
+					float end = (float)endAngle;
 					if (split)
 					{
 						if (parts == 1 && angle2 > 0)
