@@ -60,7 +60,7 @@ namespace DravoTec.WinForms {
 			}
 			set {
                 if (collection != null)
-                    collection.UpdateText(owner, value);
+                    collection.UpdateText(index, value);
 				_text = value;
                 RepaintFull();
 			}
@@ -82,10 +82,10 @@ namespace DravoTec.WinForms {
 		[NotifyParentProperty(true)]
 		public StringAlignment LineAlignment {
 			get {
-				return lAlignment;
+				return lineAlignment;
 			}
 			set {
-				lAlignment = value;
+				lineAlignment = value;
 				Repaint();
 			}
 		}
@@ -236,46 +236,46 @@ namespace DravoTec.WinForms {
 		#region IRequiresIndex Members
 		void IRequiresIndex.SetIndex(int index)
 		{
-			this.owner = index;
+			this.index = index;
 		}
 		#endregion
 
 		#region IPersistable Members
 
-		void IPersistable.Serialize(bool bSynchronize, IPersistBase persist)
+		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
-			FileContents fc = (FileContents) persist.FileContents;
+			FileContents contents = (FileContents) persist.FileContents;
 
-			if ((fc & FileContents.Scale) != 0){
+			if ((contents & FileContents.Scale) != 0){
 				persist.Serialize("Value", ref _value, 0.0);
 			}
 
-			if ((fc & (FileContents.Text | FileContents.CustomGridlinesText)) != 0) {
+			if ((contents & (FileContents.Text | FileContents.CustomGridlinesText)) != 0) {
 				persist.Serialize("Text", ref _text);
 			}
 
-			if ((fc & FileContents.General) != 0) {
+			if ((contents & FileContents.General) != 0) {
                 extraStyle = (CustomGridLineStyles)persist.Serialize("Flags", extraStyle,
                     CustomGridLineStyles.None);
 
 				if ((persist.Flags & PersistFlags.StyleSheet) != 0) {
 					unchecked {
-                        uint fl = (uint)extraStyle;
-						fl = AdornmentPainter.ApplyStyle(persist, "ShowText", fl, 
+                        uint flags = (uint)extraStyle;
+						flags = AdornmentPainter.ApplyStyle(persist, "ShowText", flags, 
 							(uint)CustomGridLineStyles.HideText, true, false);
-						fl = AdornmentPainter.ApplyStyle(persist, "ShowLine", fl, 
+						flags = AdornmentPainter.ApplyStyle(persist, "ShowLine", flags, 
 							(uint)CustomGridLineStyles.HideLine, true, false);
-						fl = AdornmentPainter.ApplyStyle(persist, "OutsideText", fl, 
+						flags = AdornmentPainter.ApplyStyle(persist, "OutsideText", flags, 
 							(uint)CustomGridLineStyles.OutsideText, false, true);
-						extraStyle = (CustomGridLineStyles) fl;
+						extraStyle = (CustomGridLineStyles) flags;
 					}
 				}
 
 				alignment = (StringAlignment)persist.Serialize("Alignment",
 					alignment, StringAlignment.Near);
 
-				lAlignment = (StringAlignment)persist.Serialize("LineAlignment",
-					lAlignment, StringAlignment.Near);
+				lineAlignment = (StringAlignment)persist.Serialize("LineAlignment",
+					lineAlignment, StringAlignment.Near);
 
 				link = Link.Load(persist, link);
 
@@ -283,11 +283,11 @@ namespace DravoTec.WinForms {
                     "ConditionalHighlightAttributes", 0);
 			}
 
-			if ((fc & FileContents.Fonts) != 0){
+			if ((contents & FileContents.Fonts) != 0){
 				font.Serialize("Font", persist);
 			}
 
-			if ((fc & FileContents.ColorsAndStyles) != 0) {
+			if ((contents & FileContents.ColorsAndStyles) != 0) {
 				textColor.Serialize("TextColor", persist);
 
 				Serialize(persist);
@@ -348,12 +348,12 @@ namespace DravoTec.WinForms {
 				bool doShow = phys != -1;
 
 				if (doShow) {
-					Font f = this.Font;
-					Color c;
+					Font textFont = this.Font;
+					Color color;
                     if (painter.IsHighlightActive())
-                        c = painter.GetHighlightedColor(painter.IsStyle(ChartStyles.Monochrome) ? Color.Black : ((extraStyle & CustomGridLineStyles.ColorText) != 0) ? Color : TextColor, state);
+                        color = painter.GetHighlightedColor(painter.IsStyle(ChartStyles.Monochrome) ? Color.Black : ((extraStyle & CustomGridLineStyles.ColorText) != 0) ? Color : TextColor, state);
 					else
-                        c = painter.IsStyle(ChartStyles.Monochrome) ? Color.Black : ((extraStyle & CustomGridLineStyles.ColorText) != 0) ? Color : TextColor;
+                        color = painter.IsStyle(ChartStyles.Monochrome) ? Color.Black : ((extraStyle & CustomGridLineStyles.ColorText) != 0) ? Color : TextColor;
                 
                     int angle = bHoriz ? 900 : 0;
 
@@ -382,10 +382,10 @@ namespace DravoTec.WinForms {
 						}
 					}
 
-					DrawText text = new DrawText(c, textAlignment, this.lAlignment, DrawTextStyles.SingleLine, angle, true);
+					DrawText text = new DrawText(color, textAlignment, this.lineAlignment, DrawTextStyles.SingleLine, angle, true);
 
-					string texte = GetLabelText(axis);
-					SizeF size = gx.MeasureString(texte, f);
+					string labelText = GetLabelText(axis);
+					SizeF size = gx.MeasureString(labelText, textFont);
 					Size textSize = size.ToSize();
 					int padding = scaleInfo.LogicalToPhysical(2);
 
@@ -404,15 +404,15 @@ namespace DravoTec.WinForms {
 							AdornmentPainter.RotateSize(ref textSize);
 						}
 						Rectangle r = AdornmentPainter.RectTranslate(ref rcPhys, ref textSize,
-    				        bHoriz ? this.lAlignment : textAlignment,
-    				        bHoriz ? textAlignment : this.lAlignment,
+    				        bHoriz ? this.lineAlignment : textAlignment,
+    				        bHoriz ? textAlignment : this.lineAlignment,
 							bHoriz, false);
 						gx.FillRectangle(painter.m_brushFill, r);
 					} else {
 						if (bHoriz) {
 							AdornmentPainter.RotateRect(ref rcPhys);
 						}
-						text.DrawString(gx, f, texte, ref rcPhys);
+						text.DrawString(gx, textFont, labelText, ref rcPhys);
 					}
 					text.Dispose();
 				}
@@ -429,21 +429,21 @@ namespace DravoTec.WinForms {
 
 		internal RepaintFlags GetRepaintFlags(ScaleInfoBase scaleInfo, Axis axis)
 		{
-			RepaintFlags uMask = 0;
+			RepaintFlags margins = 0;
 
 			if ((extraStyle & CustomGridLineStyles.OutsideText) != 0) {
 				if (alignment != StringAlignment.Center) {
 					if ((extraStyle & CustomGridLineStyles.HideText) == 0) {
 						bool bHoriz = axis.IsHorizontal(scaleInfo);
 						if (alignment == StringAlignment.Far) {
-							uMask = bHoriz ? RepaintFlags.MarginTop : RepaintFlags.MarginRight;
+							margins = bHoriz ? RepaintFlags.MarginTop : RepaintFlags.MarginRight;
 						} else {
-							uMask = bHoriz ? RepaintFlags.MarginBottom : RepaintFlags.MarginLeft;
+							margins = bHoriz ? RepaintFlags.MarginBottom : RepaintFlags.MarginLeft;
 						}
 					}
 				}
 			}
-			return uMask;
+			return margins;
 		}
 
 		#region IHitTestElement
@@ -507,7 +507,7 @@ namespace DravoTec.WinForms {
                 case UIString.Name: {
                     if (Axis != null) {
                         string name = ((IUIObject)Axis).GetString(UIString.Name);
-                        return String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", 'G', owner, name);
+                        return String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", 'G', index, name);
                     }
                     return null;
                 }
@@ -515,9 +515,9 @@ namespace DravoTec.WinForms {
             return null;
         }
 
-        object IUIObject.GetValue(UIValue x) 
+        object IUIObject.GetValue(UIValue type) 
         {
-            switch (x)
+            switch (type)
             {
                 case UIValue.Color:
                 case UIValue.BackColor:
@@ -538,9 +538,9 @@ namespace DravoTec.WinForms {
 
         #region IHighlightObject Members
 
-        bool IHighlightObject.IsHighlight(Chart x, object y, HighlightEventArgs z)
+        bool IHighlightObject.IsHighlight(Chart chart, object contextData, HighlightEventArgs args)
         {
-            z.Resolver = new CustomGridLineResolver(x, this);
+            args.Resolver = new CustomGridLineResolver(chart, this);
             return true;
         }
 
@@ -559,13 +559,13 @@ namespace DravoTec.WinForms {
 		string			_text = String.Empty;
 		AmbientFont		font;
 		StringAlignment	alignment = StringAlignment.Near;
-		StringAlignment	lAlignment = StringAlignment.Near;
+		StringAlignment	lineAlignment = StringAlignment.Near;
 
 		Link	        link;
 
         ConditionalHighlightAttributes highlight;
         ConditionalAttributesCollection2 collection;
-        int owner;
+        int index;
         #endregion
 	}
 }
