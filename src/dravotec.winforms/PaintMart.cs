@@ -109,24 +109,24 @@ namespace DravoTec.WinForms
             {
                 return;
             }
-            SeriesAttributes seriesAttributes = ud.a(series);
-            Gallery gallery = seriesAttributes.Gallery;
-            GalleryProp dwTypeProp = seriesAttributes.TypeProp;
+            SeriesAttributes previousAttributes = ud.a(series);
+            Gallery previousGallery = previousAttributes.Gallery;
+            GalleryProp previousTypeProp = previousAttributes.TypeProp;
             SeriesAttributes currentAttributes = ud.a(m_currentSeries);
-            Gallery gallery2 = currentAttributes.Gallery;
-            GalleryProp typeProp = currentAttributes.TypeProp;
+            Gallery currentGallery = currentAttributes.Gallery;
+            GalleryProp currentTypeProp = currentAttributes.TypeProp;
             bool reset;
             if(m_scaleInfo.m_multiStacked)
             {
-                bool currentStacked = ud.a(m_currentSeries).Stacked && ((typeProp & GalleryProp.Stacked) != 0);
+                bool currentStacked = ud.a(m_currentSeries).Stacked && ((currentTypeProp & GalleryProp.Stacked) != 0);
                 if(this.m_seriesSign >= 0)
                 {
-                    reset = !currentStacked || ((dwTypeProp & GalleryProp.Stacked) == 0) || (gallery != gallery2);
+                    reset = !currentStacked || ((previousTypeProp & GalleryProp.Stacked) == 0) || (previousGallery != currentGallery);
                 }
                 else
                 {
-                    bool previousStacked = ud.a(series).Stacked && ((dwTypeProp & GalleryProp.Stacked) != 0);
-                    reset = !previousStacked || ((typeProp & GalleryProp.Stacked) == 0) || (gallery != gallery2);
+                    bool previousStacked = ud.a(series).Stacked && ((previousTypeProp & GalleryProp.Stacked) != 0);
+                    reset = !previousStacked || ((currentTypeProp & GalleryProp.Stacked) == 0) || (previousGallery != currentGallery);
                 }
             }
             else
@@ -168,7 +168,7 @@ namespace DravoTec.WinForms
                 }
                 return;
             }
-            if(IsMulti(MultiFlag.Gallery) && (dwTypeProp & GalleryProp.SideBySide) == 0)
+            if(IsMulti(MultiFlag.Gallery) && (previousTypeProp & GalleryProp.SideBySide) == 0)
             {
                 return;
             }
@@ -269,13 +269,13 @@ namespace DravoTec.WinForms
                 }
 
                 if ((m_dwTypeProp & GalleryProp.NoClip) == 0) {
-                    var rect = new RECT(m_minXPix, m_minYPix, m_maxXPix, m_maxYPix);
-                    var rect2 = new RECT((int)m_xyLastIndex, (int)m_xyLastValue, (int)m_xyIndex, (int)m_xyValue);
+                    var bounds = new RECT(m_minXPix, m_minYPix, m_maxXPix, m_maxYPix);
+                    var segment = new RECT((int)m_xyLastIndex, (int)m_xyLastValue, (int)m_xyIndex, (int)m_xyValue);
                     var clip = !m_hiddenLast &&
                                (m_bConnected && m_currentPoint != m_firstPoint) &&
                                (m_attributesThis.stacked == Stacked.No) &&
                                ((m_dwTypeProp & GalleryProp.ClipStraight) == 0);
-                    this.ClipPolylineToRect( ref rect, ref rect2, 
+                    this.ClipPolylineToRect( ref bounds, ref segment, 
                         (int)m_scaleInfo.m_xSign,
                         (int)m_scaleInfo.m_ySign,
                         clip, 
@@ -292,18 +292,18 @@ namespace DravoTec.WinForms
             m_clippedFlagsLast = m_clippedFlags;
             var startingPoint = m_firstPoint;
             if (clusterCount > 1) {
-                double temp = m_dValue;
+                double savedValue = m_dValue;
                 m_dValue = double.MaxValue;
-                var lp = m_lastPoint;
+                var savedLastPoint = m_lastPoint;
                 m_lastPoint += (m_lastPoint > m_firstPoint) ? 1 : -1;
-                var bPaint = m_bPaint;
+                var savedPaint = m_bPaint;
                 m_bPaint = m_bPaint && (m_clippedFlags & Outside.Horizontal) == 0;
                 m_xyIndex = points[0].X;
                 m_xyValue = points[0].Y;
                 GetPointPos();
                 this.PaintGallery(out partSeriesStep, out partPointStep);
                 m_firstPoint += (m_lastPoint > m_firstPoint) ? -1 : 1;
-                m_bPaint = bPaint;
+                m_bPaint = savedPaint;
                 m_clippedFlagsLast = Outside.Up;
                 m_hiddenLast = m_hidden;
                 if (clusterCount > 2) {
@@ -313,8 +313,8 @@ namespace DravoTec.WinForms
                     GetPointPos();
                     this.PaintGallery(out partSeriesStep, out partPointStep);
                 }
-                m_dValue = temp;
-                m_lastPoint = lp;
+                m_dValue = savedValue;
+                m_lastPoint = savedLastPoint;
             }
 
             if (clusterCount != 0) {
@@ -329,8 +329,8 @@ namespace DravoTec.WinForms
             GetPointPos();
             // User defined marking
             if (notifyMarker) {
-                Point p = m_engine3D.Project(ref m_p3DMarker);
-                PaintMarkerEventArgs e = new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, p);
+                Point markerPosition = m_engine3D.Project(ref m_p3DMarker);
+                PaintMarkerEventArgs e = new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, markerPosition);
                 ud.OnPrePaintMarker(e);
                 if(e.Handled) {
                     m_bPaint = false;
