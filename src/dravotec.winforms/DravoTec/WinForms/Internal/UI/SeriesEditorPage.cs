@@ -97,7 +97,7 @@ namespace DravoTec.WinForms.Internal.UI
             return true;
         }
 
-        protected override void OnVisibleChanged(EventArgs ev)
+        protected override void OnVisibleChanged(EventArgs e)
         {
             if (this.Visible && (this.Controls.Count == 0))
             {
@@ -171,12 +171,12 @@ namespace DravoTec.WinForms.Internal.UI
                 this.cbBorderStyle, this.cbBorderColor, this.lbBorderWeight, this.lbBorderStyle, this.lbBorderColor,
                 this.cbBorderWeight, this.lbBorderEffect, this.cbBorderEffect, this.checkBorder
             });
-            AdornmentPainter.FillWithEnumValues((ComboBox) this.cbMarkerShape, typeof (MarkerShape));
-            AdornmentPainter.FillWithEnumValues((ComboBox) this.cbPattern, typeof (HatchStyle));
-            AdornmentPainter.FillWithEnumValues((ComboBox) this.cbBorderStyle, typeof (DashStyle));
+            AdornmentPainter.FillWithEnumValues(this.cbMarkerShape, typeof (MarkerShape));
+            AdornmentPainter.FillWithEnumValues(this.cbPattern, typeof (HatchStyle));
+            AdornmentPainter.FillWithEnumValues(this.cbBorderStyle, typeof (DashStyle));
             this.cbBorderStyle.Items.RemoveAt(this.cbBorderStyle.Items.Count - 1);
-            AdornmentPainter.FillWithNumbers((ComboBox) this.cbBorderWeight, 1, 5);
-            AdornmentPainter.FillWithEnumValues((ComboBox) this.cbBorderEffect, typeof (BorderEffect));
+            AdornmentPainter.FillWithNumbers(this.cbBorderWeight, 1, 5);
+            AdornmentPainter.FillWithEnumValues(this.cbBorderEffect, typeof (BorderEffect));
             this.cbMarkerShape.DrawMode = DrawMode.OwnerDrawFixed;
             this.cbPattern.DrawMode = DrawMode.OwnerDrawFixed;
             this.cbBorderStyle.DrawMode = DrawMode.OwnerDrawFixed;
@@ -242,13 +242,13 @@ namespace DravoTec.WinForms.Internal.UI
                 series.Pattern = style;
             }
             this.UpdateGalleryProperties();
-            bool flag = (this.galleryProps & GalleryProp.NeedPen) != 0L;
-            if (flag)
+            bool needsPen = (this.galleryProps & GalleryProp.NeedPen) != 0L;
+            if (needsPen)
             {
                 series.Line.Width = (short) (this.cbBorderWeight.SelectedIndex + 1);
                 series.Line.Style = (DashStyle) this.cbBorderStyle.SelectedIndex;
             }
-            if (!flag || this.checkUseBorderForLines.Checked)
+            if (!needsPen || this.checkUseBorderForLines.Checked)
             {
                 series.Border.Width = (short) (this.cbBorderWeight.SelectedIndex + 1);
                 series.Border.Style = (DashStyle) this.cbBorderStyle.SelectedIndex;
@@ -282,17 +282,17 @@ namespace DravoTec.WinForms.Internal.UI
             this.chart.ApplyRepaintFlags((RepaintFlags) 0x1F0020);
         }
 
-        private void RemoveDefaultAttributes(DravoTec.WinForms.SeriesAttributes info)
+        private void RemoveDefaultAttributes(DravoTec.WinForms.SeriesAttributes attributes)
         {
-            AttributeCode code = (AttributeCode) (Enum.GetValues(typeof (AttributeCode)).Length - 1);
+            AttributeCode lastCode = (AttributeCode) (Enum.GetValues(typeof (AttributeCode)).Length - 1);
             DravoTec.WinForms.SeriesAttributes allSeries = this.chart.AllSeries;
-            for (AttributeCode code2 = AttributeCode.BarShape; code2 <= code; code2++)
+            for (AttributeCode code = AttributeCode.BarShape; code <= lastCode; code++)
             {
-                object attribute = allSeries.GetAttribute(code2, false);
-                object obj3 = info.GetAttribute(code2, false);
-                if ((obj3 != null) && (attribute != null) && attribute.Equals(obj3))
+                object allSeriesValue = allSeries.GetAttribute(code, false);
+                object seriesValue = attributes.GetAttribute(code, false);
+                if ((seriesValue != null) && (allSeriesValue != null) && allSeriesValue.Equals(seriesValue))
                 {
-                    info.RemoveAttribute(code2);
+                    attributes.RemoveAttribute(code);
                 }
             }
             this.chart.TryRemoveAttribute(AttributeCode.DelayedMultiMask);
@@ -301,7 +301,7 @@ namespace DravoTec.WinForms.Internal.UI
         private void LoadValues()
         {
             ICommandCollection commands;
-            int galleryCommandIndexFromID;
+            int galleryCommandIndex;
             if (this.seriesIndex >= 0)
             {
                 this.lbSeries.Text = this.seriesAttributes.ToString();
@@ -319,9 +319,9 @@ namespace DravoTec.WinForms.Internal.UI
             this.alternateColor = this.seriesAttributes.AlternateColor;
             this.currentGallery = this.seriesAttributes.Gallery;
             this.UpdateGalleryProperties();
-            bool flag = (this.galleryProps & GalleryProp.NeedPen) != 0L;
+            bool needsPen = (this.galleryProps & GalleryProp.NeedPen) != 0L;
             this.checkUseBorderForLines.Checked = this.seriesAttributes.Border.UseForLines;
-            if (flag && !this.seriesAttributes.Border.UseForLines)
+            if (needsPen && !this.seriesAttributes.Border.UseForLines)
             {
                 this.cbBorderWeight.SelectedIndex = this.seriesAttributes.Line.Width - 1;
                 this.cbBorderStyle.SelectedIndex = (int) this.seriesAttributes.Line.Style;
@@ -340,13 +340,13 @@ namespace DravoTec.WinForms.Internal.UI
             if ((int) this.currentGallery > 20)
             {
                 commands = this.chart.Commands;
-                galleryCommandIndexFromID = commands.GetCommandIndexFromID((int) this.currentGallery);
+                galleryCommandIndex = commands.GetCommandIndexFromID((int) this.currentGallery);
             }
             else
             {
-                galleryCommandIndexFromID = ((int) this.currentGallery - 1) + 0x29;
+                galleryCommandIndex = ((int) this.currentGallery - 1) + 0x29;
             }
-            this.cbGallery.SelectedIndex = this.cbGallery.Items.IndexOf(galleryCommandIndexFromID);
+            this.cbGallery.SelectedIndex = this.cbGallery.Items.IndexOf(galleryCommandIndex);
             this.checkPointLabels.Checked = this.seriesAttributes.PointLabels.Visible;
             int markerShape = (int) this.seriesAttributes.MarkerShape;
             if (markerShape >= 0)
@@ -377,16 +377,16 @@ namespace DravoTec.WinForms.Internal.UI
             {
                 this.radioCylinder.Checked = true;
             }
-            int num2 = 0;
+            AllowChanges galleryChange = 0;
             if (this.seriesIndex == -1)
             {
-                num2 = 4;
+                galleryChange = AllowChanges.GlobalGallery;
             }
             else
             {
-                num2 = 8;
+                galleryChange = AllowChanges.SeriesGallery;
             }
-            this.cbGallery.Enabled = this.chart.IsChangeAllowed((AllowChanges) num2);
+            this.cbGallery.Enabled = this.chart.IsChangeAllowed(galleryChange);
             this.UpdateGalleryState();
             this.UpdateFillControls();
             this.UpdateBorderControls();
@@ -396,13 +396,13 @@ namespace DravoTec.WinForms.Internal.UI
         {
             this.UpdateGalleryProperties();
             this.oneSeries = (this.galleryProps & GalleryProp.OneSeries) != 0L;
-            bool flag = (this.galleryProps & GalleryProp.Marker) != 0L;
-            bool flag2 = (this.galleryProps & GalleryProp.Cylinder) != 0L;
-            bool flag3 = (this.galleryProps & GalleryProp.NeedPen) != 0L;
-            this.groupMarker.Visible = flag;
-            this.groupBar.Visible = !flag && flag2;
-            this.checkUseBorderForLines.Visible = flag3;
-            if (flag3)
+            bool hasMarker = (this.galleryProps & GalleryProp.Marker) != 0L;
+            bool isCylinder = (this.galleryProps & GalleryProp.Cylinder) != 0L;
+            bool needsPen = (this.galleryProps & GalleryProp.NeedPen) != 0L;
+            this.groupMarker.Visible = hasMarker;
+            this.groupBar.Visible = !hasMarker && isCylinder;
+            this.checkUseBorderForLines.Visible = needsPen;
+            if (needsPen)
             {
                 this.checkBorder.Enabled = false;
                 this.groupBorder.Text = this.ambient.GetStringFromTable(this.checkUseBorderForLines.Checked ? "Border" : "Line");
@@ -418,18 +418,18 @@ namespace DravoTec.WinForms.Internal.UI
         private void UpdateGalleryProperties()
         {
             IGalleryType gallery;
-            IGalleryTypeEx maxEx;
-            int num;
+            IGalleryTypeEx galleryEx;
+            int galleryIndex;
             if ((int) this.currentGallery <= 20)
             {
-                this.chart.AllSeries.ResolveGalleryType(this.currentGallery, out gallery, out maxEx);
-                num = (int) this.currentGallery;
+                this.chart.AllSeries.ResolveGalleryType(this.currentGallery, out gallery, out galleryEx);
+                galleryIndex = (int) this.currentGallery;
             }
             else
             {
-                gallery = this.chart.Extensions.FindGalleryCommand((int) this.currentGallery, out num);
+                gallery = this.chart.Extensions.FindGalleryCommand((int) this.currentGallery, out galleryIndex);
             }
-            this.galleryProps = gallery.GetProperties(num);
+            this.galleryProps = gallery.GetProperties(galleryIndex);
         }
 
         private void UpdateFillControls()
@@ -441,13 +441,13 @@ namespace DravoTec.WinForms.Internal.UI
 
         private void UpdateBorderControls()
         {
-            bool flag = this.checkBorder.Checked;
-            bool flag2 = (this.galleryProps & GalleryProp.NeedPen) != 0;
-            bool flag3 = flag2 && !this.checkUseBorderForLines.Checked;
-            this.cbBorderEffect.Enabled = flag && !flag3;
-            this.cbBorderColor.Enabled = (flag && !flag3) && (this.borderEffect == BorderEffect.None);
-            this.cbBorderWeight.Enabled = flag;
-            this.cbBorderStyle.Enabled = flag;
+            bool borderVisible = this.checkBorder.Checked;
+            bool needsPen = (this.galleryProps & GalleryProp.NeedPen) != 0;
+            bool linesHaveOwnPen = needsPen && !this.checkUseBorderForLines.Checked;
+            this.cbBorderEffect.Enabled = borderVisible && !linesHaveOwnPen;
+            this.cbBorderColor.Enabled = (borderVisible && !linesHaveOwnPen) && (this.borderEffect == BorderEffect.None);
+            this.cbBorderWeight.Enabled = borderVisible;
+            this.cbBorderStyle.Enabled = borderVisible;
         }
 
         private void DrawItemBackground(object sender, DrawItemEventArgs e)
