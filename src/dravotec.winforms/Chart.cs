@@ -11,15 +11,15 @@ namespace DravoTec.WinForms {
                 extraStyle = (ChartStyles)persist.Serialize("ExtraStyle", extraStyle, ChartStyles.Default);
             }
             else {
-                uint num = (uint)this.allowChangeFlags;
-                num = AdornmentPainter.SerializeFlags(persist, "AllowDrag", num, 1u, false, true);
-                this.allowChangeFlags = (AllowChanges)num;
-                num = (uint)extraStyle;
-                num = AdornmentPainter.SerializeFlags(persist, "CrossHairs", num, 65536u, false, true);
-                num = AdornmentPainter.SerializeFlags(persist, "ContextMenus", num, 262144u, true, true);
-                num = AdornmentPainter.SerializeFlags(persist, "ToolTips", num, 131072u, true, true);
-                num = AdornmentPainter.SerializeFlags(persist, "Monochrome", num, 512u, false, true);
-                extraStyle = (ChartStyles)num;
+                uint flags = (uint)this.allowChangeFlags;
+                flags = AdornmentPainter.SerializeFlags(persist, "AllowDrag", flags, (uint)AllowChanges.AllowDrag, false, true);
+                this.allowChangeFlags = (AllowChanges)flags;
+                flags = (uint)extraStyle;
+                flags = AdornmentPainter.SerializeFlags(persist, "CrossHairs", flags, (uint)ChartStyles.Crosshairs, false, true);
+                flags = AdornmentPainter.SerializeFlags(persist, "ContextMenus", flags, (uint)ChartStyles.MenusOnDemand, true, true);
+                flags = AdornmentPainter.SerializeFlags(persist, "ToolTips", flags, (uint)ChartStyles.ToolTips, true, true);
+                flags = AdornmentPainter.SerializeFlags(persist, "Monochrome", flags, (uint)ChartStyles.Monochrome, false, true);
+                extraStyle = (ChartStyles)flags;
             }
             if (!saving) {
                 this.SetChartStyles(extraStyle);
@@ -47,12 +47,12 @@ namespace DravoTec.WinForms {
             }
             else {
                 text = string.Empty;
-                string text2 = string.Empty;
-                persist.Serialize("Key", ref text2);
-                while (text2 != null && text2.Length != 0) {
+                string key = string.Empty;
+                persist.Serialize("Key", ref key);
+                while (key != null && key.Length != 0) {
                     persist.Serialize("Value", ref text);
-                    this.SetMessageText(text2, text);
-                    persist.Serialize("Key", ref text2);
+                    this.SetMessageText(key, text);
+                    persist.Serialize("Key", ref key);
                 }
             }
         }
@@ -84,20 +84,20 @@ namespace DravoTec.WinForms {
                 persist.Serialize("Extensions", this.extensions, "ExtensionCollection", ObjFlags.None);
                 return;
             }
-            EventHandler eventHandler = null;
-            bool flag = false;
+            EventHandler savedDelegate = null;
+            bool delegateReplaced = false;
             if (bVBPersist && this.extensions != null) {
-                eventHandler = persist.CreateObjectDelegate;
-                flag = true;
-                this.extensions.CreateObjectDelegate = eventHandler;
+                savedDelegate = persist.CreateObjectDelegate;
+                delegateReplaced = true;
+                this.extensions.CreateObjectDelegate = savedDelegate;
                 persist.CreateObjectDelegate = new EventHandler(this.extensions.CreateObjectHandler);
             }
             else {
                 this.ReleaseState(ChartActions.PointUpdate);
             }
             this.extensions = (ExtensionCollection)persist.Serialize("Extensions", this.extensions, "ExtensionCollection", ObjFlags.None);
-            if (flag) {
-                persist.CreateObjectDelegate = eventHandler;
+            if (delegateReplaced) {
+                persist.CreateObjectDelegate = savedDelegate;
             }
         }
 
@@ -129,11 +129,11 @@ namespace DravoTec.WinForms {
             }
             else {
                 adornment = (IAdornment)persist.Serialize("Border", this.frame.Border, null, ObjFlags.Shared);
-                if (adornment != null || ((int)persist.Flags & 1) == 0) {
+                if (adornment != null || (persist.Flags & PersFlags.Reading) == 0) {
                     this.frame.Border = adornment;
                 }
                 adornment = (IAdornment)persist.Serialize("Background", this.frame.Background, null, ObjFlags.Shared);
-                if (adornment != null || ((int)persist.Flags & 1) == 0) {
+                if (adornment != null || (persist.Flags & PersFlags.Reading) == 0) {
                     this.frame.Background = adornment;
                 }
                 this.RefreshDockableBar(this.toolBar);
