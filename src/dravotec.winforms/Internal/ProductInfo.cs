@@ -19,30 +19,30 @@ namespace DravoTec.WinForms.Internal
 
         internal static string ResolvePath(string fileName)
         {
-            string str = BaseFolder;
-            if (str == null)
+            string folder = BaseFolder;
+            if (folder == null)
             {
-                str = GetSubdirectory("bin");
+                folder = GetSubdirectory("bin");
             }
-            return Path.Combine(str, fileName);
+            return Path.Combine(folder, fileName);
         }
 
         internal static string ResolvePath(string fileName, bool asUrl)
         {
-            string s = ResolvePath(fileName);
+            string path = ResolvePath(fileName);
             if (asUrl)
             {
-                return ("file:///" + s.Replace("\\", "/"));
+                return ("file:///" + path.Replace("\\", "/"));
             }
-            return s;
+            return path;
         }
 
         public static string GetSubdirectory(string folder)
         {
             string pathName = null;
-            IPersistBase base2 = ReadMachineConfiguration(null);
-            base2.Serialize("PathName", ref pathName);
-            ((IDisposable) base2).Dispose();
+            IPersistBase persist = ReadMachineConfiguration(null);
+            persist.Serialize("PathName", ref pathName);
+            ((IDisposable) persist).Dispose();
             if (pathName == null)
             {
                 pathName = string.Empty;
@@ -56,21 +56,21 @@ namespace DravoTec.WinForms.Internal
 
         public static IPersistBase ReadMachineConfiguration(string value)
         {
-            string str = RegistryPath;
+            string keyPath = RegistryPath;
             if (value != null)
             {
                 if (value[0] != '\\')
                 {
-                    str = str + @"\";
+                    keyPath = keyPath + @"\";
                 }
-                str = str + value;
+                keyPath = keyPath + value;
             }
-            IPersistBase base2 = new RegistryPersist(Registry.LocalMachine, str);
-            if (!base2.Start(null, null, PersFlags.Read))
+            IPersistBase persist = new RegistryPersist(Registry.LocalMachine, keyPath);
+            if (!persist.Start(null, null, PersFlags.Read))
             {
-                base2 = new PersistSerializer(PersFlags.Write);
+                persist = new PersistSerializer(PersFlags.Write);
             }
-            return base2;
+            return persist;
         }
 
         public static string RegistryPath
