@@ -26,7 +26,7 @@ namespace DravoTec.WinForms
 			return DateTime.TryParse(text, culture, DateTimeStyles.AllowWhiteSpaces, out date);
 		}
 
-		public static void a(ref double first, ref double second)
+		public static void Swap(ref double first, ref double second)
 		{
 			double temp = first;
 			first = second;
@@ -36,7 +36,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// true when <paramref name="text"/> is null or empty.
 		/// </summary>
-		public static bool c(string text)
+		public static bool IsNullOrEmpty(string text)
 		{
 			return string.IsNullOrEmpty(text);
 		}

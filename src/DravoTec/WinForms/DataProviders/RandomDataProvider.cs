@@ -48,7 +48,7 @@ namespace DravoTec.WinForms.DataProviders
 
 				if (max < min)
 				{
-					InternalHelpers.a(ref min, ref max);
+					InternalHelpers.Swap(ref min, ref max);
 				}
 
 				span = max - min;
@@ -145,7 +145,7 @@ namespace DravoTec.WinForms.DataProviders
 		{
 			get
 			{
-				return !InternalHelpers.c(columnHeading);
+				return !InternalHelpers.IsNullOrEmpty(columnHeading);
 			}
 		}
 
