@@ -50,7 +50,7 @@ namespace DravoTec.WinForms
             int series = m_scaleInfo.m_data.Series;
             for (int i = 0; i < series; i++)
             {
-                if (ud.a(i).Visible)
+                if (ud.GetSeriesAttributes(i).Visible)
                 {
                     var str = links[i];
                     if (line)
@@ -334,7 +334,7 @@ namespace DravoTec.WinForms
                     int visibleIndex = 0;
                     while (seriesIndex < seriesCount)
                     {
-                        SeriesAttributes sa = ud.a(seriesIndex);
+                        SeriesAttributes sa = ud.GetSeriesAttributes(seriesIndex);
                         if (sa.Visible)
                         {
                             if (visibleIndex >= cell)

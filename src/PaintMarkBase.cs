@@ -27,7 +27,7 @@ namespace DravoTec.WinForms {
 							m_nThisCluster = GetReqSeries(m_currentSeries);
 						}
 					}
-					SeriesAttributes attributes = ud.a(m_currentSeries);
+					SeriesAttributes attributes = ud.GetSeriesAttributes(m_currentSeries);
 					bool visible = attributes.Visible;
 					Gallery gallery = attributes.Gallery;
 					if (!visible && (IsMulti(MultiFlag.Visible) || uf != null)) {
@@ -78,21 +78,21 @@ namespace DravoTec.WinForms {
 			if (remaining != 0) {
 				return;
 			}
-			SeriesAttributes previous = ud.a(series);
+			SeriesAttributes previous = ud.GetSeriesAttributes(series);
 			Gallery previousGallery = previous.Gallery;
 			GalleryProp previousProp = previous.TypeProp;
-			SeriesAttributes current = ud.a(m_currentSeries);
+			SeriesAttributes current = ud.GetSeriesAttributes(m_currentSeries);
 			Gallery currentGallery = current.Gallery;
 			GalleryProp currentProp = current.TypeProp;
 			bool newGroup;
 			if (!m_scaleInfo.m_multiStacked) {
 				newGroup = m_attributesThis.stacked == Stacked.No;
 			} else {
-				bool currentStacked = ud.a(m_currentSeries).Stacked && (currentProp & GalleryProp.Stacked) != 0;
+				bool currentStacked = ud.GetSeriesAttributes(m_currentSeries).Stacked && (currentProp & GalleryProp.Stacked) != 0;
 				if (m_seriesSign >= 0) {
 					newGroup = !currentStacked || (previousProp & GalleryProp.Stacked) == 0 || previousGallery != currentGallery;
 				} else {
-					bool previousStacked = ud.a(series).Stacked && (previousProp & GalleryProp.Stacked) != 0;
+					bool previousStacked = ud.GetSeriesAttributes(series).Stacked && (previousProp & GalleryProp.Stacked) != 0;
 					newGroup = !previousStacked || (currentProp & GalleryProp.Stacked) == 0 || previousGallery != currentGallery;
 				}
 			}

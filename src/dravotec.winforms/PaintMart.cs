@@ -42,7 +42,7 @@ namespace DravoTec.WinForms
                             m_nThisCluster = GetReqSeries(m_currentSeries);
                         }
                     }
-                    SeriesAttributes seriesAttributes = ud.a(m_currentSeries);
+                    SeriesAttributes seriesAttributes = ud.GetSeriesAttributes(m_currentSeries);
                     bool visible = seriesAttributes.Visible;
                     Gallery gallery = seriesAttributes.Gallery;
                     if(!visible && (IsMulti(MultiFlag.Visible) || uf != null))
@@ -109,23 +109,23 @@ namespace DravoTec.WinForms
             {
                 return;
             }
-            SeriesAttributes previousAttributes = ud.a(series);
+            SeriesAttributes previousAttributes = ud.GetSeriesAttributes(series);
             Gallery previousGallery = previousAttributes.Gallery;
             GalleryProp previousTypeProp = previousAttributes.TypeProp;
-            SeriesAttributes currentAttributes = ud.a(m_currentSeries);
+            SeriesAttributes currentAttributes = ud.GetSeriesAttributes(m_currentSeries);
             Gallery currentGallery = currentAttributes.Gallery;
             GalleryProp currentTypeProp = currentAttributes.TypeProp;
             bool reset;
             if(m_scaleInfo.m_multiStacked)
             {
-                bool currentStacked = ud.a(m_currentSeries).Stacked && ((currentTypeProp & GalleryProp.Stacked) != 0);
+                bool currentStacked = ud.GetSeriesAttributes(m_currentSeries).Stacked && ((currentTypeProp & GalleryProp.Stacked) != 0);
                 if(this.m_seriesSign >= 0)
                 {
                     reset = !currentStacked || ((previousTypeProp & GalleryProp.Stacked) == 0) || (previousGallery != currentGallery);
                 }
                 else
                 {
-                    bool previousStacked = ud.a(series).Stacked && ((previousTypeProp & GalleryProp.Stacked) != 0);
+                    bool previousStacked = ud.GetSeriesAttributes(series).Stacked && ((previousTypeProp & GalleryProp.Stacked) != 0);
                     reset = !previousStacked || ((currentTypeProp & GalleryProp.Stacked) == 0) || (previousGallery != currentGallery);
                 }
             }

@@ -485,12 +485,12 @@ namespace DravoTec.WinForms
 			return this.globalAttributes.GetSeriesAttributes(series);
 		}
 
-		internal SeriesAttributes a(int series)
+		internal SeriesAttributes GetSeriesAttributes(int series)
 		{
 			return this.GetSeriesAttributes2(series);
 		}
 
-		internal string a(string format, HitType hitType, int series, int point, GetInfoStringFlag infoFlags)
+		internal string FormatInfoString(string format, HitType hitType, int series, int point, GetInfoStringFlag infoFlags)
 		{
 			return this.GetInfoString(format, hitType, series, point, infoFlags);
 		}
@@ -498,7 +498,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// True when the series have attributes of their own.
 		/// </summary>
-		internal bool av()
+		internal bool HasSeriesAttributes()
 		{
 			return this.seriesAttributes != null;
 		}

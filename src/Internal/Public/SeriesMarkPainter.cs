@@ -215,7 +215,7 @@ namespace DravoTec.WinForms
 		string BuildLabelText(PercLabelInfo labelInfo,double value,int pointIndex)
 		{
 			if (m_attributesThis.pointLabels.format != null)
-				return ud.a(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.Default);
+				return ud.FormatInfoString(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.Default);
 			StringBuilder m_pSb=labelInfo.m_sb;
 			m_pSb.Length=0;
 			if(pointIndex>=0 && !IsLegendBoxVisible())
@@ -264,7 +264,7 @@ namespace DravoTec.WinForms
 				if(bEachBar)
 				{
 					int seriesIndex = series;
-					if(ud.Series.Count > 0) seriesIndex = ud.a(series).OriginalPosition;
+					if(ud.Series.Count > 0) seriesIndex = ud.GetSeriesAttributes(series).OriginalPosition;
 					ApplyColorDefaults(ul, seriesIndex);
 				}
 				ud.Series.a(series, ul);

@@ -39,7 +39,7 @@ namespace DravoTec.WinForms {
 				return;
 
 			ILabelCollection seriesLabels = null;
-			if(m_ownerChart.av())
+			if(m_ownerChart.HasSeriesAttributes())
 				seriesLabels = m_ownerChart.Series;
 
 			Color textColor;
@@ -255,7 +255,7 @@ namespace DravoTec.WinForms {
 			StringBuilder stringBuilder;
 
 			if(m_attributesThis.pointLabels.format != null)
-				return m_ownerChart.a(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.None);
+				return m_ownerChart.FormatInfoString(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.None);
 
 			stringBuilder = cl.m_sb;  
 			stringBuilder.Length = 0;
@@ -287,7 +287,7 @@ namespace DravoTec.WinForms {
 		}
 
 		void ApplySeriesAttributes(int attIndex) {
-			if(m_ownerChart.av()) {
+			if(m_ownerChart.HasSeriesAttributes()) {
 				m_workAttributes = m_baseAttributes.Clone();
 				if(m_ownerChart.Series.ApplyAttributes(attIndex, m_workAttributes)) {
 					m_attributesThis = m_workAttributes;
@@ -302,13 +302,13 @@ namespace DravoTec.WinForms {
 			MultiFlag multiFlag = m_workAttributes.multiMask;
 			bool bOverwrite = !IsFlag(AttributesFlags.EachBar);
 
-			if(m_ownerChart.av()) {
+			if(m_ownerChart.HasSeriesAttributes()) {
 				m_workAttributes = m_baseAttributes.Clone();
 				if(bOverwrite) {
 					SeriesAttributesCollection series = m_ownerChart.Series;
 					int seriesIndex = attIndex;
 					if(series.Count > 0)
-						seriesIndex = m_ownerChart.a(attIndex).OriginalPosition;
+						seriesIndex = m_ownerChart.GetSeriesAttributes(attIndex).OriginalPosition;
 					ApplyDefaultFill(m_workAttributes, seriesIndex);
 				}
 				m_ownerChart.Series.ApplyAttributes(attIndex, m_workAttributes);
@@ -371,7 +371,7 @@ namespace DravoTec.WinForms {
 		public override void SelectSeriesUIObject(int series) {
 			object obj = null;
 
-			if(m_ownerChart.av())
+			if(m_ownerChart.HasSeriesAttributes())
 				obj = m_ownerChart.Series.GetItemOrNull(series);
 
 			if(obj == null)

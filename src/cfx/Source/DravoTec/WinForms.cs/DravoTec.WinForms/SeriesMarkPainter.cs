@@ -41,7 +41,7 @@ namespace DravoTec.WinForms
 
                     while (num4 < num2)
                     {
-                        SeriesAttributes at = ud.a(num4);
+                        SeriesAttributes at = ud.GetSeriesAttributes(num4);
                         if (at.Visible)
                         {
                             if (num3 >= cell)

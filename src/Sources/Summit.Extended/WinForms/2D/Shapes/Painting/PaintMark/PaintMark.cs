@@ -111,7 +111,7 @@ namespace DravoTec.WinForms {
 
       if (m_attributesThis.pointLabels.format != null)
       {
-        point_String = ud.a(m_attributesThis.pointLabels.format, 
+        point_String = ud.FormatInfoString(m_attributesThis.pointLabels.format, 
 			HitType.PointLabel, m_currentSeries, m_currentPoint,
                         Internal.GetInfoStringFlag.Point);
       }
