@@ -25,7 +25,7 @@ namespace DravoTec.WinForms
             wall[1].x = wall[2].x = floor[1].x = floor[2].x = right;
             using (Pen pen = new Pen(brush))
             {
-                foreach (Rectangle rectangle in new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? null : ud.Panes, m_scaleInfo))
+                foreach (Rectangle rectangle in new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? null : m_paintedChart.Panes, m_scaleInfo))
                 {
                     wall[0].y = wall[1].y = rectangle.Top + 1;
                     wall[2].y = wall[3].y = rectangle.Bottom - 1;
@@ -40,7 +40,7 @@ namespace DravoTec.WinForms
 
         public override int GetReqSeries(int series)
         {
-            return ud.GetSeriesAttributes2(series).RequiredSeries;
+            return m_paintedChart.GetSeriesAttributes2(series).RequiredSeries;
         }
 
         public void DrawCenteredText(Font font, string text)
@@ -56,7 +56,7 @@ namespace DravoTec.WinForms
         {
             if (!IsStyle(ChartStyles.Monochrome))
             {
-                return ((Internal.IAmbientDisplay)uc).GetElementColor(Internal.ElementColor.FavMonoColor);
+                return ((Internal.IAmbientDisplay)m_ambient).GetElementColor(Internal.ElementColor.FavMonoColor);
             }
             return Color.White;
         }
@@ -65,7 +65,7 @@ namespace DravoTec.WinForms
         {
             if (!IsStyle(ChartStyles.Monochrome))
             {
-                return ((Internal.IAmbientDisplay)uc).GetElementColor(Internal.ElementColor.Favorite);
+                return ((Internal.IAmbientDisplay)m_ambient).GetElementColor(Internal.ElementColor.Favorite);
             }
             return Color.White;
         }
@@ -76,7 +76,7 @@ namespace DravoTec.WinForms
             {
                 if (!IsStyle(ChartStyles.Monochrome))
                 {
-                    return ((Internal.IAmbientDisplay)uc).GetElementColor(Internal.ElementColor.Background);
+                    return ((Internal.IAmbientDisplay)m_ambient).GetElementColor(Internal.ElementColor.Background);
                 }
                 return Color.White;
             }
@@ -88,7 +88,7 @@ namespace DravoTec.WinForms
             {
                 if (!IsStyle(ChartStyles.Monochrome))
                 {
-                    return ((Internal.IAmbientDisplay)uc).GetElementColor(Internal.ElementColor.PlotAreaColor);
+                    return ((Internal.IAmbientDisplay)m_ambient).GetElementColor(Internal.ElementColor.PlotAreaColor);
                 }
                 return Color.White;
             }
@@ -133,7 +133,7 @@ namespace DravoTec.WinForms
                     Internal.PaintInfo paintInfo = default(Internal.PaintInfo);
                     paintInfo.gx = m_gx;
                     paintInfo.adornmentInfo.ptOffset = offset;
-                    paintInfo.adornmentInfo.host = ud;
+                    paintInfo.adornmentInfo.host = m_paintedChart;
                     paintInfo.paintBar = paintBar;
                     AdornmentPainter.FillRectangle(ref paintInfo, ref rectangle, adornment, d);
                 }
@@ -143,7 +143,7 @@ namespace DravoTec.WinForms
 
         private bool LegendVisible()
         {
-            return ud.ShouldSerializeLegendBox() ? ud.LegendBox.Visible : false;
+            return m_paintedChart.ShouldSerializeLegendBox() ? m_paintedChart.LegendBox.Visible : false;
         }
 
         internal Internal.ILabelCollection GetLabelCollection()
@@ -152,14 +152,14 @@ namespace DravoTec.WinForms
             {
                 return null;
             }
-            if ((uk.typeProp & Internal.GalleryProp.CustomLegend) == 0 && this.LegendVisible())
+            if ((m_globalAttributes.typeProp & Internal.GalleryProp.CustomLegend) == 0 && this.LegendVisible())
             {
                 return null;
             }
             Internal.ILabelCollection series = null;
-            if (ud.HasMultiSelection())
+            if (m_paintedChart.HasMultiSelection())
             {
-                series = ud.Series;
+                series = m_paintedChart.Series;
             }
             if (series == null || series.Count == 0)
             {
@@ -201,7 +201,7 @@ namespace DravoTec.WinForms
             int i = 0;
             while (i < series)
             {
-                if (ud.GetSeriesAttributes2(i).Visible)
+                if (m_paintedChart.GetSeriesAttributes2(i).Visible)
                 {
                     string text = ulabelCollection[i];
                     if (flag)
@@ -223,7 +223,7 @@ namespace DravoTec.WinForms
 
         private void DrawScrollMarkers()
         {
-            if (m_scaleInfo.IsPrinting || ud.RealTime.Mode != RealTimeMode.Loop)
+            if (m_scaleInfo.IsPrinting || m_paintedChart.RealTime.Mode != RealTimeMode.Loop)
             {
                 return;
             }
@@ -247,7 +247,7 @@ namespace DravoTec.WinForms
             {
                 m_xyIndex += m_scaleInfo.m_xSign * m_scaleInfo.m_xyDist / 2;
             }
-            Pen pen = CreatePen(ud.RealTime.LoopMarker, Internal.ElementColor.LoopMarker);
+            Pen pen = CreatePen(m_paintedChart.RealTime.LoopMarker, Internal.ElementColor.LoopMarker);
             if (m_scaleInfo.m_bHorizontal)
             {
                 this.b(pen, m_xyIndex, false);
@@ -378,7 +378,7 @@ namespace DravoTec.WinForms
             Internal.IUIObject result = null;
             if (this.InitializePaintRange(true))
             {
-                m_penBorder = AdornmentPainter.CreatePen(Color.Black, (float)Math.Max(3, (int)uk.border.width));
+                m_penBorder = AdornmentPainter.CreatePen(Color.Black, (float)Math.Max(3, (int)m_globalAttributes.border.width));
                 m_brushFill = Brushes.Black;
                 m_penMarker = Pens.Black;
                 m_penMarkerLeft = Pens.Black;

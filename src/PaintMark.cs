@@ -17,8 +17,8 @@ namespace DravoTec.WinForms
             if (IsLegendBoxVisible)
                 return null;
             ILabelCollection links = null;
-            if (ud.au())
-                links = ud.Series;
+            if (m_paintedChart.au())
+                links = m_paintedChart.Series;
             if (links == null || links.Count == 0)
                 return null;
             return links;
@@ -50,7 +50,7 @@ namespace DravoTec.WinForms
             int series = m_scaleInfo.m_data.Series;
             for (int i = 0; i < series; i++)
             {
-                if (ud.GetSeriesAttributes(i).Visible)
+                if (m_paintedChart.GetSeriesAttributes(i).Visible)
                 {
                     var str = links[i];
                     if (line)
@@ -69,7 +69,7 @@ namespace DravoTec.WinForms
         {
             if (m_scaleInfo.IsPrinting)
                 return;
-            if (ud.RealTime.Mode != RealTimeMode.Loop)
+            if (m_paintedChart.RealTime.Mode != RealTimeMode.Loop)
                 return;
             int pointIndex;
             if (m_scaleInfo.m_data.RealTimeHeadPosition != 0)
@@ -87,7 +87,7 @@ namespace DravoTec.WinForms
             {
                 m_xyIndex += m_scaleInfo.m_xSign * m_scaleInfo.m_xyDist / 2;
             }
-            Pen pen = CreatePen(ud.RealTime.LoopMarker, ElementColor.Primary);
+            Pen pen = CreatePen(m_paintedChart.RealTime.LoopMarker, ElementColor.Primary);
             if (m_scaleInfo.m_bHorizontal)
             {
                 DrawBackWallLines(pen, m_xyIndex, false/*isYAxis*/);
@@ -198,7 +198,7 @@ namespace DravoTec.WinForms
                     var paintInfo = new PaintInfo();
                     paintInfo.gx = graphics;
                     paintInfo.adornmentInfo.ptOffset = ptOffset;
-                    paintInfo.adornmentInfo.host = ud;
+                    paintInfo.adornmentInfo.host = m_paintedChart;
                     paintInfo.paintBar = paintBar;
                     MathHelper.a(ref paintInfo, ref r, adornment, outsideColor);
                 }
@@ -210,9 +210,9 @@ namespace DravoTec.WinForms
         {
             get
             {
-                if (ud.ShouldSerializeLegendBox())
+                if (m_paintedChart.ShouldSerializeLegendBox())
                 {
-                    return (ud.LegendBox.Visible);
+                    return (m_paintedChart.LegendBox.Visible);
                 }
                 return false;
             }
@@ -281,7 +281,7 @@ namespace DravoTec.WinForms
             IUIObject uiObject;
             if (PrepareScale(true))
             {
-                m_penBorder = MathHelper.a(Color.Black, (float)Math.Max(3, (int)uk.border.width));
+                m_penBorder = MathHelper.a(Color.Black, (float)Math.Max(3, (int)m_globalAttributes.border.width));
                 this.m_brushFill = Brushes.Black;
                 m_penMarker = Pens.Black;
                 m_penMarkerLeft = Pens.Black;
@@ -326,7 +326,7 @@ namespace DravoTec.WinForms
                 int cell = row * columns + column;
                 if (!IsMulti(MultiFlag.Gallery) && m_scaleInfo.m_visibleSeriesCount == seriesCount)
                 {
-                    m_currentSeries = cell / ul.GetReqSeries();
+                    m_currentSeries = cell / m_activeAttributes.GetReqSeries();
                 }
                 else
                 {
@@ -334,7 +334,7 @@ namespace DravoTec.WinForms
                     int visibleIndex = 0;
                     while (seriesIndex < seriesCount)
                     {
-                        SeriesAttributes sa = ud.GetSeriesAttributes(seriesIndex);
+                        SeriesAttributes sa = m_paintedChart.GetSeriesAttributes(seriesIndex);
                         if (sa.Visible)
                         {
                             if (visibleIndex >= cell)
@@ -348,7 +348,7 @@ namespace DravoTec.WinForms
                 this.m_firstSeries = (this.m_lastSeries = this.m_currentSeries);
                 if (m_currentSeries >= seriesCount)
                     return null;
-                LayoutSeriesBounds(columns, cell, (int)ul.volume);
+                LayoutSeriesBounds(columns, cell, (int)m_activeAttributes.volume);
             }
             else
             {
@@ -361,8 +361,8 @@ namespace DravoTec.WinForms
 
             LoadSeriesAttributes(m_currentSeries);
             InitPointLabels(true);
-            int gallery = this.ul.galleryIndex;
-            IGalleryType gt = this.ul.galleryType;
+            int gallery = this.m_activeAttributes.galleryIndex;
+            IGalleryType gt = this.m_activeAttributes.galleryType;
             bool interactive = false;
             IGalleryTypeHitTest gtHit = gt as IGalleryTypeHitTest;
             IUIObject userobject = null;
@@ -389,8 +389,8 @@ namespace DravoTec.WinForms
             }
             if (interactive && userobject == null)
             {
-                userobject = new ap(ud, m_currentSeries, m_currentPoint,
-                    0 == (this.m_flags & PaintMarkFlags.InBetween), ux);
+                userobject = new ap(m_paintedChart, m_currentSeries, m_currentPoint,
+                    0 == (this.m_flags & PaintMarkFlags.InBetween), m_markersConnected);
             }
             return userobject;
         }
@@ -400,12 +400,12 @@ namespace DravoTec.WinForms
             Rectangle[] margins = m_scaleInfo.GetMarginsArray();
             if (includeAxes && !IsStyle(ChartStyles.OnlyChart))
             {
-                result = this.ud.AxesX.a(this, margins, x, y, false);
+                result = this.m_paintedChart.AxesX.a(this, margins, x, y, false);
                 if (result != null)
                 {
                     return result;
                 }
-                result = this.ud.Panes.HitTest(this, margins, x, y, false);
+                result = this.m_paintedChart.Panes.HitTest(this, margins, x, y, false);
                 if (result != null)
                 {
                     return result;
@@ -415,9 +415,9 @@ namespace DravoTec.WinForms
             {
                 return null;
             }
-            if (this.ud.ShouldSerializeTitles())
+            if (this.m_paintedChart.ShouldSerializeTitles())
             {
-                result = this.ud.Titles.HitTestInMargins(this, margins);
+                result = this.m_paintedChart.Titles.HitTestInMargins(this, margins);
                 if (result != null)
                 {
                     return result;

@@ -27,10 +27,10 @@ namespace DravoTec.WinForms {
 							m_nThisCluster = GetReqSeries(m_currentSeries);
 						}
 					}
-					SeriesAttributes attributes = ud.GetSeriesAttributes(m_currentSeries);
+					SeriesAttributes attributes = m_paintedChart.GetSeriesAttributes(m_currentSeries);
 					bool visible = attributes.Visible;
 					Gallery gallery = attributes.Gallery;
-					if (!visible && (IsMulti(MultiFlag.Visible) || uf != null)) {
+					if (!visible && (IsMulti(MultiFlag.Visible) || m_panes != null)) {
 						continue;
 					}
 					if (seriesAdvanced) {
@@ -62,8 +62,8 @@ namespace DravoTec.WinForms {
 					bool visible;
 					do {
 						m_currentSeries += m_seriesSign;
-						visible = uc.IsSeriesVisible(m_currentSeries);
-					} while (m_currentSeries != m_lastSeries && (IsMulti(MultiFlag.Visible) || uf != null) && !visible);
+						visible = m_ambient.IsSeriesVisible(m_currentSeries);
+					} while (m_currentSeries != m_lastSeries && (IsMulti(MultiFlag.Visible) || m_panes != null) && !visible);
 					ComputeSeriesOffsets(previousSeries);
 				}
 			}
@@ -78,21 +78,21 @@ namespace DravoTec.WinForms {
 			if (remaining != 0) {
 				return;
 			}
-			SeriesAttributes previous = ud.GetSeriesAttributes(series);
+			SeriesAttributes previous = m_paintedChart.GetSeriesAttributes(series);
 			Gallery previousGallery = previous.Gallery;
 			GalleryProp previousProp = previous.TypeProp;
-			SeriesAttributes current = ud.GetSeriesAttributes(m_currentSeries);
+			SeriesAttributes current = m_paintedChart.GetSeriesAttributes(m_currentSeries);
 			Gallery currentGallery = current.Gallery;
 			GalleryProp currentProp = current.TypeProp;
 			bool newGroup;
 			if (!m_scaleInfo.m_multiStacked) {
 				newGroup = m_attributesThis.stacked == Stacked.No;
 			} else {
-				bool currentStacked = ud.GetSeriesAttributes(m_currentSeries).Stacked && (currentProp & GalleryProp.Stacked) != 0;
+				bool currentStacked = m_paintedChart.GetSeriesAttributes(m_currentSeries).Stacked && (currentProp & GalleryProp.Stacked) != 0;
 				if (m_seriesSign >= 0) {
 					newGroup = !currentStacked || (previousProp & GalleryProp.Stacked) == 0 || previousGallery != currentGallery;
 				} else {
-					bool previousStacked = ud.GetSeriesAttributes(series).Stacked && (previousProp & GalleryProp.Stacked) != 0;
+					bool previousStacked = m_paintedChart.GetSeriesAttributes(series).Stacked && (previousProp & GalleryProp.Stacked) != 0;
 					newGroup = !previousStacked || (currentProp & GalleryProp.Stacked) == 0 || previousGallery != currentGallery;
 				}
 			}
@@ -141,8 +141,8 @@ namespace DravoTec.WinForms {
 				PaintPoints(out nextSeries, out nextPoint);
 				EndLoop(nextSeries, nextPoint);
 			}
-			if (uy != null) {
-				uy.a(graphics, m_bConnected);
+			if (m_labelOrganizer != null) {
+				m_labelOrganizer.a(graphics, m_bConnected);
 			}
 			graphics.Clip = m_regionFull;
 			if (m_regionFull != null) {
@@ -231,7 +231,7 @@ namespace DravoTec.WinForms {
 			if (notify) {
 				Point marker = m_engine3D.Project(ref m_p3DMarker);
 				PaintMarkerEventArgs args = new PaintMarkerEventArgs(graphics.Graphics, m_currentSeries, m_currentPoint, marker);
-				ud.OnPrePaintMarker(args);
+				m_paintedChart.OnPrePaintMarker(args);
 				if (args.Handled) {
 					m_bPaint = false;
 				}
@@ -246,7 +246,7 @@ namespace DravoTec.WinForms {
 				PaintCurrentPointLabel(position, false);
 			}
 			if (notify) {
-				ud.OnPaintMarker(new PaintMarkerEventArgs(graphics.Graphics, m_currentSeries, m_currentPoint, position));
+				m_paintedChart.OnPaintMarker(new PaintMarkerEventArgs(graphics.Graphics, m_currentSeries, m_currentPoint, position));
 			}
 		}
 

@@ -42,10 +42,10 @@ namespace DravoTec.WinForms
                             m_nThisCluster = GetReqSeries(m_currentSeries);
                         }
                     }
-                    SeriesAttributes seriesAttributes = ud.GetSeriesAttributes(m_currentSeries);
+                    SeriesAttributes seriesAttributes = m_paintedChart.GetSeriesAttributes(m_currentSeries);
                     bool visible = seriesAttributes.Visible;
                     Gallery gallery = seriesAttributes.Gallery;
-                    if(!visible && (IsMulti(MultiFlag.Visible) || uf != null))
+                    if(!visible && (IsMulti(MultiFlag.Visible) || m_panes != null))
                     {
                         continue;
                     }
@@ -91,9 +91,9 @@ namespace DravoTec.WinForms
                     do
                     {
                         m_currentSeries += m_seriesSign;
-                        visible = uc.IsSeriesVisible(m_currentSeries);
+                        visible = m_ambient.IsSeriesVisible(m_currentSeries);
                     }
-                    while(m_currentSeries != m_lastSeries && (IsMulti(MultiFlag.Visible) || uf != null) && !visible);
+                    while(m_currentSeries != m_lastSeries && (IsMulti(MultiFlag.Visible) || m_panes != null) && !visible);
                     this.ComputeSeriesLayout(series);
                 }
             }
@@ -109,23 +109,23 @@ namespace DravoTec.WinForms
             {
                 return;
             }
-            SeriesAttributes previousAttributes = ud.GetSeriesAttributes(series);
+            SeriesAttributes previousAttributes = m_paintedChart.GetSeriesAttributes(series);
             Gallery previousGallery = previousAttributes.Gallery;
             GalleryProp previousTypeProp = previousAttributes.TypeProp;
-            SeriesAttributes currentAttributes = ud.GetSeriesAttributes(m_currentSeries);
+            SeriesAttributes currentAttributes = m_paintedChart.GetSeriesAttributes(m_currentSeries);
             Gallery currentGallery = currentAttributes.Gallery;
             GalleryProp currentTypeProp = currentAttributes.TypeProp;
             bool reset;
             if(m_scaleInfo.m_multiStacked)
             {
-                bool currentStacked = ud.GetSeriesAttributes(m_currentSeries).Stacked && ((currentTypeProp & GalleryProp.Stacked) != 0);
+                bool currentStacked = m_paintedChart.GetSeriesAttributes(m_currentSeries).Stacked && ((currentTypeProp & GalleryProp.Stacked) != 0);
                 if(this.m_seriesSign >= 0)
                 {
                     reset = !currentStacked || ((previousTypeProp & GalleryProp.Stacked) == 0) || (previousGallery != currentGallery);
                 }
                 else
                 {
-                    bool previousStacked = ud.GetSeriesAttributes(series).Stacked && ((previousTypeProp & GalleryProp.Stacked) != 0);
+                    bool previousStacked = m_paintedChart.GetSeriesAttributes(series).Stacked && ((previousTypeProp & GalleryProp.Stacked) != 0);
                     reset = !previousStacked || ((currentTypeProp & GalleryProp.Stacked) == 0) || (previousGallery != currentGallery);
                 }
             }
@@ -218,9 +218,9 @@ namespace DravoTec.WinForms
                 this.GetPointRange(out seriesStep, out pointStep);
                 EndLoop(seriesStep, pointStep);
             }
-            if(uy != null)
+            if(m_labelOrganizer != null)
             {
-                uy.a(m_gx, m_bConnected);
+                m_labelOrganizer.a(m_gx, m_bConnected);
             }
             if(!m_fullPaint)
             {
@@ -331,7 +331,7 @@ namespace DravoTec.WinForms
             if (notifyMarker) {
                 Point markerPosition = m_engine3D.Project(ref m_p3DMarker);
                 PaintMarkerEventArgs e = new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, markerPosition);
-                ud.OnPrePaintMarker(e);
+                m_paintedChart.OnPrePaintMarker(e);
                 if(e.Handled) {
                     m_bPaint = false;
                 }
@@ -347,7 +347,7 @@ namespace DravoTec.WinForms
                 PaintCurrentPointLabel(markerPoint, false);
             }
             if (notifyMarker) {
-                ud.OnPaintMarker(new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, markerPoint));
+                m_paintedChart.OnPaintMarker(new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, markerPoint));
             }
         }
 

@@ -71,7 +71,7 @@ namespace DravoTec.WinForms
 			if (m_scaleInfo.m_visibleSeriesCount == 0)
 				return;
 			ILabelCollection m_pLabelSeries=null;
-			if(ud.au()) m_pLabelSeries=ud.Series;
+			if(m_paintedChart.au()) m_pLabelSeries=m_paintedChart.Series;
 			Color m_colorText;
 			if (IsStyle(ChartStyles.Monochrome)) m_colorText = Color.Black;
 			else m_colorText = ResolveColor(ElementColor.ChartFill, Color.Empty);
@@ -215,7 +215,7 @@ namespace DravoTec.WinForms
 		string BuildLabelText(PercLabelInfo labelInfo,double value,int pointIndex)
 		{
 			if (m_attributesThis.pointLabels.format != null)
-				return ud.FormatInfoString(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.Default);
+				return m_paintedChart.FormatInfoString(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.Default);
 			StringBuilder m_pSb=labelInfo.m_sb;
 			m_pSb.Length=0;
 			if(pointIndex>=0 && !IsLegendBoxVisible())
@@ -243,12 +243,12 @@ namespace DravoTec.WinForms
 		}
 		void LoadSeriesAttributes(int series)
 		{
-			if(ud.au())
+			if(m_paintedChart.au())
 			{
-				ul = uk.Clone();
-				if(ud.Series.a(series, ul))
+				m_activeAttributes = m_globalAttributes.Clone();
+				if(m_paintedChart.Series.a(series, m_activeAttributes))
 				{
-					m_attributesThis=ul;
+					m_attributesThis=m_activeAttributes;
 					ApplyGalleryProp(m_attributesThis.typeProp);
 				}
 			}
@@ -256,35 +256,35 @@ namespace DravoTec.WinForms
 		}
 		void ApplySeriesAttributes(int series)
 		{
-			MultiFlag multiMaskPrevious = ul.multiMask;
+			MultiFlag multiMaskPrevious = m_activeAttributes.multiMask;
 			bool bEachBar = !IsFlag(AttributesFlags.EachBar);
-			if(ud.au())
+			if(m_paintedChart.au())
 			{
-				ul=uk.Clone();
+				m_activeAttributes=m_globalAttributes.Clone();
 				if(bEachBar)
 				{
 					int seriesIndex = series;
-					if(ud.Series.Count > 0) seriesIndex = ud.GetSeriesAttributes(series).OriginalPosition;
-					ApplyColorDefaults(ul, seriesIndex);
+					if(m_paintedChart.Series.Count > 0) seriesIndex = m_paintedChart.GetSeriesAttributes(series).OriginalPosition;
+					ApplyColorDefaults(m_activeAttributes, seriesIndex);
 				}
-				ud.Series.a(series, ul);
-				ul.markerSize = (short)m_scaleInfo.LogicalToPhysical(ul.markerSize);
-				if((ul.typeProp & GalleryProp.Stacked) == 0) ul.stacked = Stacked.No;
+				m_paintedChart.Series.a(series, m_activeAttributes);
+				m_activeAttributes.markerSize = (short)m_scaleInfo.LogicalToPhysical(m_activeAttributes.markerSize);
+				if((m_activeAttributes.typeProp & GalleryProp.Stacked) == 0) m_activeAttributes.stacked = Stacked.No;
 			}
 			else
 			{
-				if((m_flags & PaintMarkFlags.HighlightSeries) != 0) ul=uk.Clone();
-				if(bEachBar) ApplyColorDefaults(ul, series);
+				if((m_flags & PaintMarkFlags.HighlightSeries) != 0) m_activeAttributes=m_globalAttributes.Clone();
+				if(bEachBar) ApplyColorDefaults(m_activeAttributes, series);
 			}
-			ApplyMonochromeStyle(ul);
-			m_attributesThis=ul;
+			ApplyMonochromeStyle(m_activeAttributes);
+			m_attributesThis=m_activeAttributes;
 			m_attributesThis.seriesIndex=series;
 			if((m_flags & PaintMarkFlags.HighlightSeries) != 0)
 				DimOrHighlight(series,-2,false);
 			ApplyGalleryProp(m_attributesThis.typeProp);
 			m_axisX=m_attributesThis.axisX;
 			m_axisY=m_attributesThis.axisY;
-			ui = multiMaskPrevious | ul.multiMask;
+			ui = multiMaskPrevious | m_activeAttributes.multiMask;
 			m_currentSeriesAttributes=series;
 		}
 		void ApplyPaneLayout(int pane)
@@ -298,8 +298,8 @@ namespace DravoTec.WinForms
 			m_nSideBySide = Math.Max(m_scaleInfo.m_paneInfo[axisPane].sideBySide, 1);
 			m_nSide = ug[axisPane].a;
 			m_nCluster = ug[axisPane].b;
-			m_minYPix=m_scaleInfo.m_minYPix+m_scaleInfo.m_ySign * uf[axisPane].OffsetFromMin;
-			m_maxYPix=m_scaleInfo.m_maxYPix-m_scaleInfo.m_ySign * uf[axisPane].OffsetFromMax;
+			m_minYPix=m_scaleInfo.m_minYPix+m_scaleInfo.m_ySign * m_panes[axisPane].OffsetFromMin;
+			m_maxYPix=m_scaleInfo.m_maxYPix-m_scaleInfo.m_ySign * m_panes[axisPane].OffsetFromMax;
 			m_rcThisPane = m_scaleInfo.m_paneInfo[axisPane].bounds;
 			SetClipRegion(m_rcThisPane);
 		}
@@ -316,7 +316,7 @@ namespace DravoTec.WinForms
 		public override void SelectSeriesUIObject(int seriesIndex)
 		{
 			object serieAttr;
-			if(ud.au()) serieAttr = ud.Series.a(seriesIndex);
+			if(m_paintedChart.au()) serieAttr = m_paintedChart.Series.a(seriesIndex);
 			else serieAttr = null;
 			if(serieAttr != null)graphics.CurrentObject=serieAttr;
 		}
@@ -324,7 +324,7 @@ namespace DravoTec.WinForms
 		{
 			object serieAttr;
 			pointIndex=m_scaleInfo.m_data.GetPointIndex(pointIndex);
-			if(ud.ShouldSerializePoint()) serieAttr = ud.Points.a(-1, pointIndex);
+			if(m_paintedChart.ShouldSerializePoint()) serieAttr = m_paintedChart.Points.a(-1, pointIndex);
 			else serieAttr = null;
 			if(serieAttr != null)graphics.CurrentObject=serieAttr;
 		}

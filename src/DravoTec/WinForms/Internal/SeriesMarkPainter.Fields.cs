@@ -21,8 +21,8 @@ namespace DravoTec.WinForms
 		Chart m_chart { get { return m_ch; } }
 		Chart m_ownerChart { get { return m_ch; } }
 		Chart m_pointOwner { get { return m_ch; } }
-		Chart ud { get { return m_ch; } }
-		IAmbient uc { get { return m_ctl; } }
+		Chart m_paintedChart { get { return m_ch; } }
+		IAmbient m_ambient { get { return m_ctl; } }
 		object m_displayOwner { get { return m_ch; } }
 		#endregion
 
@@ -31,8 +31,8 @@ namespace DravoTec.WinForms
 		AttributesBase m_attributes;
 		AttributesBase m_baseAttributes { get { return m_attributes; } }
 		AttributesBase m_seriesAttributes { get { return m_attributes; } }
-		AttributesBase uk { get { return m_attributes; } }
-		AttributesBase ul { get { return m_attributesThis; } }
+		AttributesBase m_globalAttributes { get { return m_attributes; } }
+		AttributesBase m_activeAttributes { get { return m_attributesThis; } }
 
 		// attributes of the current series (default for its points)
 		AttributesBase m_workAttributes;
@@ -61,14 +61,14 @@ namespace DravoTec.WinForms
 
 		bool m_bFixedDepthValue;
 		bool m_connectedMarkers;
-		bool ux { get { return m_connectedMarkers; } }
-		bool va;
+		bool m_markersConnected { get { return m_connectedMarkers; } }
+		bool m_stacked;
 		#endregion
 
 		#region ** P a n e s **
 		PaneCollection m_panesCollection;
 		PaneCollection m_paneOffsets { get { return m_panesCollection; } }
-		PaneCollection uf { get { return m_panesCollection; } }
+		PaneCollection m_panes { get { return m_panesCollection; } }
 		PaneSlot[] m_paneSlots;
 		#endregion
 
@@ -98,13 +98,13 @@ namespace DravoTec.WinForms
 		#region ** P o i n t   l a b e l s **
 		SolidBrush m_labelBackBrush;
 		Pen m_labelBorderPen;
-		Brush un { get { return m_labelBackBrush; } }
-		Pen uo { get { return m_labelBorderPen; } }
+		Brush m_labelBackground { get { return m_labelBackBrush; } }
+		Pen m_labelBorder { get { return m_labelBorderPen; } }
 
 		// labels are handed to the organizer, which paints them after the series,
 		// so the label brush and pen are then shared with it
 		PointLabelOrganizer m_ptrLabelOrganizer;
-		PointLabelOrganizer uy { get { return m_ptrLabelOrganizer; } }
+		PointLabelOrganizer m_labelOrganizer { get { return m_ptrLabelOrganizer; } }
 		object m_sharedLabelObjects { get { return m_ptrLabelOrganizer; } }
 		#endregion
 	}

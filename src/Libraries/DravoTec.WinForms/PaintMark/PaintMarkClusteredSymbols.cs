@@ -10,10 +10,10 @@ namespace DravoTec.WinForms
 		public bool PrepareScale( bool bAxis )
 		{
 			if( m_engine3D!=null ) m_engine3D.BeginPaint( );
-			m_attributesThis = (AttributesBase)uk.Clone();
-			ul=m_attributesThis;
+			m_attributesThis = (AttributesBase)m_globalAttributes.Clone();
+			m_activeAttributes=m_attributesThis;
 			if( m_modeHighlight!=Highlight.HighlightModes.None){ uh|=MultiFlag.Color;}
-			ApplyGalleryProp( uk.typeProp );
+			ApplyGalleryProp( m_globalAttributes.typeProp );
 			m_bAxis = bAxis;
 			m_rcChart = (System.Drawing.Rectangle)m_scaleInfo.m_rcChart;
 			m_rcThisPane = m_rcChart;
@@ -33,12 +33,12 @@ namespace DravoTec.WinForms
 
 			if( m_scaleInfo.m_visibleSeriesCount==0 ) return false;
 			int count=Math.Min(m_scaleInfo.m_nNumMark,
-				(ud.AxisX.Inverted ? m_scaleInfo.m_pointCount+m_scaleInfo.m_nScrollPos : m_scaleInfo.m_pointCount-m_scaleInfo.m_nScrollPos));
+				(m_paintedChart.AxisX.Inverted ? m_scaleInfo.m_pointCount+m_scaleInfo.m_nScrollPos : m_scaleInfo.m_pointCount-m_scaleInfo.m_nScrollPos));
 			m_firstSeries=m_scaleInfo.m_firstSeries;
 			m_lastSeries=m_scaleInfo.m_lastSeries;
 			m_firstPoint=Math.Min(m_scaleInfo.m_firstPoint,count-1)+m_scaleInfo.m_nScrollPos;
 			m_lastPoint=Math.Min(m_scaleInfo.m_lastPoint,count-1)+m_scaleInfo.m_nScrollPos;
-			if(ud.AxisX.Inverted)
+			if(m_paintedChart.AxisX.Inverted)
 			{
 				m_firstPoint+=m_scaleInfo.m_pointCount-count;
 				m_lastPoint+=m_scaleInfo.m_pointCount-count;
@@ -78,16 +78,16 @@ namespace DravoTec.WinForms
 			m_minXPix=m_scaleInfo.m_minXPix;
 			m_maxXPix=m_scaleInfo.m_maxXPix;
 
-			if(ud.AllSeries.PointLabels.Visible)
+			if(m_paintedChart.AllSeries.PointLabels.Visible)
 			{
-				uy=ud.AllSeries.PointLabelOrganizer;
-				if(uy.Enabled)
+				m_labelOrganizer=m_paintedChart.AllSeries.PointLabelOrganizer;
+				if(m_labelOrganizer.Enabled)
 				{
-					uy.e();
+					m_labelOrganizer.e();
 				}
 				else
 				{
-					uy = null;
+					m_labelOrganizer = null;
 				}
 			}
 
@@ -157,8 +157,8 @@ namespace DravoTec.WinForms
 					m_xyDist=m_axisX.GetDistance( m_xyDist, m_currentPoint );
 				}
 				else if( m_scaleInfo.m_nRemainder!=0 &&
-					(int)(m_currentPoint*ud.AxisX.PixelsPerUnit) + m_xyDist !=
-					(int)((m_currentPoint+1)*ud.AxisX.PixelsPerUnit + 0.5) )
+					(int)(m_currentPoint*m_paintedChart.AxisX.PixelsPerUnit) + m_xyDist !=
+					(int)((m_currentPoint+1)*m_paintedChart.AxisX.PixelsPerUnit + 0.5) )
 				{
 					m_xyDist++;
 				}
@@ -171,7 +171,7 @@ namespace DravoTec.WinForms
 					if( ( m_nAccumulate & ACCUMFLAG.PerValue )!=0 )
 					{
 						m_dTotalValue = m_scaleInfo.m_data.GetPointTotal(m_currentPoint, out m_dTotalValueP, out m_dTotalValueN);
-						if( ( m_nAccumulate & ACCUMFLAG.ReplacePercentage )!=0 && !uk.axisY.LabelsFormat.IsPercentage )
+						if( ( m_nAccumulate & ACCUMFLAG.ReplacePercentage )!=0 && !m_globalAttributes.axisY.LabelsFormat.IsPercentage )
 							m_dTotalValue /= 100;
 					}
 				}
@@ -220,9 +220,9 @@ namespace DravoTec.WinForms
 			if(m_bitmapDetect!=null) m_bitmapDetect.Dispose(); m_bitmapDetect=null;
 			if(m_gxUtil!=null) ((IDisposable)m_gxUtil).Dispose(); m_gxUtil=null;
 			if( m_engine3D!=null ) m_engine3D.EndPaint();
-			if( un!=null) un.Dispose(); un=null;
-			if( uo!=null) uo.Dispose(); uo=null;
-			if(uy!=null) { uy.d(); uy = null; }
+			if( m_labelBackground!=null) m_labelBackground.Dispose(); m_labelBackground=null;
+			if( m_labelBorder!=null) m_labelBorder.Dispose(); m_labelBorder=null;
+			if(m_labelOrganizer!=null) { m_labelOrganizer.d(); m_labelOrganizer = null; }
 		}
 
 		///<exclude/>
@@ -230,7 +230,7 @@ namespace DravoTec.WinForms
 		{
 			if( color.IsEmpty )
 				return color;
-			GalleryProp typeProp = uk.typeProp;
+			GalleryProp typeProp = m_globalAttributes.typeProp;
 			System.Drawing.Color dimmed = MathHelper.DarkerColor( ( typeProp & GalleryProp.OneSeries )!=0 ? 96 : 32, color );
 			if( (typeProp & GalleryProp.NoTransparency)!=0 )
 			{
@@ -329,7 +329,7 @@ namespace DravoTec.WinForms
 
 		#region "glue" functions to make this class work as a derivative of the virtual base class PaintMarkBase
 		///<exclude/>
-		override public AttributesBase CurrentAttributes { get { return uk; }}
+		override public AttributesBase CurrentAttributes { get { return m_globalAttributes; }}
 		#endregion // "glue" functions to make this class work as a derivative of the virtual base class PaintMarkBase
 	}
 }

@@ -68,7 +68,7 @@ namespace DravoTec.WinForms
                         );
                 drawText = m_udtLabels;
             }
-            if (uy == null && (m_dwTypeProp & DravoTec.WinForms.Internal.GalleryProp.Marker) != 0 && m_attributesThis.markerShape != 0)
+            if (m_labelOrganizer == null && (m_dwTypeProp & DravoTec.WinForms.Internal.GalleryProp.Marker) != 0 && m_attributesThis.markerShape != 0)
             {
                 if (angle == 0)
                 {
@@ -141,32 +141,32 @@ namespace DravoTec.WinForms
             System.Drawing.Rectangle bounds;
             System.Drawing.Point[] polygon;
             int markerOffset;
-            if (uy != null)
+            if (m_labelOrganizer != null)
             {
                 markerOffset = 0;
                 if ((m_dwTypeProp & DravoTec.WinForms.Internal.GalleryProp.Marker) != 0 && m_attributesThis.markerShape != 0)
                     markerOffset = m_attributesThis.markerSize + 1;
-                uy.a(drawText, text, position, markerOffset, m_labelFont, un, uo);
+                m_labelOrganizer.a(drawText, text, position, markerOffset, m_labelFont, m_labelBackground, m_labelBorder);
                 return;
             }
             previousObject = m_gx.CurrentObject;
             m_gx.CurrentObject = null;
-            if (un != null || uo != null)
+            if (m_labelBackground != null || m_labelBorder != null)
             {
                 polygon = drawText.GetTextBounds(m_gx, m_labelFont, text, position, out bounds);
                 if (polygon != null)
                 {
-                    if (un != null)
-                        m_gx.FillPolygon(un, polygon);
-                    if (uo != null)
-                        m_gx.DrawPolygon(uo, polygon);
+                    if (m_labelBackground != null)
+                        m_gx.FillPolygon(m_labelBackground, polygon);
+                    if (m_labelBorder != null)
+                        m_gx.DrawPolygon(m_labelBorder, polygon);
                 }
                 else
                 {
-                    if (un != null)
-                        m_gx.FillRectangle(un, bounds);
-                    if (uo != null)
-                        m_gx.DrawRectangle(uo, bounds);
+                    if (m_labelBackground != null)
+                        m_gx.FillRectangle(m_labelBackground, bounds);
+                    if (m_labelBorder != null)
+                        m_gx.DrawRectangle(m_labelBorder, bounds);
                 }
             }
             drawText.DrawString(m_gx, m_labelFont, text, position);

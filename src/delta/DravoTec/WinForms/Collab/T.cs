@@ -35,7 +35,7 @@ namespace DravoTec.WinForms
 			if((m_dwTypeProp&Internal.GalleryProp.Marker)!=0)
 			{
 				if(!IsMulti(Internal.MultiFlag.MarkerShape))
-					m_attributesThis.markerShape = uk.markerShape;
+					m_attributesThis.markerShape = m_globalAttributes.markerShape;
 			}
 			else
 				m_attributesThis.markerShape = MarkerShape.None;
@@ -49,7 +49,7 @@ namespace DravoTec.WinForms
 			else
 				m_zWidth = m_zDist;
 
-			if(!ud.ShouldSerializePoint())
+			if(!m_paintedChart.ShouldSerializePoint())
 			{
 				this.InitPointLabels(false);
 			}
@@ -65,8 +65,8 @@ namespace DravoTec.WinForms
 			{
 				value = m_attributesThis.galleryType.GetAttr(m_attributesThis.galleryIndex, Internal.GalleryAttribute.DynamicSeries, 0, this);
 
-				if(value==null && (object) m_attributesThis.galleryType!=(object) uk.galleryType && m_attributesThis.galleryIndex!=uk.galleryIndex)
-					value = uk.galleryType.GetAttr(uk.galleryIndex, Internal.GalleryAttribute.DynamicSeriesOnMainGallery, 0, this);
+				if(value==null && (object) m_attributesThis.galleryType!=(object) m_globalAttributes.galleryType && m_attributesThis.galleryIndex!=m_globalAttributes.galleryIndex)
+					value = m_globalAttributes.galleryType.GetAttr(m_globalAttributes.galleryIndex, Internal.GalleryAttribute.DynamicSeriesOnMainGallery, 0, this);
 
 				if(value!=null && (int) value!=series)
 				{
@@ -90,7 +90,7 @@ namespace DravoTec.WinForms
 			Internal.MultiFlag marks;
 			int dwPointIndex;
 
-			if(m_attributesThis!=ul)
+			if(m_attributesThis!=m_activeAttributes)
 				marks = m_attributesThis.multiMask;
 			else
 				marks = 0;
@@ -104,11 +104,11 @@ namespace DravoTec.WinForms
 				bEachBar = IsFlag(Internal.AttributesFlags.EachBar);
 
 			if(um)
-				m_attributesThis = ul;
+				m_attributesThis = m_activeAttributes;
 
 			if(bEachBar)
 			{
-				m_attributesThis = ul.Clone();
+				m_attributesThis = m_activeAttributes.Clone();
 				this.ApplyColorDefaults(m_attributesThis, point);
 			}
 
@@ -116,12 +116,12 @@ namespace DravoTec.WinForms
 			bLabels = false;
 			bDimOrHighlight = false;
 
-			if(ud.ShouldSerializePoint())
+			if(m_paintedChart.ShouldSerializePoint())
 			{
 				if(!bEachBar)
-					m_attributesThis = ul.Clone();
+					m_attributesThis = m_activeAttributes.Clone();
 
-				ud.Points.a(series, point, m_attributesThis);
+				m_paintedChart.Points.a(series, point, m_attributesThis);
 				bLabels = true;
 				if(m_modeHighlight!=0)
 					bDimOrHighlight = true;
@@ -135,7 +135,7 @@ namespace DravoTec.WinForms
 				if(bDimOrHighlight)
 				{
 					if(!bEachBar)
-						m_attributesThis = ul.Clone();
+						m_attributesThis = m_activeAttributes.Clone();
 					bLabels = true;
 				}
 			}
@@ -159,7 +159,7 @@ namespace DravoTec.WinForms
 
 			this.ApplyMonochromeStyle(m_attributesThis);
 
-			if(m_attributesThis!=ul)
+			if(m_attributesThis!=m_activeAttributes)
 				ui |= marks | m_attributesThis.multiMask;
 
 			if(bLabels)
@@ -184,7 +184,7 @@ namespace DravoTec.WinForms
 				if(m_attributesThis.pointLabels.font != null)
 					font = m_attributesThis.pointLabels.font;
 				else
-					font = ((Internal.IAmbientDisplay) uc).AmbientFont;
+					font = ((Internal.IAmbientDisplay) m_ambient).AmbientFont;
 
 				m_labelFont = font;
 				m_labelsAlignment = m_attributesThis.pointLabels.alignment;
@@ -198,7 +198,7 @@ namespace DravoTec.WinForms
 
 				m_cyLabel = (int) (m_gx.GetFontHeight(m_labelFont));
 
-				if(uk.stacked != 0)
+				if(m_globalAttributes.stacked != 0)
 				{
 					m_labelsLineAlignment = MirrorAlignment(m_labelsLineAlignment);
 					m_cyLabel = -m_cyLabel;
@@ -235,28 +235,28 @@ namespace DravoTec.WinForms
 				}
 			}
 
-			if((un == null && !m_attributesThis.pointLabels.backColor.IsEmpty) || (ui&Internal.MultiFlag.PointLabelBackColor)!=0)
+			if((m_labelBackground == null && !m_attributesThis.pointLabels.backColor.IsEmpty) || (ui&Internal.MultiFlag.PointLabelBackColor)!=0)
 			{
-				if(un != null && uy == null)
+				if(m_labelBackground != null && m_labelOrganizer == null)
 				{
-					un.Dispose();
-					un = null;
+					m_labelBackground.Dispose();
+					m_labelBackground = null;
 				}
 
 				if(!m_attributesThis.pointLabels.backColor.IsEmpty)
-					un = new SolidBrush(m_attributesThis.pointLabels.backColor);
+					m_labelBackground = new SolidBrush(m_attributesThis.pointLabels.backColor);
 			}
 
-			if((uo == null && !m_attributesThis.pointLabels.borderColor.IsEmpty) || (ui&(Internal.MultiFlag.PointLabelBorderColor|Internal.MultiFlag.PointLabelBorderWidth))!=0)
+			if((m_labelBorder == null && !m_attributesThis.pointLabels.borderColor.IsEmpty) || (ui&(Internal.MultiFlag.PointLabelBorderColor|Internal.MultiFlag.PointLabelBorderWidth))!=0)
 			{
-				if(uo != null && uy == null)
+				if(m_labelBorder != null && m_labelOrganizer == null)
 				{
-					uo.Dispose();
-					uo = null;
+					m_labelBorder.Dispose();
+					m_labelBorder = null;
 				}
 
 				if(!m_attributesThis.pointLabels.borderColor.IsEmpty)
-					uo = MathHelper.a(m_attributesThis.pointLabels.borderColor, (float) m_attributesThis.pointLabels.borderWidth);
+					m_labelBorder = MathHelper.a(m_attributesThis.pointLabels.borderColor, (float) m_attributesThis.pointLabels.borderWidth);
 			}
 		}
 
@@ -265,9 +265,9 @@ namespace DravoTec.WinForms
 			m_dwMultiMask |= Internal.MultiFlag.BorderColor|Internal.MultiFlag.Color|Internal.MultiFlag.Pattern;
 			attributes.multiMask |= Internal.MultiFlag.BorderColor|Internal.MultiFlag.Color|Internal.MultiFlag.Pattern;
 
-			attributes.pattern = uk.pattern == (HatchStyle) (-1) ? (HatchStyle) point : uk.pattern;
-			attributes.color = uk.color.IsEmpty ? uc.GetDefaultSeriesColor(point) : uk.color;
-			attributes.alternateColor = uk.alternateColor.IsEmpty ? MathHelper.a(BorderEffect.Opposite, attributes.color) : uk.alternateColor;
+			attributes.pattern = m_globalAttributes.pattern == (HatchStyle) (-1) ? (HatchStyle) point : m_globalAttributes.pattern;
+			attributes.color = m_globalAttributes.color.IsEmpty ? m_ambient.GetDefaultSeriesColor(point) : m_globalAttributes.color;
+			attributes.alternateColor = m_globalAttributes.alternateColor.IsEmpty ? MathHelper.a(BorderEffect.Opposite, attributes.color) : m_globalAttributes.alternateColor;
 		}
 
 		public void ApplyMonochromeStyle(Internal.AttributesBase attributes)

@@ -32,7 +32,7 @@ namespace DravoTec.WinForms
 
                 if (!IsMulti(MultiFlag.Gallery) && num2 == m_scaleInfo.m_visibleSeriesCount)
                 {
-                    m_currentSeries = cell * ul.GetReqSeries();
+                    m_currentSeries = cell * m_activeAttributes.GetReqSeries();
                 }
                 else
                 {
@@ -41,7 +41,7 @@ namespace DravoTec.WinForms
 
                     while (num4 < num2)
                     {
-                        SeriesAttributes at = ud.GetSeriesAttributes(num4);
+                        SeriesAttributes at = m_paintedChart.GetSeriesAttributes(num4);
                         if (at.Visible)
                         {
                             if (num3 >= cell)
@@ -60,7 +60,7 @@ namespace DravoTec.WinForms
                 {
                     return null;
                 }
-                this.ArrangeSeriesGrid(columns, cell, (int)ul.volume);
+                this.ArrangeSeriesGrid(columns, cell, (int)m_activeAttributes.volume);
             }
             else
             {
@@ -71,8 +71,8 @@ namespace DravoTec.WinForms
 
             this.ApplySeriesAttributes(m_currentSeries);
             this.ApplyPointLabelLayout(true);
-            int galleryIndex = ul.galleryIndex;
-            IGalleryType @as = ul.galleryType;
+            int galleryIndex = m_activeAttributes.galleryIndex;
+            IGalleryType @as = m_activeAttributes.galleryType;
             bool flag = false;
             var obj3 = @as as IGalleryTypeHitTest;
             IUIObject hitTestResult = null;
@@ -94,7 +94,7 @@ namespace DravoTec.WinForms
 
             if (flag && hitTestResult == null)
             {
-                hitTestResult = new PointTrackObject(ud, m_currentSeries, m_currentPoint, (m_flags & PaintMarkFlags.InBetween) == 0, ux);
+                hitTestResult = new PointTrackObject(m_paintedChart, m_currentSeries, m_currentPoint, (m_flags & PaintMarkFlags.InBetween) == 0, m_markersConnected);
             }
             return hitTestResult;
         }
@@ -105,20 +105,20 @@ namespace DravoTec.WinForms
             IUIObject uIObject;
             if (includeAxes && !IsStyle(ChartStyles.OnlyChart))
             {
-                uIObject = ud.AxesX.a(this, marginsArray, x, y, false);
+                uIObject = m_paintedChart.AxesX.a(this, marginsArray, x, y, false);
                 if (uIObject != null)
                 {
                     return uIObject;
                 }
-                uIObject = ud.Panes.HitTest(this, marginsArray, x, y, false);
+                uIObject = m_paintedChart.Panes.HitTest(this, marginsArray, x, y, false);
                 if (uIObject != null)
                 {
                     return uIObject;
                 }
             }
-            if (!detailed && ud.ShouldSerializeTitles())
+            if (!detailed && m_paintedChart.ShouldSerializeTitles())
             {
-                uIObject = ud.Titles.HitTestInMargins(this, marginsArray);
+                uIObject = m_paintedChart.Titles.HitTestInMargins(this, marginsArray);
                 return uIObject;
             }
             return null;
@@ -129,12 +129,12 @@ namespace DravoTec.WinForms
             System.Drawing.Rectangle[] marginsArray = m_scaleInfo.GetMarginsArray();
             if (includeAxes && !IsStyle(ChartStyles.OnlyChart))
             {
-                IUIObject uIObject = ud.AxesX.a(this, marginsArray, x, y, true);
+                IUIObject uIObject = m_paintedChart.AxesX.a(this, marginsArray, x, y, true);
                 if (uIObject != null)
                 {
                     return uIObject;
                 }
-                uIObject = ud.Panes.HitTest(this, marginsArray, x, y, true);
+                uIObject = m_paintedChart.Panes.HitTest(this, marginsArray, x, y, true);
                 if (uIObject != null)
                 {
                     return uIObject;
@@ -151,7 +151,7 @@ namespace DravoTec.WinForms
                 return uIObject;
             }
 
-            GlobalAttributes allSeries = ud.AllSeries;
+            GlobalAttributes allSeries = m_paintedChart.AllSeries;
             IGalleryTypeHitTest galleryHitTest = allSeries.GalleryType as IGalleryTypeHitTest;
             if (galleryHitTest != null)
             {
@@ -168,7 +168,7 @@ namespace DravoTec.WinForms
                 }
             }
 
-            this.va = (int)uk.stacked != 0 || m_scaleInfo.m_multiStacked;
+            this.m_stacked = (int)m_globalAttributes.stacked != 0 || m_scaleInfo.m_multiStacked;
             int num3 = -1;
             int num4 = -1;
             bool flag4 = false;
@@ -232,7 +232,7 @@ namespace DravoTec.WinForms
                     this.GetPointRange(out num, out num2);
                     if (this.m_bHitMarker || DetectCheck())
                     {
-                        if (!this.va)
+                        if (!this.m_stacked)
                         {
                             num3 = this.m_currentSeriesAttributes;
                             num4 = this.m_currentPoint;
@@ -258,7 +258,7 @@ namespace DravoTec.WinForms
             {
                 return this.HitTestChartElements(detailed, x, y, true);
             }
-            if (this.va)
+            if (this.m_stacked)
             {
                 flag2 = flag4;
             }
@@ -272,7 +272,7 @@ namespace DravoTec.WinForms
                 }
             }
 
-            PointTrackObject trackObject = new PointTrackObject(ud, num3, num4, flag2, ux);
+            PointTrackObject trackObject = new PointTrackObject(m_paintedChart, num3, num4, flag2, m_markersConnected);
             System.Drawing.Rectangle trackRect = System.Drawing.Rectangle.Empty;
             if (flag2)
             {

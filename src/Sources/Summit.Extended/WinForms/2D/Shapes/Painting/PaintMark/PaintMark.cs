@@ -76,7 +76,7 @@ namespace DravoTec.WinForms {
         udtLabels = m_udtLabels;
       }
 
-      if (uy == null && (m_dwTypeProp & Internal.GalleryProp.Marker) != 0 &&
+      if (m_labelOrganizer == null && (m_dwTypeProp & Internal.GalleryProp.Marker) != 0 &&
           m_attributesThis.markerShape != MarkerShape.None)
       {
         int offsetX;
@@ -111,7 +111,7 @@ namespace DravoTec.WinForms {
 
       if (m_attributesThis.pointLabels.format != null)
       {
-        point_String = ud.FormatInfoString(m_attributesThis.pointLabels.format, 
+        point_String = m_paintedChart.FormatInfoString(m_attributesThis.pointLabels.format, 
 			HitType.PointLabel, m_currentSeries, m_currentPoint,
                         Internal.GetInfoStringFlag.Point);
       }
@@ -162,20 +162,20 @@ namespace DravoTec.WinForms {
 
     public override void PaintPointLabel(Internal.DrawText drawText, string s, Point p)
     {
-      if (uy != null)
+      if (m_labelOrganizer != null)
       {
         int markerSpace = 0;
         if ((m_dwTypeProp & Internal.GalleryProp.Marker) != 0 && m_attributesThis.markerShape != MarkerShape.None)
           markerSpace = m_attributesThis.markerSize + 1;
 
-        uy.a(drawText, s, p, markerSpace, m_labelFont, un, uo);
+        m_labelOrganizer.a(drawText, s, p, markerSpace, m_labelFont, m_labelBackground, m_labelBorder);
         return;
       }
 
       object CurrentObjectTemp = graphics.CurrentObject;
       graphics.CurrentObject = null;
 
-      if (un != null || uo != null)
+      if (m_labelBackground != null || m_labelBorder != null)
       {
         Rectangle tag;
 
@@ -183,19 +183,19 @@ namespace DravoTec.WinForms {
 
         if (background != null)
         {
-          if (un != null)
-            graphics.FillPolygon(un, background);
+          if (m_labelBackground != null)
+            graphics.FillPolygon(m_labelBackground, background);
 
-          if (uo != null)
-            graphics.DrawPolygon(uo, background);
+          if (m_labelBorder != null)
+            graphics.DrawPolygon(m_labelBorder, background);
         }
         else
         {
-          if (un != null)
-            graphics.FillRectangle(un, tag);
+          if (m_labelBackground != null)
+            graphics.FillRectangle(m_labelBackground, tag);
 
-          if (uo != null)
-            graphics.DrawRectangle(uo, tag);
+          if (m_labelBorder != null)
+            graphics.DrawRectangle(m_labelBorder, tag);
         }
       }
 
@@ -210,7 +210,7 @@ namespace DravoTec.WinForms {
       if ((axis.Style & AxisStyles.Notify) != 0)
       {
         PointLabelEventArgs e = new PointLabelEventArgs(label, series, point, axis);
-        ud.OnGetPointLabel(e);
+        m_paintedChart.OnGetPointLabel(e);
         if (e.TextChanged)
           label = e.Text;
         if (e.Handled)
@@ -224,7 +224,7 @@ namespace DravoTec.WinForms {
       if ((axis.Style & AxisStyles.Notify) != 0)
       {
         AxisLabelEventArgs e = new AxisLabelEventArgs(axis, label);
-        ud.OnGetAxisLabel(e);
+        m_paintedChart.OnGetAxisLabel(e);
         if (e.TextChanged)
           return e.Text;
       }
