@@ -104,15 +104,15 @@ namespace DravoTec.WinForms
 
         public void DrawBarAdornment(Internal.PaintBar paintBar, Internal.IAdornment adornment, bool paintBackground, Point offset)
         {
-            bool flag = paintBackground && !IsStyle(ChartStyles.OnlyChart) && (m_dwTypeProp & Internal.GalleryProp.Axis) != 0 && !m_scaleInfo.m_rcChart.IsEmpty() && adornment == null;
-            Color d = BackColor;
-            if (d != Color.Transparent)
+            bool paintMargins = paintBackground && !IsStyle(ChartStyles.OnlyChart) && (m_dwTypeProp & Internal.GalleryProp.Axis) != 0 && !m_scaleInfo.m_rcChart.IsEmpty() && adornment == null;
+            Color backColor = BackColor;
+            if (backColor != Color.Transparent)
             {
                 Rectangle rectangle = (Rectangle)m_scaleInfo.m_rcControl;
                 Color insideColor = InsideColor;
-                if (flag && !IsFlag(Internal.AttributesFlags.Show3D) && insideColor.A == 255 && d != insideColor)
+                if (paintMargins && !IsFlag(Internal.AttributesFlags.Show3D) && insideColor.A == 255 && backColor != insideColor)
                 {
-                    Brush brush = new SolidBrush(d);
+                    Brush brush = new SolidBrush(backColor);
                     rectangle.Height = m_scaleInfo.m_rcChart.top - m_scaleInfo.m_rcControl.top + 1;
                     m_gx.FillRectangle(brush, rectangle);
                     rectangle.Y = m_scaleInfo.m_rcChart.bottom;
@@ -135,7 +135,7 @@ namespace DravoTec.WinForms
                     paintInfo.adornmentInfo.ptOffset = offset;
                     paintInfo.adornmentInfo.host = m_paintedChart;
                     paintInfo.paintBar = paintBar;
-                    AdornmentPainter.FillRectangle(ref paintInfo, ref rectangle, adornment, d);
+                    AdornmentPainter.FillRectangle(ref paintInfo, ref rectangle, adornment, backColor);
                 }
             }
             m_engine3D.EraseBkgnd(m_gx, BackColor);
@@ -170,23 +170,22 @@ namespace DravoTec.WinForms
 
         private void DrawAxisLabels()
         {
-            Internal.ILabelCollection ulabelCollection = this.GetLabelCollection();
-            if (ulabelCollection == null)
+            Internal.ILabelCollection labelCollection = this.GetLabelCollection();
+            if (labelCollection == null)
             {
                 return;
             }
-            int num = m_scaleInfo.LogicalToPhysical(m_scaleInfo.m_wallWidth);
+            int wallWidth = m_scaleInfo.LogicalToPhysical(m_scaleInfo.m_wallWidth);
             Internal.Point3D point3D = default(Internal.Point3D);
-            point3D.x = ((m_scaleInfo.m_x3DSig >= 0) ? (m_scaleInfo.m_rcChart.left - num) : (m_scaleInfo.m_rcChart.right + num));
+            point3D.x = ((m_scaleInfo.m_x3DSig >= 0) ? (m_scaleInfo.m_rcChart.left - wallWidth) : (m_scaleInfo.m_rcChart.right + wallWidth));
             point3D.y = m_scaleInfo.m_rcChart.bottom;
             point3D.z = 0;
-            bool flag = (m_dwTypeProp & Internal.GalleryProp.ConnectedZAxis) != 0;
-            int num2 = m_scaleInfo.m_zMax / m_scaleInfo.m_nDepth;
+            bool connected = (m_dwTypeProp & Internal.GalleryProp.ConnectedZAxis) != 0;
+            int depthStep = m_scaleInfo.m_zMax / m_scaleInfo.m_nDepth;
             StringFormat stringFormat = new StringFormat();
             stringFormat.Alignment = (!m_rotatedView || m_scaleInfo.m_zSig != m_scaleInfo.m_x3DSig) ? StringAlignment.Near : StringAlignment.Far;
-            StringFormat stringFormat2 = stringFormat;
             StringAlignment lineAlignment;
-            if (flag && m_engine3D.AngleX == 90)
+            if (connected && m_engine3D.AngleX == 90)
             {
                 lineAlignment = StringAlignment.Center;
             }
@@ -194,7 +193,7 @@ namespace DravoTec.WinForms
             {
                 lineAlignment = StringAlignment.Near;
             }
-            stringFormat2.LineAlignment = lineAlignment;
+            stringFormat.LineAlignment = lineAlignment;
             Font axisXfontSize = m_axisX.Font;
             Brush brush = new SolidBrush(this.ResolveColor(Internal.ElementColor.SeriesTitle, Color.Empty));
             int series = m_scaleInfo.m_data.Series;
@@ -203,14 +202,14 @@ namespace DravoTec.WinForms
             {
                 if (m_paintedChart.GetSeriesAttributes2(i).Visible)
                 {
-                    string text = ulabelCollection[i];
-                    if (flag)
+                    string text = labelCollection[i];
+                    if (connected)
                     {
-                        point3D.z = num2 * i + AdornmentPainter.MulDiv(num2, i, series);
+                        point3D.z = depthStep * i + AdornmentPainter.MulDiv(depthStep, i, series);
                     }
                     else
                     {
-                        point3D.z = num2 * i + num2 / 2;
+                        point3D.z = depthStep * i + depthStep / 2;
                     }
                     Point point = m_engine3D.Project(ref point3D);
                     m_gx.DrawString(text, axisXfontSize, brush, (float)point.X, (float)point.Y, stringFormat);
@@ -322,17 +321,17 @@ namespace DravoTec.WinForms
             {
                 return new TextureBrush(image);
             }
-            int num;
+            int pattern;
             if ((int)m_attributesThis.pattern >= 0)
             {
-                num = (int)m_attributesThis.pattern;
+                pattern = (int)m_attributesThis.pattern;
             }
             else
             {
-                num = m_currentSeries;
+                pattern = m_currentSeries;
             }
-            int num2 = num % 53;
-            return new HatchBrush((HatchStyle)num2, foreColor, backColor);
+            int hatchStyle = pattern % 53;
+            return new HatchBrush((HatchStyle)hatchStyle, foreColor, backColor);
         }
 
         private Brush CreateGradientBrush(Color startColor, Color endColor, Rectangle bounds, bool expand)
@@ -348,10 +347,10 @@ namespace DravoTec.WinForms
                     point3D.z = m_nCluster * m_zDist;
                     Point point = m_engine3D.Project(ref point3D);
                     bounds.Offset(point.X, point.Y);
-                    int num = (int)((double)m_zWidth * 0.35355);
-                    bounds.Width += num;
-                    bounds.Y -= num;
-                    bounds.Height += num;
+                    int depthOffset = (int)((double)m_zWidth * 0.35355);
+                    bounds.Width += depthOffset;
+                    bounds.Y -= depthOffset;
+                    bounds.Height += depthOffset;
                 }
             }
             endColor = m_attributesThis.alternateColor;
