@@ -10,7 +10,7 @@ namespace DravoTec.WinForms.Internal.UI
     {
         public virtual void ReloadData(){}
         public virtual bool IsValid(){return true;}
-        public virtual void Bind(object A_0, IUIObject A_1, SettingsDialog A_2){}
+        public virtual void Bind(object chartObject, IUIObject uiObject, SettingsDialog dialog){}
     }
 
     internal sealed class AxisEditorPage : ChartTabPageBase
@@ -53,17 +53,17 @@ namespace DravoTec.WinForms.Internal.UI
         private Color gridColor;
         private ValueFormat labelsFormat;
 
-        public AxisEditorPage(ResourceSet A_0)
+        public AxisEditorPage(ResourceSet resourceSet)
         {
-            resources = A_0;
+            resources = resourceSet;
         }
 
 
-        public override void Bind(object A_0, IUIObject A_1, SettingsDialog A_2)
+        public override void Bind(object chartObject, IUIObject uiObject, SettingsDialog dialog)
         {
-            chart = (Chart)A_0;
+            chart = (Chart)chartObject;
             ambient = chart;
-            axis = A_1 as Axis;
+            axis = uiObject as Axis;
             if(axis == null) axis = chart.AxisY;
             Text = ambient.GetStringFromTable( axis.YAxis ? "YAxis" : "XAxis");
         }
@@ -163,16 +163,16 @@ namespace DravoTec.WinForms.Internal.UI
             if(gridColor != axis.Grids.Major.Color) axis.Grids.Major.Color = gridColor;
 
             int color = interlacedColorPicker.SelectedId;
-            Color c = color >= 0 ? Color.FromArgb(((Color)axis.Grids.InterlacedColor).A,ambient.GetPaletteColor (color)) : Color.FromArgb(interlacedColorPicker.ItemIndex);
+            Color interlacedColor = color >= 0 ? Color.FromArgb(axis.Grids.InterlacedColor.A,ambient.GetPaletteColor (color)) : Color.FromArgb(interlacedColorPicker.ItemIndex);
             
-            if(c != axis.Grids.InterlacedColor) axis.Grids.InterlacedColor = c;
+            if(interlacedColor != axis.Grids.InterlacedColor) axis.Grids.InterlacedColor = interlacedColor;
 
-            GridLine p = axis.Grids.Major;
+            GridLine gridLine = axis.Grids.Major;
 
-            p.TickMark = (TickMark)tickmarkCombo.SelectedIndex;
-            p.Style = (DashStyle)gridStyleCombo.SelectedIndex;
-            p.Width = (short)(gridWeightCombo.SelectedIndex+1);
-            p.Visible = gridlinesCheck.Checked;
+            gridLine.TickMark = (TickMark)tickmarkCombo.SelectedIndex;
+            gridLine.Style = (DashStyle)gridStyleCombo.SelectedIndex;
+            gridLine.Width = (short)(gridWeightCombo.SelectedIndex+1);
+            gridLine.Visible = gridlinesCheck.Checked;
             axis.Grids.Interlaced = interlacedCheck.Checked;
             axis.Staggered = twoLevelsCheck.Checked;
 
@@ -193,13 +193,13 @@ namespace DravoTec.WinForms.Internal.UI
 
         private void LoadValues()
         {
-            GridLine p = axis.Grids.Major;
+            GridLine gridLine = axis.Grids.Major;
 
-            gridColor = p.Color;
-            tickmarkCombo.SelectedIndex = (int)p.TickMark;
-            gridStyleCombo.SelectedIndex = (int)p.Style;
-            gridWeightCombo.SelectedIndex = p.Width-1;
-            gridlinesCheck.Checked = p.Visible;
+            gridColor = gridLine.Color;
+            tickmarkCombo.SelectedIndex = (int)gridLine.TickMark;
+            gridStyleCombo.SelectedIndex = (int)gridLine.Style;
+            gridWeightCombo.SelectedIndex = gridLine.Width-1;
+            gridlinesCheck.Checked = gridLine.Visible;
 
             interlacedCheck.Checked = axis.Grids.Interlaced;
             twoLevelsCheck.Checked = axis.Staggered;
@@ -260,16 +260,16 @@ namespace DravoTec.WinForms.Internal.UI
         private void ParseScale(ref double min, ref double max, ref double step)
         {
             string auto = ambient.GetStringFromTable("Auto");
-            double cs = axis.ScaleUnit;
+            double scaleUnit = axis.ScaleUnit;
 
             try
             {
-                string step2 = stepText.Text;
-                if(step2.Length>0 && string.Compare (step2,auto,true,labelsFormat.Culture) != 0)
+                string stepString = stepText.Text;
+                if(stepString.Length>0 && string.Compare (stepString,auto,true,labelsFormat.Culture) != 0)
                 {
-                    if(!labelsFormat.IsDateTime) step = labelsFormat.Parse (step2)*cs;
-                    else if(labelsFormat.IsTime) step = System.TimeSpan.Parse (step2).TotalDays *cs;
-                    else step = int.Parse(step2, labelsFormat.Culture)*cs;
+                    if(!labelsFormat.IsDateTime) step = labelsFormat.Parse (stepString)*scaleUnit;
+                    else if(labelsFormat.IsTime) step = System.TimeSpan.Parse (stepString).TotalDays *scaleUnit;
+                    else step = int.Parse(stepString, labelsFormat.Culture)*scaleUnit;
                 }
                 else step = 0;
             }
@@ -278,10 +278,10 @@ namespace DravoTec.WinForms.Internal.UI
             {
                 try
                 {
-                    string min2 = minText.Text;
-                    if(min2.Length>0 && string.Compare (min2,auto,true,labelsFormat.Culture) != 0)
+                    string minString = minText.Text;
+                    if(minString.Length>0 && string.Compare (minString,auto,true,labelsFormat.Culture) != 0)
                     {
-                        min = labelsFormat.Parse (min2) * cs;
+                        min = labelsFormat.Parse (minString) * scaleUnit;
                     }
                 }
                 catch(System.FormatException){}
@@ -289,10 +289,10 @@ namespace DravoTec.WinForms.Internal.UI
             {
                 try
                 {
-                    string max2 = maxText.Text;
-                    if(max2.Length>0 && string.Compare (max2,auto,true,labelsFormat.Culture) != 0)
+                    string maxString = maxText.Text;
+                    if(maxString.Length>0 && string.Compare (maxString,auto,true,labelsFormat.Culture) != 0)
                     {
-                        max = labelsFormat.Parse(max2)*cs;
+                        max = labelsFormat.Parse(maxString)*scaleUnit;
                     }
                 }
                 catch(System.FormatException){}
@@ -302,9 +302,9 @@ namespace DravoTec.WinForms.Internal.UI
         private void ShowScale()
         {
             double min,max;
-            bool at = axis.AutoScale;
-            min = at ? double.MaxValue : axis.Min;
-            max = at ? double.MinValue : axis.Max;
+            bool autoScale = axis.AutoScale;
+            min = autoScale ? double.MaxValue : axis.Min;
+            max = autoScale ? double.MinValue : axis.Max;
 
             DisplayScale (min,max,axis.Step);
         }
@@ -330,12 +330,12 @@ namespace DravoTec.WinForms.Internal.UI
             maxText.Text = FormatScaleValue(max,max == double.MinValue,labelsFormat);
         }
 
-        private void ChangeFormat(AxisFormat A_0)
+        private void ChangeFormat(AxisFormat format)
         {
             double min=double.MaxValue,max=double.MinValue,step=0;
 
             ParseScale (ref min,ref max,ref step);
-            labelsFormat.Format = A_0;
+            labelsFormat.Format = format;
             DisplayScale (min,max,step);
         }
 
@@ -344,91 +344,91 @@ namespace DravoTec.WinForms.Internal.UI
             interlacedColorPicker.Enabled = interlacedCheck.Checked;
         }
 
-        private string FormatScaleValue(double A_0,bool A_1, ValueFormat A_2)
+        private string FormatScaleValue(double value,bool isAuto, ValueFormat format)
         {
-            return A_1 ? ambient.GetStringFromTable("Auto") : A_2.FormatWithDefaultPattern (A_0/axis.ScaleUnit);
+            return isAuto ? ambient.GetStringFromTable("Auto") : format.FormatWithDefaultPattern (value/axis.ScaleUnit);
         }
 
-        private void DrawItemBackground(object A_0,DrawItemEventArgs A_1)
+        private void DrawItemBackground(object sender,DrawItemEventArgs e)
         {
-            A_1.Graphics.FillRectangle ( ((Control)A_0).Enabled ? ( (A_1.State & DrawItemState.Selected) > 0 ? selectionBrush : SystemBrushes.Window ) : SystemBrushes.Control,(Rectangle)A_1.Bounds);
+            e.Graphics.FillRectangle ( ((Control)sender).Enabled ? ( (e.State & DrawItemState.Selected) > 0 ? selectionBrush : SystemBrushes.Window ) : SystemBrushes.Control,e.Bounds);
         }
 
-        private void OnDrawStyleItem(object A_0, DrawItemEventArgs A_1)
+        private void OnDrawStyleItem(object sender, DrawItemEventArgs e)
         {
-            DrawItemBackground (A_0,A_1);
-            if (A_1.Index < 0)
+            DrawItemBackground (sender,e);
+            if (e.Index < 0)
                 return;
-            Pen p = new Pen(gridColor,2);
-            p.DashStyle = (DashStyle)A_1.Index;
+            Pen pen = new Pen(gridColor,2);
+            pen.DashStyle = (DashStyle)e.Index;
 
-            int y = (A_1.Bounds.Y+A_1.Bounds.Bottom)/2;
-            A_1.Graphics.DrawLine(p,A_1.Bounds.X+2,y,A_1.Bounds.Right-2,y);
-            p.Dispose();
+            int y = (e.Bounds.Y+e.Bounds.Bottom)/2;
+            e.Graphics.DrawLine(pen,e.Bounds.X+2,y,e.Bounds.Right-2,y);
+            pen.Dispose();
         }
 
-        private void OnDrawWeightItem(object A_0, DrawItemEventArgs A_1)
+        private void OnDrawWeightItem(object sender, DrawItemEventArgs e)
         {
-            DrawItemBackground (A_0,A_1);
-            Pen p = new Pen(gridColor,A_1.Index+1);
+            DrawItemBackground (sender,e);
+            Pen pen = new Pen(gridColor,e.Index+1);
 
-            int y = (A_1.Bounds.Y+A_1.Bounds.Bottom)/2;
-            A_1.Graphics.DrawLine(p,A_1.Bounds.X+2,y,A_1.Bounds.Right-2,y);
-            p.Dispose();
+            int y = (e.Bounds.Y+e.Bounds.Bottom)/2;
+            e.Graphics.DrawLine(pen,e.Bounds.X+2,y,e.Bounds.Right-2,y);
+            pen.Dispose();
         }
 
-        private void OnGridColorChanged(object A_0, EventArgs A_1)
+        private void OnGridColorChanged(object sender, EventArgs e)
         {
             int index = gridColorPicker.SelectedId;
-            gridColor = index >= 0 ? Color.FromArgb(((Color)gridColor).A,ambient.GetPaletteColor (index)) : Color.FromArgb (gridColorPicker.ItemIndex);
+            gridColor = index >= 0 ? Color.FromArgb(gridColor.A,ambient.GetPaletteColor (index)) : Color.FromArgb (gridColorPicker.ItemIndex);
             gridWeightCombo.Invalidate();
             gridStyleCombo.Invalidate();
         }
 
-        private void OnDrawFormatItem(object A_0, DrawItemEventArgs A_1)
+        private void OnDrawFormatItem(object sender, DrawItemEventArgs e)
         {
-            DrawItemBackground (A_0,A_1);
-            if(A_1.Index < 0) return;
+            DrawItemBackground (sender,e);
+            if(e.Index < 0) return;
 
             StringFormat center = new StringFormat ();
             center.LineAlignment = StringAlignment.Center;
 
-            AxisFormat p = (AxisFormat)formatCombo.Items[A_1.Index];
-            A_1.Graphics.DrawString(ambient.GetStringFromTable(p.ToString()),A_1.Font,SystemBrushes.WindowText,(RectangleF)A_1.Bounds,center);
+            AxisFormat format = (AxisFormat)formatCombo.Items[e.Index];
+            e.Graphics.DrawString(ambient.GetStringFromTable(format.ToString()),e.Font,SystemBrushes.WindowText,(RectangleF)e.Bounds,center);
         }
 
-        private void OnDrawAngleItem(object A_0, DrawItemEventArgs A_1)
+        private void OnDrawAngleItem(object sender, DrawItemEventArgs e)
         {
-            DrawItemBackground (A_0,A_1);
+            DrawItemBackground (sender,e);
 
             StringFormat center = new StringFormat ();
             center.LineAlignment = StringAlignment.Center;
 
-            A_1.Graphics.DrawString(labelAngleCombo.Items[A_1.Index].ToString(),A_1.Font,SystemBrushes.WindowText,(RectangleF)A_1.Bounds,center);
+            e.Graphics.DrawString(labelAngleCombo.Items[e.Index].ToString(),e.Font,SystemBrushes.WindowText,(RectangleF)e.Bounds,center);
         }
 
-        private void OnDrawTickmarkItem(object A_0, DrawItemEventArgs A_1)
+        private void OnDrawTickmarkItem(object sender, DrawItemEventArgs e)
         {
-            DrawItemBackground (A_0,A_1);
+            DrawItemBackground (sender,e);
 
             StringFormat center = new StringFormat ();
             center.LineAlignment = StringAlignment.Center;
 
-            A_1.Graphics.DrawString(ambient.GetStringFromTable(tickmarkCombo.Items[A_1.Index].ToString()),A_1.Font,SystemBrushes.WindowText,(RectangleF)A_1.Bounds,center);
+            e.Graphics.DrawString(ambient.GetStringFromTable(tickmarkCombo.Items[e.Index].ToString()),e.Font,SystemBrushes.WindowText,(RectangleF)e.Bounds,center);
         }
 
-        private void OnInterlacedChanged(object A_0, EventArgs A_1)
+        private void OnInterlacedChanged(object sender, EventArgs e)
         {
             UpdateInterlacedState ();
         }
 
-        private void OnDecimalsChanged(object A_0, EventArgs A_1)
+        private void OnDecimalsChanged(object sender, EventArgs e)
         {
             labelsFormat.Decimals = Convert.ToInt16(decimalsUpDown.Value,chart.Culture);
             ChangeFormat (labelsFormat.Format);
         }
 
-        private void OnFormatChanged(object A_0, EventArgs A_1)
+        private void OnFormatChanged(object sender, EventArgs e)
         {
             ChangeFormat ((AxisFormat)formatCombo.Items[formatCombo.SelectedIndex]);
         }
