@@ -13,7 +13,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 		double value;
 		Chart chart;
 		protected bool inverted;
-		HighlightCondition tst;
+		HighlightCondition valuesTest;
 		Pane pane;
 		bool showAxisValue;
 
@@ -22,7 +22,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 			this.chart = chart;
 			this.axis = axis;
 			this.value = value;
-			this.tst = valuesTest;
+			this.valuesTest = valuesTest;
 			this.showAxisValue = showAxisValue;
 
 			this.inverted = (Control.ModifierKeys & Keys.Shift) != Keys.None;
@@ -31,11 +31,11 @@ namespace DravoTec.WinForms.Internal.Highlight
 
 		public override bool Equals(object obj)
 		{
-			AxisValueResolver x = obj as AxisValueResolver;
-			if (x == null) return false;
-			if (this.value != x.value) return false;
-			if (this.axis != x.axis) return false;
-			if (this.inverted != x.inverted) return false;
+			AxisValueResolver other = obj as AxisValueResolver;
+			if (other == null) return false;
+			if (this.value != other.value) return false;
+			if (this.axis != other.axis) return false;
+			if (this.inverted != other.inverted) return false;
 			return true;
 		}
 
@@ -52,20 +52,20 @@ namespace DravoTec.WinForms.Internal.Highlight
 			get { return inverted; }
 		}
 
-		static HighlightCondition inverted_test(HighlightCondition t)
+		static HighlightCondition InvertCondition(HighlightCondition condition)
 		{
-			switch (t)
+			switch (condition)
 			{
 				case HighlightCondition.GreaterThan: return HighlightCondition.LessThan;
 				case HighlightCondition.LessThan: return HighlightCondition.GreaterThan;
 			}
-			return t;
+			return condition;
 		}
 
 		protected virtual HighlightState CheckDataValue(double value)
 		{
-			HighlightCondition test = tst;
-			if (inverted) test = inverted_test(test);
+			HighlightCondition test = valuesTest;
+			if (inverted) test = InvertCondition(test);
 			if (test == HighlightCondition.GreaterThan)
 			{
 				if (value < this.value) return HighlightState.Dimmed;
@@ -107,14 +107,14 @@ namespace DravoTec.WinForms.Internal.Highlight
 					if (showAxisValue) return HighlightState.Dimmed;
 					return HighlightState.Normal;
 				case HighlightType.AxisSectionText:
-					AxisSectionTest x = (AxisSectionTest)item;
-					if (x.Axis == axis) return HighlightState.Normal;
+					AxisSectionTest sectionTest = (AxisSectionTest)item;
+					if (sectionTest.Axis == axis) return HighlightState.Normal;
 					return HighlightState.Dimmed;
 				case HighlightType.Attributes:
 					return HighlightState.Normal;
 				case HighlightType.CustomGridLine:
-					CustomGridLine t = (CustomGridLine)item;
-					if (t.Axis.GetPane() == axis.GetPane()) return HighlightState.Dimmed;
+					CustomGridLine gridLine = (CustomGridLine)item;
+					if (gridLine.Axis.GetPane() == axis.GetPane()) return HighlightState.Dimmed;
 					return HighlightState.Normal;
 			}
 			return HighlightState.Normal;
@@ -126,25 +126,25 @@ namespace DravoTec.WinForms.Internal.Highlight
 			int series = spi.Series;
 			if (series < 0) return HighlightState.Normal;
 			if (Series >= 0 && series != Series) return HighlightState.Dimmed;
-			SeriesAttributes ss = chart.Series[spi.Series];
-			if (pane != null && pane != ss.Pane) return HighlightState.Normal; // impossible to dim series from different pane
+			SeriesAttributes seriesAttributes = chart.Series[spi.Series];
+			if (pane != null && pane != seriesAttributes.Pane) return HighlightState.Normal; // impossible to dim series from different pane
 
 			Axis axisZ;
 			IDataArray dataZ;
 			if (axis.IsY())
 			{
-				axisZ = ss.AxisY;
+				axisZ = seriesAttributes.AxisY;
 				dataZ = chart.Data.Y;
 			}
 			else
 			{
-				axisZ = ss.AxisX;
+				axisZ = seriesAttributes.AxisX;
 				dataZ = chart.Data.X;
 			}
 
 			if (axis != axisZ) return HighlightState.Dimmed;
 			if (!dataZ.HasData) return HighlightState.Normal;
-			if (tst == HighlightCondition.None) return HighlightState.Normal;
+			if (valuesTest == HighlightCondition.None) return HighlightState.Normal;
 			if (itemType != HighlightType.SeriesPoint) return HighlightState.Normal;
 
 			int point = spi.Point;
@@ -173,21 +173,21 @@ namespace DravoTec.WinForms.Internal.Highlight
 			switch (itemType)
 			{
 				case HighlightType.Series:
-					if (this.tst == HighlightCondition.None)
+					if (this.valuesTest == HighlightCondition.None)
 						return Highlightable.Yes | Highlightable.Unknown;
 					if (Series >= 0) return Highlightable.Yes | Highlightable.Unknown;
 					break;
 				case HighlightType.SeriesPoint:
-					if (this.tst != HighlightCondition.None)
+					if (this.valuesTest != HighlightCondition.None)
 						return Highlightable.Yes | Highlightable.Unknown;
 					break;
 				case HighlightType.Axis:
 				case HighlightType.AxisValue:
 					if (itemType == HighlightType.Axis || this.showAxisValue)
 					{
-						AxisValue am = (AxisValue)item;
-						am.Axis = axis;
-						am.Value = value;
+						AxisValue axisValue = (AxisValue)item;
+						axisValue.Axis = axis;
+						axisValue.Value = value;
 						return Highlightable.Yes;
 					}
 					break;
@@ -199,8 +199,8 @@ namespace DravoTec.WinForms.Internal.Highlight
 		{
 			if (this.inverted != e.Shift)
 			{
-				HighlightCondition t = inverted_test(tst);
-				if (tst == t) return false;
+				HighlightCondition condition = InvertCondition(valuesTest);
+				if (valuesTest == condition) return false;
 				inverted = e.Shift;
 				return true;
 			}
