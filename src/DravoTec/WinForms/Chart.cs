@@ -148,8 +148,8 @@ namespace DravoTec.WinForms {
 
 		#region IPersist Members
 
-		void IPersistable.Serialize(bool a, IPersistBase b) {
-			SerializeContents(a, b);
+		void IPersistable.Serialize(bool saving, IPersistBase persist) {
+			SerializeContents(saving, persist);
 		}
 
 		private void SerializeContents(bool saving, IPersistBase persist) {
