@@ -368,7 +368,7 @@ namespace DravoTec.WinForms
 				return ;
 			IUIObject hit = GetObjectAt(e.X,e.Y);
 			HitTestEventArgs e2 = new HitTestEventArgs(e,this,hit);
-			int num = LayoutHelper.ClickCount(e);
+			int clicks = LayoutHelper.ClickCount(e);
 			chart.OnMouseDown(e2);
 			if (e2.Handled)
 			    return;
@@ -379,7 +379,7 @@ namespace DravoTec.WinForms
 			trackObject = null;
 			if (e.Button != MouseButtons.Left)
 				return ;
-			if (num != 1)
+			if (clicks != 1)
 				return ;
 			if (chart.Zoom || chart.Crosshairs)
 			{
@@ -742,11 +742,11 @@ namespace DravoTec.WinForms
 					{
 						rect.Y = scale.m_rcChart.bottom + 1;
 						rect.Height = scale.m_rcControl.bottom - rect.Y;
-						int num2 = (int)Math.Abs(axis.CurrentStep * axis.PixelsPerUnit);
+						int stepWidth = (int)Math.Abs(axis.CurrentStep * axis.PixelsPerUnit);
 						rect.X = scale.m_rcControl.left;
-						rect.Width = scale.m_rcChart.left + num2 - rect.X;
+						rect.Width = scale.m_rcChart.left + stepWidth - rect.X;
 						Invalidate(rect);
-						rect.X = scale.m_rcChart.right - num2;
+						rect.X = scale.m_rcChart.right - stepWidth;
 						rect.Width = scale.m_rcControl.right - rect.X;
 						Invalidate(rect);
 					}
