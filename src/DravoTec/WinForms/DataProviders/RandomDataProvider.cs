@@ -561,15 +561,15 @@ namespace DravoTec.WinForms.DataProviders
 
 		internal double NextRandomValue(int series, double previous, Random random)
 		{
-			double num = 0;
+			double value = 0;
 
 			if (currentUsage == FieldUsage.XValue)
 			{
-				num = xValueRange.GetSampleValue(random, previous, position, false, false);
+				value = xValueRange.GetSampleValue(random, previous, position, false, false);
 			}
 			else
 			{
-				num = valueRange.GetSampleValue(random, previous, position, fromValues, currentUsage == FieldUsage.FromValue);
+				value = valueRange.GetSampleValue(random, previous, position, fromValues, currentUsage == FieldUsage.FromValue);
 			}
 
 			if (galleryDesign != null && currentUsage == FieldUsage.Value)
@@ -578,7 +578,7 @@ namespace DravoTec.WinForms.DataProviders
 					designValues = new double[seriesCount];
 				if (designIndex == 0 || designIndex == designValues.Length)
 				{
-					designValues[0] = num;
+					designValues[0] = value;
 					galleryDesign.GetRandomData(designValues, random, series, seriesCount, position, pointCount);
 					designIndex = 0;
 				}
@@ -586,7 +586,7 @@ namespace DravoTec.WinForms.DataProviders
 			}
 			else
 			{
-				return num;
+				return value;
 			}
 		}
 
