@@ -112,7 +112,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// The scale information is the root object of the persisted file.
 		/// </summary>
-		private ScaleInfoBase of
+		private ScaleInfoBase scaleEngine
 		{
 			get
 			{

@@ -80,7 +80,7 @@ namespace DravoTec.WinForms {
 
 		void IDeserializationCallback.OnDeserialization(object sender) {
 			globalAttributes.AttachChart(this);
-			of.m_bHorizontal = globalAttributes.ComputeHorizontal();
+			scaleEngine.m_bHorizontal = globalAttributes.ComputeHorizontal();
 			((IAmbient)this).ReloadLegendBox();
 			DravoTec.WinForms.Internal.AmbientUtils.SetAmbient(titles, this);
 			DravoTec.WinForms.Internal.AmbientUtils.SetAmbient(dataValues, this);
@@ -222,7 +222,7 @@ namespace DravoTec.WinForms {
 					if(randomData != null)
 						randomData.Attach(dataValues);
 				}
-				of.k();
+				scaleEngine.k();
 			}
 
 			panes = (PaneCollection)persist.Serialize("Panes", panes, "PaneCollection", ObjFlags.ReadOnly | ObjFlags.Ambient);
