@@ -38,17 +38,17 @@ namespace DravoTec.WinForms
 		HighlightModes m_Modes;
 		HighlightSpeed m_Speed;
 		HighlightFlags m_Flags;
-		IHighlightSource m_Designer;
+		IHighlightSource m_IgnoredSource;
 		Chart m_Chart;
 		int m_Halted;
 		IHighlightResolver m_Resolver;
 
 		int m_Hover;
-		PointAttributes m_aParent, m_aRaised;
-		Gallery m_Parent;
-		HighlightModes m_Current;
-		HighlightEventHandler Highlighted_;
-		HighlightingEventHandler Highlighting_;
+		PointAttributes m_PointAttributes, m_GalleryAttributes;
+		Gallery m_AppliedGallery;
+		HighlightModes m_AppliedModes;
+		HighlightEventHandler m_Highlighted;
+		HighlightingEventHandler m_Highlighting;
 
 		/// <summary>
 		/// Initializes a new instance of the HighlightAttributes class.
@@ -67,14 +67,14 @@ namespace DravoTec.WinForms
 
 		private void ResetPointAttributes ()
 		{
-			m_aRaised = null;
-			m_Parent = (Gallery)(-1);
+			m_GalleryAttributes = null;
+			m_AppliedGallery = (Gallery)(-1);
 		}
 
 		void IDisposable.Dispose ()
 		{
-			if (m_aParent != null)
-				((IDisposable)m_aParent).Dispose ();
+			if (m_PointAttributes != null)
+				((IDisposable)m_PointAttributes).Dispose ();
 			ResetPointAttributes ();
 		}
 
@@ -85,12 +85,12 @@ namespace DravoTec.WinForms
 				m_Flags & HighlightFlags.Persistent,
 				HighlightFlags.Default);			
 			m_Speed = (HighlightSpeed)pb.Serialize ("Speed", m_Speed, HighlightSpeed.Normal);
-			m_aParent = (PointAttributes)pb.Serialize("PointAttributes", m_aParent, (string)null, ObjFlags.None);
+			m_PointAttributes = (PointAttributes)pb.Serialize("PointAttributes", m_PointAttributes, (string)null, ObjFlags.None);
 		}
 
-		void IRequiresAmbient.SetAmbient (IAmbient a)
+		void IRequiresAmbient.SetAmbient (IAmbient ambient)
 		{
-			m_Chart = a as Chart;
+			m_Chart = ambient as Chart;
 		}
 
 		void IHighlightManager.HighlightItem (object item, HighlightEventArgs e)
@@ -183,15 +183,15 @@ namespace DravoTec.WinForms
 
 		void IHighlightManager.OnMouseEnter(IHighlightSource source)
 		{
-			if ((m_Flags & HighlightFlags.Ignored) != 0 && m_Designer != source)
+			if ((m_Flags & HighlightFlags.Ignored) != 0 && m_IgnoredSource != source)
 			{
-				if (m_Designer != null)
+				if (m_IgnoredSource != null)
 				{
 					m_Flags &= ~HighlightFlags.Ignored;
-					m_Designer = null;
+					m_IgnoredSource = null;
 				}
 				else
-					m_Designer = source;
+					m_IgnoredSource = source;
 			}
 		}
 
@@ -221,25 +221,25 @@ namespace DravoTec.WinForms
 			}
 		}
 
-		void IHighlightManager.ApplyHighlight (AttributesBase a)
+		void IHighlightManager.ApplyHighlight (AttributesBase attributes)
 		{
-			if (m_Parent != a.gallery || m_Current != m_Modes)
+			if (m_AppliedGallery != attributes.gallery || m_AppliedModes != m_Modes)
 			{
-				m_Current = m_Modes;
-				m_Parent = (Gallery)a.gallery;
+				m_AppliedModes = m_Modes;
+				m_AppliedGallery = (Gallery)attributes.gallery;
 				ResetPointAttributes ();
-				m_aRaised = (PointAttributes) a.galleryType.GetAttr (a.galleryIndex, GalleryAttribute.Highlight, this, null);
+				m_GalleryAttributes = (PointAttributes) attributes.galleryType.GetAttr (attributes.galleryIndex, GalleryAttribute.Highlight, this, null);
 			}
-			if (m_aRaised != null)
-				m_aRaised.Apply (a);
-			if (m_aParent != null)
-				m_aParent.Apply (a);
+			if (m_GalleryAttributes != null)
+				m_GalleryAttributes.Apply (attributes);
+			if (m_PointAttributes != null)
+				m_PointAttributes.Apply (attributes);
 		}
 
 		void IHighlightManager.Ignore (IHighlightSource source)
 		{
 			m_Flags |= HighlightFlags.Ignored;
-			m_Designer = source;
+			m_IgnoredSource = source;
 			if (source != null)
 				source.ResetMouse ();
 		}
@@ -279,8 +279,8 @@ namespace DravoTec.WinForms
 
 		event HighlightEventHandler IHighlightManager.Highlighted
 		{
-			add { Highlighted_ += value; }
-			remove { Highlighted_ -= value; }
+			add { m_Highlighted += value; }
+			remove { m_Highlighted -= value; }
 		}
 
 		void IHighlightManager.ShowHighlightedObject(IHitTestElement e, MouseButtons button)
@@ -303,17 +303,17 @@ namespace DravoTec.WinForms
 		internal event HighlightEventHandler Highlighted
 		{
 			[MethodImpl (MethodImplOptions.Synchronized)]
-			add {Highlighted_ += value;}
+			add {m_Highlighted += value;}
 			[MethodImpl (MethodImplOptions.Synchronized)]
-			remove {Highlighted_ -= value;}
+			remove {m_Highlighted -= value;}
 		}
 
 		internal event HighlightingEventHandler Highlighting
 		{
 			[MethodImpl (MethodImplOptions.Synchronized)]
-			add {Highlighting_ += value;}
+			add {m_Highlighting += value;}
 			[MethodImpl (MethodImplOptions.Synchronized)]
-			remove {Highlighting_ -= value;}
+			remove {m_Highlighting -= value;}
 		}
 
 		internal bool IsHighlighting
@@ -323,7 +323,7 @@ namespace DravoTec.WinForms
 
 		private IHighlightResolver GenerateEvent (object sender, HighlightEventArgs e, IHighlightResolver resolver)
 		{
-			if (Highlighting_ != null)
+			if (m_Highlighting != null)
 			{
 				HighlightingEventArgs he;
 				if (resolver != null)
@@ -334,21 +334,21 @@ namespace DravoTec.WinForms
 				else
 					he = new HighlightingEventArgs (new MouseEventArgs (MouseButtons.Left, 1, 0, 0, 0), (IHitTestElement)null);
 
-				Highlighting_ (sender, he);
+				m_Highlighting (sender, he);
 
 				if (he.Resolver != resolver)
 					resolver = he.Resolver;
 			}
 
-			if (Highlighted_ != null)
-				Highlighted_ (sender, e);
+			if (m_Highlighted != null)
+				m_Highlighted (sender, e);
 
 			return resolver;
 		}
 
 		private void HighlightItem (object sender, HighlightEventArgs e, bool halt)
 		{
-			if (Highlighted_ != null && IsHighlighting)
+			if (m_Highlighted != null && IsHighlighting)
 			{
 				if (halt && object.Equals(m_Resolver, e.Resolver))
 					return;
@@ -416,7 +416,7 @@ namespace DravoTec.WinForms
 			if (IsHighlighting && (m_Flags & HighlightFlags.Locked) != 0)
 			{
 				m_Modes = (HighlightModes)((int)m_Flags & 7);
-				if (Highlighted_ != null)
+				if (m_Highlighted != null)
 					GenerateEvent (sender, new HighlightEventArgs (HighlightModes.None), null);
 				m_Resolver = null;
 			}
@@ -493,9 +493,9 @@ namespace DravoTec.WinForms
 		{
 			get 
 			{
-				if (m_aParent == null) 
-					m_aParent = new PointAttributes();
-				return m_aParent; 
+				if (m_PointAttributes == null) 
+					m_PointAttributes = new PointAttributes();
+				return m_PointAttributes; 
 			}
 		}
 
