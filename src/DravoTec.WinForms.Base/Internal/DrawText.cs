@@ -70,16 +70,16 @@ namespace DravoTec.WinForms.Internal {
 		}
 
 		public void DrawString(IGraphicsEx gx, System.Drawing.Font font, string s, ref System.Drawing.Rectangle r, System.Drawing.StringAlignment newlineAlignment) {
-			StringAlignment oldNaolign=format.LineAlignment;
+			StringAlignment oldLineAlignment=format.LineAlignment;
 			format.LineAlignment = newlineAlignment;
 			DrawString(gx, font, s, ref r);
-			format.LineAlignment = oldNaolign;
+			format.LineAlignment = oldLineAlignment;
 		}
 		public void DrawString(IGraphicsEx gx, System.Drawing.Font font, string s, System.Drawing.Point p, System.Drawing.StringAlignment newlineAlignment) {
-			StringAlignment oldNaolign=format.LineAlignment;
+			StringAlignment oldLineAlignment=format.LineAlignment;
 			format.LineAlignment = newlineAlignment;
 			DrawString(gx, font, s, p);
-			format.LineAlignment = oldNaolign;
+			format.LineAlignment = oldLineAlignment;
 		}
 		public void DrawString(IGraphicsEx gx, System.Drawing.Font font, string text, System.Drawing.Point pt) {
 			if (isRichText && text.Length>0) {
@@ -119,9 +119,9 @@ namespace DravoTec.WinForms.Internal {
 			Rectangle bb=r;
 			Size size = richChunks.GetSize();
 			bb.Width = size.Width;
-			StringAlignment linea=format.Alignment;
+			StringAlignment oldAlignment=format.Alignment;
 
-			switch(linea) {
+			switch(oldAlignment) {
 				case StringAlignment.Center:
 					bb.X=((r.X+r.Right) - bb.Width)/2;
 					break;
@@ -139,7 +139,7 @@ namespace DravoTec.WinForms.Internal {
 				else gx.DrawStringAngle(tf.text, tf.font, tf.brush, bb, format, angle, rotatePoint);
 				bb.X += tf.width;
 			}
-			format.Alignment=linea;
+			format.Alignment=oldAlignment;
 			richChunks.ReleaseFonts();
 			richChunks=null;
 		}
@@ -173,8 +173,7 @@ namespace DravoTec.WinForms.Internal {
 			}
 			else
 			{
-				SizeF sz2 = gx.MeasureString(text, font);
-				szMeasured = sz2.ToSize();
+				szMeasured = gx.MeasureString(text, font).ToSize();
 			}
 		
 			// Now calculate boundary rectangle
