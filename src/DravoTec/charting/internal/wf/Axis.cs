@@ -96,7 +96,7 @@ namespace DravoTec.WinForms
                 if (painter.DetectCheck()) {
                     info.axisPaintRet |= AxisPaint.After;
                     if ((axisStyles & AxisStyles.DetectArea) != 0) {
-                        info.axisPaintRet = info.axisPaintRet & (~((AxisPaint) 8192));
+                        info.axisPaintRet = info.axisPaintRet & (~AxisPaint.Detected);
                     }
                 }
             } else {
@@ -234,11 +234,11 @@ namespace DravoTec.WinForms
         }
 
         internal void SwapLabelCollections(ref ILabelCollection labels, ref ILabelCollection keyLabels) {
-            ILabelCollection labelCollection0 = labels, labelCollection1 = keyLabels;
+            ILabelCollection givenLabels = labels, givenKeyLabels = keyLabels;
             labels = Labels;
             keyLabels = KeyLabels;
-            this.labelCollection = labelCollection0; 
-            this.keyLabelCollection = labelCollection1;
+            this.labelCollection = givenLabels; 
+            this.keyLabelCollection = givenKeyLabels;
         }
 
         internal void DisposeSections() {
