@@ -344,7 +344,7 @@ namespace DravoTec.WinForms {
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public bool ShouldSerializePlotAreaColor()
         {
-            return !ambientBackColor.IsFromAmbient;
+            return !plotAreaColorAmbient.IsFromAmbient;
         }
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void ResetPlotAreaColor() {

@@ -242,7 +242,7 @@ namespace DravoTec.WinForms
 			// the colours set on the chart itself stand for their elements in all its parts
 			if (index == ElementColor.Background && !this.backColorAmbient.IsFromAmbient)
 				return this.BackColor;
-			if (index == ElementColor.PlotAreaColor && !this.ambientBackColor.IsFromAmbient)
+			if (index == ElementColor.PlotAreaColor && !this.plotAreaColorAmbient.IsFromAmbient)
 				return this.PlotAreaColor;
 			if (index == ElementColor.Text && !this.foreColorAmbient.IsFromAmbient)
 				return this.ForeColor;

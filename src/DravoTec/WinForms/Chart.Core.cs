@@ -84,10 +84,10 @@ namespace DravoTec.WinForms
 				((IDisposable)this.globalAttributes).Dispose();
 			if (this.frame != null)
 				this.frame.Dispose();
-			if (this.resourceSet2 != null)
+			if (this.stringResources != null)
 			{
-				this.resourceSet2.Close();
-				this.resourceSet2 = null;
+				this.stringResources.Close();
+				this.stringResources = null;
 			}
 			AdornmentPainter.DisposeObject(ref this.chartFont, true);
 		}

@@ -37,7 +37,7 @@ namespace DravoTec.WinForms
 		private Size exportSize;
 		private Color pageColorValue;
 		private AmbientColor backColorAmbient = new AmbientColor(ElementColor.Background);
-		private AmbientColor ambientBackColor = new AmbientColor(ElementColor.PlotAreaColor);
+		private AmbientColor plotAreaColorAmbient = new AmbientColor(ElementColor.PlotAreaColor);
 		private AmbientColor foreColorAmbient = new AmbientColor(ElementColor.Text);
 		private AmbientCulture ambientCulture;
 		private Control parentControl;
@@ -73,7 +73,7 @@ namespace DravoTec.WinForms
 		private Printer printer;
 
 		// strings
-		private ResourceSet resourceSet2;
+		private ResourceSet stringResources;
 		private Hashtable messageTexts;
 
 		// shared by all charts

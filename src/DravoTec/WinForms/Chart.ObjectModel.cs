@@ -453,11 +453,11 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return this.ambientBackColor.Get(this);
+				return this.plotAreaColorAmbient.Get(this);
 			}
 			set
 			{
-				this.ambientBackColor.Set(value);
+				this.plotAreaColorAmbient.Set(value);
 				this.ApplyRepaintFlags(RepaintFlags.Background | RepaintFlags.InvalidateControl);
 			}
 		}
@@ -593,10 +593,10 @@ namespace DravoTec.WinForms
 			{
 				this.ambientCulture.Set(value);
 				// the UI strings are read again in the new culture
-				if (this.resourceSet2 != null)
+				if (this.stringResources != null)
 				{
-					this.resourceSet2.Close();
-					this.resourceSet2 = null;
+					this.stringResources.Close();
+					this.stringResources = null;
 				}
 				this.ApplyRepaintFlags(RepaintFlags.Layout | RepaintFlags.Labels);
 			}

@@ -41,8 +41,8 @@ namespace DravoTec.WinForms {
 			Title title = GetTitleForElement(element);
 			if(title == null) return;
 			if(graphics != null) {
-				SeriesMarkPainter graphics1 = new SeriesMarkPainter(graphics);
-				title.DrawElement(graphics1, null, ref rectangle, true, HighlightState.Normal);
+				SeriesMarkPainter painter = new SeriesMarkPainter(graphics);
+				title.DrawElement(painter, null, ref rectangle, true, HighlightState.Normal);
 				title.Flags |= TitleFlags.b;
 			} else {
 				title.Flags |= TitleFlags.f;
@@ -128,8 +128,8 @@ namespace DravoTec.WinForms {
 			return String.Format(CultureInfo.InvariantCulture, "_{0}_pers", name);
 		}
 		internal void EnsureResourceSet() {
-			if(resourceSet2 == null) {
-				resourceSet2 = GetResourceSetFor("CfxStrings", null);
+			if(stringResources == null) {
+				stringResources = GetResourceSetFor("CfxStrings", null);
 			}
 		}
 		#endregion
@@ -206,7 +206,7 @@ namespace DravoTec.WinForms {
 
 			if((contents & FileContents.ColorsAndStyles) != 0) {
 				backColorAmbient.Serialize("BackColor", persist);
-				ambientBackColor.Serialize("PlotAreaColor", persist);
+				plotAreaColorAmbient.Serialize("PlotAreaColor", persist);
 				foreColorAmbient.Serialize("ForeColor", persist);
 				persist.Serialize("PageColor", ref pageColorValue);
 				adornment = (IAdornment)persist.Serialize("InsideBackObject", adornment, null, ObjFlags.Interface);

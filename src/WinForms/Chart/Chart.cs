@@ -367,10 +367,10 @@ namespace DravoTec.WinForms
 					return s;
 			}
 
-			if (resourceSet2 == null)
+			if (stringResources == null)
 				this.EnsureResourceSet();
 
-			return resourceSet2.GetString(name);
+			return stringResources.GetString(name);
 		}
 #endregion
 	}
