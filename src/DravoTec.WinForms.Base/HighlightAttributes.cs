@@ -382,9 +382,9 @@ namespace DravoTec.WinForms
 		{
 			if (m_Resolver != null && m_Resolver.OnKey (down, e))
 			{
-				HighlightEventArgs e2 = new HighlightEventArgs (HighlightModes.Immediate);
-				e2.Resolver = m_Resolver;
-				HighlightItem (source, e2, false);
+				HighlightEventArgs immediateArgs = new HighlightEventArgs (HighlightModes.Immediate);
+				immediateArgs.Resolver = m_Resolver;
+				HighlightItem (source, immediateArgs, false);
 			}
 		}
 

@@ -258,8 +258,8 @@ namespace DravoTec.WinForms
 				IAdornment border = frame.Border;
 				if (border != null)
 				{
-					Rectangle r2 = this.rcControl;
-					border.RecalcLayout(AdornmentItem.InsideBorder, ref this.rcControl, ref r2, 0);
+					Rectangle inner = this.rcControl;
+					border.RecalcLayout(AdornmentItem.InsideBorder, ref this.rcControl, ref inner, 0);
 				}
 			}
 			this.chart.ApplyRepaintFlags((RepaintFlags.Invalidate | RepaintFlags.Size));
@@ -367,10 +367,10 @@ namespace DravoTec.WinForms
 				chart.Extensions.Call(ExtensionHook.Mouse, IMouseXMethod.MouseDown, new object[] { e }))
 				return ;
 			IUIObject hit = GetObjectAt(e.X,e.Y);
-			HitTestEventArgs e2 = new HitTestEventArgs(e,this,hit);
+			HitTestEventArgs hitArgs = new HitTestEventArgs(e,this,hit);
 			int clicks = LayoutHelper.ClickCount(e);
-			chart.OnMouseDown(e2);
-			if (e2.Handled)
+			chart.OnMouseDown(hitArgs);
+			if (hitArgs.Handled)
 			    return;
 			chart.ReleaseHighlight(false);
 			if (pane != null)
@@ -406,9 +406,9 @@ namespace DravoTec.WinForms
 				chart.Extensions.Call(ExtensionHook.Mouse, IMouseXMethod.MouseUp, new object[] { e }))
 				return ;
 			tooltipActive = false;
-			HitTestEventArgs e2 = new HitTestEventArgs(e,this,currentHit);
-			chart.OnMouseUp(e2);
-			if (e2.Handled)
+			HitTestEventArgs hitArgs = new HitTestEventArgs(e,this,currentHit);
+			chart.OnMouseUp(hitArgs);
+			if (hitArgs.Handled)
 			    return;
 			if (currentHit == null)
 				return ;
@@ -446,9 +446,9 @@ namespace DravoTec.WinForms
 			}
 
 			tooltipActive = false;
-			HitTestEventArgs e2 = new HitTestEventArgs(e,this,trackObject as IHitTestElement);
-			chart.OnMouseMove(e2);
-			if (e2.Handled)
+			HitTestEventArgs hitArgs = new HitTestEventArgs(e,this,trackObject as IHitTestElement);
+			chart.OnMouseMove(hitArgs);
+			if (hitArgs.Handled)
 				return;
 			if (trackObject != null)
 			{

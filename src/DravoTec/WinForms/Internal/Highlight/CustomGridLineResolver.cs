@@ -9,11 +9,11 @@ namespace DravoTec.WinForms.Internal.Highlight
 	/// </summary>
 	public sealed class CustomGridLineResolver : AxisValueResolver, IHighlightResolver
 	{
-		CustomGridLine cgl;
+		CustomGridLine gridLine;
 		public CustomGridLineResolver(Chart chart, CustomGridLine gridLine)
 			: base(chart, gridLine.Axis, gridLine.Value, gridLine.Highlight.Condition, false)
 		{
-			this.cgl = gridLine;
+			this.gridLine = gridLine;
 		}
 
 		HighlightState IHighlightResolver.GetState(
@@ -21,7 +21,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 		{
 			if (itemType == HighlightType.CustomGridLine)
 			{
-				if (item == cgl) return HighlightState.Highlighted;
+				if (item == gridLine) return HighlightState.Highlighted;
 				return HighlightState.Dimmed;
 			}
 			return base.GetState(itemType, item);
@@ -29,14 +29,14 @@ namespace DravoTec.WinForms.Internal.Highlight
 
 		HighlightingEventArgs IHighlightResolver.GetHighlightingEventArgs()
 		{
-			return new HighlightingEventArgs(cgl);
+			return new HighlightingEventArgs(gridLine);
 		}
 
 		protected override int Series
 		{
 			get
 			{
-				return cgl.Highlight.Series;
+				return gridLine.Highlight.Series;
 			}
 		}
 	}
