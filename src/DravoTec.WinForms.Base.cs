@@ -368,9 +368,9 @@ namespace DravoTec.WinForms
             rectangle.Width += m_scaleInfo.m_zDesp;
             rectangle.Height += m_scaleInfo.m_zDesp;
             rectangle.Y -= m_scaleInfo.m_zDesp;
-            bool flag = rectangle.Contains(x, y);
+            bool inChart = rectangle.Contains(x, y);
             this.CreateDetectGraphics(x, y);
-            if (flag && (m_scaleInfo.m_dwTypeProp & Internal.GalleryProp.Axis) != 0)
+            if (inChart && (m_scaleInfo.m_dwTypeProp & Internal.GalleryProp.Axis) != 0)
             {
                 hitType = HitType.Between;
             }
@@ -383,11 +383,11 @@ namespace DravoTec.WinForms
                 m_penMarkerLeft = Pens.Black;
                 if ((m_dwTypeProp & Internal.GalleryProp.Axis) != 0)
                 {
-                    result = this.HitTestMarkers(flag, x, y);
+                    result = this.HitTestMarkers(inChart, x, y);
                 }
                 else
                 {
-                    result = this.FindHitObject(flag, x, y);
+                    result = this.FindHitObject(inChart, x, y);
                 }
                 m_penBorder.Dispose();
             }
