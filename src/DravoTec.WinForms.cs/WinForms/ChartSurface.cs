@@ -159,9 +159,9 @@ namespace DravoTec.WinForms
 		{
 			if (this.tooltipActive)
 				return null;
-			IUIObject o = this.GetObjectAt(position.X,position.Y);
-			string text = o.GetString(UIString.ToolTipText);
-			GetTipEventArgs args = new GetTipEventArgs(o, text );
+			IUIObject hit = this.GetObjectAt(position.X,position.Y);
+			string text = hit.GetString(UIString.ToolTipText);
+			GetTipEventArgs args = new GetTipEventArgs(hit, text );
 			chart.OnGetTip(args);
 			return args.Text;
 		}

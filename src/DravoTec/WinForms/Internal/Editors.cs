@@ -67,8 +67,7 @@ namespace DravoTec.WinForms.Internal {
 				InstanceDescriptor idesc = new InstanceDescriptor(ci, new object[] { ((Axis)value).Index });
 				return idesc;
 			}
-			object obj = base.ConvertTo(context, culture, value, destinationType);
-			return obj;
+			return base.ConvertTo(context, culture, value, destinationType);
 		}
 
 		/// <summary>
