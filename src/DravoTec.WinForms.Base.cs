@@ -249,11 +249,11 @@ namespace DravoTec.WinForms
             Pen pen = CreatePen(m_paintedChart.RealTime.LoopMarker, Internal.ElementColor.LoopMarker);
             if (m_scaleInfo.m_bHorizontal)
             {
-                this.b(pen, m_xyIndex, false);
+                this.DrawBackWallLine(pen, m_xyIndex, false);
             }
             else
             {
-                this.a(pen, m_xyIndex, false);
+                this.DrawSideWallLine(pen, m_xyIndex, false);
             }
             pen.Dispose();
         }

@@ -6,7 +6,7 @@ namespace DravoTec.WinForms
 {
 	internal sealed partial class SeriesMarkPainter : PaintMarkBase
 	{
-		private void SetProperty(GalleryProp dwTypeProp)
+		private void ApplyGalleryProp(GalleryProp dwTypeProp)
 		{
 			m_dwTypeProp = dwTypeProp;
 			m_bConnected = (m_dwTypeProp & GalleryProp.Connected) != 0;
@@ -46,20 +46,20 @@ namespace DravoTec.WinForms
 				m_galleryObject.ConnectedMarkers = m_connectedMarkers;
 			}
 		}
-		private void PaintHighlight(bool bMinor, bool bOnlyBase)
+		private void DrawZeroLines(bool bBack, bool bBefore)
 		{
-			if (bMinor || (bOnlyBase != ((m_axisY.Style & AxisStyles.GridFront) != 0)))
+			if (bBack || (bBefore != ((m_axisY.Style & AxisStyles.GridFront) != 0)))
 			{
 				if (m_axisY.ShouldBreakZero())
 				{
-					CalcCoord(bOnlyBase, 0.0, m_axisY, m_scaleInfo.m_bHorizontal, m_axisX.Line, true, HighlightState.Always);
+					DrawValueLine(bBefore, 0.0, m_axisY, m_scaleInfo.m_bHorizontal, m_axisX.Line, true, HighlightState.Always);
 				}
 			}
-			if (m_scaleInfo.m_bUseXData && (bMinor || (bOnlyBase != ((m_axisX.Style & AxisStyles.GridFront) != 0))))
+			if (m_scaleInfo.m_bUseXData && (bBack || (bBefore != ((m_axisX.Style & AxisStyles.GridFront) != 0))))
 			{
 				if (m_axisX.ShouldBreakZero())
 				{
-					CalcCoord(bOnlyBase, 0.0, m_axisX, !m_scaleInfo.m_bHorizontal, m_axisY.Line, true, HighlightState.Always);
+					DrawValueLine(bBefore, 0.0, m_axisX, !m_scaleInfo.m_bHorizontal, m_axisY.Line, true, HighlightState.Always);
 				}
 			}
 		}
@@ -67,46 +67,46 @@ namespace DravoTec.WinForms
 		// series (2D), after the series in front of them when the axis has its grid in front
 		private void PaintAxesBackground(bool show3D, bool before)
 		{
-			PaintHighlight(show3D && before, before);
+			DrawZeroLines(show3D && before, before);
 		}
-		public int CalcCoord(bool minor, double value, Axis axis, bool bNeg, Line line, bool bFade, HighlightState state)
+		public int DrawValueLine(bool bBack, double value, Axis axis, bool bVertical, Line line, bool bDraw, HighlightState state)
 		{
 			Pen pen = CreatePenWithDimming(line, state);
-			int x = axis.ValueToPixel(value);
-			if (!bNeg)
+			int pixel = axis.ValueToPixel(value);
+			if (!bVertical)
 			{
-				if (x < m_scaleInfo.m_rcChart.top || x > m_scaleInfo.m_rcChart.bottom)
+				if (pixel < m_scaleInfo.m_rcChart.top || pixel > m_scaleInfo.m_rcChart.bottom)
 				{
-					x = -1;
+					pixel = -1;
 				}
-				else if (bFade)
+				else if (bDraw)
 				{
-					DrawHighlight(pen, x, minor);
+					DrawBackWallLine(pen, pixel, bBack);
 				}
 			}
 			else
 			{
-				if (x < m_scaleInfo.m_rcChart.left || x > m_scaleInfo.m_rcChart.right)
+				if (pixel < m_scaleInfo.m_rcChart.left || pixel > m_scaleInfo.m_rcChart.right)
 				{
-					x = -1;
+					pixel = -1;
 				}
-				else if (bFade)
+				else if (bDraw)
 				{
-					PaintHighlightFade(pen, x, minor);
+					DrawSideWallLine(pen, pixel, bBack);
 				}
 			}
 			pen.Dispose();
-			return x;
+			return pixel;
 		}
-		public void DrawHighlight(Pen penMarker, int yV, bool bMinor)
+		public void DrawBackWallLine(Pen penMarker, int yV, bool bBack)
 		{
-			bool bRight = (m_scaleInfo.m_x3DSig >= 0) ? bMinor : !bMinor;
-			IEnumerator enum2 = new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? m_chart.Panes : null, m_scaleInfo).GetEnumerator();
+			bool bRight = (m_scaleInfo.m_x3DSig >= 0) ? bBack : !bBack;
+			IEnumerator enumerator = new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? m_chart.Panes : null, m_scaleInfo).GetEnumerator();
 			try
 			{
-				while (enum2.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					Rectangle r = (Rectangle)enum2.Current;
+					Rectangle r = (Rectangle)enumerator.Current;
 					if (!IsFlag(AttributesFlags.Show3D))
 					{
 						m_gx.DrawLine(penMarker, r.Left, yV, r.Right, yV);
@@ -114,7 +114,7 @@ namespace DravoTec.WinForms
 					else
 					{
 						int zV;
-						if (bMinor)
+						if (bBack)
 							zV = m_scaleInfo.m_zWall;
 						else if (m_scaleInfo.m_zWall == 0)
 							zV = m_scaleInfo.m_zMax;
@@ -128,49 +128,49 @@ namespace DravoTec.WinForms
 			}
 			finally
 			{
-				IDisposable disposable = enum2 as IDisposable;
+				IDisposable disposable = enumerator as IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
 		}
-		public void PaintHighlightFade(Pen penMarker, int yV, bool bMinor)
+		public void DrawSideWallLine(Pen penMarker, int xV, bool bBack)
 		{
-			IEnumerator enum2 = new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? null : m_chart.Panes, m_scaleInfo).GetEnumerator();
+			IEnumerator enumerator = new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? null : m_chart.Panes, m_scaleInfo).GetEnumerator();
 			try
 			{
-				while (enum2.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					Rectangle r = (Rectangle)enum2.Current;
+					Rectangle r = (Rectangle)enumerator.Current;
 					if (!IsFlag(AttributesFlags.Show3D))
 					{
-						m_gx.DrawLine(penMarker, yV, r.Top, yV, r.Bottom);
+						m_gx.DrawLine(penMarker, xV, r.Top, xV, r.Bottom);
 						continue;
 					}
 					int z0;
-					if (bMinor)
+					if (bBack)
 						z0 = m_scaleInfo.m_zWall;
 					else if (m_scaleInfo.m_zWall == 0)
 						z0 = m_scaleInfo.m_zMax;
 					else
 						z0 = 0;
-					m_engine3D.DrawLine(m_gx, penMarker, yV, r.Bottom, z0, yV, r.Top, z0);
-					bool bBottom = m_scaleInfo.HasFloor ? bMinor : !bMinor;
+					m_engine3D.DrawLine(m_gx, penMarker, xV, r.Bottom, z0, xV, r.Top, z0);
+					bool bBottom = m_scaleInfo.HasFloor ? bBack : !bBack;
 					int pt = bBottom ? r.Bottom : r.Top;
-					m_engine3D.DrawLine(m_gx, penMarker, yV, pt, 0, yV, pt, m_scaleInfo.m_zMax);
+					m_engine3D.DrawLine(m_gx, penMarker, xV, pt, 0, xV, pt, m_scaleInfo.m_zMax);
 				}
 			}
 			finally
 			{
-				IDisposable disposable = enum2 as IDisposable;
+				IDisposable disposable = enumerator as IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
 		}
-		public void PaintHighlight(Brush brush, Color line, double value1, double value2, Axis axis)
+		public void FillAxisRange(Brush brush, Color color, double value1, double value2, Axis axis)
 		{
 			double aMin;
 			double aMax;
@@ -179,7 +179,7 @@ namespace DravoTec.WinForms
 			value2 = AdornmentPainter.Range(value2, aMin, aMax);
 			if (value1 != value2)
 			{
-				m_engine3D.SelectColor(m_gx, brush, line, BorderEffect.None);
+				m_engine3D.SelectColor(m_gx, brush, color, BorderEffect.None);
 				int y1 = axis.ValueToPixel(value2);
 				int y2 = axis.ValueToPixel(value1) - 1;
 				if (axis.IsHorizontal(m_scaleInfo))
@@ -188,11 +188,11 @@ namespace DravoTec.WinForms
 				}
 				else
 				{
-					this.DrawHighlight(brush, y1, y2);
+					this.DrawWallPlanes(brush, y1, y2);
 				}
 			}
 		}
-		private void DrawHighlight(Brush brush, int y1, int y2)
+		private void DrawWallPlanes(Brush brush, int y1, int y2)
 		{
 			Point3D[] bottom = new Point3D[4];
 			Point3D[] top = new Point3D[4];
@@ -205,12 +205,12 @@ namespace DravoTec.WinForms
 			Pen pen = new Pen(brush);
 			try
 			{
-				IEnumerator enum2 = new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? m_chart.Panes : null, m_scaleInfo).GetEnumerator();
+				IEnumerator enumerator = new MarkRectangleEnumerable(m_scaleInfo.m_bHorizontal ? m_chart.Panes : null, m_scaleInfo).GetEnumerator();
 				try
 				{
-					while (enum2.MoveNext())
+					while (enumerator.MoveNext())
 					{
-						Rectangle r = (Rectangle)enum2.Current;
+						Rectangle r = (Rectangle)enumerator.Current;
 						bottom[0].x = bottom[3].x = r.Left + 1;
 						bottom[1].x = bottom[2].x = r.Right - 1;
 						m_engine3D.Polygon3D(m_gx, bottom, 4, brush, pen);
@@ -218,7 +218,7 @@ namespace DravoTec.WinForms
 				}
 				finally
 				{
-					IDisposable disposable = enum2 as IDisposable;
+					IDisposable disposable = enumerator as IDisposable;
 					if (disposable != null)
 					{
 						disposable.Dispose();
@@ -238,29 +238,17 @@ namespace DravoTec.WinForms
 			}
 		}
 		// names the axis, section and grid-line painters call the above by
-		public int PaintGridLine(bool minor, double value, Axis axis, bool bNeg, CustomGridLine gridLine, bool bFade, HighlightState state)
+		public int PaintGridLine(bool bBack, double value, Axis axis, bool bVertical, CustomGridLine gridLine, bool bDraw, HighlightState state)
 		{
-			return CalcCoord(minor, value, axis, bNeg, gridLine, bFade, state);
+			return DrawValueLine(bBack, value, axis, bVertical, gridLine, bDraw, state);
 		}
 		public void DrawAxisSection(Brush brush, Color line, double value1, double value2, Axis axis)
 		{
-			PaintHighlight(brush, line, value1, value2, axis);
+			FillAxisRange(brush, line, value1, value2, axis);
 		}
 		public void FillRectangle(Brush brush, Color line, double value1, double value2, Axis axis)
 		{
-			PaintHighlight(brush, line, value1, value2, axis);
-		}
-		public void a(Brush brush, Color line, double value1, double value2, Axis axis)
-		{
-			PaintHighlight(brush, line, value1, value2, axis);
-		}
-		public void a(Pen penMarker, int xV, bool bMinor)
-		{
-			PaintHighlightFade(penMarker, xV, bMinor);
-		}
-		public void b(Pen penMarker, int yV, bool bMinor)
-		{
-			DrawHighlight(penMarker, yV, bMinor);
+			FillAxisRange(brush, line, value1, value2, axis);
 		}
 	}
 }

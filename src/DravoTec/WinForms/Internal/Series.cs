@@ -21,7 +21,7 @@ namespace DravoTec.WinForms
 			if (m_modeHighlight != HighlightModes.None)
 				m_paintMultiMask |= MultiFlag.Color;
 
-			SetProperty(m_attributesThis.typeProp);
+			ApplyGalleryProp(m_attributesThis.typeProp);
 			m_bAxis = bAxis;
 
 			m_rcChart = (Rectangle) m_scaleInfo.m_rcChart;

@@ -291,7 +291,7 @@ namespace DravoTec.WinForms {
 				m_workAttributes = m_baseAttributes.Clone();
 				if(m_ownerChart.Series.ApplyAttributes(attIndex, m_workAttributes)) {
 					m_attributesThis = m_workAttributes;
-					SetProperty(m_attributesThis.typeProp);
+					ApplyGalleryProp(m_attributesThis.typeProp);
 				}
 			}
 
@@ -330,7 +330,7 @@ namespace DravoTec.WinForms {
 			if((m_flags & PaintMarkFlags.HighlightSeries) != 0)
 				DimOrHighlight(attIndex, -2, false);
 
-			SetProperty(m_attributesThis.typeProp);
+			ApplyGalleryProp(m_attributesThis.typeProp);
 
 			m_axisX = m_attributesThis.axisX;
 			m_axisY = m_attributesThis.axisY;

@@ -47,7 +47,7 @@ namespace DravoTec.WinForms
                 for (ix = sections.Count - 1; ix >= 0; ix--)
                 {
                     axesSec = sections[n];
-                    painter.a(painter.m_brushFill, painter.m_attributesThis.color, axesSec.From, axesSec.To, this);
+                    painter.FillAxisRange(painter.m_brushFill, painter.m_attributesThis.color, axesSec.From, axesSec.To, this);
                     if (painter.DetectCheck())
                         return axesSec;
                     n--;

@@ -28,7 +28,7 @@ namespace DravoTec.WinForms
                         position);
                 }
                 if (attributes.showGrid) {
-                    painter.b(attributes.penGrid, position, true);
+                    painter.DrawBackWallLine(attributes.penGrid, position, true);
                 }
             }
         }
@@ -44,13 +44,13 @@ namespace DravoTec.WinForms
                         (attributes.tickMark != TickMark.Outside) ? info.xyAxis - size - info.iDir : info.xyAxis);
                 }
                 if (attributes.showGrid) {
-                    painter.a(attributes.penGrid, position, true);
+                    painter.DrawSideWallLine(attributes.penGrid, position, true);
                 }
             }
         }
         private static void PaintWallLine(SeriesMarkPainter painter, Pen pen, int position, bool showGrid, ref AxisPaintInfo info, int size) {
             if (showGrid) {
-                painter.b(pen, position, info.back);
+                painter.DrawBackWallLine(pen, position, info.back);
             }
             ScaleInfoBase scaleInfo = painter.m_scaleInfo;
             if (info.nWall != 0) {
@@ -69,7 +69,7 @@ namespace DravoTec.WinForms
             }
             if (scaleInfo.HasFloor) {
                 if (showGrid) {
-                    painter.a(pen, position, info.back);
+                    painter.DrawSideWallLine(pen, position, info.back);
                 }
                 if (info.nWall == 0 || info.zAxis != scaleInfo.m_zWall) {
                     painter.m_engine3D.DrawLine(painter.m_gx, pen, position, info.xyAxis, info.zAxis, position, info.xyAxis + size - 1, info.zAxis);

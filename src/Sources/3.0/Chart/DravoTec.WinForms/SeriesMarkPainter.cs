@@ -83,7 +83,7 @@ namespace DravoTec.WinForms
             m_savedMultiMask = m_ctl.GlobalAttributes.multiMask;
             m_dwMultiMask = m_savedMultiMask;
 
-            SetProperty(m_attributes.typeProp);
+            ApplyGalleryProp(m_attributes.typeProp);
 
             PaneCollection panesCollection = ch.ShouldSerializePanes() && (m_dwTypeProp & GalleryProp.Axis) != 0 ? ch.Panes : null;
             this.m_panesCollection = panesCollection;
