@@ -51,7 +51,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Expands the macros of a label format for a series and point of the current chart.
 		/// </summary>
-		public static string a(string format, HitType hitType, int series, int point, GetInfoStringFlag flags)
+		public static string ExpandMacros(string format, HitType hitType, int series, int point, GetInfoStringFlag flags)
 		{
 			if (current == null || format == null)
 				return format;

@@ -94,7 +94,7 @@ namespace DravoTec.WinForms
             }
             if (m_attributesThis.pointLabels.format != null)
             {
-                text = LabelEventDispatcher.a(m_attributesThis.pointLabels.format,
+                text = LabelEventDispatcher.ExpandMacros(m_attributesThis.pointLabels.format,
                     HitType.LabelValue, m_currentSeries, m_currentPoint,
                     DravoTec.WinForms.Internal.GetInfoStringFlag.None);
             }
