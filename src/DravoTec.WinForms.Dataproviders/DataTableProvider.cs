@@ -12,11 +12,11 @@ namespace DravoTec.WinForms.DataProviders
 		private System.Collections.IEnumerator
 											itsEnumerator;
 		private System.Data.DataRowChangeEventHandler
-											dataRowChangeEventHandler;
+											dataRowDeletedEventHandler;
 		private System.Data.DataColumnChangeEventHandler
 											dataColumnChangeEventHandler;
 		private System.Data.DataRowChangeEventHandler
-											dataRowDeletedChangeEventHandler;
+											dataRowChangedEventHandler;
 		private event DravoTec.WinForms.Internal.DataChangedEventHandler
 											dataChangedHandler;
 
@@ -30,9 +30,9 @@ namespace DravoTec.WinForms.DataProviders
 		///
 		public DataTableProvider() : base()
 		{
-			dataRowChangeEventHandler = new System.Data.DataRowChangeEventHandler(ForwardDataDeletedEvent);
+			dataRowDeletedEventHandler = new System.Data.DataRowChangeEventHandler(ForwardDataDeletedEvent);
 			dataColumnChangeEventHandler = new System.Data.DataColumnChangeEventHandler(ForwardDataChangedEvent);
-			dataRowDeletedChangeEventHandler = new System.Data.DataRowChangeEventHandler(ForwardDataChangedEvent);
+			dataRowChangedEventHandler = new System.Data.DataRowChangeEventHandler(ForwardDataChangedEvent);
 
 			this.position = -1;
 		}
@@ -74,15 +74,15 @@ namespace DravoTec.WinForms.DataProviders
 		{
 			if (dataTable != null)
 			{
-				dataTable.RowDeleted -= dataRowChangeEventHandler;
+				dataTable.RowDeleted -= dataRowDeletedEventHandler;
 				dataTable.ColumnChanged -= dataColumnChangeEventHandler;
-				dataTable.RowChanged -= dataRowDeletedChangeEventHandler;
+				dataTable.RowChanged -= dataRowChangedEventHandler;
 			}
 			if (value != null)
 			{
-				value.RowDeleted += dataRowChangeEventHandler;
+				value.RowDeleted += dataRowDeletedEventHandler;
 				value.ColumnChanged += dataColumnChangeEventHandler;
-				value.RowChanged += dataRowDeletedChangeEventHandler;
+				value.RowChanged += dataRowChangedEventHandler;
 			}
 		}
 
