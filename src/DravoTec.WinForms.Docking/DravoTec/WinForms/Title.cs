@@ -83,9 +83,9 @@ namespace DravoTec.WinForms
 				m_lineAlignment = (StringAlignment)(object)serializer.Serialize("LineAlignment", m_lineAlignment, m_lineAlignmentDefault);
 				m_link = DravoTec.WinForms.Link.Load(serializer, m_link);
 
-				if (((int)serializer.Flags & 2) != 0)
+				if ((serializer.Flags & PersFlags.Running) != 0)
 				{
-					m_flags = (TitleFlags)AdornmentPainter.SerializeFlag(serializer, "PlotAreaOnly", (uint)m_flags, 1u, true, true);
+					m_flags = (TitleFlags)AdornmentPainter.SerializeFlag(serializer, "PlotAreaOnly", (uint)m_flags, (uint)TitleFlags.PlotAreaOnly, true, true);
 					m_flags = (TitleFlags)AdornmentPainter.SerializeFlag(serializer, "RichText", (uint)m_flags, (uint)TitleFlags.RichText, false, true);
 				}
 				else
@@ -267,10 +267,10 @@ namespace DravoTec.WinForms
 				m_bMonitorLostFocus = true;
 				c.Update();
 			}
-			oper_EditMode(c);
+			ShowEditBox(c);
 		}
 
-		private void oper_EditMode(Control panel)
+		private void ShowEditBox(Control panel)
 		{
 			bool bVertical = IsVertical;
 			TextBox box = new TextBox();
@@ -331,7 +331,7 @@ namespace DravoTec.WinForms
 			set { m_owner = value; }
 		}
 
-		internal void DrawElement(SeriesMarkPainter t, Rectangle[] tabRects, ref Rectangle rect, bool bMarginClipping, HighlightState highlight)
+		internal void DrawElement(SeriesMarkPainter painter, Rectangle[] tabRects, ref Rectangle rect, bool bMarginClipping, HighlightState highlight)
 		{
 			TitleFlags flag;
 			if (bMarginClipping)
@@ -339,12 +339,12 @@ namespace DravoTec.WinForms
 			else
 				flag = TitleFlags.Hidden | TitleFlags.MarginOnly;
 
-			IGraphicsEx gx = t.m_gx;
+			IGraphicsEx gx = painter.m_gx;
 			if ((m_flags & flag) != 0)
 				return;
 
 			Size size = MeasureSizeInternal(gx, true);
-			int bin = (int)m_dock;
+			int dockIndex = (int)m_dock;
 			bool bVertical = IsVertical;
 			Rectangle position;
 
@@ -357,19 +357,19 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				position = tabRects[bin];
+				position = tabRects[dockIndex];
 				switch (m_dock)
 				{
 					case DockArea.Left:
 					case DockArea.Right:
-						tabRects[bin].X += size.Width;
-						tabRects[bin].Width -= size.Width;
+						tabRects[dockIndex].X += size.Width;
+						tabRects[dockIndex].Width -= size.Width;
 						position.Width = size.Width;
 						break;
 					case DockArea.Top:
 					case DockArea.Bottom:
-						tabRects[bin].Y += size.Height;
-						tabRects[bin].Height -= size.Height;
+						tabRects[dockIndex].Y += size.Height;
+						tabRects[dockIndex].Height -= size.Height;
 						position.Height = size.Height;
 						break;
 				}
@@ -391,9 +391,9 @@ namespace DravoTec.WinForms
 
 			gx.CurrentObject = this;
 
-			if (t.m_bDetecting)
+			if (painter.m_bDetecting)
 			{
-				t.m_gx.FillRectangle(t.m_brushFill, position);
+				painter.m_gx.FillRectangle(painter.m_brushFill, position);
 			}
 			else
 			{
@@ -402,11 +402,11 @@ namespace DravoTec.WinForms
 
 				if (highlight == HighlightState.Dimmed)
 				{
-					colorBackground = t.DimmedColor(colorBackground);
-					colorText = t.DimmedColor(colorText);
+					colorBackground = painter.DimmedColor(colorBackground);
+					colorText = painter.DimmedColor(colorText);
 				}
 
-				if (t.IsStyle(ChartStyles.Monochrome))
+				if (painter.IsStyle(ChartStyles.Monochrome))
 				{
 					if (colorBackground != Color.Transparent)
 					{
@@ -425,20 +425,20 @@ namespace DravoTec.WinForms
 				}
 
 				m_position = position;
-				Draw(t, position, bVertical, colorText);
+				Draw(painter, position, bVertical, colorText);
 			}
 
 			gx.CurrentObject = null;
 		}
 
-		void Draw(SeriesMarkPainter t, Rectangle pos, bool bVertical, Color colorText)
+		void Draw(SeriesMarkPainter painter, Rectangle pos, bool bVertical, Color colorText)
 		{
 			if (string.IsNullOrEmpty(m_text))
 				return;
 
 			int indent = m_indent;
-			if (t.m_scaleInfo != null)
-				indent = t.m_scaleInfo.LogicalToPhysical(indent);
+			if (painter.m_scaleInfo != null)
+				indent = painter.m_scaleInfo.LogicalToPhysical(indent);
 			else if (m_ambientFrame != null)
 				indent = ((IAmbientDisplay)m_ambientFrame).LogicalToPhysical(indent);
 
@@ -474,18 +474,18 @@ namespace DravoTec.WinForms
 			else
 				angle = 0;
 
-			DrawTextStyles dt;
+			DrawTextStyles styles;
 			if (RichText)
-				dt = DrawTextStyles.WordBreak | DrawTextStyles.RichText;
+				styles = DrawTextStyles.WordBreak | DrawTextStyles.RichText;
 			else
-				dt = DrawTextStyles.WordBreak;
+				styles = DrawTextStyles.WordBreak;
 
-			DrawText dw = new DrawText(colorText, m_alignment, m_lineAlignment, dt, angle, true);
-			dw.DrawString(t.m_gx, Font, m_text, ref pos);
-			dw.Dispose();
+			DrawText drawText = new DrawText(colorText, m_alignment, m_lineAlignment, styles, angle, true);
+			drawText.DrawString(painter.m_gx, Font, m_text, ref pos);
+			drawText.Dispose();
 		}
 
-		Size MeasureSizeInternal(IGraphicsEx gx, bool bVertical)
+		Size MeasureSizeInternal(IGraphicsEx gx, bool bTranspose)
 		{
 			if (string.IsNullOrEmpty(m_text))
 				return Size.Empty;
@@ -497,7 +497,7 @@ namespace DravoTec.WinForms
 				size.Height += ((IAmbientDisplay)m_ambientFrame).LogicalToPhysical(m_sep);
 			}
 
-			if (bVertical && IsVertical)
+			if (bTranspose && IsVertical)
 				AdornmentPainter.Transpose(ref size);
 
 			return size;
