@@ -18,7 +18,7 @@ namespace DravoTec.WinForms.Internal
         private Point ptOrigin;
         private StreamFlags flags;
         private Rectangle rInsideRectangle;
-        private int iSpecial;
+        private int iIgnoreLayout;
         private DravoTec.WinForms.Title m_objToShow;
         private ArrayList m_bars;
 
@@ -124,11 +124,11 @@ namespace DravoTec.WinForms.Internal
         {
             get
             {
-                return iSpecial;
+                return iIgnoreLayout;
             }
             set
             {
-                iSpecial = value;
+                iIgnoreLayout = value;
             }
         }
 
@@ -333,7 +333,7 @@ namespace DravoTec.WinForms.Internal
             PaintBar paintBar = paintBarBase;
             info.adornment = adFrame;
             frameClient.GetAdornmentInfo(ref info.adornmentInfo);
-            Color c = info.adornmentInfo.clrBack;
+            Color clrBack = info.adornmentInfo.clrBack;
             IAdornment ad = info.adornmentInfo.adornmentBack;
             info.adornmentBack = ad;
 
@@ -351,7 +351,7 @@ namespace DravoTec.WinForms.Internal
 
                 if (adFrame == null)
                 {
-                    DravoTec.WinForms.AdornmentPainter.FillRectangle(ref info, ref rectBack, m_adBack, c);
+                    DravoTec.WinForms.AdornmentPainter.FillRectangle(ref info, ref rectBack, m_adBack, clrBack);
                 }
                 else if (fLineBorder)
                 {
@@ -363,14 +363,14 @@ namespace DravoTec.WinForms.Internal
                     }
                     info.adornmentInfo.ptOffset = info.adornmentInfo.rBack.Location;
                     info.paintBar |= PaintBar.LineBorder | PaintBar.ParentImage;
-                    DravoTec.WinForms.AdornmentPainter.FillRectangle(ref info, ref rectBack, m_adBack, c);
+                    DravoTec.WinForms.AdornmentPainter.FillRectangle(ref info, ref rectBack, m_adBack, clrBack);
                     info.paintBar &= ~(PaintBar.Contents | PaintBar.ParentImage);
                 }
             }
 
             if ((flags & StreamFlags.WriteAccess) != 0 || (paintBarBase & PaintBar.Border) != 0)
             {
-                info.adornmentInfo.clrBack = c;
+                info.adornmentInfo.clrBack = clrBack;
                 info.adornmentInfo.bNoBack = fLineBorder;
                 if (fLineBorder)
                 {
