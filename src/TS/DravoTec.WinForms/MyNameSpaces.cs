@@ -29,10 +29,10 @@ internal static class SerializationHelper
 		publicKeyToken = byteKey;
 		return publicKeyToken;
 	}
-	public static System.Type ResolveType(System.Reflection.Assembly ass, string typeName)
+	public static System.Type ResolveType(System.Reflection.Assembly assembly, string typeName)
 	{
 		// check standard naming
-		Type realType = ass.GetType(typeName);
+		Type realType = assembly.GetType(typeName);
 		if (realType != null)
 			return realType;
 
@@ -52,13 +52,13 @@ internal static class SerializationHelper
 		// unrecognized type
 		return null;
 	}
-	public static object CreateSerializedObject(Type type, EventHandler createDelegate, System.Reflection.Assembly ass)
+	public static object CreateSerializedObject(Type type, EventHandler createDelegate, System.Reflection.Assembly assembly)
 	{
 		// give a priority to external creation override
 		object obj;
 		if (createDelegate != null)
 		{
-			CreateSerializedObjectEventArgs e = new CreateSerializedObjectEventArgs(type, ass);
+			CreateSerializedObjectEventArgs e = new CreateSerializedObjectEventArgs(type, assembly);
 			createDelegate(null, e);
 			obj = e.Object;
 			if (obj != null)
@@ -102,21 +102,21 @@ internal static class SerializationHelper
 		throw new TypeLoadException(Chart.FormatResource(
 			"ErrSerializeClass", new object[] { type.ToString() }));
 	}
-	public static System.Type FindGalleryType(System.Type type, object proc, System.Reflection.Assembly ass, string shortName, string namespaceName)
+	public static System.Type FindGalleryType(System.Type type, object proc, System.Reflection.Assembly assembly, string shortName, string namespaceName)
 	{
 		Type[] classList = new Type[] {
 			typeof(DravoTec.WinForms.Galleries.Bar),
 			typeof(DravoTec.WinForms.Internal.IGalleryType) };
 		int i = 0, maxPass = classList.Length;
 		shortName = shortName.Replace("$", "+");
-		type = ass.GetType(namespaceName + shortName);
+		type = assembly.GetType(namespaceName + shortName);
 		// class not found directly
 		while (i < maxPass && null == type)
 		{
 			Type refType = classList[i++];
-			ass = refType.Assembly;
+			assembly = refType.Assembly;
 			namespaceName = refType.Namespace;
-			type = ass.GetType(namespaceName + shortName);
+			type = assembly.GetType(namespaceName + shortName);
 		}
 		if (null == type && null != proc)
 			type = proc.GetType();
@@ -126,10 +126,10 @@ internal static class SerializationHelper
 	{
 		// work with full name
 		int index = assemblyName.IndexOf(',');
-		string s = assemblyName;
+		string shortName = assemblyName;
 		if (index != -1)
-			s = assemblyName.Substring(0, index);
-		switch (s)
+			shortName = assemblyName.Substring(0, index);
+		switch (shortName)
 		{
 			case "mscorlib":
 				return typeof(int).Assembly;
@@ -138,11 +138,11 @@ internal static class SerializationHelper
 			case "System.Windows.Forms":
 				return typeof(System.Windows.Forms.BorderStyle).Assembly;
 		}
-		s = SerializationHelper.NormalizeChartName(s);
+		shortName = SerializationHelper.NormalizeChartName(shortName);
 		if (keepFullName && index != -1)
-			assemblyName = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1}", s, assemblyName.Substring(index));
+			assemblyName = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1}", shortName, assemblyName.Substring(index));
 		else
-			assemblyName = s;
+			assemblyName = shortName;
 		// create assembly
 		AssemblyName an = new AssemblyName(assemblyName);
 		an.SetPublicKeyToken(SerializationHelper.GetPublicKeyToken());
@@ -190,10 +190,10 @@ internal static class SerializationHelper
 			return true;
 		}
 		// try with delegation
-		System.Reflection.MethodInfo add = obj.GetType().GetMethod("Clear");
-		if (null != add)
+		System.Reflection.MethodInfo clear = obj.GetType().GetMethod("Clear");
+		if (null != clear)
 		{
-			add.Invoke(obj, System.Reflection.BindingFlags.Default, null, new Object[] { }, null);
+			clear.Invoke(obj, System.Reflection.BindingFlags.Default, null, new Object[] { }, null);
 			return true;
 		}
 		return false;
@@ -246,99 +246,99 @@ namespace DravoTec.WinForms
 			flags = persFlags;
 			objectCache = new ObjectIdCache();
 		}
-		public bool Serialize(string v, ref bool b, bool d)
+		public bool Serialize(string name, ref bool value, bool defaultValue)
 		{
 			// restore the default value
-			b = d;
+			value = defaultValue;
 			return true;
 		}
 		#region IPersistBase Members
-		bool IPersistBase.Serialize(string v, ref int i, int d)
+		bool IPersistBase.Serialize(string name, ref int value, int defaultValue)
 		{
-			i = d;
+			value = defaultValue;
 			return true;
 		}
-		bool IPersistBase.Serialize(string v, ref short i, short d)
+		bool IPersistBase.Serialize(string name, ref short value, short defaultValue)
 		{
-			i = d;
+			value = defaultValue;
 			return true;
 		}
-		bool IPersistBase.Serialize(string v, ref double f, double d)
+		bool IPersistBase.Serialize(string name, ref double value, double defaultValue)
 		{
-			f = d;
+			value = defaultValue;
 			return true;
 		}
-		bool IPersistBase.Serialize(string v, ref float f, float d)
+		bool IPersistBase.Serialize(string name, ref float value, float defaultValue)
 		{
-			f = d;
+			value = defaultValue;
 			return true;
 		}
-		public bool Serialize(string v, ref string s)
+		public bool Serialize(string name, ref string value)
 		{
 			// restore to defaults unless the flag is set
 			if ((flags & DravoTec.WinForms.Internal.PersFlags.AutoPersist) == 0)
-				s = null;
+				value = null;
 			return true;
 		}
-		bool IPersistBase.Serialize(string v, ref System.Drawing.Color c)
+		bool IPersistBase.Serialize(string name, ref System.Drawing.Color value)
 		{
 			// return to defaults
-			c = System.Drawing.Color.Empty;
+			value = System.Drawing.Color.Empty;
 			return true;
 		}
-		bool IPersistBase.Serialize(string v, ref System.Drawing.Point p)
+		bool IPersistBase.Serialize(string name, ref System.Drawing.Point value)
 		{
 			// return to defaults
-			p = System.Drawing.Point.Empty;
+			value = System.Drawing.Point.Empty;
 			return true;
 		}
-		bool IPersistBase.Serialize(string v, ref System.Drawing.Font f)
+		bool IPersistBase.Serialize(string name, ref System.Drawing.Font value)
 		{
 			// clear the font
-			f = null;
+			value = null;
 			return true;
 		}
-		bool IPersistBase.Serialize(string v, ref System.Drawing.Image i)
+		bool IPersistBase.Serialize(string name, ref System.Drawing.Image value)
 		{
 			return true;
 		}
-		public System.Enum SerializeEnum(string v, System.Enum e1, System.Enum e2)
+		public System.Enum SerializeEnum(string name, System.Enum value, System.Enum defaultValue)
 		{
 			// return the default value
-			return e2;
+			return defaultValue;
 		}
-		System.Enum IPersistBase.Serialize(string v, System.Enum e1, System.Enum e2)
+		System.Enum IPersistBase.Serialize(string name, System.Enum value, System.Enum defaultValue)
 		{
-			return this.SerializeEnum(v, e1, e2);
+			return this.SerializeEnum(name, value, defaultValue);
 		}
 		#endregion
-		public object Serialize(string v, object o, string s, DravoTec.WinForms.Internal.ObjFlags f)
+		public object Serialize(string name, object value, string typeName, DravoTec.WinForms.Internal.ObjFlags objFlags)
 		{
-			if (null == o)
+			if (null == value)
 				return null;
 			// objects already visited are returned as they were
-			object known = objectCache.GetObject((long)o.GetHashCode());
+			object known = objectCache.GetObject((long)value.GetHashCode());
 			if (null != known)
 				return known;
-			if ((f & DravoTec.WinForms.Internal.ObjFlags.NoWrapper) != 0)
+			if ((objFlags & DravoTec.WinForms.Internal.ObjFlags.NoWrapper) != 0)
 			{
-				System.Collections.IEnumerable e = o as System.Collections.IEnumerable;
-				if (null != e)
+				System.Collections.IEnumerable items = value as System.Collections.IEnumerable;
+				if (null != items)
 				{
-					foreach (System.Object sub in e)
+					foreach (System.Object item in items)
 					{
 						// maybe process subtypes - which can be arrays for example
-						Serialize(v, sub, (string)null, 0);
+						Serialize(name, item, (string)null, 0);
 					}
 				}
 			}
-			objectCache.SetObject(o, (long)o.GetHashCode());
+			objectCache.SetObject(value, (long)value.GetHashCode());
 			// special handling for Persistable objects
-			DravoTec.WinForms.Internal.IPersistable ip = o as DravoTec.WinForms.Internal.IPersistable;
-			if (null != ip)
-				ip.Serialize(false, this);
+			DravoTec.WinForms.Internal.IPersistable persistable = value as DravoTec.WinForms.Internal.IPersistable;
+			if (null != persistable)
+				persistable.Serialize(false, this);
 			// just return it
-			return o;
+			return value;
 		}
 		#region IPersistBase Members
 		DravoTec.WinForms.Internal.PersFlags DravoTec.WinForms.Internal.IPersistBase.Flags
