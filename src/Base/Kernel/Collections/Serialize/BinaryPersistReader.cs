@@ -35,84 +35,84 @@ namespace DravoTec.WinForms
 		//
 		// Summary:
 		//     Reads a bool value from the input stream.
-		public bool Serialize(String name, ref bool ret, bool def)
+		public bool Serialize(String name, ref bool value, bool defaultValue)
 		{
-			ret = m_reader.ReadBoolean();
+			value = m_reader.ReadBoolean();
 			return true;
 		}
 
-		bool IPersistBase.Serialize(String name, ref int ret, int def)
+		bool IPersistBase.Serialize(String name, ref int value, int defaultValue)
 		{
-			ret = m_reader.ReadInt32();
+			value = m_reader.ReadInt32();
 			return true;
 		}
 
-		bool IPersistBase.Serialize(String name, ref short ret, short def)
+		bool IPersistBase.Serialize(String name, ref short value, short defaultValue)
 		{
-			ret = m_reader.ReadInt16();
+			value = m_reader.ReadInt16();
 			return true;
 		}
 
-		bool IPersistBase.Serialize(String name, ref double ret, double def)
+		bool IPersistBase.Serialize(String name, ref double value, double defaultValue)
 		{
-			ret = m_reader.ReadDouble();
+			value = m_reader.ReadDouble();
 			return true;
 		}
 
-		bool IPersistBase.Serialize(String name, ref float ret, float def)
+		bool IPersistBase.Serialize(String name, ref float value, float defaultValue)
 		{
-			ret = m_reader.ReadSingle();
+			value = m_reader.ReadSingle();
 			return true;
 		}
 
 		//
 		// Summary:
 		//     Reads a string value from the input stream.
-		public bool Serialize(String name, ref String ret)
+		public bool Serialize(String name, ref String value)
 		{
 			if (m_reader.ReadByte() == 0)
 			{
-				ret = null;
+				value = null;
 			}
 			else
 			{
-				ret = m_reader.ReadString();
+				value = m_reader.ReadString();
 			}
 			return true;
 		}
 
-		bool IPersistBase.Serialize(String name, ref Color ret)
+		bool IPersistBase.Serialize(String name, ref Color value)
 		{
-			ret = (Color)ReadObject(ret, "A", ObjFlags.None, 0);
+			value = (Color)ReadObject(value, "A", ObjFlags.None, 0);
 			return true;
 		}
 
-		bool IPersistBase.Serialize(String name, ref Point ret)
+		bool IPersistBase.Serialize(String name, ref Point value)
 		{
-			ret.X = m_reader.ReadInt32();
-			ret.Y = m_reader.ReadInt32();
+			value.X = m_reader.ReadInt32();
+			value.Y = m_reader.ReadInt32();
 			return true;
 		}
 
-		bool IPersistBase.Serialize(String name, ref Image img)
+		bool IPersistBase.Serialize(String name, ref Image value)
 		{
 			int length = m_reader.ReadInt32();
-			if (img != null)
+			if (value != null)
 			{
-				img.Dispose();
-				img = null;
+				value.Dispose();
+				value = null;
 			}
 			if (length != 0)
 			{
 				byte[] buffer = new byte[length];
 				m_reader.Read(buffer, 0, length);
 				MemoryStream strm = new MemoryStream(buffer);
-				img = Image.FromStream(strm);
+				value = Image.FromStream(strm);
 			}
 			return true;
 		}
 
-		bool IPersistBase.Serialize(String name, ref Font font)
+		bool IPersistBase.Serialize(String name, ref Font value)
 		{
 			long id;
 			bool isNew;
@@ -124,39 +124,39 @@ namespace DravoTec.WinForms
 				float size = 8f;
 				FontStyle style = FontStyle.Regular;
 				((IPersistBase)this).Serialize(name, ref count, 1);
-				string[] sl = new string[count];
+				string[] names = new string[count];
 				for (int i = 0; i < count; i++)
 				{
 					string s = null;
 					Serialize(name, ref s);
-					sl[i] = s;
+					names[i] = s;
 				}
 				((IPersistBase)this).Serialize(name, ref size, 8f);
 				style = (FontStyle)ReadEnum(name, style, System.Drawing.FontStyle.Regular);
-				font = new Font(sl[0], size, style, GraphicsUnit.Point);
-				m_identifier.SetObject(font, id);
+				value = new Font(names[0], size, style, GraphicsUnit.Point);
+				m_identifier.SetObject(value, id);
 				return true;
 			}
-			font = (Font)obj;
+			value = (Font)obj;
 			return false;
 		}
 
 		//
 		// Summary:
 		//     Reads an Enum value from the input stream.
-		public Enum ReadEnum(string name, Enum ret, Enum def)
+		public Enum ReadEnum(string name, Enum value, Enum defaultValue)
 		{
-			ulong value;
-			if (Enum.GetUnderlyingType(ret.GetType()) == typeof(int))
-				value = m_reader.ReadUInt32();
+			ulong enumValue;
+			if (Enum.GetUnderlyingType(value.GetType()) == typeof(int))
+				enumValue = m_reader.ReadUInt32();
 			else
-				value = m_reader.ReadUInt64();
-			return (Enum)Enum.ToObject(ret.GetType(), value);
+				enumValue = m_reader.ReadUInt64();
+			return (Enum)Enum.ToObject(value.GetType(), enumValue);
 
 		}
-		Enum IPersistBase.Serialize(string name, Enum ret, Enum def)
+		Enum IPersistBase.Serialize(string name, Enum value, Enum defaultValue)
 		{
-			return ReadEnum(name, ret, def);
+			return ReadEnum(name, value, defaultValue);
 		}
 
 		//
@@ -193,7 +193,7 @@ namespace DravoTec.WinForms
 
 			if (root != null)
 			{
-				this.Read(root.GetType());
+				this.SetRootType(root.GetType());
 			}
 
 			// Read the magic key.
@@ -214,7 +214,7 @@ namespace DravoTec.WinForms
 		}
 		#endregion
 
-		private bool Read(Type type)
+		private bool SetRootType(Type type)
 		{
 			if (type == null)
 				return false;
@@ -306,13 +306,13 @@ namespace DravoTec.WinForms
 					{
 						if (value == null)
 						{
-							Type[] tl = asm.GetTypes();
-							for (int i = 0; i < tl.Length; i++)
+							Type[] types = asm.GetTypes();
+							for (int i = 0; i < types.Length; i++)
 							{
-								Type t = tl[i];
-								if (t.FullName == fullName)
+								Type candidate = types[i];
+								if (candidate.FullName == fullName)
 								{
-									ret = t;
+									ret = candidate;
 									break;
 								}
 							}
@@ -355,10 +355,10 @@ namespace DravoTec.WinForms
 		// read a object type information from stream
 		private Type ReadTypeInfo()
 		{
-			bool b;
+			bool isNew;
 			long id;
 
-			return ReadType(null, null, out b, out id);
+			return ReadType(null, null, out isNew, out id);
 		}
 
 		private void ReadItems(object obj, ObjFlags flags)
@@ -439,12 +439,12 @@ namespace DravoTec.WinForms
 			int len;
 			TypeCode type;
 			Type t;
-			ObjFlags key;
+			ObjFlags itemFlags;
 
 			if ((flags & ObjFlags.BindReadonly) != 0)
-				key = ObjFlags.BindReadonly;
+				itemFlags = ObjFlags.BindReadonly;
 			else
-				key = ObjFlags.None;
+				itemFlags = ObjFlags.None;
 
 			if (m_reader.ReadBoolean())
 			{
@@ -495,7 +495,7 @@ namespace DravoTec.WinForms
 					object value = null;
 					if (((persFlags & PersFlags.SerializeCollection) != 0) && (array != null) && (i2 < array.Length))
 						value = array.GetValue(i2);
-					ret.SetValue(ReadValue(value, null, TypeCode.Empty, true, key), i2);
+					ret.SetValue(ReadValue(value, null, TypeCode.Empty, true, itemFlags), i2);
 				}
 			}
 			return ret;
@@ -503,8 +503,8 @@ namespace DravoTec.WinForms
 
 		private Color ReadColor()
 		{
-			short sl = m_reader.ReadInt16();
-			switch (sl)
+			short colorCode = m_reader.ReadInt16();
+			switch (colorCode)
 			{
 				case (short)-2:
 					{
@@ -521,7 +521,7 @@ namespace DravoTec.WinForms
 						return Color.FromArgb(a, r, g, b);
 					}
 			}
-			return Color.FromKnownColor((KnownColor)sl);
+			return Color.FromKnownColor((KnownColor)colorCode);
 		}
 
 		private Point ReadPoint()
@@ -567,8 +567,8 @@ namespace DravoTec.WinForms
 			else
 			{
 				bool bind = (flags & ObjFlags.BindReadonly) != 0;
-				EventHandler eh = bind ? createObjectDelegate : null;
-				obj = SerializationHelper.CreateSerializedObject(type, eh, m_assembly);
+				EventHandler createDelegate = bind ? createObjectDelegate : null;
+				obj = SerializationHelper.CreateSerializedObject(type, createDelegate, m_assembly);
 				if (obj == null)
 					obj = original;
 			}
@@ -586,10 +586,10 @@ namespace DravoTec.WinForms
 			{
 				case 0:
 					{
-						IPersistable ip = obj as IPersistable;
-						if (ip != null)
+						IPersistable persistable = obj as IPersistable;
+						if (persistable != null)
 						{
-							ip.Serialize(false, this);
+							persistable.Serialize(false, this);
 						}
 						break;
 					}
@@ -626,9 +626,9 @@ namespace DravoTec.WinForms
 					case 0: // Enum
 						{
 							Type enumType;
-							bool b;
-							long l;
-							enumType = ReadType(value, null, out b, out l);
+							bool isNew;
+							long id;
+							enumType = ReadType(value, null, out isNew, out id);
 							return Enum.ToObject(enumType, ReadValue(null, name, TypeCode.Empty, true, flags));
 						}
 					case 1:
@@ -706,8 +706,8 @@ namespace DravoTec.WinForms
 					}
 				case TypeCode.DateTime:
 					{
-						double d2 = m_reader.ReadDouble();
-						return AdornmentPainter.DoubleToDate(d2);
+						double dateValue = m_reader.ReadDouble();
+						return AdornmentPainter.DoubleToDate(dateValue);
 					}
 				case TypeCode.String:
 					{
