@@ -121,8 +121,8 @@ namespace DravoTec.WinForms
             if ( zoom.Handled )
                 return;
             Axis[] all;
-            Axis ax;
-            double v, v1;
+            Axis axis;
+            double from, to;
             if ( this.engine.m_bHorizontal )  {
                 AdornmentPainter.Swap( ref x1, ref y1 );
                 AdornmentPainter.Swap( ref x2, ref y2 );
@@ -141,21 +141,21 @@ namespace DravoTec.WinForms
             BeginUpdate();
             all = this.GetAllAxes( true );
             for ( int a = 0; a < all.Length; a++ ) {
-                ax = all[ a ];
-                if ( ax == null )
+                axis = all[ a ];
+                if ( axis == null )
                     continue;
-                if ( ax.YAxis ) {
-                    v = ax.PixelToValue( y2 );
-                    v1 = ax.PixelToValue( y1 );
+                if ( axis.YAxis ) {
+                    from = axis.PixelToValue( y2 );
+                    to = axis.PixelToValue( y1 );
                 } else { 
-                    v = ax.PixelToValue( x1 );
-                    v1 = ax.PixelToValue( x2 );
-                    if ( !this.engine.m_bUseXData && !ax.LabelsFormat.IsDateTime ) {
-                        v = GeometryHelper.CeilingWithTolerance( v );
-                        v1 = GeometryHelper.FloorWithTolerance( v1 );
+                    from = axis.PixelToValue( x1 );
+                    to = axis.PixelToValue( x2 );
+                    if ( !this.engine.m_bUseXData && !axis.LabelsFormat.IsDateTime ) {
+                        from = GeometryHelper.CeilingWithTolerance( from );
+                        to = GeometryHelper.FloorWithTolerance( to );
                     }
                 }
-                ax.Zoom( v, v1 );
+                axis.Zoom( from, to );
             }
             EndUpdate();
             this.OnUserZoom( EventArgs.Empty );
@@ -250,21 +250,21 @@ namespace DravoTec.WinForms
         public object GalleryAttributes { 
             get { return this.globalAttributes.GalleryType; }
             set { 
-                DravoTec.WinForms.Internal.IGalleryType gt = null;
-                int g;
-                int ss;
+                DravoTec.WinForms.Internal.IGalleryType galleryType = null;
+                int gallery;
+                int subType;
                 if ( typeof( Gallery ).IsInstanceOfType( value ) ) 
                     this.Gallery = ( Gallery )value;
                 else {
-                    gt  = value as DravoTec.WinForms.Internal.IGalleryType;
-                    if ( gt != null ) {
-                        g = this.Extensions.GetGalleryIndex( gt );
-                        if ( g != 0 )
-                            ss = 0;
+                    galleryType  = value as DravoTec.WinForms.Internal.IGalleryType;
+                    if ( galleryType != null ) {
+                        gallery = this.Extensions.GetGalleryIndex( galleryType );
+                        if ( gallery != 0 )
+                            subType = 0;
                         else
-                            g = this.extensions.GetGalleryInfo( gt, out ss );
+                            gallery = this.extensions.GetGalleryInfo( galleryType, out subType );
                         this.globalAttributes.WarnOfGalleryChange = false;
-                        this.globalAttributes.ApplyGalleryType( ( Gallery )g, ss, gt, value as DravoTec.WinForms.Internal.IGalleryTypeEx, false );
+                        this.globalAttributes.ApplyGalleryType( ( Gallery )gallery, subType, galleryType, value as DravoTec.WinForms.Internal.IGalleryTypeEx, false );
                         this.globalAttributes.WarnOfGalleryChange = true;
                         this.RequestRepaint( DravoTec.WinForms.Internal.RepaintFlags.DataGrid | DravoTec.WinForms.Internal.RepaintFlags.Legend | DravoTec.WinForms.Internal.RepaintFlags.ToolBar | DravoTec.WinForms.Internal.RepaintFlags.Titles );
                         this.ApplyRepaintFlags( DravoTec.WinForms.Internal.RepaintFlags.Axes | DravoTec.WinForms.Internal.RepaintFlags.Titles | DravoTec.WinForms.Internal.RepaintFlags.ToolBar | DravoTec.WinForms.Internal.RepaintFlags.Legend | DravoTec.WinForms.Internal.RepaintFlags.DataGrid | DravoTec.WinForms.Internal.RepaintFlags.InvalidateControl | DravoTec.WinForms.Internal.RepaintFlags.InvalidatePlotArea | DravoTec.WinForms.Internal.RepaintFlags.SoftLayout | DravoTec.WinForms.Internal.RepaintFlags.HardLayout | DravoTec.WinForms.Internal.RepaintFlags.SoftData | DravoTec.WinForms.Internal.RepaintFlags.HardData );
