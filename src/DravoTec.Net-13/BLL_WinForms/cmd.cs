@@ -28,7 +28,7 @@ namespace DravoTec.WinForms
             this.chart = owner;
             this.ambient = owner;
             ICommandCollection commands = this.chart.Commands;
-            commands.CommandEvent += new CommandEventHandler(this.OnCommandEvent2);
+            commands.CommandEvent += new CommandEventHandler(this.OnCommandEvent);
             commands.MeasureItem += new MeasureItemCmdEventHandler(this.OnMeasureItem);
             this.AttachDrawItem(commands);
         }
@@ -47,38 +47,38 @@ namespace DravoTec.WinForms
                 axis = this.chart.AxisX;
                 id = CommandId.AxisXGrid;
             }
-            bool flag2 = (this.ambient.GlobalAttributes.typeProp & GalleryProp.Axis) != 0;
+            bool hasAxes = (this.ambient.GlobalAttributes.typeProp & GalleryProp.Axis) != 0;
             Command commandFromIndex = commands.GetCommandFromIndex((int) id - 0x7300);
             commandFromIndex.Checked = axis.Grids.Major.Visible;
-            commandFromIndex.Enabled = flag2;
+            commandFromIndex.Enabled = hasAxes;
             id++;
             commandFromIndex = commands.GetCommandFromIndex((int) id - 0x7300);
             commandFromIndex.Checked = axis.Grids.Interlaced;
-            commandFromIndex.Enabled = flag2;
+            commandFromIndex.Enabled = hasAxes;
             id++;
             commandFromIndex = commands.GetCommandFromIndex((int) id - 0x7300);
             commandFromIndex.Checked = axis.Visible;
-            commandFromIndex.Enabled = flag2;
+            commandFromIndex.Enabled = hasAxes;
             id++;
             commandFromIndex = commands.GetCommandFromIndex((int) id - 0x7300);
             commandFromIndex.Checked = (axis.Style & AxisStyles.HideText) == 0;
-            commandFromIndex.Enabled = flag2;
+            commandFromIndex.Enabled = hasAxes;
             id++;
             commandFromIndex = commands.GetCommandFromIndex((int) id - 0x7300);
             commandFromIndex.Checked = axis.LabelAngle != 0;
-            commandFromIndex.Enabled = flag2;
+            commandFromIndex.Enabled = hasAxes;
             id++;
             commandFromIndex = commands.GetCommandFromIndex((int) id - 0x7300);
             commandFromIndex.Checked = (axis.Style & AxisStyles.Show2Levels) != 0;
-            commandFromIndex.Enabled = flag2;
+            commandFromIndex.Enabled = hasAxes;
         }
 
         internal static bool SetDockableBarChecked(ICommandCollection commands, IDockableBar bar, CommandId id)
         {
             Command commandFromIndex = commands.GetCommandFromIndex((int) id - 0x7300);
-            bool flag = ChartCommands.IsBarVisible(bar);
-            commandFromIndex.Checked = flag;
-            return flag;
+            bool visible = ChartCommands.IsBarVisible(bar);
+            commandFromIndex.Checked = visible;
+            return visible;
         }
 
         internal void UpdateCommandStates(RepaintFlags flags)
@@ -106,23 +106,23 @@ namespace DravoTec.WinForms
                     command.Checked = true;
                 }
             }
-            bool flag = (this.ambient.GlobalAttributes.typeProp & GalleryProp.Axis) != 0;
+            bool hasAxes = (this.ambient.GlobalAttributes.typeProp & GalleryProp.Axis) != 0;
             if ((flags & RepaintFlags.Specific) != RepaintFlags.NoRepaint)
             {
                 command = commandCollection.GetCommandFromIndex(0x19);
                 command.Enabled = this.chart.IsChangeAllowed(AllowChanges.Fonts);
-                bool flag2 = this.chart.IsChangeAllowed(AllowChanges.Clipboard);
+                bool allowed = this.chart.IsChangeAllowed(AllowChanges.Clipboard);
                 command = commandCollection.GetCommandFromIndex(0x11);
-                command.Enabled = flag2;
-                flag2 = this.chart.IsChangeAllowed(AllowChanges.Print);
+                command.Enabled = allowed;
+                allowed = this.chart.IsChangeAllowed(AllowChanges.Print);
                 command = commandCollection.GetCommandFromIndex(2);
-                command.Enabled = flag2;
+                command.Enabled = allowed;
                 command = commandCollection.GetCommandFromIndex(3);
-                command.Enabled = flag2;
+                command.Enabled = allowed;
                 command = commandCollection.GetCommandFromIndex(0x68);
-                command.Enabled = flag2;
+                command.Enabled = allowed;
                 command = commandCollection.GetCommandFromIndex(4);
-                command.Enabled = flag2;
+                command.Enabled = allowed;
                 command = commandCollection.GetCommandFromIndex(0x3d + (int) this.chart.AllSeries.Stacked);
                 command.Checked = true;
                 command = commandCollection.GetCommandFromIndex(0x40 + (int) this.chart.AxesStyle);
@@ -132,9 +132,9 @@ namespace DravoTec.WinForms
                 command = commandCollection.GetCommandFromIndex(0x4d);
                 command.Checked = this.chart.Antialiasing;
                 command = commandCollection.GetCommandFromIndex(0x52);
-                command.Enabled = flag;
+                command.Enabled = hasAxes;
                 command = commandCollection.GetCommandFromIndex(0x5f);
-                command.Enabled = flag;
+                command.Enabled = hasAxes;
                 command = commandCollection.GetCommandFromIndex(0x1a);
                 command.Checked = this.ambient.GlobalAttributes.pointLabels.visible;
                 SetDockableBarChecked(commandCollection, (this.chart.ShouldSerializeToolBar() ? ((IDockableBar) this.chart.ToolBar) : null), CommandId.ToolBar);
@@ -161,16 +161,16 @@ namespace DravoTec.WinForms
                 if (this.chart.AxisX.LabelsFormat.IsDate)
                 {
                     double compactedBy = this.chart.Data.CompactedBy;
-                    int num = 0;
+                    int compactIndex = 0;
                     for (int i = 0; i < this.compactSteps.Length; i++)
                     {
                         if (this.compactSteps[i] >= compactedBy)
                         {
-                            num = i;
+                            compactIndex = i;
                             break;
                         }
                     }
-                    command = commandCollection.GetCommandFromIndex(0x77 + num);
+                    command = commandCollection.GetCommandFromIndex(0x77 + compactIndex);
                     command.Checked = true;
                 }
             }
@@ -180,15 +180,15 @@ namespace DravoTec.WinForms
                 command = commandCollection.GetCommandFromIndex(5);
                 command.Checked = enabled;
                 command.Enabled = ((this.ambient.GlobalAttributes.typeProp & GalleryProp.No3D) == 0) && this.chart.IsChangeAllowed(AllowChanges.View3D);
-                bool flag4 = enabled && this.chart.IsChangeAllowed(AllowChanges.Rotate) && ((this.ambient.GlobalAttributes.typeProp & (GalleryProp.No3D | GalleryProp.No3DView)) == 0);
+                bool canRotate = enabled && this.chart.IsChangeAllowed(AllowChanges.Rotate) && ((this.ambient.GlobalAttributes.typeProp & (GalleryProp.No3D | GalleryProp.No3DView)) == 0);
                 command = commandCollection.GetCommandFromIndex(0x51);
-                command.Enabled = flag4;
+                command.Enabled = canRotate;
                 command.Checked = this.chart.View3D.Rotated;
-                flag4 &= this.chart.View3D.Rotated;
+                canRotate &= this.chart.View3D.Rotated;
                 command = commandCollection.GetCommandFromIndex(80);
-                command.Enabled = flag4;
+                command.Enabled = canRotate;
                 command = commandCollection.GetCommandFromIndex(0x4f);
-                command.Enabled = flag4;
+                command.Enabled = canRotate;
                 command = commandCollection.GetCommandFromIndex(7);
                 command.Checked = this.chart.View3D.Cluster;
                 command.Enabled = enabled && ((this.ambient.GlobalAttributes.typeProp & (GalleryProp.MustCluster | GalleryProp.NoCluster)) == 0);
@@ -196,14 +196,14 @@ namespace DravoTec.WinForms
             if ((flags & (RepaintFlags.View3D | RepaintFlags.Specific)) != RepaintFlags.NoRepaint)
             {
                 command = commandCollection.GetCommandFromIndex(8);
-                command.Enabled = (flag || (this.ambient.GlobalAttributes.typeProp & GalleryProp.ForcesZoom) != 0) && !this.chart.View3D.Rotated;
+                command.Enabled = (hasAxes || (this.ambient.GlobalAttributes.typeProp & GalleryProp.ForcesZoom) != 0) && !this.chart.View3D.Rotated;
                 command.Checked = this.chart.Zoom;
             }
         }
 
         internal bool TryHandleCommand(CommandsEventArgs e, out bool handled)
         {
-            CommandUIEventArgs args2;
+            CommandUIEventArgs args;
             handled = true;
             if (e.nNotify != CommandEventNotify.Command)
             {
@@ -217,14 +217,14 @@ namespace DravoTec.WinForms
             }
             if (e.nID <= 0x75ff)
             {
-                args2 = new CommandUIEventArgs(e.nID, e.nID2, (IHitTestElement) e.uiObject);
+                args = new CommandUIEventArgs(e.nID, e.nID2, (IHitTestElement) e.uiObject);
                 if (e.nID < 0x7300)
                 {
-                    this.chart.OnUserCommand(args2);
+                    this.chart.OnUserCommand(args);
                     return true;
                 }
-                this.chart.OnInternalCommand(args2);
-                if (args2.Handled)
+                this.chart.OnInternalCommand(args);
+                if (args.Handled)
                 {
                     return true;
                 }
@@ -233,28 +233,28 @@ namespace DravoTec.WinForms
             return false;
         }
 
-        internal void OnCommandEvent2(object sender, CommandsEventArgs e)
+        internal void OnCommandEvent(object sender, CommandsEventArgs e)
         {
-            bool flag;
+            bool handled;
             IUIObject uiObject = e.uiObject;
-            if (this.TryHandleCommand(e, out flag))
+            if (this.TryHandleCommand(e, out handled))
             {
                 return;
             }
             if ((uiObject == null) || ((object) uiObject == (object) this.chart.DrawWindow))
             {
-                this.DispatchCommand(sender, e, ref flag);
+                this.DispatchCommand(sender, e, ref handled);
             }
             else
             {
                 e.bContinue = false;
-                uiObject.OnCommandEvent(sender, e, ref flag);
+                uiObject.OnCommandEvent(sender, e, ref handled);
                 if (e.bContinue)
                 {
-                    this.DispatchCommand(sender, e, ref flag);
+                    this.DispatchCommand(sender, e, ref handled);
                 }
             }
-            if (flag)
+            if (handled)
             {
                 this.chart.RaiseUserChanged();
             }
@@ -509,13 +509,13 @@ namespace DravoTec.WinForms
                     {
                         this.chart.Printer.Print();
                     }
-                    catch (SecurityException exception2)
+                    catch (SecurityException exception)
                     {
-                        this.ShowPermissionError(exception2);
+                        this.ShowPermissionError(exception);
                     }
-                    catch (InvalidPrinterException exception3)
+                    catch (InvalidPrinterException exception)
                     {
-                        this.chart.ShowMessage(exception3.Message, null);
+                        this.chart.ShowMessage(exception.Message, null);
                     }
                     break;
 
@@ -525,9 +525,9 @@ namespace DravoTec.WinForms
                     {
                         this.chart.Printer.PrintDialog();
                     }
-                    catch (SecurityException exception4)
+                    catch (SecurityException exception)
                     {
-                        this.ShowPermissionError(exception4);
+                        this.ShowPermissionError(exception);
                     }
                     break;
 
@@ -537,9 +537,9 @@ namespace DravoTec.WinForms
                     {
                         this.chart.Printer.PrintPreview();
                     }
-                    catch (InvalidPrinterException exception5)
+                    catch (InvalidPrinterException exception)
                     {
-                        this.chart.ShowMessage(exception5.Message, null);
+                        this.chart.ShowMessage(exception.Message, null);
                     }
                     break;
 
@@ -562,9 +562,9 @@ namespace DravoTec.WinForms
                     {
                         this.chart.Export(FileFormat.Bitmap);
                     }
-                    catch (SecurityException exception6)
+                    catch (SecurityException exception)
                     {
-                        this.ShowPermissionError(exception6);
+                        this.ShowPermissionError(exception);
                     }
                     break;
 
@@ -580,9 +580,9 @@ namespace DravoTec.WinForms
                         {
                             this.chart.Export(FileFormat.Bitmap);
                         }
-                        catch (SecurityException exception8)
+                        catch (SecurityException exception)
                         {
-                            this.ShowPermissionError(exception8);
+                            this.ShowPermissionError(exception);
                         }
                     }
                     break;
@@ -593,9 +593,9 @@ namespace DravoTec.WinForms
                     {
                         this.chart.Export(FileFormat.Text);
                     }
-                    catch (SecurityException exception7)
+                    catch (SecurityException exception)
                     {
-                        this.ShowPermissionError(exception7);
+                        this.ShowPermissionError(exception);
                     }
                     break;
 
