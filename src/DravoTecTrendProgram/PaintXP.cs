@@ -15,7 +15,7 @@ namespace DravoTec.WinForms.Internal
         const int SeparatorWidth = 11;
         readonly int _ClrGap;
         readonly int _SeparatorGap;
-        private readonly ImageAttributes[] ia;
+        private readonly ImageAttributes[] variantAttributes;
         private readonly ResultKind _colorMode;
         int cx, cy, cxLH;
         int cxImage, cyImage;
@@ -60,7 +60,7 @@ namespace DravoTec.WinForms.Internal
             _SeparatorGap = ScaleInfoBase.LogicalToScreen(4);
             cx = cy = ScaleInfoBase.LogicalToScreen(22);
             cxLH = cx + 2;
-            ia = new ImageAttributes[3];
+            variantAttributes = new ImageAttributes[3];
             _Style = CommandPaintStyle.Style2003;
             _colorMode = ResultKind.Failure;
         }
@@ -87,12 +87,12 @@ namespace DravoTec.WinForms.Internal
         }
         void DisposePens()
         {
-            for (int i = 0; i < ia.Length; ++i)
+            for (int i = 0; i < variantAttributes.Length; ++i)
             {
-                if (ia[i] != null)
+                if (variantAttributes[i] != null)
                 {
-                    ia[i].Dispose();
-                    ia[i] = null;
+                    variantAttributes[i].Dispose();
+                    variantAttributes[i] = null;
                 }
             }
 
@@ -787,12 +787,12 @@ namespace DravoTec.WinForms.Internal
             if (variant == ImageVariant.Faded && (_Style & CommandPaintStyle.Style2003) == 0)
                 variant = ImageVariant.Plain;
 
-            ImageAttributes iaTmp = ia[(int)variant];
+            ImageAttributes attributes = variantAttributes[(int)variant];
 
-            if (iaTmp == null)
+            if (attributes == null)
             {
                 ColorMatrix cm = null;
-                iaTmp = new ImageAttributes();
+                attributes = new ImageAttributes();
 
                 switch (variant)
                 {
@@ -821,33 +821,33 @@ namespace DravoTec.WinForms.Internal
 
                 if (cm != null)
                 {
-                    iaTmp.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+                    attributes.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
-                    if (ia[0] == null)
-                        ia[0] = new ImageAttributes();
+                    if (variantAttributes[0] == null)
+                        variantAttributes[0] = new ImageAttributes();
                 }
 
-                ia[(int)variant] = iaTmp;
+                variantAttributes[(int)variant] = attributes;
             }
 
             Rectangle rcDraw = rc;
             rcDraw.Width = ScaleInfoBase.LogicalToScreen(rc.Width);
             rcDraw.Height = ScaleInfoBase.LogicalToScreen(rc.Height);
 
-            g.DrawImage(imImage, rcDraw, cxSizeBmp, 0, cxImage, cyImage, GraphicsUnit.Pixel, iaTmp);
+            g.DrawImage(imImage, rcDraw, cxSizeBmp, 0, cxImage, cyImage, GraphicsUnit.Pixel, attributes);
 
             if (variant == ImageVariant.Faded)
             {
                 if (imageBmp == null)
                 {
-                    ImageAttributes ia2;
-                    ia2 = new ImageAttributes();
-                    ia2.SetColorKey(Color.Black, Color.FromArgb(255, 255, 248));
-                    this.imageBmp = ProcessImage(imImage, ia2);
-                    ia2.Dispose();
+                    ImageAttributes colorKeyAttributes;
+                    colorKeyAttributes = new ImageAttributes();
+                    colorKeyAttributes.SetColorKey(Color.Black, Color.FromArgb(255, 255, 248));
+                    this.imageBmp = ProcessImage(imImage, colorKeyAttributes);
+                    colorKeyAttributes.Dispose();
                 }
 
-                g.DrawImage(this.imageBmp, rcDraw, cxSizeBmp, 0, cxImage, cyImage, GraphicsUnit.Pixel, ia[0]);
+                g.DrawImage(this.imageBmp, rcDraw, cxSizeBmp, 0, cxImage, cyImage, GraphicsUnit.Pixel, variantAttributes[0]);
             }
         }
 
