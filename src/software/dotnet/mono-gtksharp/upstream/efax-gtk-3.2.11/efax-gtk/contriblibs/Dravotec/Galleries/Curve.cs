@@ -34,10 +34,10 @@ namespace DravoTec.WinForms.Galleries {
 		private int		m_lastPoint;
 		private int		m_detectPoint;
 		private int		m_nextPoint;
-		private bool	m_allowCaps;
+		private bool	m_useGdiCurve;
 		private bool	m_allowLinecap;
-		private int		m_detectAdjust;
-		private int		m_globalLineCap;
+		private int		m_pointMargin;
+		private int		m_lastControlPoint;
 		private float   m_tension;
 		private bool    m_native;
 		private string	m_configName;
@@ -46,7 +46,7 @@ namespace DravoTec.WinForms.Galleries {
 		/// Creator.
 		/// </summary>
 		public Curve() {
-			m_detectAdjust	= 2;
+			m_pointMargin	= 2;
 			m_native		= true;
 			m_tension		= 0.5f;
 		}
@@ -71,9 +71,9 @@ namespace DravoTec.WinForms.Galleries {
 		#endregion
 
 		internal void Reset() {
-			this.m_currentPoint	= this.m_detectAdjust;
+			this.m_currentPoint	= this.m_pointMargin;
 			this.m_bDetecting	= false;
-			this.m_lastPoint	= this.m_detectAdjust;
+			this.m_lastPoint	= this.m_pointMargin;
 			this.m_regionPoints.Clear();
 			this.m_regionArray	= null;
 			this.m_nextPoint	= 0;
@@ -155,21 +155,21 @@ namespace DravoTec.WinForms.Galleries {
 					m_lastPoint		= m_currentPoint;
 				}
 			}
-			if (((pmb.m_flags & (PaintMarkFlags.NewBrush | PaintMarkFlags.NewPen)) != 0) && (m_currentPoint != m_detectAdjust) && addPoint && AddEntry(pmb, false)) {
+			if (((pmb.m_flags & (PaintMarkFlags.NewBrush | PaintMarkFlags.NewPen)) != 0) && (m_currentPoint != m_pointMargin) && addPoint && AddEntry(pmb, false)) {
 				m_detectPoint	= pmb.m_currentPoint - pmb.m_pointSign;
 				m_lastPoint		= m_currentPoint - 1;
 			}
 			if (addPoint) {
 				m_controlPoints[m_currentPoint].X	= xPos;
 				m_controlPoints[m_currentPoint].Y	= pmb.m_xyValue;
-				m_globalLineCap	= m_currentPoint;
+				m_lastControlPoint	= m_currentPoint;
 				m_currentPoint++;
 			}
 			pmb.m_nValues++;
 			if (pmb.m_currentPoint == pmb.m_lastPoint) {
 				AddEntry(pmb, true);
 				m_bDetecting		= true;
-				m_currentPoint		= m_detectAdjust;
+				m_currentPoint		= m_pointMargin;
 				pmb.m_currentPoint	= pmb.m_firstPoint - pmb.m_pointSign;
 				pmb.m_bHitMarker	= false;
 				m_detectPoint		= pmb.m_firstPoint;
@@ -184,28 +184,28 @@ namespace DravoTec.WinForms.Galleries {
 		/// <param name="pmb">Intermediate paint mark structure</param>
 		private void PrePaint(PaintMarkBase pmb) {
 			GraphicsExCaps capsGdi;
-			int g	= pmb.m_scaleInfo.m_nNumMark;
+			int pointCount	= pmb.m_scaleInfo.m_nNumMark;
 
 			if (pmb.IsFlag(AttributesFlags.Show3D)) {
-				m_allowCaps	= false;
+				m_useGdiCurve	= false;
 			} else {
 				capsGdi = pmb.m_gx.Caps;
-				m_allowCaps		= (((int)capsGdi & (int)GraphicsExCaps.AntiAliasing) > 0);
+				m_useGdiCurve		= (((int)capsGdi & (int)GraphicsExCaps.AntiAliasing) > 0);
 				m_allowLinecap	= (((int)capsGdi & (int)GraphicsExCaps.LineCap) > 0);
 			}
 			if (!m_native) {
-				m_allowCaps	= false;
+				m_useGdiCurve	= false;
 			}
 			if (m_regionPoints == null) {
 				m_regionPoints	= new ArrayList();
 			}
 
-			g	+= m_detectAdjust * 2;
-			if ((m_controlPoints==null) || m_controlPoints.Length != g) {
-				m_controlPoints	= new Point[g];
-				m_d = new double[g];
-				m_u = new double[g];
-				m_y2 = new double[g];
+			pointCount	+= m_pointMargin * 2;
+			if ((m_controlPoints==null) || m_controlPoints.Length != pointCount) {
+				m_controlPoints	= new Point[pointCount];
+				m_d = new double[pointCount];
+				m_u = new double[pointCount];
+				m_y2 = new double[pointCount];
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace DravoTec.WinForms.Galleries {
 				return(true);
 			count	= Math.Min(length - start - 1, segments);
 
-			if (pmb.m_bDetecting && (((pmb.m_flags & PaintMarkFlags.UseXData) != 0) || !this.m_allowCaps) && (count > 1)) {
+			if (pmb.m_bDetecting && (((pmb.m_flags & PaintMarkFlags.UseXData) != 0) || !this.m_useGdiCurve) && (count > 1)) {
 				for (i = 0; i < count; i++) {
 					next	= point + pmb.m_pointSign;
 					if (!this.PaintSegment(pmb, start, 1, point)) {		// Hit?
@@ -230,7 +230,7 @@ namespace DravoTec.WinForms.Galleries {
 				return(true);
 			}
 
-			if (this.m_allowCaps) {
+			if (this.m_useGdiCurve) {
 				try {
 					if (pmb.m_attributesThis.gallery == Gallery.CurveArea) {
 						Point[] points	= new Point[4];
@@ -284,11 +284,11 @@ namespace DravoTec.WinForms.Galleries {
 			return(false);
 		}
 
-		private int	zRegionScan(DravoTec.WinForms.Internal.PaintMarkBase pmb, int point, int index, int direction) {
+		private int	ScanOutsidePoints(DravoTec.WinForms.Internal.PaintMarkBase pmb, int point, int index, int direction) {
 			int count	= 0;
 			double value;
 
-			while (count < this.m_detectAdjust) {
+			while (count < this.m_pointMargin) {
 				point	+= direction * pmb.m_pointSign;
 				if ((point < 0) || (point >= pmb.m_scaleInfo.m_pointCount))
 					break;
@@ -319,8 +319,8 @@ namespace DravoTec.WinForms.Galleries {
 			int first, before, after, index;
 			Point fill;
 
-			first	= this.m_detectAdjust;
-			before	= zRegionScan(pmb, pmb.m_firstPoint, this.m_detectAdjust, -1);
+			first	= this.m_pointMargin;
+			before	= ScanOutsidePoints(pmb, pmb.m_firstPoint, this.m_pointMargin, -1);
 			index	= first - before;
 			fill	= this.m_controlPoints[index];
 			index--;
@@ -329,8 +329,8 @@ namespace DravoTec.WinForms.Galleries {
 				this.m_controlPoints[index]	= fill;
 				index--;
 			}
-			after	= zRegionScan(pmb, pmb.m_lastPoint, this.m_globalLineCap, 1);
-			index	= this.m_globalLineCap + after;
+			after	= ScanOutsidePoints(pmb, pmb.m_lastPoint, this.m_lastControlPoint, 1);
+			index	= this.m_lastControlPoint + after;
 
 			if (index < this.m_controlPoints.Length) {
 				fill	= this.m_controlPoints[index];
@@ -340,25 +340,25 @@ namespace DravoTec.WinForms.Galleries {
 					index++;
 				}
 			}
-			if (!this.m_allowCaps) {
-				NaturalCurve(first - before, this.m_globalLineCap + after);
+			if (!this.m_useGdiCurve) {
+				NaturalCurve(first - before, this.m_lastControlPoint + after);
 			}
 			this.m_regionArray = (int[])this.m_regionPoints.ToArray(typeof(int));
 		}
 
-		private void	FillRegion(DravoTec.WinForms.Internal.PaintMarkBase pmb, int a, int sAddPoints) {
-			int point, first, last, count, z;
+		private void	FillRegion(DravoTec.WinForms.Internal.PaintMarkBase pmb, int startIndex, int endIndex) {
+			int point, first, last, count, index;
 
 			if (pmb.m_regionClip!=null) {
 				pmb.m_gx.Clip	= pmb.m_regionClip;
 			}
-			sAddPoints = Math.Min(this.m_regionArray.Length, sAddPoints);
-			z = a;
-			while (z < sAddPoints) {
-				z++;
-				point = this.m_regionArray[z++];
-				first = this.m_regionArray[z++];
-				last = this.m_regionArray[z++];
+			endIndex = Math.Min(this.m_regionArray.Length, endIndex);
+			index = startIndex;
+			while (index < endIndex) {
+				index++;
+				point = this.m_regionArray[index++];
+				first = this.m_regionArray[index++];
+				last = this.m_regionArray[index++];
 				count = Math.Abs(last-first)-1;
 				if ((count >= 1) && !PaintSegment(pmb, first, count, point))
 					break;
@@ -368,7 +368,7 @@ namespace DravoTec.WinForms.Galleries {
 			}
 		}
 
-		private double FindXSize(int v) {
+		private double SegmentWidth(int v) {
 			return (this.m_controlPoints[v+1].X - this.m_controlPoints[v].X);
 		}
 
@@ -381,10 +381,10 @@ namespace DravoTec.WinForms.Galleries {
 					this.m_d[v] = 1.0;
 			}
 			for (v = p1 + 1;v < p2;v++) {
-				hRight = FindXSize(v);
+				hRight = SegmentWidth(v);
 				if (hRight == 0.0)
 					hRight = 1.0;
-				hLeft = FindXSize(v-1);
+				hLeft = SegmentWidth(v-1);
 				if (hLeft == 0.0)
 					hLeft = 1.0;
 				this.m_u[v] = 6.0 * ((this.m_controlPoints[v+1].Y - this.m_controlPoints[v].Y) / hRight - (this.m_controlPoints[v].Y - this.m_controlPoints[v-1].Y) / hLeft);
@@ -392,11 +392,11 @@ namespace DravoTec.WinForms.Galleries {
 			this.m_y2[p1] = 0.0;
 			this.m_y2[p2] = 0.0;
 			for (v = p1 + 1;v < p2 - 1;v++) {
-				this.m_u[v+1] -= this.m_u[v] * FindXSize(v) / this.m_d[v];
-				this.m_d[v+1] -= FindXSize(v) * FindXSize(v) / this.m_d[v];
+				this.m_u[v+1] -= this.m_u[v] * SegmentWidth(v) / this.m_d[v];
+				this.m_d[v+1] -= SegmentWidth(v) * SegmentWidth(v) / this.m_d[v];
 			}
 			for (v = p2 - 1;v > p1;v--)
-				this.m_y2[v] = (this.m_u[v] - FindXSize(v) * this.m_y2[v+1]) / this.m_d[v];
+				this.m_y2[v] = (this.m_u[v] - SegmentWidth(v) * this.m_y2[v+1]) / this.m_d[v];
 		}
 
 		private void DrawSegment(DravoTec.WinForms.Internal.PaintMarkBase pmb, int start, int segment, int count, int x1, int y1, int x2, int y2) {
@@ -575,12 +575,12 @@ namespace DravoTec.WinForms.Galleries {
 			 */
 			private int FitCurve(int xPos, int index) {
 				double w, x, y, h;
-				h = FindXSize(index);
+				h = SegmentWidth(index);
 				if (h == 0.0)
 					h = 1.0;
 				w = (xPos - this.m_controlPoints[index].X) / h;
 				x = w * this.m_controlPoints[index+1].Y + (1.0 - w) * this.m_controlPoints[index].Y;
-				y = FindXSize(index) * FindXSize(index) * ( CubeMinus(w) * this.m_y2[index+1] + CubeMinus(1.0 - w) * this.m_y2[index] ) / 6.0;
+				y = SegmentWidth(index) * SegmentWidth(index) * ( CubeMinus(w) * this.m_y2[index+1] + CubeMinus(1.0 - w) * this.m_y2[index] ) / 6.0;
 				return (int)(x + y);
 			}
 
