@@ -124,8 +124,8 @@ namespace DravoTec.WinForms
 		{
 			m_maxExtent = new Size(0, 0);
 			ILabelCollection lc = this;
-			int e = Count;
-			for (int i = 0; i < e; ++i)
+			int count = Count;
+			for (int i = 0; i < count; ++i)
 			{
 				var s = lc[i];
 				var v = gx.MeasureString(s, font);
@@ -169,82 +169,82 @@ namespace DravoTec.WinForms
 		protected void UpdateText(int index, string text)
 		{
 			int count = Count;
-			string at = index >= 0 ? (index < count ? ((ILabelCollection)this)[index] : string.Empty) : string.Empty;
-			if (at == null)
-				at = string.Empty;
+			string oldText = index >= 0 ? (index < count ? ((ILabelCollection)this)[index] : string.Empty) : string.Empty;
+			if (oldText == null)
+				oldText = string.Empty;
 			if (text == null)
 				text = string.Empty;
 
-			bool rL = false;
+			bool relayout = false;
 			if (m_countValid)
 			{
-				bool als = at.Length == 0;
-				bool alo = text.Length == 0;
-				if (als && !alo)
+				bool wasEmpty = oldText.Length == 0;
+				bool isEmpty = text.Length == 0;
+				if (wasEmpty && !isEmpty)
 				{
-					rL = true;
+					relayout = true;
 					++this.m_countNotEmpty;
 				}
-				else if (!als && alo)
+				else if (!wasEmpty && isEmpty)
 				{
-					rL = true;
+					relayout = true;
 					--this.m_countNotEmpty;
 				}
 			} // if
 
 			if (!m_extentValid)
-				rL = true;
+				relayout = true;
 			else
 			{
-				Size ex = Size.Empty;
-				Size sz = Size.Empty;
-				IGraphicsEx m_gx = LayoutHelper.CreateGraphics(Ambient);
+				Size oldSize = Size.Empty;
+				Size newSize = Size.Empty;
+				IGraphicsEx gx = LayoutHelper.CreateGraphics(Ambient);
 
 				try
 				{
-					var v = m_gx.MeasureString(at, m_font);
-					ex = v.ToSize();
-					v = m_gx.MeasureString(text, m_font);
-					sz = v.ToSize();
+					var v = gx.MeasureString(oldText, m_font);
+					oldSize = v.ToSize();
+					v = gx.MeasureString(text, m_font);
+					newSize = v.ToSize();
 				}
 				catch
 				{
 					m_extentValid = false;
 				} // catch
-				((IDisposable)m_gx).Dispose();
+				((IDisposable)gx).Dispose();
 
-				if (!m_extentValid || (sz.Width <= ex.Width && ex.Width == m_maxExtent.Width))
+				if (!m_extentValid || (newSize.Width <= oldSize.Width && oldSize.Width == m_maxExtent.Width))
 				{
 					m_extentValid = false;
-					rL = true;
+					relayout = true;
 				}
 				else
 				{
-					if (sz.Width > m_maxExtent.Width)
+					if (newSize.Width > m_maxExtent.Width)
 					{
-						m_maxExtent.Width = sz.Width;
+						m_maxExtent.Width = newSize.Width;
 						this.m_widestIndex = index;
-						rL = true;
+						relayout = true;
 					}
-					if (sz.Height > m_maxExtent.Height)
+					if (newSize.Height > m_maxExtent.Height)
 					{
-						m_maxExtent.Height = sz.Height;
+						m_maxExtent.Height = newSize.Height;
 						this.m_tallestIndex = index;
-						rL = true;
+						relayout = true;
 					}
 				} // else
 			} // else
 
 			if (Ambient != null && !Ambient.ScaleInfo.IsStyle(ChartStyles.NoLegInvalidate))
 			{
-				RepaintFlags kf = RepaintFlags.LegendBox | RepaintFlags.Invalidate;
-				if (rL)
+				RepaintFlags repaint = RepaintFlags.LegendBox | RepaintFlags.Invalidate;
+				if (relayout)
 				{
-					kf |= RepaintFlags.FullRepaint | RepaintFlags.Data;
+					repaint |= RepaintFlags.FullRepaint | RepaintFlags.Data;
 					if (count == 0) // first item
-						kf |= RepaintFlags.Layout;
+						repaint |= RepaintFlags.Layout;
 				} // if
-				Ambient.Repaint(kf);
+				Ambient.Repaint(repaint);
 			} // if
 		} // UpdateText
 
