@@ -10,14 +10,14 @@ namespace DravoTec.WinForms
 {
 	public class AxisSectionCollection : LabelAwareCollection, IRequiresAmbient, ILegendItemCollection
 	{
-		private int m_count;
+		private int m_sectionIndex;
 		private double m_nextEnd, m_previousStart;
 		private AxisSection m_lastSection;
 		private bool m_swap;
-		private SectionAttributes m_sAn;
+		private SectionAttributes m_createdAttributes;
 		private SectionAttributes m_conservedAttributes;
 		private Axis m_axis;
-                private bool m_clear;
+                private bool m_saveAttributes;
                 
                 public AxisSectionCollection() 
                     :this(null,(Axis)null)
@@ -42,66 +42,66 @@ namespace DravoTec.WinForms
 		protected override void PrepareItemBeforeAdding(object item, int index)
 		{
 			base.PrepareItemBeforeAdding(item, index);
-			AxisSection am = (AxisSection)item;
-			am.Axis = this.m_axis;
+			AxisSection section = (AxisSection)item;
+			section.Axis = this.m_axis;
 		}
 
 		internal void ResetState(bool swap)
 		{
-			m_count = -1;
+			m_sectionIndex = -1;
 			m_nextEnd = m_previousStart = double.NegativeInfinity;
 			m_lastSection = null;
 			m_swap = swap;
-                        m_clear = true;
+                        m_saveAttributes = true;
 		} // ResetState
 
                 
-		internal AxisSection ResolveSection(SeriesMarkPainter painter, Axis axis, bool major, double value, ref SectionAttributes sAn)
+		internal AxisSection ResolveSection(SeriesMarkPainter painter, Axis axis, bool major, double value, ref SectionAttributes attributes)
 		{
-			int m_length = Count;
-			bool m_found = true;
+			int count = Count;
+			bool found = true;
 			HighlightState gridState = HighlightState.Normal, textState = HighlightState.Normal;
 
-			if (this.m_clear)
+			if (this.m_saveAttributes)
 			{
-				this.m_conservedAttributes = sAn;
-				this.m_clear = false;
+				this.m_conservedAttributes = attributes;
+				this.m_saveAttributes = false;
 			} // if
 
 			if (this.m_swap)
 				value = -value;
 
 			if (value < this.m_previousStart)
-				m_found = false;
+				found = false;
 			else if (value <= this.m_nextEnd)
 				return this.m_lastSection;
 			else
 			{
 				while (value > this.m_nextEnd)
 				{
-					if (this.m_count >= m_length - 1)
+					if (this.m_sectionIndex >= count - 1)
 					{
-						m_found = false;
+						found = false;
 						break;
 					} // if
-					this.m_count++;
-					this.m_lastSection = this[this.m_count];
+					this.m_sectionIndex++;
+					this.m_lastSection = this[this.m_sectionIndex];
 					this.m_previousStart = this.m_swap ? -this.m_lastSection.To : this.m_lastSection.From;
 					double to = this.m_swap ? -this.m_lastSection.From : this.m_lastSection.To;
 					if (value < this.m_previousStart)
 					{
-						this.m_count--;
-						m_found = false;
+						this.m_sectionIndex--;
+						found = false;
 						break;
 					} // if
 					this.m_nextEnd = to;
 				} // while
 			} // else
 
-			this.m_sAn.Dispose();
-			sAn = this.m_conservedAttributes;
+			this.m_createdAttributes.Dispose();
+			attributes = this.m_conservedAttributes;
 
-			if (!m_found || !this.m_lastSection.Visible)
+			if (!found || !this.m_lastSection.Visible)
 			{
 				painter.m_gx.CurrentObject = axis;
 				return null;
@@ -109,34 +109,34 @@ namespace DravoTec.WinForms
 
 			this.m_lastSection.GetHighlightStates(painter, out gridState, out textState);
 			painter.m_gx.CurrentObject = this.m_lastSection;
-			this.m_sAn = default(SectionAttributes);
+			this.m_createdAttributes = default(SectionAttributes);
 
 			if (major)
 			{
 				FontStyle fontStyle = this.m_lastSection.FontStyle;
-				if (fontStyle != sAn.font.Style)
-					this.m_sAn.font = sAn.font = new Font(sAn.font.Name, sAn.font.Size, fontStyle);
+				if (fontStyle != attributes.font.Style)
+					this.m_createdAttributes.font = attributes.font = new Font(attributes.font.Name, attributes.font.Size, fontStyle);
 				Color color = this.m_lastSection.TextColor;
 				if (!color.IsEmpty)
 				{
-					Color ch = painter.GetHighlightedColor(color, textState);
-					this.m_sAn.textDraw = sAn.textDraw = new DrawText(sAn.textDraw, ch);
+					Color highlightedColor = painter.GetHighlightedColor(color, textState);
+					this.m_createdAttributes.textDraw = attributes.textDraw = new DrawText(attributes.textDraw, highlightedColor);
 				} // if text
 			} // if major
 
 			GridLine grid = major ? this.m_lastSection.Grids.Major : this.m_lastSection.Grids.Minor;
-			sAn.showGrid = grid.Visible;
-			if (sAn.showGrid)
-				this.m_sAn.penGrid = sAn.penGrid = grid.CreatePen(Color.Empty);
+			attributes.showGrid = grid.Visible;
+			if (attributes.showGrid)
+				this.m_createdAttributes.penGrid = attributes.penGrid = grid.CreatePen(Color.Empty);
 
 			TickMark tickMark = major ? this.m_lastSection.Grids.Major.TickMark : this.m_lastSection.Grids.Minor.TickMark;
 			if (tickMark != TickMark.None)
-				sAn.tickMark = tickMark;
+				attributes.tickMark = tickMark;
 
 			if (this.m_lastSection.Grids.ShouldSerializeInterlacedColor())
 			{
-				sAn.colorInterlaced = painter.GetHighlightedColor(this.m_lastSection.Grids.InterlacedColor, gridState);
-				sAn.interlaced = this.m_lastSection.Grids.Interlaced;
+				attributes.colorInterlaced = painter.GetHighlightedColor(this.m_lastSection.Grids.InterlacedColor, gridState);
+				attributes.interlaced = this.m_lastSection.Grids.Interlaced;
 			} // if
 
 			this.m_lastSection.FallBackUIObject = (IUIObject)axis;
@@ -145,7 +145,7 @@ namespace DravoTec.WinForms
 
 		internal void RestoreAttributes(ref SectionAttributes attributes)
 		{
-                    this.m_sAn.Dispose(); 
+                    this.m_createdAttributes.Dispose(); 
         	    attributes = this.m_conservedAttributes;
 		} // RestoreAttributes
 
@@ -160,8 +160,8 @@ namespace DravoTec.WinForms
 			internal set
 			{
 				this.m_axis = value;
-				foreach (AxisSection am in this)
-					am.Axis = value;
+				foreach (AxisSection section in this)
+					section.Axis = value;
 			} // set Axis
 		} // Axis
 
