@@ -35,7 +35,7 @@ namespace DravoTec.WinForms
         {
             int n;
             AxisSection axesSec;
-            double v;
+            double value;
             int ix;
 
             if (sections == null)
@@ -55,11 +55,11 @@ namespace DravoTec.WinForms
             }
             else
             {
-                v = PixelToValue(IsHorizontal(painter.m_scaleInfo) ? x : y);
+                value = PixelToValue(IsHorizontal(painter.m_scaleInfo) ? x : y);
                 for (ix = sections.Count - 1; ix >= 0; ix--)
                 {
                     axesSec = sections[ix];
-                    if (v >= axesSec.From && v <= axesSec.To)
+                    if (value >= axesSec.From && value <= axesSec.To)
                         return axesSec;
                 }
             }
@@ -134,9 +134,9 @@ namespace DravoTec.WinForms
             else if ((paint & ( AxisPaint.Grid | AxisPaint.Labels)) != 0)
             {
                 if (info.bHorz)
-                    info.bFirstInGroup = (((int)repaint & 0x2) == 0 && info.bAxis2 || ((int)repaint & 0x8) == 0 && !info.bAxis2);
+                    info.bFirstInGroup = ((repaint & RepaintFlags.Top) == 0 && info.bAxis2 || (repaint & RepaintFlags.Bottom) == 0 && !info.bAxis2);
                 else
-                    info.bFirstInGroup = (((int)repaint & 0x4) == 0 && info.bAxis2 || ((int)repaint & 0x1) == 0 && !info.bAxis2);
+                    info.bFirstInGroup = ((repaint & RepaintFlags.Right) == 0 && info.bAxis2 || (repaint & RepaintFlags.Left) == 0 && !info.bAxis2);
 
                 if (!info.scrollBarVisible && info.bFirstInGroup)
                 {
@@ -203,21 +203,21 @@ namespace DravoTec.WinForms
                     }
 
                     //DRAW TIE MARKS, GRIDS AND LABELS
-                    var su = default(SectionAttributes);
-                    su.textDraw = new DrawText(color, info.alignment, info.lineAlignment, dts, flags);
-                    su.textDraw.Trimming =  labelTrimming;
-                    su.font =               ambientFont.Get(Ambient);
-                    su.colorInterlaced =    colorInterlaced;
-                    su.interlaced =         Grids.Interlaced;
+                    var sectionAttributes = default(SectionAttributes);
+                    sectionAttributes.textDraw = new DrawText(color, info.alignment, info.lineAlignment, dts, flags);
+                    sectionAttributes.textDraw.Trimming =  labelTrimming;
+                    sectionAttributes.font =               ambientFont.Get(Ambient);
+                    sectionAttributes.colorInterlaced =    colorInterlaced;
+                    sectionAttributes.interlaced =         Grids.Interlaced;
 
-                    PaintLabel(painter, rects, repaint, paint, ref su, ref info, fMin, fMax);
+                    PaintLabel(painter, rects, repaint, paint, ref sectionAttributes, ref info, fMin, fMax);
                     section = info.axisSection;
 
-                    su.textDraw.Color = colorAmbient;
+                    sectionAttributes.textDraw.Color = colorAmbient;
 
-                    this.PaintTick(painter, ref info, ref su, info.xAct, info.yAct);
+                    this.PaintTick(painter, ref info, ref sectionAttributes, info.xAct, info.yAct);
 
-                    su.textDraw.Dispose();
+                    sectionAttributes.textDraw.Dispose();
                 }
             }
 
