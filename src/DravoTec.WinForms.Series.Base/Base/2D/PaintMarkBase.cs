@@ -15,7 +15,7 @@ namespace DravoTec.WinForms
                 return;
             }
             Color color = this.m_attributesThis.color;
-            Color color2 = this.m_attributesThis.alternateColor;
+            Color alternateColor = this.m_attributesThis.alternateColor;
             Color selectColor = color;
             Brush brush = null;
             FillMode fillMode = this.m_attributesThis.fillMode;
@@ -32,17 +32,17 @@ namespace DravoTec.WinForms
                     if (fillMode == FillMode.Monochrome)
                     {
                         color = Color.Black;
-                        selectColor = (color2 = Color.White);
+                        selectColor = (alternateColor = Color.White);
                     }
-                    if (this.m_cachedFillMode != FillMode.Pattern || color != this.m_cachedColor || color2 != this.m_cachedAlternateColor || this.m_attributesThis.pattern != this.m_cachedPattern)
+                    if (this.m_cachedFillMode != FillMode.Pattern || color != this.m_cachedColor || alternateColor != this.m_cachedAlternateColor || this.m_attributesThis.pattern != this.m_cachedPattern)
                     {
-                        brush = this.CreatePatternBrush(color, color2);
+                        brush = this.CreatePatternBrush(color, alternateColor);
                     }
                     break;
                 case FillMode.Gradient:
-                    if (this.m_cachedFillMode != FillMode.Gradient || color != this.m_cachedColor || color2 != this.m_cachedAlternateColor)
+                    if (this.m_cachedFillMode != FillMode.Gradient || color != this.m_cachedColor || alternateColor != this.m_cachedAlternateColor)
                     {
-                        brush = this.CreateGradientBrush(color, color2, bounds, isPoint);
+                        brush = this.CreateGradientBrush(color, alternateColor, bounds, isPoint);
                     }
                     break;
                 default:
@@ -63,7 +63,7 @@ namespace DravoTec.WinForms
             }
             this.m_brushFill = brush;
             this.m_cachedColor = color;
-            this.m_cachedAlternateColor = color2;
+            this.m_cachedAlternateColor = alternateColor;
             this.m_cachedFillMode = fillMode;
             this.m_cachedPattern = this.m_attributesThis.pattern;
             this.m_flags |= PaintMarkFlags.NewBrush;
@@ -168,16 +168,16 @@ namespace DravoTec.WinForms
             {
                 return AdornmentPainter.CopyPen(this.m_penBorder);
             }
-            Color color2 = Color.Empty;
+            Color monochromeColor = Color.Empty;
             if (this.IsStyle(ChartStyles.Monochrome))
             {
-                color2 = Color.Black;
+                monochromeColor = Color.Black;
             }
             if (line == null)
             {
                 return new Pen(this.ResolveColor(color, Color.Empty));
             }
-            return line.CreatePen(color2);
+            return line.CreatePen(monochromeColor);
         }
 
         public override Pen CreatePenWithDimming(Line line, HighlightState highlighting)
