@@ -140,8 +140,8 @@ namespace DravoTec.WinForms
             }
             BeginUpdate();
             all = this.GetAllAxes( true );
-            for ( int a = 0; a < all.Length; a++ ) {
-                axis = all[ a ];
+            for ( int i = 0; i < all.Length; i++ ) {
+                axis = all[ i ];
                 if ( axis == null )
                     continue;
                 if ( axis.YAxis ) {
