@@ -23,7 +23,7 @@ namespace DravoTec.WinForms
 
 		private int _labelOffset;
 
-		private s _flags;
+		private RealTimeState _flags;
 
 		private int _offset;
 
@@ -50,7 +50,7 @@ namespace DravoTec.WinForms
 			persist.Serialize("DataOffset", ref this._dataOffset, 0);
 			persist.Serialize("LabelOffset", ref this._labelOffset, 0);
 			this._mode = (RealTimeMode)persist.Serialize("Mode", this._mode, RealTimeMode.Scroll);
-			this._flags = (s)persist.Serialize("Flags", (Enum)this._flags, (Enum)s.a);
+			this._flags = (RealTimeState)persist.Serialize("Flags", (Enum)this._flags, (Enum)RealTimeState.a);
 			this._loopMarker = (Line)persist.Serialize("LoopMarker", this._loopMarker, "Line", default(ObjFlags));
 		}
 
@@ -59,11 +59,11 @@ namespace DravoTec.WinForms
 			this._bufferHead = 0;
 			this._labelOffset = 0;
 			this._dataOffset = 0;
-			if ((this._flags & s.c) != 0 && (this._flags & s.d) == 0)
+			if ((this._flags & RealTimeState.c) != 0 && (this._flags & RealTimeState.d) == 0)
 			{
 				this._data.ShiftData(this._count);
 			}
-			this._flags &= ~s.d;
+			this._flags &= ~RealTimeState.d;
 		}
 
 		internal int ToPhysicalIndex(int index, bool physical)
@@ -79,12 +79,12 @@ namespace DravoTec.WinForms
 		{
 			if (this._bufferSize == 0)
 			{
-				return (this._flags & s.c) != 0 ? index : index + this._offset;
+				return (this._flags & RealTimeState.c) != 0 ? index : index + this._offset;
 			}
-			bool full = (this._flags & s.d) != 0;
+			bool full = (this._flags & RealTimeState.d) != 0;
 			int result = 0;
 			index %= this._bufferSize;
-			if ((this._flags & s.b) != 0)
+			if ((this._flags & RealTimeState.b) != 0)
 			{
 				if (full)
 				{
@@ -95,7 +95,7 @@ namespace DravoTec.WinForms
 					result = this._data.Points - index - 1;
 				}
 			}
-			else if ((this._flags & s.c) == 0)
+			else if ((this._flags & RealTimeState.c) == 0)
 			{
 				result = index;
 			}
@@ -118,7 +118,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return (this._flags & (s.b | s.c)) != 0;
+				return (this._flags & (RealTimeState.b | RealTimeState.c)) != 0;
 			}
 		}
 
@@ -203,7 +203,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return (this._flags & s.d) != 0;
+				return (this._flags & RealTimeState.d) != 0;
 			}
 		}
 
@@ -211,17 +211,17 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return (this._flags & s.e) != 0;
+				return (this._flags & RealTimeState.e) != 0;
 			}
 			set
 			{
 				if (value)
 				{
-					this._flags |= s.e;
+					this._flags |= RealTimeState.e;
 				}
 				else
 				{
-					this._flags &= ~s.e;
+					this._flags &= ~RealTimeState.e;
 				}
 				this.RequestRepaint(RepaintFlags.ShiftData | RepaintFlags.PrepareSeries);
 			}
@@ -229,17 +229,17 @@ namespace DravoTec.WinForms
 
 		public void BeginAddData(int points, RealTimeAction action)
 		{
-			if ((this._flags & (s.b | s.c)) != 0)
+			if ((this._flags & (RealTimeState.b | RealTimeState.c)) != 0)
 			{
 				throw new InvalidOperationException("BeginAddData and EndAddData must be called in pairs");
 			}
-			this._flags |= (action == RealTimeAction.AppendNew) ? s.b : s.c;
+			this._flags |= (action == RealTimeAction.AppendNew) ? RealTimeState.b : RealTimeState.c;
 			this._offset = this._data.Points;
 			this._count = points;
 			points += this._offset;
 			if (this._bufferSize != 0 && points > this._bufferSize)
 			{
-				this._flags |= s.d;
+				this._flags |= RealTimeState.d;
 				points = this._bufferSize;
 			}
 			this._data.Points = points;
@@ -248,12 +248,12 @@ namespace DravoTec.WinForms
 
 		public void EndAddData(bool scrollLabels, bool scrollToEnd)
 		{
-			if ((this._flags & (s.b | s.c)) == 0)
+			if ((this._flags & (RealTimeState.b | RealTimeState.c)) == 0)
 			{
 				throw new InvalidOperationException("BeginAddData and EndAddData must be called in pairs");
 			}
-			bool full = (this._flags & s.d) != 0;
-			bool appending = (this._flags & s.b) != 0;
+			bool full = (this._flags & RealTimeState.d) != 0;
+			bool appending = (this._flags & RealTimeState.b) != 0;
 			int head = this._bufferHead;
 			if (full)
 			{
@@ -319,7 +319,7 @@ namespace DravoTec.WinForms
 					invalidateAll = true;
 				}
 			}
-			this._flags &= ~(s.b | s.c);
+			this._flags &= ~(RealTimeState.b | RealTimeState.c);
 			this._count = 0;
 			this._data.ResumeUpdate();
 			if (invalidateAll)

@@ -6,7 +6,7 @@ namespace DravoTec.WinForms
 	/// State of the real-time buffer (<see cref="RealTimeSettings"/>).
 	/// </summary>
 	[Flags]
-	internal enum s
+	internal enum RealTimeState
 	{
 		/// <summary>No pending operation.</summary>
 		a = 0,
