@@ -5,7 +5,7 @@ namespace DravoTec.WinForms {
 		private const string Prefix = "DravoTec ";
 
 		[Conditional("SERVER")]
-		public static void Write(o source, string format, params object[] args) {
+		public static void Write(DiagnosticSource source, string format, params object[] args) {
 		}
 	}
 }

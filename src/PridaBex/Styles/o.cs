@@ -2,6 +2,6 @@ namespace DravoTec.WinForms {
 	/// <summary>
 	/// An object that writes diagnostic messages (see <see cref="DiagnosticLog"/>).
 	/// </summary>
-	internal abstract class o {
+	internal abstract class DiagnosticSource {
 	}
 }
