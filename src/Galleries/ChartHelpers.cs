@@ -19,11 +19,6 @@ namespace DravoTec.WinForms
 			return AdornmentPainter.MulDiv(number, numerator, denominator);
 		}
 
-		public static int a(int number, int numerator, int denominator)
-		{
-			return MulDiv(number, numerator, denominator);
-		}
-
 		/// <summary>
 		/// Start offset of side-by-side element <paramref name="index"/> when <paramref name="count"/>
 		/// elements share <paramref name="width"/> pixels.
@@ -65,12 +60,7 @@ namespace DravoTec.WinForms
 			Swap(ref first, ref second);
 		}
 
-		public static void a(ref int first, ref int second)
-		{
-			Swap(ref first, ref second);
-		}
-
-		public static void a(ref Point first, ref Point second)
+		public static void Swap(ref Point first, ref Point second)
 		{
 			LayoutHelper.Swap(ref first, ref second);
 		}
@@ -82,7 +72,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Builds a color from components that may fall outside 0..255 (they are clamped).
 		/// </summary>
-		public static Color a(byte alpha, int red, int green, int blue)
+		public static Color MakeColor(byte alpha, int red, int green, int blue)
 		{
 			return AdornmentPainter.MakeColor(alpha, red, green, blue);
 		}
@@ -123,7 +113,7 @@ namespace DravoTec.WinForms
 		/// Center and radii of the ellipse that fits <paramref name="rect"/>; with <paramref name="square"/>
 		/// the rectangle is first reduced to a centered square (a circle).
 		/// </summary>
-		public static void a(ref Rectangle rect, out int cx, out int cy, out int rx, out int ry, bool square)
+		public static void GetEllipse(ref Rectangle rect, out int cx, out int cy, out int rx, out int ry, bool square)
 		{
 			AdornmentPainter.GetInscribedEllipse(ref rect, out cx, out cy, out rx, out ry, square);
 		}
@@ -132,7 +122,7 @@ namespace DravoTec.WinForms
 
 		#region Persistence
 
-		public static uint a(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
+		public static uint SerializeFlags(IPersistBase persist, string name, uint bits, uint bit, bool defaultValue, bool positive)
 		{
 			return AdornmentPainter.SerializeFlags(persist, name, bits, bit, defaultValue, positive);
 		}

@@ -34,12 +34,12 @@ namespace DravoTec.WinForms.Galleries
 			else
 			{
 				uint mData = (uint)radarAttribute;
-				mData = ChartHelpers.a(stream, "ShowLines", mData, 1U, true, true);
-				mData = ChartHelpers.a(stream, "FillArea", mData, 2U, false, true);
-				mData = ChartHelpers.a(stream, "Circular", mData, 4U, false, true);
-				mData = ChartHelpers.a(stream, "Closed", mData, 8U, true, true);
-				mData = ChartHelpers.a(stream, "Clockwise", mData, 32U, true, true);
-				mData = ChartHelpers.a(stream, "Shadows", mData, 16U, false, true);
+				mData = ChartHelpers.SerializeFlags(stream, "ShowLines", mData, 1U, true, true);
+				mData = ChartHelpers.SerializeFlags(stream, "FillArea", mData, 2U, false, true);
+				mData = ChartHelpers.SerializeFlags(stream, "Circular", mData, 4U, false, true);
+				mData = ChartHelpers.SerializeFlags(stream, "Closed", mData, 8U, true, true);
+				mData = ChartHelpers.SerializeFlags(stream, "Clockwise", mData, 32U, true, true);
+				mData = ChartHelpers.SerializeFlags(stream, "Shadows", mData, 16U, false, true);
 				radarAttribute = (GalleryStyle)mData;
 			}
 			this.m_data = radarAttribute;
@@ -342,7 +342,7 @@ namespace DravoTec.WinForms.Galleries
 				pointArray[2].Y = y2;
 				if (Clockwise)
 				{
-					ChartHelpers.a(ref pointArray[1], ref pointArray[2]);
+					ChartHelpers.Swap(ref pointArray[1], ref pointArray[2]);
 				}
 				if (!mark.m_bDetecting)
 				{
@@ -374,11 +374,11 @@ namespace DravoTec.WinForms.Galleries
 				{
 					if (i < (count + 1) / 2)
 					{
-						color = ChartHelpers.a(insideColor.A, color.R - deltaR, color.G - deltaG, color.B - deltaB);
+						color = ChartHelpers.MakeColor(insideColor.A, color.R - deltaR, color.G - deltaG, color.B - deltaB);
 					}
 					else if (i != count)
 					{
-						color = ChartHelpers.a(insideColor.A, color.R + deltaR, color.G + deltaG, color.B + deltaB);
+						color = ChartHelpers.MakeColor(insideColor.A, color.R + deltaR, color.G + deltaG, color.B + deltaB);
 					}
 					else
 					{

@@ -32,11 +32,11 @@ public sealed class Pie : Internal.IGalleryType, Internal.IGalleryTypeHitTest, I
 			if(( pb.Flags & Internal.SerializeFlags.Level0 ) != 0 )
 			{
 				uint u = (uint)this.flags;
-				u = ChartHelpers.a(pb, "Square", u, (uint)PieOptions.Square2, true, true);
-				u = ChartHelpers.a(pb, "Shadows", u, (uint)PieOptions.Shadows2, false, true);
-				u = ChartHelpers.a(pb, "LabelsInside", u, (uint)PieOptions.LabelsInside2, true, true);
-				u = ChartHelpers.a(pb, "ShowLines", u, (uint)PieOptions.ShowLines2, true, true);
-				u = ChartHelpers.a(pb, "Stacked", u, (uint)PieOptions.Stacked2, false, true);
+				u = ChartHelpers.SerializeFlags(pb, "Square", u, (uint)PieOptions.Square2, true, true);
+				u = ChartHelpers.SerializeFlags(pb, "Shadows", u, (uint)PieOptions.Shadows2, false, true);
+				u = ChartHelpers.SerializeFlags(pb, "LabelsInside", u, (uint)PieOptions.LabelsInside2, true, true);
+				u = ChartHelpers.SerializeFlags(pb, "ShowLines", u, (uint)PieOptions.ShowLines2, true, true);
+				u = ChartHelpers.SerializeFlags(pb, "Stacked", u, (uint)PieOptions.Stacked2, false, true);
 				this.flags = (PieOptions)u;
 			}
 			else
@@ -128,8 +128,8 @@ public sealed class Pie : Internal.IGalleryType, Internal.IGalleryTypeHitTest, I
 				if( angle >= 90 )
 					angle = 85;
 
-				int h = ChartHelpers.a(rc.Height, angle, 90);
-				d3d = ChartHelpers.a(rc.Height/3, angle, 90);
+				int h = ChartHelpers.MulDiv(rc.Height, angle, 90);
+				d3d = ChartHelpers.MulDiv(rc.Height/3, angle, 90);
 				rc.Height -= h;
 				rc.Y += (h-d3d)/2;
 			}
@@ -176,7 +176,7 @@ public sealed class Pie : Internal.IGalleryType, Internal.IGalleryTypeHitTest, I
 				rect.Y += heightAux;
 			}
 
-			ChartHelpers.a(ref rect, out cx, out cy, out rx, out ry, (this.flags & PieOptions.Square2) != 0);
+			ChartHelpers.GetEllipse(ref rect, out cx, out cy, out rx, out ry, (this.flags & PieOptions.Square2) != 0);
 			this.CalcPieSpace(pmb, ref rect, out d3d, ref cx, ref cy, ref rx, ref ry, out sliceSep);
 			return rect;
 		}

@@ -224,9 +224,9 @@ namespace DravoTec.WinForms.Galleries
 
 			if (x1 > x2)
 			{
-				ChartHelpers.a(ref x1, ref x2);
-				ChartHelpers.a(ref y1, ref y2);
-				ChartHelpers.a(ref xyZero1, ref xyZero2);
+				ChartHelpers.Swap(ref x1, ref x2);
+				ChartHelpers.Swap(ref y1, ref y2);
+				ChartHelpers.Swap(ref xyZero1, ref xyZero2);
 			}
 
 			pt1.z = pbm.m_p3DMarker.z;
