@@ -142,7 +142,7 @@ namespace DravoTec.WinForms {
 				EndLoop(nextSeries, nextPoint);
 			}
 			if (m_labelOrganizer != null) {
-				m_labelOrganizer.a(graphics, m_bConnected);
+				m_labelOrganizer.DrawLabels(graphics, m_bConnected);
 			}
 			graphics.Clip = m_regionFull;
 			if (m_regionFull != null) {

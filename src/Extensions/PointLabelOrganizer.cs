@@ -32,7 +32,7 @@ public class PointLabelOrganizer : IRequiresAmbient, IPersistable
 	const int maximumTimeDefault = 50;
 	IAmbient ambient;
 	ArrayList currentCollection, previousCollection;
-	int ms;
+	int elapsedTime;
 	int maximumTime;
 	double maximumCollisions;
 	bool enabled;
@@ -212,8 +212,8 @@ public class PointLabelOrganizer : IRequiresAmbient, IPersistable
 			foreach(PointLabel label in labels)
 				previousCollection.Add(label.Clone());
 
-			ms = Environment.TickCount - tickCount;
-			if(ms > maximumTime || !changed)
+			elapsedTime = Environment.TickCount - tickCount;
+			if(elapsedTime > maximumTime || !changed)
 				break;
 		}
 
@@ -349,16 +349,6 @@ public class PointLabelOrganizer : IRequiresAmbient, IPersistable
 	internal void Clear()
 	{
 		ReleaseLabels();
-	}
-
-	internal void a(DrawText drawText, string text, Point anchor, int length, Font font, Brush brush, Pen pen)
-	{
-		AddLabel(drawText, text, anchor, length, font, brush, pen);
-	}
-
-	internal void a(IGraphicsEx g, bool clip)
-	{
-		DrawLabels(g, clip);
 	}
 
 	internal void SuspendAutoArrange()

@@ -220,7 +220,7 @@ namespace DravoTec.WinForms
             }
             if(m_labelOrganizer != null)
             {
-                m_labelOrganizer.a(m_gx, m_bConnected);
+                m_labelOrganizer.DrawLabels(m_gx, m_bConnected);
             }
             if(!m_fullPaint)
             {

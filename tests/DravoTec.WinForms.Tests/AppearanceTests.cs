@@ -121,9 +121,9 @@ namespace DravoTec.WinForms.Tests
 			{
 				gx.Graphics.Clear(Color.White);
 				organizer.Initialize();
-				organizer.a(text, "Label", new Point(36, 30), 2, font, new SolidBrush(Color.FromArgb(128, Color.Black)), null);
-				organizer.a(text, "Label", new Point(44, 30), 2, font, new SolidBrush(Color.FromArgb(128, Color.Black)), null);
-				organizer.a(gx, false);
+				organizer.AddLabel(text, "Label", new Point(36, 30), 2, font, new SolidBrush(Color.FromArgb(128, Color.Black)), null);
+				organizer.AddLabel(text, "Label", new Point(44, 30), 2, font, new SolidBrush(Color.FromArgb(128, Color.Black)), null);
+				organizer.DrawLabels(gx, false);
 				organizer.Clear();
 				int twice = 0, once = 0;
 				for (int x = 0; x < bitmap.Width; x++)

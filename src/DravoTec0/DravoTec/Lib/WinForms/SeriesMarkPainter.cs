@@ -146,7 +146,7 @@ namespace DravoTec.WinForms
                 markerOffset = 0;
                 if ((m_dwTypeProp & DravoTec.WinForms.Internal.GalleryProp.Marker) != 0 && m_attributesThis.markerShape != 0)
                     markerOffset = m_attributesThis.markerSize + 1;
-                m_labelOrganizer.a(drawText, text, position, markerOffset, m_labelFont, m_labelBackground, m_labelBorder);
+                m_labelOrganizer.AddLabel(drawText, text, position, markerOffset, m_labelFont, m_labelBackground, m_labelBorder);
                 return;
             }
             previousObject = m_gx.CurrentObject;

@@ -168,7 +168,7 @@ namespace DravoTec.WinForms {
         if ((m_dwTypeProp & Internal.GalleryProp.Marker) != 0 && m_attributesThis.markerShape != MarkerShape.None)
           markerSpace = m_attributesThis.markerSize + 1;
 
-        m_labelOrganizer.a(drawText, s, p, markerSpace, m_labelFont, m_labelBackground, m_labelBorder);
+        m_labelOrganizer.AddLabel(drawText, s, p, markerSpace, m_labelFont, m_labelBackground, m_labelBorder);
         return;
       }
 
