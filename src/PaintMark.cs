@@ -400,7 +400,7 @@ namespace DravoTec.WinForms
             Rectangle[] margins = m_scaleInfo.GetMarginsArray();
             if (includeAxes && !IsStyle(ChartStyles.OnlyChart))
             {
-                result = this.m_paintedChart.AxesX.a(this, margins, x, y, false);
+                result = this.m_paintedChart.AxesX.HitTestAxis(this, margins, x, y, false);
                 if (result != null)
                 {
                     return result;

@@ -104,7 +104,7 @@ namespace DravoTec.WinForms
 			Rectangle[] margins = m_scaleInfo.GetMarginsArray();
 			if (checkAxes && !IsStyle(ChartStyles.OnlyChart))
 			{
-				r = yn.AxesX.a(this, margins, xPos, yPos, false);
+				r = yn.AxesX.HitTestAxis(this, margins, xPos, yPos, false);
 				if (r != null)
 					return r;
 				r = yn.Panes.HitTest(this, margins, xPos, yPos, false);
@@ -127,7 +127,7 @@ namespace DravoTec.WinForms
 			Rectangle[] margins = m_scaleInfo.GetMarginsArray();
 			if (checkAxes && !IsStyle(ChartStyles.OnlyChart))
 			{
-				r = yn.AxesX.a(this, margins, xPos, yPos, true);
+				r = yn.AxesX.HitTestAxis(this, margins, xPos, yPos, true);
 				if (r != null)
 					return r;
 				r = yn.Panes.HitTest(this, margins, xPos, yPos, true);

@@ -91,20 +91,5 @@ namespace DravoTec.WinForms
 			if (item.Index != 0)
 				base.Remove(item);
 		}
-
-		internal void a(SeriesMarkPainter painter)
-		{
-			InitializeAxes(painter);
-		}
-
-		internal Internal.AxisPaint a(SeriesMarkPainter painter, System.Drawing.Rectangle[] rects, Internal.AxisPaint flags)
-		{
-			return GetAxisPaint(painter, rects, flags);
-		}
-
-		internal Internal.IUIObject a(SeriesMarkPainter painter, System.Drawing.Rectangle[] rects, int x, int y, bool alsoBorder)
-		{
-			return HitTestAxis(painter, rects, x, y, alsoBorder);
-		}
 	}
 }

@@ -312,7 +312,7 @@ namespace DravoTec.WinForms
             if (bAxis && !IsStyle(ChartStyles.OnlyChart))
             {
                 m_ch.Panes.PaintBackgrounds(this, m_ch.PlotAreaBackground, !m_bFixedDepthValue);
-                m_ch.AxesX.a(this);
+                m_ch.AxesX.InitializeAxes(this);
 
                 AxisPaint apxPaint = m_bFixedDepthValue ? (AxisPaint)0x8000 : (AxisPaint)0x801F;
                 AxisPaint flags = AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before;
@@ -332,7 +332,7 @@ namespace DravoTec.WinForms
                 }
 
                 xType = m_ch.Panes.ResolveAxisPaint(this, rcMargins, apxPaint);
-                xType |= m_ch.AxesX.a(this, rcMargins, flags);
+                xType |= m_ch.AxesX.GetAxisPaint(this, rcMargins, flags);
 
                 if (show3D && IsFlag(AttributesFlags.Cluster))
                     DrawAxisLabels();
@@ -362,7 +362,7 @@ namespace DravoTec.WinForms
                 if ((apxPaint & AxisPaint.After) != 0)
                 {
                     Rectangle[] rcMargins = m_scaleInfo.GetMarginsArray();
-                    m_ch.AxesX.a(this, rcMargins, apxPaint);
+                    m_ch.AxesX.GetAxisPaint(this, rcMargins, apxPaint);
                     m_ch.Panes.ResolveAxisPaint(this, rcMargins, m_bFixedDepthValue ? AxisPaint.None : apxPaint);
                 }
 

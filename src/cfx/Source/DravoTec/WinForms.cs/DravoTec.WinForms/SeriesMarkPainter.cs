@@ -105,7 +105,7 @@ namespace DravoTec.WinForms
             IUIObject uIObject;
             if (includeAxes && !IsStyle(ChartStyles.OnlyChart))
             {
-                uIObject = m_paintedChart.AxesX.a(this, marginsArray, x, y, false);
+                uIObject = m_paintedChart.AxesX.HitTestAxis(this, marginsArray, x, y, false);
                 if (uIObject != null)
                 {
                     return uIObject;
@@ -129,7 +129,7 @@ namespace DravoTec.WinForms
             System.Drawing.Rectangle[] marginsArray = m_scaleInfo.GetMarginsArray();
             if (includeAxes && !IsStyle(ChartStyles.OnlyChart))
             {
-                IUIObject uIObject = m_paintedChart.AxesX.a(this, marginsArray, x, y, true);
+                IUIObject uIObject = m_paintedChart.AxesX.HitTestAxis(this, marginsArray, x, y, true);
                 if (uIObject != null)
                 {
                     return uIObject;
