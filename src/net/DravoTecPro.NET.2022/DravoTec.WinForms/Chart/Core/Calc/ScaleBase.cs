@@ -130,44 +130,5 @@ namespace DravoTec.WinForms
         {
             return this.useData;
         }
-        // the step, the axis and the helpers above under the short names the date scale uses
-        protected double mr
-        {
-            get
-            {
-                return this.step;
-            }
-            set
-            {
-                this.step = value;
-            }
-        }
-        protected Axis ms
-        {
-            get
-            {
-                return this.axis;
-            }
-        }
-        protected bool a()
-        {
-            return this.useData;
-        }
-        protected double a(double start, double origin)
-        {
-            return this.SeekFirstValue(start, origin);
-        }
-        protected double a(bool skipFirst, double increment, ref double current)
-        {
-            return this.MoveToNext(skipFirst, increment, ref current);
-        }
-        protected void b()
-        {
-            this.Reset();
-        }
-        protected double b(double fallback)
-        {
-            return this.GetLastPosition(fallback);
-        }
     }
 }

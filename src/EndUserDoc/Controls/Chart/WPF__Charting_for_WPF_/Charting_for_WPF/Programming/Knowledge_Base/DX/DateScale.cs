@@ -66,7 +66,7 @@ namespace DravoTec.WinForms {
 
             double majorStep = 0;
             double autoMinorStep = 0;
-            AxisFormat format = this.ms.LabelsFormat.Format;
+            AxisFormat format = this.axis.LabelsFormat.Format;
             if (format != AxisFormat.DateTime && format != AxisFormat.Time && step < 1) {
                 // step below 1 are considered as 1
                 step = 1;
@@ -88,7 +88,7 @@ namespace DravoTec.WinForms {
             }
 
             step = majorStep;
-            if ((this.ms.Style & AxisStyles.AutoMinorStep) == 0) {
+            if ((this.axis.Style & AxisStyles.AutoMinorStep) == 0) {
                 minorStep = 0;
                 return;
             }
@@ -99,22 +99,22 @@ namespace DravoTec.WinForms {
         public double NextTickPosition(double start, double origin, double step, ref bool center) {
             bool labelFits = false;
 
-            this.b();
+            this.Reset();
 
-            this.mr = Math.Abs(step);
-            start = base.a(start, origin);
+            this.step = Math.Abs(step);
+            start = base.SeekFirstValue(start, origin);
 
             // Reset special cases of adjusting logic
             this.snapToMonthEnd = this.monthSteps = this.yearSteps = this.halfMonthSteps = this.weekSteps = this.quarterSteps = false;
             this.lastYear = -1; // invalidate cache
 
-            if (this.mr >= 365) {
+            if (this.step >= 365) {
                 this.yearSteps = true;
-                labelFits = this.mr < 730;
+                labelFits = this.step < 730;
             }
             else {
-                int num = (int)this.mr / 30;
-                if (num * 30 == this.mr) {
+                int num = (int)this.step / 30;
+                if (num * 30 == this.step) {
                     this.monthSteps = true;
                     if (num == 3) {
                         this.quarterSteps = true;
@@ -124,28 +124,28 @@ namespace DravoTec.WinForms {
                         labelFits = num == 1;
                     }
                 }
-                else if (this.mr == 15) {
+                else if (this.step == 15) {
                     this.halfMonthSteps = true;
                 }
-                else if (this.mr == 7) {
+                else if (this.step == 7) {
                     this.weekSteps = true;
                 }
             }
 
             this.labelFormat = null;
             this.yearFormat = null;
-            if ((this.ms.Style & AxisStyles.AutoFirstLabel) == 0) {
+            if ((this.axis.Style & AxisStyles.AutoFirstLabel) == 0) {
                 return 0;
             }
 
-            if ((this.ms.Style & AxisStyles.AutoCenter) != 0 && labelFits) {
+            if ((this.axis.Style & AxisStyles.AutoCenter) != 0 && labelFits) {
                 center = true;
             }
             this.snapToMonthEnd = true;
 
             if (center) {
                 // Special case. Use the custom format if available
-                this.labelFormat = this.ms.LabelsFormat.CustomFormat;
+                this.labelFormat = this.axis.LabelsFormat.CustomFormat;
                 this.yearFormat = null;
                 if (!string.IsNullOrEmpty(this.labelFormat)) {
                     string[] formats = this.labelFormat.Split(';');
@@ -176,7 +176,7 @@ namespace DravoTec.WinForms {
                             this.labelFormat = "Q{q}";
                         }
                         else {
-                            this.labelFormat = this.ms.LabelsFormat.Format != AxisFormat.LongDate ? "MMM" : "MMMM";
+                            this.labelFormat = this.axis.LabelsFormat.Format != AxisFormat.LongDate ? "MMM" : "MMMM";
                         }
                     }
                     else if (this.yearSteps) {
@@ -218,25 +218,25 @@ namespace DravoTec.WinForms {
                 dateTime = new DateTime(dateTime.Year, 12, DateTime.DaysInMonth(dateTime.Year, 12));
             }
             else {
-                dateTime = AdornmentPainter.DoubleToDate(Math.Ceiling(start / this.mr) * this.mr);
+                dateTime = AdornmentPainter.DoubleToDate(Math.Ceiling(start / this.step) * this.step);
             }
 
             double t = AdornmentPainter.MakeDateTime(dateTime);
-            return this.a(true, t - start, ref t);
+            return this.MoveToNext(true, t - start, ref t);
         }
 
         public double ResolveTickOffset(double start, double end, out bool aligned, out bool stepFixed, ref double position) {
             stepFixed = true;
-            aligned = this.a();
+            aligned = this.IsEnabled();
             if (start >= end) {
-                if (this.a()) {
-                    position = this.b(start);
+                if (this.IsEnabled()) {
+                    position = this.GetLastPosition(start);
                 }
                 return 1;
             }
 
-            start = this.b(start);
-            return this.a(false, this.AdvanceDate(start) - start, ref position);
+            start = this.GetLastPosition(start);
+            return this.MoveToNext(false, this.AdvanceDate(start) - start, ref position);
         }
         /// <summary>
         /// Advances the value by one step, aligned to calendar dates
@@ -246,7 +246,7 @@ namespace DravoTec.WinForms {
         protected override double AdvanceDate(double value) {
             DateTime dateTime = AdornmentPainter.DoubleToDate(value);
             if (this.monthSteps) {
-                dateTime = dateTime.AddMonths((int)(this.mr / 30));
+                dateTime = dateTime.AddMonths((int)(this.step / 30));
                 if (this.snapToMonthEnd) {
                     int days = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
                     if (dateTime.Day < days) {
@@ -255,7 +255,7 @@ namespace DravoTec.WinForms {
                 }
             }
             else if (this.yearSteps) {
-                dateTime = dateTime.AddYears((int)(this.mr / 365));
+                dateTime = dateTime.AddYears((int)(this.step / 365));
             }
             else if (this.halfMonthSteps) {
                 int num = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
@@ -271,7 +271,7 @@ namespace DravoTec.WinForms {
                 }
             }
             else {
-                return value + this.mr;
+                return value + this.step;
             }
 
             return AdornmentPainter.MakeDateTime(dateTime);

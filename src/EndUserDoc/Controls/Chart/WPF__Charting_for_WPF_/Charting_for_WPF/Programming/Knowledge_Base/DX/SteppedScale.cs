@@ -29,10 +29,10 @@ namespace DravoTec.WinForms {
 
         protected override double AdvanceDate(double value) {
             if (this.steps != null) {
-                this.mr = this.mr < 0 ? -this.steps[this.stepIndex] : this.steps[this.stepIndex];
+                this.step = this.step < 0 ? -this.steps[this.stepIndex] : this.steps[this.stepIndex];
                 this.stepIndex = (this.stepIndex + 1) % this.steps.Length;
             }
-            return value + this.mr;
+            return value + this.step;
         }
     }
 }
