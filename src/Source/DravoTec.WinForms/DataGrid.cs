@@ -1016,7 +1016,7 @@ namespace DravoTec.WinForms {
             bool drawLine = columnScroll.labelItems.DrawLine(painter);
             StringAlignment alignment = ambient.RightToLeft ? StringAlignment.Far : StringAlignment.Near;
             Color alternateColor = interlaced == Interlaced.Horizontal ? TextColorDataAlternate : Color.Empty;
-            state.a(isVertical ? HighlightType.Point : HighlightType.Series, TextColorData, alternateColor, alignment);
+            state.SetTextStyle(isVertical ? HighlightType.Point : HighlightType.Series, TextColorData, alternateColor, alignment);
             if (isVertical) {
                 painter.m_currentPoint += painter.m_pointSign * first;
             } else {
@@ -1056,7 +1056,7 @@ namespace DravoTec.WinForms {
             rowScroll.labelItems.BeforeLoop(painter, false, false, ref cancel);
             bool drawLine = rowScroll.labelItems.DrawLine(painter);
             int column = rowScroll.offset;
-            state.a(isVertical ? HighlightType.Series : HighlightType.Point, TextColorHeader, Color.Empty, StringAlignment.Center);
+            state.SetTextStyle(isVertical ? HighlightType.Series : HighlightType.Point, TextColorHeader, Color.Empty, StringAlignment.Center);
             if (isVertical) {
                 painter.m_currentSeries += painter.m_seriesSign * first;
             } else {
@@ -1092,7 +1092,7 @@ namespace DravoTec.WinForms {
             rowEnd = Math.Min(rowEnd, columnScroll.totalCount);
             int firstRow = ToPhysicalIndex(columnScroll.offset, true);
             Color alternateColor = interlaced != Interlaced.None ? TextColorDataAlternate : Color.Empty;
-            state.a(HighlightType.SeriesPoint, TextColorData, alternateColor, StringAlignment.Far);
+            state.SetTextStyle(HighlightType.SeriesPoint, TextColorData, alternateColor, StringAlignment.Far);
             int seriesIndex = firstRow;
             Rectangle cell = plotArea;
             int row = columnScroll.offset;

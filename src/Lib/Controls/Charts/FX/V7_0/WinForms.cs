@@ -82,7 +82,7 @@ namespace DravoTec.WinForms {
 				this.secondaryText = null;
 			}
 
-			internal void a(HighlightType type, Color textColor, Color alternateColor, StringAlignment alignment) {
+			internal void SetTextStyle(HighlightType type, Color textColor, Color alternateColor, StringAlignment alignment) {
 				this.DisposeTexts();
 				this.highlightType = type;
 				if (this.isMonochrome) {
