@@ -475,7 +475,7 @@ namespace DravoTec.WinForms
 			point = m_scaleInfo.m_data.GetPointIndex( point );
 			if( LabelInfoProvider.ShouldSerializePoint() )
 			{
-				o = LabelInfoProvider.Points.a( -1, point );
+				o = LabelInfoProvider.Points.FindAttributes( -1, point );
 			}
 			if( null == o )
 			{

@@ -324,7 +324,7 @@ namespace DravoTec.WinForms
 		{
 			object serieAttr;
 			pointIndex=m_scaleInfo.m_data.GetPointIndex(pointIndex);
-			if(m_paintedChart.ShouldSerializePoint()) serieAttr = m_paintedChart.Points.a(-1, pointIndex);
+			if(m_paintedChart.ShouldSerializePoint()) serieAttr = m_paintedChart.Points.FindAttributes(-1, pointIndex);
 			else serieAttr = null;
 			if(serieAttr != null)graphics.CurrentObject=serieAttr;
 		}

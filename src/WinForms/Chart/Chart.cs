@@ -171,13 +171,13 @@ namespace DravoTec.WinForms
 						case 'L' :
 							if (pointAttributes != null)
 							{
-								PointAttributes pointAttr = pointAttributes.a(series, point);
+								PointAttributes pointAttr = pointAttributes.FindAttributes(series, point);
 								if (pointAttr != null)
 									label = pointAttr.Text;
 
 								if (label == null)
 								{
-									pointAttr = pointAttributes.a(-1, point);
+									pointAttr = pointAttributes.FindAttributes(-1, point);
 									if (pointAttr != null)
 										label = pointAttr.Text;
 								}

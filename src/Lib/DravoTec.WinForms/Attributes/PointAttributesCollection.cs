@@ -52,7 +52,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				PointAttributes attributes = a(series, point);
+				PointAttributes attributes = FindAttributes(series, point);
 				if (attributes == null)
 				{
 					attributes = new PointAttributes(this.chart);
@@ -91,7 +91,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// The attributes set on a point of a series (series -1: every series), or null.
 		/// </summary>
-		internal PointAttributes a(int series, int point)
+		internal PointAttributes FindAttributes(int series, int point)
 		{
 			return (PointAttributes)this.items[Key(series, point)];
 		}
@@ -101,9 +101,9 @@ namespace DravoTec.WinForms
 		/// </summary>
 		internal PointAttributes GetAttributes(int series, int point)
 		{
-			PointAttributes attributes = a(series, point);
+			PointAttributes attributes = FindAttributes(series, point);
 			if (attributes == null && series != -1)
-				attributes = a(-1, point);
+				attributes = FindAttributes(-1, point);
 			return attributes;
 		}
 
@@ -130,12 +130,12 @@ namespace DravoTec.WinForms
 		internal bool TryApply(int series, int point, AttributesBase attributes)
 		{
 			bool applied = false;
-			PointAttributes all = a(-1, point);
+			PointAttributes all = FindAttributes(-1, point);
 			if (all != null)
 				applied |= all.Apply(attributes);
 			if (series != -1)
 			{
-				PointAttributes own = a(series, point);
+				PointAttributes own = FindAttributes(series, point);
 				if (own != null)
 					applied |= own.Apply(attributes);
 			}

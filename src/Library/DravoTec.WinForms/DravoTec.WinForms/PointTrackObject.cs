@@ -28,9 +28,9 @@ namespace DravoTec.WinForms
 				{
 					if (seriesIndex != -1)
 					{
-						this.pointAttributes[index++] = pointAttributesCollection.a(seriesIndex, pointIndex);
+						this.pointAttributes[index++] = pointAttributesCollection.FindAttributes(seriesIndex, pointIndex);
 					}
-					this.pointAttributes[index++] = pointAttributesCollection.a(-1, pointIndex);
+					this.pointAttributes[index++] = pointAttributesCollection.FindAttributes(-1, pointIndex);
 				}
 				if ((seriesAttributesCollection != null) && (seriesIndex != -1))
 				{
@@ -363,7 +363,7 @@ namespace DravoTec.WinForms
 			int point = ((SeriesPointIndex) data).point;
 			if (this.chart.ShouldSerializePoint() && (!this.chart.Highlight.IgnorePointAttributes))
 			{
-				PointAttributes pointAttributes = this.chart.Points.a(series, point);
+				PointAttributes pointAttributes = this.chart.Points.FindAttributes(series, point);
 				if (pointAttributes != null)
 				{
 					e.Resolver = new DravoTec.WinForms.Internal.Highlight.PointAttributesResolver(this.chart, pointAttributes);

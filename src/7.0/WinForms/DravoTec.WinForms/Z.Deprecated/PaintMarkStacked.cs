@@ -385,7 +385,7 @@ namespace DravoTec.WinForms {
 			index = m_scaleInfo.m_data.GetPointIndex(index);
 
 			if(m_ownerChart.ShouldSerializePoint()) 
-				obj = m_ownerChart.Points.a(-1, index);
+				obj = m_ownerChart.Points.FindAttributes(-1, index);
 
 			if(obj == null)
 				return;
