@@ -99,7 +99,7 @@ namespace DravoTec.WinForms {
 			AttachAdornment(adornment);
 			AttachAdornment(frame.Border);
 			AttachAdornment(frame.Background);
-			if(dataSourceSettings != null) dataSourceSettings.a(this);
+			if(dataSourceSettings != null) dataSourceSettings.AttachChart(this);
 			if(personalizeAttributes != null) personalizeAttributes.SetChart(this);
 			RestoreAmbientLink();
 			if(dataValues.CompactedBy != 0)

@@ -119,7 +119,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Attaches the settings to the chart once its handle exists and binds the data source set before
 		/// </summary>
-		internal void a(Chart chart)
+		internal void AttachChart(Chart chart)
 		{
 			this.SetChart(chart);
 			if (this.dataSource != null && this.dataProvider == null)
