@@ -7,7 +7,7 @@ namespace DravoTec.WinForms.Internal
     {
         private System.Type type;
         private System.Reflection.Assembly mainAssembly;
-        private object o;
+        private object createdObject;
 
         public CreateSerializedObjectEventArgs(System.Type type, System.Reflection.Assembly mainAssembly)
         {
@@ -27,8 +27,8 @@ namespace DravoTec.WinForms.Internal
 
         public object Object
         {
-            get { return this.o; }
-            set { this.o = value; }
+            get { return this.createdObject; }
+            set { this.createdObject = value; }
         }
     }
 }
