@@ -18,45 +18,45 @@ namespace DravoTec.WinForms
                 return null;
             }
 
-            int num2 = m_scaleInfo.m_seriesCount;
+            int seriesCount = m_scaleInfo.m_seriesCount;
             if (m_scaleInfo.m_visibleSeriesCount > 1 && ((m_scaleInfo.m_dwTypeProp & GalleryProp.OneSeries) != 0 || IsMulti(MultiFlag.Gallery)))
             {
-                int num = m_scaleInfo.m_visibleSeriesCount - m_scaleInfo.m_nDepth + 1;
+                int cellCount = m_scaleInfo.m_visibleSeriesCount - m_scaleInfo.m_nDepth + 1;
                 int columns = this.CalcSeriesPerRow();
-                int rows = (num + columns - 1) / columns;
+                int rows = (cellCount + columns - 1) / columns;
                 int cellWidth = (m_scaleInfo.m_rcChart.right - m_scaleInfo.m_rcChart.left) / columns;
                 int cellHeight = (m_scaleInfo.m_rcChart.bottom - m_scaleInfo.m_rcChart.top) / rows;
                 int column = (x - m_scaleInfo.m_rcChart.left) / cellWidth;
                 int row = (y - m_scaleInfo.m_rcChart.top) / cellHeight;
                 int cell = row * columns + column;
 
-                if (!IsMulti(MultiFlag.Gallery) && num2 == m_scaleInfo.m_visibleSeriesCount)
+                if (!IsMulti(MultiFlag.Gallery) && seriesCount == m_scaleInfo.m_visibleSeriesCount)
                 {
                     m_currentSeries = cell * m_activeAttributes.GetReqSeries();
                 }
                 else
                 {
-                    int num3 = 0;
-                    int num4 = 0;
+                    int visibleIndex = 0;
+                    int series = 0;
 
-                    while (num4 < num2)
+                    while (series < seriesCount)
                     {
-                        SeriesAttributes at = m_paintedChart.GetSeriesAttributes(num4);
-                        if (at.Visible)
+                        SeriesAttributes attributes = m_paintedChart.GetSeriesAttributes(series);
+                        if (attributes.Visible)
                         {
-                            if (num3 >= cell)
+                            if (visibleIndex >= cell)
                             {
                                 break;
                             }
-                            num3++;
+                            visibleIndex++;
                         }
-                        num4 += at.RequiredSeries;
+                        series += attributes.RequiredSeries;
                     }
-                    m_currentSeries = num4;
+                    m_currentSeries = series;
                 }
 
                 m_lastSeries = (m_firstSeries = m_currentSeries);
-                if (m_currentSeries >= num2)
+                if (m_currentSeries >= seriesCount)
                 {
                     return null;
                 }
@@ -72,14 +72,14 @@ namespace DravoTec.WinForms
             this.ApplySeriesAttributes(m_currentSeries);
             this.ApplyPointLabelLayout(true);
             int galleryIndex = m_activeAttributes.galleryIndex;
-            IGalleryType @as = m_activeAttributes.galleryType;
-            bool flag = false;
-            var obj3 = @as as IGalleryTypeHitTest;
+            IGalleryType galleryType = m_activeAttributes.galleryType;
+            bool hit = false;
+            var hitTestGallery = galleryType as IGalleryTypeHitTest;
             IUIObject hitTestResult = null;
 
-            if (obj3 != null)
+            if (hitTestGallery != null)
             {
-                flag = obj3.HitTest(galleryIndex, this, x, y, out hitTestResult);
+                hit = hitTestGallery.HitTest(galleryIndex, this, x, y, out hitTestResult);
             }
             else
             {
@@ -87,12 +87,12 @@ namespace DravoTec.WinForms
                 this.Setup3DEngine();
                 int paintResult;
                 int paintDetail;
-                @as.Paint(galleryIndex, this, out paintResult, out paintDetail);
+                galleryType.Paint(galleryIndex, this, out paintResult, out paintDetail);
                 this.RestoreEngine3D();
-                flag = paintResult == 0 && paintDetail == 0;
+                hit = paintResult == 0 && paintDetail == 0;
             }
 
-            if (flag && hitTestResult == null)
+            if (hit && hitTestResult == null)
             {
                 hitTestResult = new PointTrackObject(m_paintedChart, m_currentSeries, m_currentPoint, (m_flags & PaintMarkFlags.InBetween) == 0, m_markersConnected);
             }
@@ -169,14 +169,14 @@ namespace DravoTec.WinForms
             }
 
             this.m_stacked = (int)m_globalAttributes.stacked != 0 || m_scaleInfo.m_multiStacked;
-            int num3 = -1;
-            int num4 = -1;
-            bool flag4 = false;
-            bool flag2 = false;
+            int hitSeries = -1;
+            int hitPoint = -1;
+            bool hitOnPoint = false;
+            bool onPoint = false;
 
             if (detailed)
             {
-                bool flag5 = false;
+                bool markerHit = false;
                 if ((this.m_dwTypeProp & GalleryProp.NoDetect) != 0)
                 {
                     this.m_nValues = 0;
@@ -185,30 +185,30 @@ namespace DravoTec.WinForms
                 {
                     BeginLoop();
 
-                    int num6;
+                    int hitRadius;
                     if ((this.m_dwTypeProp & (GalleryProp.Marker | GalleryProp.Centered)) == (GalleryProp.Marker | GalleryProp.Centered) && (int)this.m_attributesThis.markerShape != 0)
                     {
-                        num6 = this.m_attributesThis.markerSize;
+                        hitRadius = this.m_attributesThis.markerSize;
                     }
                     else if (this.m_bConnected)
                     {
-                        num6 = 2;
+                        hitRadius = 2;
                     }
                     else
                     {
-                        num6 = 0;
+                        hitRadius = 0;
                     }
 
-                    this.m_bHitMarker = flag2 = false;
-                    if (num6 == 0 || this.m_scaleInfo.m_data.IsHidden(this.m_currentSeries, this.m_currentPoint))
+                    this.m_bHitMarker = onPoint = false;
+                    if (hitRadius == 0 || this.m_scaleInfo.m_data.IsHidden(this.m_currentSeries, this.m_currentPoint))
                     {
-                        flag2 = !this.m_bConnected;
+                        onPoint = !this.m_bConnected;
                     }
                     else
                     {
                         this.GetPointPos();
                         System.Drawing.Point point = this.m_engine3D.Project(ref this.m_p3DMarker);
-                        if (x > point.X + num6 || x < point.X - num6 || y > point.Y + num6 || y < point.Y - num6)
+                        if (x > point.X + hitRadius || x < point.X - hitRadius || y > point.Y + hitRadius || y < point.Y - hitRadius)
                         {
                             if (!this.m_bConnected)
                             {
@@ -217,7 +217,7 @@ namespace DravoTec.WinForms
                         }
                         else
                         {
-                            this.m_bHitMarker = flag2 = true;
+                            this.m_bHitMarker = onPoint = true;
                         }
                     }
 
@@ -227,72 +227,72 @@ namespace DravoTec.WinForms
                         this.m_bPaint = this.DetectMarker(x, y, false, out rect, false);
                     }
 
-                    int num;
-                    int num2;
-                    this.GetPointRange(out num, out num2);
+                    int seriesStep;
+                    int pointStep;
+                    this.GetPointRange(out seriesStep, out pointStep);
                     if (this.m_bHitMarker || DetectCheck())
                     {
                         if (!this.m_stacked)
                         {
-                            num3 = this.m_currentSeriesAttributes;
-                            num4 = this.m_currentPoint;
+                            hitSeries = this.m_currentSeriesAttributes;
+                            hitPoint = this.m_currentPoint;
                             break;
                         }
-                        if (num3 != this.m_currentSeries || this.m_bHitMarker || !flag5)
+                        if (hitSeries != this.m_currentSeries || this.m_bHitMarker || !markerHit)
                         {
-                            num4 = this.m_currentPoint;
-                            flag4 = flag2;
+                            hitPoint = this.m_currentPoint;
+                            hitOnPoint = onPoint;
                         }
-                        num3 = this.m_currentSeriesAttributes;
+                        hitSeries = this.m_currentSeriesAttributes;
                         this.ResetDetect();
                         if (this.m_bHitMarker)
                         {
-                            flag5 = true;
+                            markerHit = true;
                         }
                     }
-                    EndLoop(num, num2);
+                    EndLoop(seriesStep, pointStep);
                 }
             }
 
-            if (num3 < 0 || num4 < 0)
+            if (hitSeries < 0 || hitPoint < 0)
             {
                 return this.HitTestChartElements(detailed, x, y, true);
             }
             if (this.m_stacked)
             {
-                flag2 = flag4;
+                onPoint = hitOnPoint;
             }
             this.m_attributesThis.galleryType.Reset();
             if (this.m_bConnected)
             {
-                flag2 = flag2 || this.m_currentPoint == this.m_firstPoint;
-                if (!flag2 && this.m_pointSign > 0)
+                onPoint = onPoint || this.m_currentPoint == this.m_firstPoint;
+                if (!onPoint && this.m_pointSign > 0)
                 {
-                    num4 = this.m_currentPoint - 1;
+                    hitPoint = this.m_currentPoint - 1;
                 }
             }
 
-            PointTrackObject trackObject = new PointTrackObject(m_paintedChart, num3, num4, flag2, m_markersConnected);
+            PointTrackObject trackObject = new PointTrackObject(m_paintedChart, hitSeries, hitPoint, onPoint, m_markersConnected);
             System.Drawing.Rectangle trackRect = System.Drawing.Rectangle.Empty;
-            if (flag2)
+            if (onPoint)
             {
-                System.Drawing.Point point2 = this.m_engine3D.Project(ref this.m_p3DMarker);
-                int num9;
-                int num10;
+                System.Drawing.Point markerPosition = this.m_engine3D.Project(ref this.m_p3DMarker);
+                int halfWidth;
+                int halfHeight;
                 if ((this.m_dwTypeProp & (GalleryProp.Marker | GalleryProp.Centered)) == (GalleryProp.Marker | GalleryProp.Centered))
                 {
-                    num10 = (num9 = this.m_attributesThis.markerSize);
+                    halfHeight = (halfWidth = this.m_attributesThis.markerSize);
                 }
                 else
                 {
-                    num9 = this.m_xyWidth / (this.m_scaleInfo.m_nSideBySide * 2);
-                    num10 = 3;
+                    halfWidth = this.m_xyWidth / (this.m_scaleInfo.m_nSideBySide * 2);
+                    halfHeight = 3;
                     if (this.m_scaleInfo.m_bHorizontal)
                     {
-                        AdornmentPainter.Swap(ref num9, ref num10);
+                        AdornmentPainter.Swap(ref halfWidth, ref halfHeight);
                     }
                 }
-                trackRect = new System.Drawing.Rectangle(point2.X - num9, point2.Y - num10, num9 * 2, num10 * 2);
+                trackRect = new System.Drawing.Rectangle(markerPosition.X - halfWidth, markerPosition.Y - halfHeight, halfWidth * 2, halfHeight * 2);
             }
             trackObject.SetTrackArea(trackRect, this.m_dwTypeProp, this.m_attributesThis.markerSize);
             return trackObject;
