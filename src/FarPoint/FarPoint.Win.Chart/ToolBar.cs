@@ -564,8 +564,8 @@ namespace DravoTec.WinForms
 			{
 				inBand = y >= this.lastRect.Top && y < this.lastRect.Bottom;
 			}
-			int num2 = this.hilitedItem;
-			HiliteFlags hiliteFlags = this.hilite;
+			int previousHilitedItem = this.hilitedItem;
+			HiliteFlags previousHilite = this.hilite;
 			this.hilite = HiliteFlags.On;
 			if (!inBand)
 			{
@@ -593,7 +593,7 @@ namespace DravoTec.WinForms
 					this.hilitedItem = -1;
 				}
 			}
-			this.UpdateHilite(num2, hiliteFlags);
+			this.UpdateHilite(previousHilitedItem, previousHilite);
 			return true;
 		}
 		bool IDockableBarMouse.OnMouseDown(MouseEventArgs e)

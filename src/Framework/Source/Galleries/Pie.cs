@@ -31,13 +31,13 @@ public sealed class Pie : Internal.IGalleryType, Internal.IGalleryTypeHitTest, I
 		{
 			if(( pb.Flags & Internal.SerializeFlags.Level0 ) != 0 )
 			{
-				uint u = (uint)this.flags;
-				u = ChartHelpers.SerializeFlags(pb, "Square", u, (uint)PieOptions.Square2, true, true);
-				u = ChartHelpers.SerializeFlags(pb, "Shadows", u, (uint)PieOptions.Shadows2, false, true);
-				u = ChartHelpers.SerializeFlags(pb, "LabelsInside", u, (uint)PieOptions.LabelsInside2, true, true);
-				u = ChartHelpers.SerializeFlags(pb, "ShowLines", u, (uint)PieOptions.ShowLines2, true, true);
-				u = ChartHelpers.SerializeFlags(pb, "Stacked", u, (uint)PieOptions.Stacked2, false, true);
-				this.flags = (PieOptions)u;
+				uint bits = (uint)this.flags;
+				bits = ChartHelpers.SerializeFlags(pb, "Square", bits, (uint)PieOptions.Square2, true, true);
+				bits = ChartHelpers.SerializeFlags(pb, "Shadows", bits, (uint)PieOptions.Shadows2, false, true);
+				bits = ChartHelpers.SerializeFlags(pb, "LabelsInside", bits, (uint)PieOptions.LabelsInside2, true, true);
+				bits = ChartHelpers.SerializeFlags(pb, "ShowLines", bits, (uint)PieOptions.ShowLines2, true, true);
+				bits = ChartHelpers.SerializeFlags(pb, "Stacked", bits, (uint)PieOptions.Stacked2, false, true);
+				this.flags = (PieOptions)bits;
 			}
 			else
 				this.flags = (PieOptions)pb.Serialize("Flags", (Enum)this.flags, (Enum)PieOptions.Default);

@@ -171,8 +171,8 @@ namespace DravoTec.WinForms
 				}
 				case CommandId.TextColor:
 				{
-					Color color2 = (Color) this.GetAttribute(AttributeCode.PointLabels_TextColor);
-					this.SetAttribute(AttributeCode.PointLabels_TextColor, Color.FromArgb(color2.A, this.ambient.GetPaletteColor((int) e.nID2)));
+					Color textColor = (Color) this.GetAttribute(AttributeCode.PointLabels_TextColor);
+					this.SetAttribute(AttributeCode.PointLabels_TextColor, Color.FromArgb(textColor.A, this.ambient.GetPaletteColor((int) e.nID2)));
 					return;
 				}
 				case CommandId.SendSeriesToBack:
@@ -260,12 +260,12 @@ namespace DravoTec.WinForms
 			AxisX xaxis;
 			AxisY yaxis;
 			this.ambient.GetSeriesAxes(this.seriesIndex, out xaxis, out yaxis);
-			double num = xaxis.PixelToValue(scaleInfo, x);
-			double num2 = yaxis.PixelToValue(scaleInfo, y);
-			this.yOffset = (yaxis.LogBase == 0d) ? (num2 - scaleInfo.m_data.Y[this.seriesIndex, this.pointIndex]) : 0;
+			double xValue = xaxis.PixelToValue(scaleInfo, x);
+			double yValue = yaxis.PixelToValue(scaleInfo, y);
+			this.yOffset = (yaxis.LogBase == 0d) ? (yValue - scaleInfo.m_data.Y[this.seriesIndex, this.pointIndex]) : 0;
 			if (scaleInfo.m_bUseXData)
 			{
-				this.xOffset = (xaxis.LogBase == 0d) ? (num - scaleInfo.m_data.X[this.seriesIndex, this.pointIndex]) : 0;
+				this.xOffset = (xaxis.LogBase == 0d) ? (xValue - scaleInfo.m_data.X[this.seriesIndex, this.pointIndex]) : 0;
 			}
 			this.chart.AllSeries.PointLabelOrganizer.SuspendAutoArrange();
 			if (scaleInfo.m_bUseXData)
@@ -282,7 +282,7 @@ namespace DravoTec.WinForms
 		void DravoTec.WinForms.Internal.IUIObjectTrack.MouseTracking(int x, int y)
 		{
 			ScaleInfoBase scaleInfo = this.ambient.ScaleInfo;
-			string s;
+			string toolTipText;
 			if (scaleInfo.m_bHorizontal)
 			{
 				AdornmentPainter.Swap(ref x, ref y);
@@ -290,50 +290,50 @@ namespace DravoTec.WinForms
 			AxisX xaxis;
 			AxisY yaxis;
 			this.ambient.GetSeriesAxes(this.seriesIndex, out xaxis, out yaxis);
-			double num = xaxis.PixelToValue(scaleInfo, x) - this.xOffset;
-			double num2 = yaxis.PixelToValue(scaleInfo, y) - this.yOffset;
+			double xValue = xaxis.PixelToValue(scaleInfo, x) - this.xOffset;
+			double yValue = yaxis.PixelToValue(scaleInfo, y) - this.yOffset;
 			CultureInfo cultureInfo = this.ambient.Culture;
-			PointLabelEventArgs e = new PointLabelEventArgs(num2.ToString(cultureInfo), this.seriesIndex, this.pointIndex, yaxis);
+			PointLabelEventArgs e = new PointLabelEventArgs(yValue.ToString(cultureInfo), this.seriesIndex, this.pointIndex, yaxis);
 			this.chart.OnDataChangedByUser(e);
-			bool flag = false;
+			bool changed = false;
 			scaleInfo.m_data.SuspendUpdate();
 			if (e.Handled)
 			{
-				num2 = scaleInfo.m_data.Y[this.seriesIndex, this.pointIndex];
+				yValue = scaleInfo.m_data.Y[this.seriesIndex, this.pointIndex];
 			}
 			else
 			{
-				scaleInfo.m_data.Y[this.seriesIndex, this.pointIndex] = num2;
-				flag = true;
+				scaleInfo.m_data.Y[this.seriesIndex, this.pointIndex] = yValue;
+				changed = true;
 			}
 			if (scaleInfo.m_bUseXData)
 			{
-				e = new PointLabelEventArgs(num.ToString(cultureInfo), this.seriesIndex, this.pointIndex, xaxis);
+				e = new PointLabelEventArgs(xValue.ToString(cultureInfo), this.seriesIndex, this.pointIndex, xaxis);
 				this.chart.OnDataChangedByUser(e);
 				if (e.Handled)
 				{
-					num = scaleInfo.m_data.X[this.seriesIndex, this.pointIndex];
+					xValue = scaleInfo.m_data.X[this.seriesIndex, this.pointIndex];
 				}
 				else
 				{
-					scaleInfo.m_data.X[this.seriesIndex, this.pointIndex] = num;
-					flag = true;
+					scaleInfo.m_data.X[this.seriesIndex, this.pointIndex] = xValue;
+					changed = true;
 				}
 			}
 			scaleInfo.m_data.ResumeUpdate();
-			if (flag)
+			if (changed)
 			{
 				if (scaleInfo.IsStyle(ChartStyles.ToolTips))
 				{
 					if (scaleInfo.m_bUseXData)
 					{
-						s = string.Format(cultureInfo, "{0},{1}", new object[] { xaxis.GetValueFormat().FormatNumber(num), yaxis.GetValueFormat().FormatNumber(num2) });
+						toolTipText = string.Format(cultureInfo, "{0},{1}", new object[] { xaxis.GetValueFormat().FormatNumber(xValue), yaxis.GetValueFormat().FormatNumber(yValue) });
 					}
 					else
 					{
-						s = yaxis.GetValueFormat().FormatNumber(num2);
+						toolTipText = yaxis.GetValueFormat().FormatNumber(yValue);
 					}
-					this.chart.DrawWindow.ShowToolTip(s);
+					this.chart.DrawWindow.ShowToolTip(toolTipText);
 				}
 				if (scaleInfo.m_bUseXData)
 				{

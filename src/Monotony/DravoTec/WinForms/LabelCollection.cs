@@ -51,13 +51,13 @@ namespace DravoTec.WinForms
         }
         void EnsureCount(int index)
         {
-            int num;
-            num = index + 1;
-            int num2 = base.Count;
-            while (num2 < num)
+            int required;
+            required = index + 1;
+            int count = base.Count;
+            while (count < required)
             {
                 this.Add(string.Empty);
-                num2++;
+                count++;
             }
         }
         /// <summary>

@@ -23,7 +23,7 @@ namespace DravoTec.WinForms
 		#region Methods
 		internal Drawing.Size MeasureLabels(IGraphicsEx gra, Drawing.Font font, bool is3D)
 		{
-			Drawing.Size size1, size2;
+			Drawing.Size maxSize, minSize;
 			ValueFormat format;
 			if (!is3D)
 				format = valueFormat;
@@ -31,9 +31,9 @@ namespace DravoTec.WinForms
 				format = GetValueFormat();
 			if (format.IsDateTime)
 				return MeasureLabels(gra, font, format);
-			size1 = MeasureValue(gra, font, scaleMax, maxValue, format);
-			size2 = MeasureValue(gra, font, scaleMin, minValue, format);
-			return new Size(Math.Max(size2.Width, size1.Width), Math.Max(size2.Height, size1.Height));
+			maxSize = MeasureValue(gra, font, scaleMax, maxValue, format);
+			minSize = MeasureValue(gra, font, scaleMin, minValue, format);
+			return new Size(Math.Max(minSize.Width, maxSize.Width), Math.Max(minSize.Height, maxSize.Height));
 		}
 
 		static Rectangle AlignLabelRectangle(StringAlignment alignment, StringAlignment lineAlignment, Size titleSize)
@@ -339,12 +339,12 @@ namespace DravoTec.WinForms
 			if ((this.axisStyles & AxisStyles.BreakZero) != 0)
 			{
 
-				double num;
-				double num2;
-				this.GetOrderedRange(out num, out num2, true);
-				if (num < 0)
+				double min;
+				double max;
+				this.GetOrderedRange(out min, out max, true);
+				if (min < 0)
 				{
-					return num2 > 0;
+					return max > 0;
 				}
 			}
 			return false;
