@@ -106,16 +106,16 @@ namespace DravoTec.WinForms.Galleries
 					m_penPresent = null;
 				}
 			}
-			int F,S;
-			F = paintInfo.m_p3DMarker.x;
-			S = paintInfo.m_bPaint ? paintInfo.m_xyValue : -1;
+			int markerX,valueY;
+			markerX = paintInfo.m_p3DMarker.x;
+			valueY = paintInfo.m_bPaint ? paintInfo.m_xyValue : -1;
 			if(paintInfo.m_bPaint && paintInfo.m_currentSeries != paintInfo.m_firstSeries && paintInfo.m_currentPoint != paintInfo.m_firstPoint) {
 				int seriesDir = (paintInfo.m_lastSeries < paintInfo.m_firstSeries) ? -1 : 1;
-				Paint(paintInfo,F,m_screenOld[paintInfo.m_currentSeries].X,S,m_screenOld[paintInfo.m_currentSeries].Y,m_previousY,m_screenOld[paintInfo.m_currentSeries-seriesDir].Y);
+				Paint(paintInfo,markerX,m_screenOld[paintInfo.m_currentSeries].X,valueY,m_screenOld[paintInfo.m_currentSeries].Y,m_previousY,m_screenOld[paintInfo.m_currentSeries-seriesDir].Y);
 			}
 			m_previousY = m_screenOld[paintInfo.m_currentSeries].Y;
-			m_screenOld[paintInfo.m_currentSeries].X = F;
-			m_screenOld[paintInfo.m_currentSeries].Y = S;
+			m_screenOld[paintInfo.m_currentSeries].X = markerX;
+			m_screenOld[paintInfo.m_currentSeries].Y = valueY;
 			stepCount = 1;
 			flags = 0;
 			if(paintInfo.m_currentSeries == paintInfo.m_lastSeries && paintInfo.m_currentPoint == paintInfo.m_lastPoint) {

@@ -46,18 +46,18 @@ namespace DravoTec.WinForms
 			}
 			this.alpha = fromColor.A;
 			steps--;
-			int i1 = fromColor.R;
-			int i2 = fromColor.G;
-			int i3 = fromColor.B;
-			int i4 = toColor.R;
-			int i5 = toColor.G;
-			int i6 = toColor.B;
-			this.stepRed = ((float)((i4 - i1))) / ((float)(steps));
-			this.stepGreen = ((float)((i5 - i2))) / ((float)(steps));
-			this.stepBlue = ((float)((i6 - i3))) / ((float)(steps));
-			this.startRed = i1;
-			this.startGreen = i2;
-			this.startBlue = i3;
+			int fromRed = fromColor.R;
+			int fromGreen = fromColor.G;
+			int fromBlue = fromColor.B;
+			int toRed = toColor.R;
+			int toGreen = toColor.G;
+			int toBlue = toColor.B;
+			this.stepRed = ((float)((toRed - fromRed))) / ((float)(steps));
+			this.stepGreen = ((float)((toGreen - fromGreen))) / ((float)(steps));
+			this.stepBlue = ((float)((toBlue - fromBlue))) / ((float)(steps));
+			this.startRed = fromRed;
+			this.startGreen = fromGreen;
+			this.startBlue = fromBlue;
 			this.StartBlending ();
 		}
 

@@ -158,11 +158,11 @@ public sealed class Bar: IGalleryType, IRequiresAmbient, IPersistable
 			yZero++;
 		}
 
-		bool cb = pm.m_attributesThis.gallery == Gallery.Cube; 
+		bool isCube = pm.m_attributesThis.gallery == Gallery.Cube; 
 		int yLimit = pm.m_xyLastValue + ((yZero < yVal) ? -width : width);
 
 		if(pm.m_scaleInfo.m_bHorizontal) {
-			if(cb) {
+			if(isCube) {
 				yZero = Math.Min(yLimit, pm.m_minYPix);
 				yZero = Math.Max(yZero, pm.m_maxYPix);
 				if(yZero == yVal) {
@@ -176,7 +176,7 @@ public sealed class Bar: IGalleryType, IRequiresAmbient, IPersistable
 			ChartHelpers.DoSwap(ref xVal, ref yZero);
 			yVal -= 1; yZero -= 1;
 		}
-		else if(cb) {
+		else if(isCube) {
 			yZero = Math.Min(yLimit, pm.m_minYPix);
 			yZero = Math.Max(yZero, pm.m_maxYPix);
 			if(yZero == yVal) {

@@ -63,7 +63,7 @@ public sealed class Bubble : IGalleryType, IRequiresAmbient, IPersistable
 		int xRef, yRef;
 		AxisX axisX;
 		AxisY axisY;
-		double minGlobal, maxGlobal, value2;
+		double minGlobal, maxGlobal, bubbleValue;
 		int size;
 		bool skip;
 
@@ -90,15 +90,15 @@ public sealed class Bubble : IGalleryType, IRequiresAmbient, IPersistable
 		ambient.GetSeriesAxes(pm.m_currentSeries+1, out axisX, out axisY);
 
 		if (pm.m_currentSeries+1 < pm.m_scaleInfo.m_seriesCount) {
-			value2 = DataValues.ValueOrZero(pm.m_scaleInfo.m_data.Y[pm.m_currentSeries+1, pm.m_currentPoint]);
+			bubbleValue = DataValues.ValueOrZero(pm.m_scaleInfo.m_data.Y[pm.m_currentSeries+1, pm.m_currentPoint]);
 		}
 		else {
-			value2 = 0;
+			bubbleValue = 0;
 		}
 
 		int side = Math.Min(pm.m_rcThisPane.Width, pm.m_rcThisPane.Height);
 		axisY.GetOrderedRange(out minGlobal, out maxGlobal, true);
-		size = (int)((value2 - minGlobal) / (maxGlobal - minGlobal) * (m_maxsize * side / 200.0));
+		size = (int)((bubbleValue - minGlobal) / (maxGlobal - minGlobal) * (m_maxsize * side / 200.0));
 
 		if (pm.m_bPaint && pm.m_clippedFlags == 0) {
 			Point3D p3dPoint;

@@ -89,12 +89,12 @@ namespace DravoTec.WinForms {
    if (property == null) {
     return String.Empty;
    }
-   string xv = property.GetString(UIString.FinalUrl);
+   string identity = property.GetString(UIString.FinalUrl);
    object index = property.GetValue(UIValue.Index);
    if (host != null && index != null) {
-    xv = String.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", 'E', host.GetExtensionIndex(index), xv);
+    identity = String.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", 'E', host.GetExtensionIndex(index), identity);
    }
-   return xv;
+   return identity;
   }
 
   bool Cfx.ILink.IsEmpty {

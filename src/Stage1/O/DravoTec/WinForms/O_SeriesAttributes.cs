@@ -174,19 +174,19 @@ namespace DravoTec.WinForms
             }
         }
 
-        internal  void ApplyGallery(Gallery gallery, int value1, IGalleryType galleryType, IGalleryTypeEx galleryTypeEx)  
+        internal  void ApplyGallery(Gallery gallery, int galleryIndex, IGalleryType galleryType, IGalleryTypeEx galleryTypeEx)  
         {
             if (galleryType == null)
             {
-                GlobalAttributes a = (GlobalAttributes) FallBackAttributes.source;
-                a.ResolveGalleryType(gallery, out galleryType, out galleryTypeEx);
+                GlobalAttributes globalAttributes = (GlobalAttributes) FallBackAttributes.source;
+                globalAttributes.ResolveGalleryType(gallery, out galleryType, out galleryTypeEx);
             }
 
             if (SetAttribute(AttributeCode.Gallery, gallery))
             {
                 this.galleryTypeEx = galleryTypeEx;
                 this.galleryType = galleryType;
-                this.galleryIndex = value1;
+                this.galleryIndex = galleryIndex;
             }
         }
 
@@ -195,8 +195,7 @@ namespace DravoTec.WinForms
             get
             {
                 IContainerX container = Ambient as IContainerX;
-                bool ac = Ambient.DesignMode && container.ValidateSeriesGallery;
-                return ac;
+                return Ambient.DesignMode && container.ValidateSeriesGallery;
             }
         }
 
