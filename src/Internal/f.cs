@@ -12,7 +12,7 @@ namespace DravoTec.WinForms.Internal
 		internal static string ExtractSegment(string text, string prefix, char terminator)
 		{
 			int startIndex;
-			int num;
+			int endIndex;
 			if (prefix == null)
 			{
 				startIndex = 0;
@@ -26,10 +26,10 @@ namespace DravoTec.WinForms.Internal
 				}
 				startIndex += prefix.Length;
 			}
-			num = text.IndexOf(terminator, startIndex);
-			if (num != -1)
+			endIndex = text.IndexOf(terminator, startIndex);
+			if (endIndex != -1)
 			{
-				return text.Substring(startIndex, num - startIndex);
+				return text.Substring(startIndex, endIndex - startIndex);
 			}
 			return text.Substring(startIndex);
 		}

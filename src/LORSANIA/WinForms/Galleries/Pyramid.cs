@@ -246,12 +246,12 @@ namespace DravoTec.WinForms.Galleries {
 			if (pmb.m_attributesThis.pointLabels.richText)
 				styles = DrawTextStyles.RichText;
 
-			DrawText sz = new DrawText(pmb.m_attributesThis.pointLabels.textColor,
+			DrawText drawText = new DrawText(pmb.m_attributesThis.pointLabels.textColor,
 				alignment,
 				lineAlignment,
 				styles);
-			pmb.PaintPointLabel(sz, szLabel, ptLabel);
-			sz.Dispose();
+			pmb.PaintPointLabel(drawText, szLabel, ptLabel);
+			drawText.Dispose();
 		}
 
 		private void RequestRepaint() {

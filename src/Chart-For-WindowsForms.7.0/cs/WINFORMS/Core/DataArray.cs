@@ -111,32 +111,32 @@ namespace DravoTec.WinForms
 
 			double[][] oldData = m_data2;
 			m_data2 = new double[seriesCount][];
-			int SC = 0, RC = 0;
+			int keptSeries = 0, keptPoints = 0;
 			if (oldData != null)
 			{
-				SC = Math.Min(seriesCount, m_seriesCount);
-				RC = Math.Min(pointCount, m_pointCount);
+				keptSeries = Math.Min(seriesCount, m_seriesCount);
+				keptPoints = Math.Min(pointCount, m_pointCount);
 				if (pointCount == m_pointCount)
 				{
-					for (int s = 0; s < SC; s++)
+					for (int s = 0; s < keptSeries; s++)
 						m_data2[s] = oldData[s];
 				}
 				else
 				{
-					for (int s = 0; s < SC; s++)
+					for (int s = 0; s < keptSeries; s++)
 					{
 						m_data2[s] = new double[pointCount];
-						for (int r = 0; r < RC; r++)
+						for (int r = 0; r < keptPoints; r++)
 							m_data2[s][r] = oldData[s][r];
 						if (allocHidden)
 						{
-							for (int r = RC; r < pointCount; r++)
+							for (int r = keptPoints; r < pointCount; r++)
 								m_data2[s][r] = 1e108;
 						}
 					}
 				}
 			}
-			for (int s = SC; s < seriesCount; s++)
+			for (int s = keptSeries; s < seriesCount; s++)
 			{
 				m_data2[s] = new double[pointCount];
 				if (allocHidden)
@@ -170,13 +170,13 @@ namespace DravoTec.WinForms
             {
                 double[][] oldData = m_data2;
                 m_data2 = new double[m_seriesCount - 1][];
-                int SC = 0;
+                int newIndex = 0;
 
-                for (; SC < series; ++SC)
-                    m_data2[SC] = oldData[SC];
+                for (; newIndex < series; ++newIndex)
+                    m_data2[newIndex] = oldData[newIndex];
 
-                for (int si = series + 1; si < m_seriesCount; ++si, ++SC)
-                    m_data2[SC] = oldData[si];
+                for (int si = series + 1; si < m_seriesCount; ++si, ++newIndex)
+                    m_data2[newIndex] = oldData[si];
 
                 m_seriesCount--;
             }
