@@ -472,10 +472,10 @@ namespace DravoTec.WinForms.Galleries
 			}
 			ValueFormat labelsFormat = axisY.LabelsFormat;
 			Font font = axisY.Font;
-			bool flag = mark.IsStyle(ChartStyles.Monochrome);
+			bool monochrome = mark.IsStyle(ChartStyles.Monochrome);
 			ILabelCollection labels = axisY.GetLabels();
 			int labelCount = labels.Count;
-			Color color = flag ? Color.Black : axisY.TextColor;
+			Color color = monochrome ? Color.Black : axisY.TextColor;
 			GridLine major = axisY.Grids.Major;
 			bool visible = major.Visible;
 			Pen pen = mark.CreatePen(major, ElementColor.Grid);
@@ -540,7 +540,7 @@ namespace DravoTec.WinForms.Galleries
 
 		private bool PaintSegment(PaintMarkBase mark, int x1, int y1, int x2, int y2, int series, int point, int prevPoint, bool markerOnly, int centerX, int centerY, ref int foundSeries, ref int foundPoint)
 		{
-			bool flag = false;
+			bool hitBetween = false;
 			bool detecting = mark.m_bDetecting;
 			if (!markerOnly)
 			{
@@ -564,7 +564,7 @@ namespace DravoTec.WinForms.Galleries
 					foundSeries = series;
 					foundPoint = prevPoint;
 					mark.m_flags |= PaintMarkFlags.InBetween;
-					flag = true;
+					hitBetween = true;
 					mark.ResetDetect();
 				}
 			}
@@ -596,7 +596,7 @@ namespace DravoTec.WinForms.Galleries
 			}
 			if (detecting)
 			{
-				return !flag;
+				return !hitBetween;
 			}
 			mark.m_gx.CurrentObject = null;
 			if (mark.m_attributesThis.pointLabels.visible && prevPoint != -1)

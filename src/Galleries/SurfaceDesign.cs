@@ -18,8 +18,8 @@ namespace DravoTec.WinForms.Galleries
 		#endregion
 		#region IGalleryDesign Members
 		void IGalleryDesign.GetRandomData(double[] values,System.Random random,int seriesIndex,int countSeries,int pointIndex,int countPoints) {
-			int num = countSeries;
-			values[0] = min+(1+Math.Sin(seriesIndex*2*Math.PI/(num-1))*Math.Cos((pointIndex+5)*2*Math.PI/(num-1)))*(max-min)/2;
+			int count = countSeries;
+			values[0] = min+(1+Math.Sin(seriesIndex*2*Math.PI/(count-1))*Math.Cos((pointIndex+5)*2*Math.PI/(count-1)))*(max-min)/2;
 		}
 
 		void IGalleryDesign.SetRange(double minValue,double maxValue) {

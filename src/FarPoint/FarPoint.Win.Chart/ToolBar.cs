@@ -203,9 +203,9 @@ namespace DravoTec.WinForms
 		}
 		void IToolBar.Init(int[] ids)
 		{
-			int num = ids.Length;
-			this.items = new ToolBarItem[num];
-			for (int i = 0; i < num; i++)
+			int count = ids.Length;
+			this.items = new ToolBarItem[count];
+			for (int i = 0; i < count; i++)
 			{
 				this.items[i] = new ToolBarItem(this, ids[i]);
 			}
@@ -433,13 +433,13 @@ namespace DravoTec.WinForms
 			{
 				return -1;
 			}
-			int num = this.items.Length;
+			int count = this.items.Length;
 			bool syncSelectors = (this.toolBarFlags & ToolBarFlags.SyncSelectors) != 0;
 			if (!syncSelectors)
 			{
 				subCommandId = -1;
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				int itemCommandIndex = this.items[i].CommandIndex;
 				if (itemCommandIndex == -1)
@@ -470,12 +470,12 @@ namespace DravoTec.WinForms
 		}
 		private int HitTestItem(int mouseX, int mouseY)
 		{
-			int num = this.items.Length;
+			int count = this.items.Length;
 			bool vertical = (this.toolBarFlags & ToolBarFlags.Vertical) != 0;
 			int position = vertical ? mouseY : mouseX;
 			if (this.hilitedItem == -1)
 			{
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < count; i++)
 				{
 					if (this.items[i].bounds.Contains(mouseX, mouseY))
 					{
@@ -504,7 +504,7 @@ namespace DravoTec.WinForms
 				else
 				{
 					index++;
-					if (index >= num)
+					if (index >= count)
 					{
 						return -1;
 					}

@@ -324,7 +324,7 @@ namespace DravoTec.WinForms
 		}
 		private object SerializeObject(string name, object value, string typeName, string attributes, DravoTec.WinForms.Internal.ObjFlags flags)
 		{
-			bool flag = false;
+			bool elementBegun = false;
 			if (value == null)
 			{
 				this.written.Add(null);
@@ -364,7 +364,7 @@ namespace DravoTec.WinForms
 						}
 					}
 					this.BeginElement(name, text);
-					flag = true;
+					elementBegun = true;
 				}
 			}
 			DravoTec.WinForms.Internal.IPersistable persistable = value as DravoTec.WinForms.Internal.IPersistable;
@@ -397,7 +397,7 @@ namespace DravoTec.WinForms
 			{
 				this.SerializeItems(value, flags | IndexedItems);
 			}
-			if (flag && !this.EndElement((flags & ExternalTypeFlag) == 0 && string.IsNullOrEmpty(attributes)))
+			if (elementBegun && !this.EndElement((flags & ExternalTypeFlag) == 0 && string.IsNullOrEmpty(attributes)))
 			{
 				this.written.RemoveRange(firstWritten, this.written.Count - firstWritten);	// the reader finds no element, nor what was in it
 			}

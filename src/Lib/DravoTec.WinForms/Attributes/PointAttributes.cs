@@ -229,9 +229,9 @@ namespace DravoTec.WinForms
 			}
 			if (defaultValue is bool)
 			{
-				bool flag = value != null ? (bool)value : (bool)defaultValue;
-				persist.Serialize(name, ref flag, (bool)defaultValue);
-				return flag;
+				bool boolValue = value != null ? (bool)value : (bool)defaultValue;
+				persist.Serialize(name, ref boolValue, (bool)defaultValue);
+				return boolValue;
 			}
 			if (defaultValue is Point)
 			{

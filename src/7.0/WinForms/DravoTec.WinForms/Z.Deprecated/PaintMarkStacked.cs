@@ -369,28 +369,28 @@ namespace DravoTec.WinForms {
 		}
 
 		public override void SelectSeriesUIObject(int series) {
-			object obj = null;
+			object selected = null;
 
 			if(m_ownerChart.HasSeriesAttributes())
-				obj = m_ownerChart.Series.GetItemOrNull(series);
+				selected = m_ownerChart.Series.GetItemOrNull(series);
 
-			if(obj == null)
+			if(selected == null)
 				return;
 
-			m_gx.CurrentObject = obj;
+			m_gx.CurrentObject = selected;
 		}
 
 		public override void SelectPointUIObject(int index) {
-			object obj = null;
+			object selected = null;
 			index = m_scaleInfo.m_data.GetPointIndex(index);
 
 			if(m_ownerChart.ShouldSerializePoint()) 
-				obj = m_ownerChart.Points.FindAttributes(-1, index);
+				selected = m_ownerChart.Points.FindAttributes(-1, index);
 
-			if(obj == null)
+			if(selected == null)
 				return;
 
-			m_gx.CurrentObject = obj;
+			m_gx.CurrentObject = selected;
 		}
 	}
 }

@@ -145,14 +145,14 @@ namespace DravoTec.WinForms
         }
         internal void HandleMouseClick(MouseEventArgs e, IHighlightSource source)
         {
-            IUIObject uIObject = null;
+            IUIObject target = null;
             if ((this.m_Flags & (HighlightLegendAttributes.LegendFlags.ClickSupport | HighlightLegendAttributes.LegendFlags.CursorChange)) == (HighlightLegendAttributes.LegendFlags.ClickSupport | HighlightLegendAttributes.LegendFlags.CursorChange))
             {
-                uIObject = this.HitTest(e.X, e.Y, source);
+                target = this.HitTest(e.X, e.Y, source);
             }
-            if (uIObject != null)
+            if (target != null)
             {
-                this.m_HighlightMgr.GenerateEvent(HighlightEvent.Url, uIObject);
+                this.m_HighlightMgr.GenerateEvent(HighlightEvent.Url, target);
             }
         }
         internal void SetControlVisible(bool visible)
@@ -168,22 +168,22 @@ namespace DravoTec.WinForms
         private IUIObject HitTest(int x, int y, IHighlightSource source)
         {
             HighlightEventArgs highlightEventArgs = new HighlightEventArgs();
-            IUIObject uIObject;
+            IUIObject uiObject;
             highlightEventArgs.Mode = HighlightModes.Immediate;
             if (!source.IsHighlight(null, new Point(x, y), highlightEventArgs))
             {
                 return null;
             }
-            uIObject = this.m_HighlightMgr.GetUIObject(highlightEventArgs);
-            if (uIObject != null)
+            uiObject = this.m_HighlightMgr.GetUIObject(highlightEventArgs);
+            if (uiObject != null)
             {
-                ILink inner = uIObject.GetValue(UIValue.ULink) as Internal.ILink;
+                ILink inner = uiObject.GetValue(UIValue.ULink) as Internal.ILink;
                 if (inner == null || inner.FinalUrl == null)
                 {
-                    uIObject = null;
+                    uiObject = null;
                 }
             }
-            return uIObject;
+            return uiObject;
         }
         private void AttachEventHandler()
         {

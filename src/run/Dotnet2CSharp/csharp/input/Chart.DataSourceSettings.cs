@@ -668,10 +668,10 @@ namespace DravoTec.WinForms
             }
             if (properties != null)
             {
-                int num = 0;
+                int column = 0;
                 foreach (PropertyDescriptor propertyDescriptor in properties)
                 {
-                    legend[num++] = propertyDescriptor.DisplayName;
+                    legend[column++] = propertyDescriptor.DisplayName;
                 }
                 return;
             }
@@ -784,7 +784,7 @@ namespace DravoTec.WinForms
             }
             set
             {
-                object obj = this.dataSource;
+                object oldDataSource = this.dataSource;
                 this.localFlags &= ~LocalFlags.Assigned;
                 bool readData = false;
                 DataTable dataTable = GetDataTable(value);
@@ -813,14 +813,13 @@ namespace DravoTec.WinForms
                         readData = true;
                     }
                 }
-                string text = dataTable != null ? dataTable.TableName : "";
-                bool flag = text == "DravoTec.Wizard.DataTable";
-                if (flag)
+                string tableName = dataTable != null ? dataTable.TableName : "";
+                if (tableName == "DravoTec.Wizard.DataTable")
                 {
                     this.chart.RandomData.Update();
                     return;
                 }
-                if (text == "DravoTec.Wizard.DesignData")
+                if (tableName == "DravoTec.Wizard.DesignData")
                 {
                     this.dataSource = dataTable.ExtendedProperties["Data"];
                     this.RebindDataProvider();
@@ -837,7 +836,7 @@ namespace DravoTec.WinForms
                     this.chart.ApplyRepaintFlags(RepaintFlags.DataChanged);
                     return;
                 }
-                if (obj != null)
+                if (oldDataSource != null)
                 {
                     IDataAmbient dataAmbient = this.chart;
                     dataAmbient.ChangeDataSourceAtDesignTime();

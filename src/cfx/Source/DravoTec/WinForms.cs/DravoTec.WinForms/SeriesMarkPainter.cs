@@ -8,10 +8,10 @@ namespace DravoTec.WinForms
 
         private IUIObject FindHitObject(bool detailed, int x, int y)
         {
-            IUIObject uIObject = this.HitTestChartElements(detailed, x, y, false);
-            if (uIObject != null)
+            IUIObject hitObject = this.HitTestChartElements(detailed, x, y, false);
+            if (hitObject != null)
             {
-                return uIObject;
+                return hitObject;
             }
             if (!detailed)
             {
@@ -102,24 +102,24 @@ namespace DravoTec.WinForms
         private IUIObject HitTestChartElements(bool detailed, int x, int y, bool includeAxes)
         {
             System.Drawing.Rectangle[] marginsArray = m_scaleInfo.GetMarginsArray();
-            IUIObject uIObject;
+            IUIObject hitObject;
             if (includeAxes && !IsStyle(ChartStyles.OnlyChart))
             {
-                uIObject = m_paintedChart.AxesX.HitTestAxis(this, marginsArray, x, y, false);
-                if (uIObject != null)
+                hitObject = m_paintedChart.AxesX.HitTestAxis(this, marginsArray, x, y, false);
+                if (hitObject != null)
                 {
-                    return uIObject;
+                    return hitObject;
                 }
-                uIObject = m_paintedChart.Panes.HitTest(this, marginsArray, x, y, false);
-                if (uIObject != null)
+                hitObject = m_paintedChart.Panes.HitTest(this, marginsArray, x, y, false);
+                if (hitObject != null)
                 {
-                    return uIObject;
+                    return hitObject;
                 }
             }
             if (!detailed && m_paintedChart.ShouldSerializeTitles())
             {
-                uIObject = m_paintedChart.Titles.HitTestInMargins(this, marginsArray);
-                return uIObject;
+                hitObject = m_paintedChart.Titles.HitTestInMargins(this, marginsArray);
+                return hitObject;
             }
             return null;
         }
@@ -129,15 +129,15 @@ namespace DravoTec.WinForms
             System.Drawing.Rectangle[] marginsArray = m_scaleInfo.GetMarginsArray();
             if (includeAxes && !IsStyle(ChartStyles.OnlyChart))
             {
-                IUIObject uIObject = m_paintedChart.AxesX.HitTestAxis(this, marginsArray, x, y, true);
-                if (uIObject != null)
+                IUIObject hitObject = m_paintedChart.AxesX.HitTestAxis(this, marginsArray, x, y, true);
+                if (hitObject != null)
                 {
-                    return uIObject;
+                    return hitObject;
                 }
-                uIObject = m_paintedChart.Panes.HitTest(this, marginsArray, x, y, true);
-                if (uIObject != null)
+                hitObject = m_paintedChart.Panes.HitTest(this, marginsArray, x, y, true);
+                if (hitObject != null)
                 {
-                    return uIObject;
+                    return hitObject;
                 }
             }
             return null;
@@ -145,21 +145,21 @@ namespace DravoTec.WinForms
 
         private IUIObject HitTestMarkers(bool detailed, int x, int y)
         {
-            IUIObject uIObject = this.HitTestLayout(x, y, true);
-            if (uIObject != null)
+            IUIObject hitObject = this.HitTestLayout(x, y, true);
+            if (hitObject != null)
             {
-                return uIObject;
+                return hitObject;
             }
 
             GlobalAttributes allSeries = m_paintedChart.AllSeries;
             IGalleryTypeHitTest galleryHitTest = allSeries.GalleryType as IGalleryTypeHitTest;
             if (galleryHitTest != null)
             {
-                if (galleryHitTest.HitTest(allSeries.GalleryIndex, this, x, y, out uIObject))
+                if (galleryHitTest.HitTest(allSeries.GalleryIndex, this, x, y, out hitObject))
                 {
-                    if (uIObject != null)
+                    if (hitObject != null)
                     {
-                        return uIObject;
+                        return hitObject;
                     }
                 }
                 else

@@ -113,15 +113,15 @@ namespace DravoTec.WinForms {
                 labelFits = this.step < 730;
             }
             else {
-                int num = (int)this.step / 30;
-                if (num * 30 == this.step) {
+                int months = (int)this.step / 30;
+                if (months * 30 == this.step) {
                     this.monthSteps = true;
-                    if (num == 3) {
+                    if (months == 3) {
                         this.quarterSteps = true;
                         labelFits = true;
                     }
                     else {
-                        labelFits = num == 1;
+                        labelFits = months == 1;
                     }
                 }
                 else if (this.step == 15) {
@@ -258,12 +258,12 @@ namespace DravoTec.WinForms {
                 dateTime = dateTime.AddYears((int)(this.step / 365));
             }
             else if (this.halfMonthSteps) {
-                int num = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
+                int daysInMonth = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);
                 if (dateTime.Day < 15) {
                     dateTime = new DateTime(dateTime.Year, dateTime.Month, 15);
                 }
-                else if (dateTime.Day != num) {
-                    dateTime = new DateTime(dateTime.Year, dateTime.Month, num);
+                else if (dateTime.Day != daysInMonth) {
+                    dateTime = new DateTime(dateTime.Year, dateTime.Month, daysInMonth);
                 }
                 else {
                     dateTime = new DateTime(dateTime.Year, dateTime.Month, 15);
@@ -283,7 +283,7 @@ namespace DravoTec.WinForms {
             }
 
             DateTime dateTime = AdornmentPainter.DoubleToDate(value);
-            int num = dateTime.Year;
+            int year = dateTime.Year;
             CultureInfo cultureInfo = format.Culture;
             string text;
             if (this.quarterSteps) {
@@ -294,8 +294,8 @@ namespace DravoTec.WinForms {
                 text = this.labelFormat;
             }
 
-            if (this.monthSteps && this.lastYear != num) {
-                this.lastYear = num;
+            if (this.monthSteps && this.lastYear != year) {
+                this.lastYear = year;
                 return dateTime.ToString(text + this.yearFormat, cultureInfo);
             }
             return dateTime.ToString(text, cultureInfo);
