@@ -12,7 +12,7 @@ namespace DravoTec.WinForms.Galleries
 	{
 		private GalleryStyle m_data;
 
-		private IAmbient amb;
+		private IAmbient ambient;
 
 		public Radar()
 		{
@@ -608,7 +608,7 @@ namespace DravoTec.WinForms.Galleries
 
 		void IRequiresAmbient.SetAmbient(IAmbient value)
 		{
-			this.amb = value;
+			this.ambient = value;
 		}
 
 		private void SetupFlags(GalleryStyle flag, bool value)
@@ -626,9 +626,9 @@ namespace DravoTec.WinForms.Galleries
 
 		private void NotifyChanged()
 		{
-			if (this.amb != null)
+			if (this.ambient != null)
 			{
-				this.amb.Repaint(RepaintFlags.UpdateData);
+				this.ambient.Repaint(RepaintFlags.UpdateData);
 			}
 		}
 

@@ -43,7 +43,7 @@ namespace DravoTec.WinForms
 	{
 		IDataEx m_data;
 
-		double[][] m_data2;
+		double[][] m_values;
 
 		bool m_XValue;
 		CompactFormulaHandler m_CompactFormula;
@@ -74,16 +74,16 @@ namespace DravoTec.WinForms
 
 		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
-			m_data2 = (double[][])persist.Serialize("Data", m_data2, null, ObjFlags.NoNull);
+			m_values = (double[][])persist.Serialize("Data", m_values, null, ObjFlags.NoNull);
 
 			persist.Serialize("IsXValue", ref m_XValue, false);
 			persist.Serialize("Shared", ref m_sharedSeries, false);
 			if (!saving)
 			{
-				if (m_data2 != null && m_data2.Length > 0)
+				if (m_values != null && m_values.Length > 0)
 				{
-					m_seriesCount = m_data2.Length;
-					m_pointCount = m_data2[0].Length;
+					m_seriesCount = m_values.Length;
+					m_pointCount = m_values[0].Length;
 				}
 				else
 				{
@@ -109,8 +109,8 @@ namespace DravoTec.WinForms
 			if (seriesCount == m_seriesCount && pointCount == m_pointCount)
 				return;
 
-			double[][] oldData = m_data2;
-			m_data2 = new double[seriesCount][];
+			double[][] oldData = m_values;
+			m_values = new double[seriesCount][];
 			int keptSeries = 0, keptPoints = 0;
 			if (oldData != null)
 			{
@@ -119,30 +119,30 @@ namespace DravoTec.WinForms
 				if (pointCount == m_pointCount)
 				{
 					for (int s = 0; s < keptSeries; s++)
-						m_data2[s] = oldData[s];
+						m_values[s] = oldData[s];
 				}
 				else
 				{
 					for (int s = 0; s < keptSeries; s++)
 					{
-						m_data2[s] = new double[pointCount];
+						m_values[s] = new double[pointCount];
 						for (int r = 0; r < keptPoints; r++)
-							m_data2[s][r] = oldData[s][r];
+							m_values[s][r] = oldData[s][r];
 						if (allocHidden)
 						{
 							for (int r = keptPoints; r < pointCount; r++)
-								m_data2[s][r] = 1e108;
+								m_values[s][r] = 1e108;
 						}
 					}
 				}
 			}
 			for (int s = keptSeries; s < seriesCount; s++)
 			{
-				m_data2[s] = new double[pointCount];
+				m_values[s] = new double[pointCount];
 				if (allocHidden)
 				{
 					for (int r = 0; r < pointCount; r++)
-						m_data2[s][r] = 1e108;
+						m_values[s][r] = 1e108;
 				}
 			}
 			m_seriesCount = seriesCount;
@@ -151,15 +151,15 @@ namespace DravoTec.WinForms
 
 		void IDataArrayEx.ReorderSeries(int[] order)
 		{
-            if (m_data2 != null)
+            if (m_values != null)
             {
                 if (!m_sharedSeries)
                 {
-                    double[][] oldData = m_data2;
-                    m_data2 = new double[m_seriesCount][];
+                    double[][] oldData = m_values;
+                    m_values = new double[m_seriesCount][];
 
                     for (int si = 0; si < m_seriesCount; ++si)
-                        m_data2[si] = oldData[order[si]];
+                        m_values[si] = oldData[order[si]];
                 }
             }
         }
@@ -168,15 +168,15 @@ namespace DravoTec.WinForms
 		{
             if (series < m_seriesCount)
             {
-                double[][] oldData = m_data2;
-                m_data2 = new double[m_seriesCount - 1][];
+                double[][] oldData = m_values;
+                m_values = new double[m_seriesCount - 1][];
                 int newIndex = 0;
 
                 for (; newIndex < series; ++newIndex)
-                    m_data2[newIndex] = oldData[newIndex];
+                    m_values[newIndex] = oldData[newIndex];
 
                 for (int si = series + 1; si < m_seriesCount; ++si, ++newIndex)
-                    m_data2[newIndex] = oldData[si];
+                    m_values[newIndex] = oldData[si];
 
                 m_seriesCount--;
             }
@@ -195,12 +195,12 @@ namespace DravoTec.WinForms
 		void IDataArrayEx.ShiftData(int offset)
 		{
 			int pointCount = m_data.Points;
-			if (m_data2 != null)
+			if (m_values != null)
 			{
 				for (int s = 0; s < m_seriesCount; s++)
 				{
 					for (int r = pointCount - 1; r >= offset; r--)
-						m_data2[s][r] = m_data2[s][r - offset];
+						m_values[s][r] = m_values[s][r - offset];
 				}
 			}
 		}
@@ -214,7 +214,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				if (m_data2 == null)
+				if (m_values == null)
 				{
 					throw new ArgumentOutOfRangeException("series");
 				}
@@ -226,7 +226,7 @@ namespace DravoTec.WinForms
 				{
 					return 1e108;
 				}
-				return m_data2[series][m_data.GetPointIndex(point)];
+				return m_values[series][m_data.GetPointIndex(point)];
 			}
 			set 
 			{
@@ -238,9 +238,9 @@ namespace DravoTec.WinForms
 				point = m_data.GetPointIndexFromOffset(point);
 			
 				m_data.AdjustSize(this, series, point);
-				if (m_data2 != null)
+				if (m_values != null)
 				{
-					m_data2[series][point] = (double)value;
+					m_values[series][point] = (double)value;
 				}
 				else
 				{
@@ -267,7 +267,7 @@ namespace DravoTec.WinForms
 		/// </remarks>
 		public void Clear()
 		{
-			m_data2 = null;
+			m_values = null;
 			m_seriesCount = m_pointCount = 0;
 		}
 
@@ -276,7 +276,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public bool HasData
 		{
-			get { return m_data2 != null; }
+			get { return m_values != null; }
 		}
 
 		/// <summary>
@@ -310,7 +310,7 @@ namespace DravoTec.WinForms
 			set 
 			{ 
 				m_sharedSeries = value;
-				if (value && m_data2 != null)
+				if (value && m_values != null)
 					SetSize(1, m_pointCount, true);
 			}
 		}
