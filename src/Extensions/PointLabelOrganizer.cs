@@ -17,7 +17,7 @@ public class PointLabelOrganizer : IRequiresAmbient, IPersistable
 	#endregion
 
 	#region IPersistable
-	void DravoTec.WinForms.Internal.IPersistable.Serialize(bool soaping, IPersistBase s)
+	void DravoTec.WinForms.Internal.IPersistable.Serialize(bool saving, IPersistBase s)
 	{
 		s.Serialize("Cache", ref cache, true);
 		s.Serialize("Enabled", ref enabled, false);

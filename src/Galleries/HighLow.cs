@@ -33,7 +33,7 @@ namespace DravoTec.WinForms.Galleries {
 		}
 
 		#region IPersistable Interface
-		void IPersistable.Serialize (bool bSerialize, IPersistBase ob) {
+		void IPersistable.Serialize (bool saving, IPersistBase ob) {
 			ob.Serialize("HiLowClose4Series", ref bHighLowClose4, false);
 		}
 		#endregion

@@ -24,7 +24,7 @@ namespace DravoTec.WinForms.Galleries
 			this.m_data = GalleryStyle.Alternate;
 		}
 
-		void IPersistable.Serialize(bool serie, IPersistBase stream)
+		void IPersistable.Serialize(bool saving, IPersistBase stream)
 		{
 			GalleryStyle radarAttribute = this.m_data;
 			if ((stream.Flags & PersistBaseOptions.BinarySerializable) == PersistBaseOptions.None)

@@ -38,7 +38,7 @@ namespace DravoTec.WinForms.Galleries
 		}
 		#endregion
 		#region IPersitable
-		void IPersistable.Serialize(bool loading,IPersistBase persist)
+		void IPersistable.Serialize(bool saving,IPersistBase persist)
 		{
 			persist.Serialize("ShowContourLines",ref m_showContourLines,false);
 			persist.Serialize("ShowGridLines",ref m_showGridLines,false);

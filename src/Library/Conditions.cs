@@ -36,7 +36,7 @@ namespace DravoTec.WinForms
 			this.owner = owner;
 		}
 
-		void IPersistable.Serialize(bool bWrittenAttributes, IPersistBase sb) {
+		void IPersistable.Serialize(bool saving, IPersistBase sb) {
 			sb.Serialize("From", ref _from, double.NegativeInfinity);
 			sb.Serialize("To", ref _to, double.PositiveInfinity);
 			sb.Serialize("FromOpen", ref _fromOpen, false);

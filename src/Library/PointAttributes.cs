@@ -37,11 +37,11 @@ namespace DravoTec.WinForms
 			Color = color;
 		}
 
-		void IPersistable.Serialize(bool bWrittenAttributes, IPersistBase sb) {
-			SerializeAttributes(bWrittenAttributes, sb);
+		void IPersistable.Serialize(bool saving, IPersistBase sb) {
+			SerializeAttributes(saving, sb);
 			sb.Serialize("Series", ref _serId, -1);
 			_cond = (Condition)sb.Serialize("Condition", _cond, "Condition", ObjFlags.Nothing);
-			if(!bWrittenAttributes && _cond != null) {
+			if(!saving && _cond != null) {
 				_cond.owner = this;
 			}
 		}

@@ -148,7 +148,7 @@ namespace DravoTec.WinForms
 		#endregion
 
 		#region Persistance
-		void IPersistable.Serialize( bool old, IPersistBase stm )
+		void IPersistable.Serialize( bool saving, IPersistBase stm )
 		{			
 			FileContents flags = ( FileContents )stm.FileContents;
 			
@@ -195,9 +195,9 @@ namespace DravoTec.WinForms
 					if (( flags & ( FileContents.SeriesAttributes | FileContents.PerPointAttributes )) != 0)
 						this.attr.multiMask = ( MultiFlag)stm.Serialize( null, ( Enum )this.attr.multiMask, ( Enum )( MultiFlag )0L );
 
-					this.attr.border.Serialize( old, stm );
+					this.attr.border.Serialize( saving, stm );
 					this.attr.borderEffect = (BorderEffect)stm.Serialize( null, ( Enum )this.attr.borderEffect, ( Enum )BorderEffect.Dark );
-					this.attr.line.Serialize( old, stm );
+					this.attr.line.Serialize( saving, stm );
 				}
 
 				stm.Serialize( "Color", ref this.attr.color );
@@ -206,7 +206,7 @@ namespace DravoTec.WinForms
 
 			if (stm.OpenElement( "PointLabels" ))
 			{
-				this.attr.pointLabels.Serialize( old, stm );
+				this.attr.pointLabels.Serialize( saving, stm );
 				stm.CloseElement();
 			}
 
@@ -227,7 +227,7 @@ namespace DravoTec.WinForms
 
 				stm.Serialize( "MarkerStep", ref this.attr.markerStep, ( short )1 );
 
-				Gallery gallery = ( Gallery )stm.Serialize( "Gallery", ( Enum )( old ? this.attr.gallery : Gallery.Lines ), ( Enum )Gallery.Lines );
+				Gallery gallery = ( Gallery )stm.Serialize( "Gallery", ( Enum )( saving ? this.attr.gallery : Gallery.Lines ), ( Enum )Gallery.Lines );
 
 				this.pointLabelOrg = ( PointLabelOrganizer )stm.Serialize( "PointLabelOrganizer", this.pointLabelOrg, "PointLabelOrganizer", ( ObjFlags )0 );	
 
@@ -244,7 +244,7 @@ namespace DravoTec.WinForms
 					galType = this.attr.galleryType;
 				}
 
-				if (!old)
+				if (!saving)
 				{
 					this.nestingCalls++;
 					this.ApplyGalleryType( gallery, ( int )gallery, galType, galType as IGalleryTypeEx, true );

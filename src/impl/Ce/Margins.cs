@@ -18,7 +18,7 @@ namespace DravoTec.WinForms {
       this.ambient = ambient;
     }
 
-    void IPersistable.Serialize (bool reading, IPersistBase persist) {
+    void IPersistable.Serialize (bool saving, IPersistBase persist) {
       persist.Serialize ("Left", ref this.left, 0);
       persist.Serialize ("Top", ref this.top, 0);
       persist.Serialize ("Right", ref this.right, 0);

@@ -34,7 +34,7 @@ namespace DravoTec.WinForms
             __chart = chart;
         }
 
-        void IPersistable.Serialize(bool reading, IPersistBase persist)
+        void IPersistable.Serialize(bool saving, IPersistBase persist)
         {
             persist.Serialize("Name", ref __name);
 

@@ -55,7 +55,7 @@ namespace DravoTec.WinForms
 			this.mpColorBackColor.Set(backColor);
 		}
 
-		void IPersistable.Serialize(bool fromUI, IPersistBase pb)
+		void IPersistable.Serialize(bool saving, IPersistBase pb)
 		{
 			FileContents file = (FileContents)pb.FileContents;
 			SerializeSectionBase(pb);

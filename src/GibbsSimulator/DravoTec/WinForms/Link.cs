@@ -41,7 +41,7 @@ namespace DravoTec.WinForms {
   
   // Serialization ............................................................
   
-  void Cfx.IPersistable.Serialize(bool push, Cfx.IPersistBase pb) {
+  void Cfx.IPersistable.Serialize(bool saving, Cfx.IPersistBase pb) {
    pb.Serialize("Url", ref url);
    pb.Serialize("Target", ref target);
    pb.Serialize("PostBackUrl", ref postBackUrl);

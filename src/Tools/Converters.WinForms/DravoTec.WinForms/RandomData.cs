@@ -101,7 +101,7 @@ namespace DravoTec.WinForms
 			Regenerate(3, 10, RandomFlags.Invalidate);
 		}
 		
-		void IPersistable.Serialize(bool reading, IPersistBase persist) {
+		void IPersistable.Serialize(bool saving, IPersistBase persist) {
 			_style = (RandomDataStyles)persist.Serialize("RandomDataStyles", _style, RandomDataStyles.None);
 		}
 	}

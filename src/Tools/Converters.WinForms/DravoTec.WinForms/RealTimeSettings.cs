@@ -42,7 +42,7 @@ namespace DravoTec.WinForms
 			this._ambients = values.Ambient;
 		}
 
-		void DravoTec.WinForms.Internal.IPersistable.Serialize(bool reading, IPersistBase persist)
+		void DravoTec.WinForms.Internal.IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
 			persist.Serialize("BufferSize", ref this._bufferSize, 0);
 			persist.Serialize("BufferHead", ref this._bufferHead, 0);

@@ -33,7 +33,7 @@ namespace DravoTec.WinForms
             this.m_Color = new AmbientColor(ElementColor.ScrollBar);
             this.m_BorderColor = new AmbientColor(ElementColor.Ink);
         }
-        void IPersistable.Serialize(bool loading, IPersistBase writer)
+        void IPersistable.Serialize(bool saving, IPersistBase writer)
         {
             base.SerializeState(writer);
             this.m_Flags = (HighlightDataGridAttributes.DataGridFlags)writer.Serialize("GridFlags", (Enum)this.m_Flags, (Enum)HighlightDataGridAttributes.DataGridFlags.Immediate2);

@@ -32,7 +32,7 @@ namespace DravoTec.WinForms
             this.Reset();
             this.m_Target = target;
         }
-        void IPersistable.Serialize(bool loading, IPersistBase writer)
+        void IPersistable.Serialize(bool saving, IPersistBase writer)
         {
             this.SerializeState(writer);
         }

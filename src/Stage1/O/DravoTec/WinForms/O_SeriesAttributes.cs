@@ -96,10 +96,10 @@ namespace DravoTec.WinForms
         }
 
         // Persistable
-        void IPersistable.Serialize(bool loading, IPersistBase stream)
+        void IPersistable.Serialize(bool saving, IPersistBase stream)
         {
             stream.Serialize("OriginalPosition", ref this.originalPosition, Series);
-            SerializeAttributes(loading, stream);
+            SerializeAttributes(saving, stream);
         }
 
 #region Attributes

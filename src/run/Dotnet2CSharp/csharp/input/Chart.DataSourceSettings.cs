@@ -71,7 +71,7 @@ namespace DravoTec.WinForms
 			this.chart = c;
 		}
 
-        void IPersistable.Serialize(bool suspendLoad, IPersistBase pb)
+        void IPersistable.Serialize(bool saving, IPersistBase pb)
         {
 			pb.Serialize("LabelSeparator", ref this.labelSeparator);
 			this.style = (DataSourceStyles)pb.Serialize("Flags", this.style, DataSourceStyles.RewindBeforeReading);
