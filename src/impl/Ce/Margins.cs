@@ -94,7 +94,7 @@ namespace DravoTec.WinForms {
 
     public void Reset () {
       this.left = this.right = this.top = this.bottom = 0;
-      this.ambient.Repaint ((RepaintFlags)(RepaintFlags.All ^ RepaintFlags.ControlsOnly));
+      this.ambient.Repaint (RepaintFlags.All ^ RepaintFlags.ControlsOnly);
     }
 
     void IRequiresAmbient.SetAmbient (IAmbient value) {

@@ -162,7 +162,7 @@ namespace DravoTec.WinForms
 		private void Repaint()
 		{
 			if (this.chart != null)
-				((IAmbient)this.chart).Repaint(RepaintFlags.Points);
+				this.chart.Repaint(RepaintFlags.Points);
 		}
 
 		#endregion

@@ -139,12 +139,12 @@ namespace DravoTec.WinForms
 				case CommandId.Color:
 				{
 					Color color = (Color) this.GetAttribute(AttributeCode.Color);
-					this.SetAttribute(AttributeCode.Color, Color.FromArgb(color.A, this.ambient.GetPaletteColor((int) e.nID2)));
+					this.SetAttribute(AttributeCode.Color, Color.FromArgb(color.A, this.ambient.GetPaletteColor(e.nID2)));
 					return;
 				}
 				case CommandId.Line:
 				{
-					this.chart.SetSeriesGallery(this.seriesIndex, ((int) e.nID2) + 0x7329);
+					this.chart.SetSeriesGallery(this.seriesIndex, e.nID2 + 0x7329);
 					return;
 				}
 				case CommandId.Font:
@@ -172,7 +172,7 @@ namespace DravoTec.WinForms
 				case CommandId.TextColor:
 				{
 					Color textColor = (Color) this.GetAttribute(AttributeCode.PointLabels_TextColor);
-					this.SetAttribute(AttributeCode.PointLabels_TextColor, Color.FromArgb(textColor.A, this.ambient.GetPaletteColor((int) e.nID2)));
+					this.SetAttribute(AttributeCode.PointLabels_TextColor, Color.FromArgb(textColor.A, this.ambient.GetPaletteColor(e.nID2)));
 					return;
 				}
 				case CommandId.SendSeriesToBack:
@@ -184,7 +184,7 @@ namespace DravoTec.WinForms
 				{
 					if (e.nNotify == CommandEventNotify.Error)
 					{
-						this.chart.SetSeriesGallery(this.seriesIndex, (int) e.nID2);
+						this.chart.SetSeriesGallery(this.seriesIndex, e.nID2);
 					}
 					return;
 				}
