@@ -6,9 +6,9 @@ namespace DravoTec.WinForms
 
     public sealed class ToolBarItem : IPersistable
 	{
-        int __commandID;
-        ToolBar __toolBar;
-        ICommand __command;
+        int commandIndex;
+        ToolBar owner;
+        ICommand command;
 
         public ToolBarItem()
         {
@@ -16,7 +16,7 @@ namespace DravoTec.WinForms
 
         public ToolBarItem(int commandId)
         {
-            __commandID = commandId;
+            commandIndex = commandId;
         }
 
         public ToolBarItem(CommandId commandId)
@@ -26,7 +26,7 @@ namespace DravoTec.WinForms
 
         internal ToolBarItem(ToolBar toolBar)
         {
-            __toolBar = toolBar;
+            owner = toolBar;
         }
 
         internal ToolBarItem(ToolBar toolBar, int commandId) : this(toolBar)
@@ -39,20 +39,20 @@ namespace DravoTec.WinForms
 
         void IPersistable.Serialize(bool storing, IPersistBase persist)
         {
-            int __cmd = 0;
+            int id = 0;
 
             if (!storing)
             {
-                persist.Serialize("Cmd", ref __cmd, 0);
-                CommandId = __cmd;
+                persist.Serialize("Cmd", ref id, 0);
+                CommandId = id;
             }
             else
             {
-                if (__command != null)
-                    __cmd = __command.ID;
+                if (command != null)
+                    id = command.ID;
                 else
-                    __cmd = -1;
-                persist.Serialize("Cmd", ref __cmd, 0);
+                    id = -1;
+                persist.Serialize("Cmd", ref id, 0);
             }
         }
 
@@ -62,28 +62,28 @@ namespace DravoTec.WinForms
         {
             get
             {
-                return __commandID;
+                return commandIndex;
             }
         }
 
         internal ICommand Command
         {
-            get { return __command; }
+            get { return command; }
         }
 
         internal ToolBar ToolBar
         {
             get
             {
-                return __toolBar;
+                return owner;
             }
             set
             {
-                if (__toolBar != value)
+                if (owner != value)
                 {
-                    int __id = __command != null ? __command.ID : __commandID;
-                    __toolBar = value;
-                    CommandId = __id; // Rebinds
+                    int id = command != null ? command.ID : commandIndex;
+                    owner = value;
+                    CommandId = id; // Rebinds
                 }
             }
         }
@@ -92,8 +92,8 @@ namespace DravoTec.WinForms
         {
             get
             {
-                if (__command != null)
-                    return __command.ID;
+                if (command != null)
+                    return command.ID;
                 else
                     return -1;
             }
@@ -106,31 +106,31 @@ namespace DravoTec.WinForms
 
                 if (value != -1)
                 {                    
-                    if (__toolBar != null)
+                    if (owner != null)
                     {
-                        commands = ((IToolBar)__toolBar).Commands;
-                        __commandID = commands.GetCommandIndexFromID(value);
-                        __command = commands.GetCommandFromIndex(__commandID);
+                        commands = ((IToolBar)owner).Commands;
+                        commandIndex = commands.GetCommandIndexFromID(value);
+                        command = commands.GetCommandFromIndex(commandIndex);
                     }
                     else
                     {
-                        __commandID = value;
+                        commandIndex = value;
                         return;
                     }
                 }
                 else
                 {
-                    __commandID = -1;
-                    __command = null;
+                    commandIndex = -1;
+                    command = null;
                     return;
                 }
-                if (__command != null)
+                if (command != null)
                 {
-                    if ((__command.Style & CommandStyles.Selector) != 0)
+                    if ((command.Style & CommandStyles.Selector) != 0)
                     {
-                        toolBarItems = __command.SubCommands;
-                        __toolBar.RequestLayout();
-                        if ((__command.Style & CommandStyles.VirtualList) != 0)
+                        toolBarItems = command.SubCommands;
+                        owner.RequestLayout();
+                        if ((command.Style & CommandStyles.VirtualList) != 0)
                         {
                             toolBarItems.SelectedIndex = 0;
                         }
@@ -141,12 +141,12 @@ namespace DravoTec.WinForms
                             {
                                 subCommand = commands[toolBarItems[i]];
                                 if (subCommand.Checked)
-                                    __toolBar.SelectSubCommand(__command, i);
+                                    owner.SelectSubCommand(command, i);
                             }
                         }
                     }
                 }                
-                __toolBar.Repaint();
+                owner.Repaint();
             }
         }
 
