@@ -17,9 +17,9 @@ namespace DravoTec.WinForms
 		{
 			int IComparer.Compare(object x, object y)
 			{
-				SeriesAttributes __first = (SeriesAttributes) x;
-				SeriesAttributes __second = (SeriesAttributes) y;
-				return __first.OriginalPosition - __second.OriginalPosition;
+				SeriesAttributes first = (SeriesAttributes) x;
+				SeriesAttributes second = (SeriesAttributes) y;
+				return first.OriginalPosition - second.OriginalPosition;
 			}
 		}
 			
@@ -64,12 +64,12 @@ namespace DravoTec.WinForms
 		/// <exclude/>
 		internal bool RemoveAttributeFromAll (AttributeCode code)
 		{
-			int __n = 0;
-			foreach (SeriesAttributes a in this)
-				if (a.RemoveAttribute (code))
-					++__n;
+			int removed = 0;
+			foreach (SeriesAttributes attributes in this)
+				if (attributes.RemoveAttribute (code))
+					++removed;
 
-			return __n  == this.Count;
+			return removed  == this.Count;
 		}
 
 		/// <exclude/>
@@ -82,30 +82,30 @@ namespace DravoTec.WinForms
 
 			if (item != null)
 			{
-				SeriesAttributes __currentAttributes = item as SeriesAttributes;
-				if (__currentAttributes != null)
-					__currentAttributes.ResetInteriorAttributes ();
+				SeriesAttributes attributes = item as SeriesAttributes;
+				if (attributes != null)
+					attributes.ResetInteriorAttributes ();
 			}
 		}
 
 		/// <exclude />
 		internal void SyncWithData (IData data)
 		{
-			int __series = data.Series, __n = Count;
-			if (__n < __series)
+			int seriesCount = data.Series, count = Count;
+			if (count < seriesCount)
 			{
 				// appending
-				while (__n < __series)
+				while (count < seriesCount)
 				{
 					Add (NewItem ());
-					++__n;
+					++count;
 				}
 			}
-			else if (__n > __series)
+			else if (count > seriesCount)
 			{
 				// removing
-				for (int __i = __n - __series; __i > 0; --__i)
-					RemoveAt (__series);
+				for (int i = count - seriesCount; i > 0; --i)
+					RemoveAt (seriesCount);
 			}
 		}
 		
@@ -113,7 +113,7 @@ namespace DravoTec.WinForms
 		internal void ReindexAfterRemoval (int position)
 		{
 			RemoveAt (position);
-			for (int __n=Count;position < __n ; ++position)
+			for (int count=Count;position < count ; ++position)
 			{
 				this[position].OriginalPosition -= 1;
 				this[position].Series -= 1;
@@ -227,8 +227,8 @@ namespace DravoTec.WinForms
 		/// <exclude/>
 		Object IListPersist.ItemFromIndex(int[] indexes)
 		{
-			int __index = indexes[0]; // index of object in collection
-			while (__index >= this.Count) 
+			int index = indexes[0]; // index of object in collection
+			while (index >= this.Count) 
 				this.Add(new SeriesAttributes());
 			return this[indexes[0]];
 		}
@@ -242,28 +242,28 @@ namespace DravoTec.WinForms
 
 		int ILegendItemCollection.CountVisible()
 		{
-			ScaleInfoBase __scale = Ambient.ScaleInfo;
+			ScaleInfoBase scaleInfo = Ambient.ScaleInfo;
 			if (!HasLegends)
-				return __scale.m_visibleSeriesCount;
+				return scaleInfo.m_visibleSeriesCount;
 
-			int __n = ((ILabelCollection) this).CountNotEmpty;
-			bool bHorzNotEmpty = __n == Count;
+			int notEmpty = ((ILabelCollection) this).CountNotEmpty;
+			bool bHorzNotEmpty = notEmpty == Count;
 
 			if (bHorzNotEmpty)
-				return __scale.m_visibleSeriesCount;
+				return scaleInfo.m_visibleSeriesCount;
 
-			if (__scale.m_visibleSeriesCount == __scale.m_seriesCount && Count == __scale.m_seriesCount)
-				return __n;
+			if (scaleInfo.m_visibleSeriesCount == scaleInfo.m_seriesCount && Count == scaleInfo.m_seriesCount)
+				return notEmpty;
 
-			int __retVal = __scale.m_visibleSeriesCount;
-			for (int i = __scale.m_firstSeries; i * __scale.m_seriesSign <= __scale.m_seriesSign * __scale.m_lastSeries; i += __scale.m_seriesSign)
+			int visible = scaleInfo.m_visibleSeriesCount;
+			for (int i = scaleInfo.m_firstSeries; i * scaleInfo.m_seriesSign <= scaleInfo.m_seriesSign * scaleInfo.m_lastSeries; i += scaleInfo.m_seriesSign)
 			{
-				SeriesAttributes __sa =  this[i];
-				if (string.IsNullOrEmpty(__sa.Text))
-					--__retVal;
+				SeriesAttributes attributes =  this[i];
+				if (string.IsNullOrEmpty(attributes.Text))
+					--visible;
 			}
 
-			return __retVal;
+			return visible;
 		}
 
 		bool ILegendItemCollection.HasKeyLegends
@@ -370,10 +370,10 @@ namespace DravoTec.WinForms
 
 			// display the series number, measured with the series count
 			bHorizNotEmpty = true;
-			string __text;
-			__text = string.Format(Ambient.Culture, Ambient.GetStringFromTable("LegMask.Series"), Count);
+			string text;
+			text = string.Format(Ambient.Culture, Ambient.GetStringFromTable("LegMask.Series"), Count);
 
-			return gr.MeasureString(__text, font).ToSize();
+			return gr.MeasureString(text, font).ToSize();
 		}
 		
 		bool ILegendItemCollection.GetHighlightArgs(Chart owner, int identifier, HighlightEventArgs highlightArgs)

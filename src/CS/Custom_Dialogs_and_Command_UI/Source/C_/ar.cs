@@ -11,16 +11,16 @@ namespace DravoTec.WinForms
 	{
 		private static System.Windows.Forms.ContextMenu GetWinMenu(ICommandCollection commands, ICommand current, CommandEventHandler command, CommandMenuFlags commandMenuFlags, CommandEventHandler update, IUIObject owner)
 		{
-			System.Windows.Forms.ContextMenu __menu = new System.Windows.Forms.ContextMenu();
+			System.Windows.Forms.ContextMenu menu = new System.Windows.Forms.ContextMenu();
 			MenuCommandItem.SyncPainter(commands, current.Style);
-			MenuCommandItem.BuildMenuItems(commands, current, __menu, command, (commandMenuFlags & CommandMenuFlags.ExternalHandler) != 0, update, owner);
-			return __menu;
+			MenuCommandItem.BuildMenuItems(commands, current, menu, command, (commandMenuFlags & CommandMenuFlags.ExternalHandler) != 0, update, owner);
+			return menu;
 		}
 
 		void ICommandUI.ShowMenu(object sender, Point location, ICommandCollection commands, ICommand current, CommandEventHandler command, CommandMenuFlags commandMenuFlags, CommandEventHandler updateCommand, IUIObject owner)
 		{
-			var __menu = GetWinMenu(commands, current, command, commandMenuFlags, updateCommand, owner);
-			__menu.Show(sender as System.Windows.Forms.Control, location);
+			var menu = GetWinMenu(commands, current, command, commandMenuFlags, updateCommand, owner);
+			menu.Show(sender as System.Windows.Forms.Control, location);
 		}
 
 		System.Drawing.Font ICommandUI.MenuFont
