@@ -38,20 +38,19 @@ namespace DravoTec.WinForms.Internal
 			IComponent[] array = components;
 			for (int i = 0; i < array.Length; i++)
 			{
-				IComponent iComponent = array[i];
-				IComponent iComponent2 = iComponent;
-				IComponentChangeService iComponentChangeService = null;
-				if (iComponent2.Site != null)
+				IComponent component = array[i];
+				IComponentChangeService changeService = null;
+				if (component.Site != null)
 				{
-					iComponentChangeService = (IComponentChangeService)iComponent2.Site.GetService(typeof(IComponentChangeService));
+					changeService = (IComponentChangeService)component.Site.GetService(typeof(IComponentChangeService));
 				}
-				if (iComponentChangeService != null)
+				if (changeService != null)
 				{
-					iComponentChangeService.OnComponentChanging(iComponent2, null);
+					changeService.OnComponentChanging(component, null);
 				}
 				try
 				{
-					iComponent2.GetType().InvokeMember("Chart", BindingFlags.SetProperty, null, iComponent2, new object[]
+					component.GetType().InvokeMember("Chart", BindingFlags.SetProperty, null, component, new object[]
 					{
 						chart
 					});
@@ -59,11 +58,11 @@ namespace DravoTec.WinForms.Internal
 				catch (MissingMethodException)
 				{
 				}
-				if (iComponentChangeService != null)
+				if (changeService != null)
 				{
-					iComponentChangeService.OnComponentChanged(iComponent2, null, null, null);
+					changeService.OnComponentChanged(component, null, null, null);
 				}
-				TypeDescriptor.Refresh(iComponent2);
+				TypeDescriptor.Refresh(component);
 			}
 		}
 		public static Type LoadDesignerType(string typeName)

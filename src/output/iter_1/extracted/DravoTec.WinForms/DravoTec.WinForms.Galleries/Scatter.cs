@@ -14,8 +14,7 @@ namespace DravoTec.WinForms.Galleries {
 		}
 
 		object IGalleryType.GetAttr( int series, GalleryAttribute attribute, object value, PaintMarkBase paintMark ) {
-			GalleryAttribute GalleryAttribute = attribute;
-			if (GalleryAttribute == GalleryAttribute.Highlight) {
+			if (attribute == GalleryAttribute.Highlight) {
 				return Chart.GetPointAttributes( Gallery.Lines, value );
 			}
 			return null;
