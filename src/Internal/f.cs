@@ -35,10 +35,10 @@ namespace DravoTec.WinForms.Internal
 		}
 		internal static void NotifyComponentsChanged(IComponent[] components, object chart)
 		{
-			IComponent[] array = components;
-			for (int i = 0; i < array.Length; i++)
+			IComponent[] list = components;
+			for (int i = 0; i < list.Length; i++)
 			{
-				IComponent component = array[i];
+				IComponent component = list[i];
 				IComponentChangeService changeService = null;
 				if (component.Site != null)
 				{

@@ -58,10 +58,10 @@ namespace DravoTec.WinForms
 				this.items = (ToolBarItem[])persist.Serialize("Items", this.items, null, ObjFlags.Shared);
 				if (!storing)
 				{
-					ToolBarItem[] array = this.items;
-					for (int i = 0; i < array.Length; i++)
+					ToolBarItem[] items = this.items;
+					for (int i = 0; i < items.Length; i++)
 					{
-						ToolBarItem toolBarItem = array[i];
+						ToolBarItem toolBarItem = items[i];
 						toolBarItem.ToolBar = this;
 					}
 				}
@@ -343,10 +343,10 @@ namespace DravoTec.WinForms
 			bool textOnly = (this.toolBarFlags & ToolBarFlags.TextOnly) != 0;
 			Font font = null;
 			int textGap = 0;
-			ToolBarItem[] array = this.items;
-			for (int i = 0; i < array.Length; i++)
+			ToolBarItem[] items = this.items;
+			for (int i = 0; i < items.Length; i++)
 			{
-				ToolBarItem toolBarItem = array[i];
+				ToolBarItem toolBarItem = items[i];
 				ICommand command = toolBarItem.Command;
 				int size;
 				if (command == null)
@@ -411,11 +411,11 @@ namespace DravoTec.WinForms
 				graphics.Dispose();
 			}
 		}
-		private void FillEmptyItems(ToolBarItem[] array, int start, int count)
+		private void FillEmptyItems(ToolBarItem[] items, int start, int count)
 		{
 			for (int i = 0; i < count; i++)
 			{
-				array[start] = new ToolBarItem(this, -1);
+				items[start] = new ToolBarItem(this, -1);
 				start++;
 			}
 		}
@@ -834,10 +834,10 @@ namespace DravoTec.WinForms
 				return -1;
 			}
 			int index = 0;
-			ToolBarItem[] array = this.items;
-			for (int i = 0; i < array.Length; i++)
+			ToolBarItem[] items = this.items;
+			for (int i = 0; i < items.Length; i++)
 			{
-				ToolBarItem toolBarItem = array[i];
+				ToolBarItem toolBarItem = items[i];
 				if (toolBarItem.CommandId == id)
 				{
 					return index;
