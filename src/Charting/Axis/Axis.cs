@@ -10,19 +10,19 @@ namespace DravoTec.WinForms
 	/// </summary>
 	public abstract partial class Axis : AxisSectionBase, IPersistable, ILegendItemCollection, IScrollBarContainer, IUIObjPaint, IUIObjectTrack, Internal.Highlight.IHighlightObject, IRequiresAmbient, IRequiresIndex, IDisposable
 	{
-		void PaintLabel(DravoTec.WinForms.Internal.PaintMarkBase pmbase, Rectangle[] rects, RepaintFlags flags, AxisPaint paint, ref DravoTec.WinForms.Internal.SectionAttributes sectionAttributes, ref DravoTec.WinForms.Internal.AxisPaintInfo axisInfo, double val_0, double val_1)
+		void PaintLabel(DravoTec.WinForms.Internal.PaintMarkBase pmbase, Rectangle[] rects, RepaintFlags flags, AxisPaint paint, ref DravoTec.WinForms.Internal.SectionAttributes sectionAttributes, ref DravoTec.WinForms.Internal.AxisPaintInfo axisInfo, double rMin, double rMax)
 		{
-			SeriesMarkPainter p=pmbase as SeriesMarkPainter;
-			IGraphicsEx gx=p.m_gx;
-			DravoTec.WinForms.Internal.ScaleInfoBase si=p.m_scaleInfo;
-			bool b3d=p.IsFlag(AttributesFlags.Show3D);
+			SeriesMarkPainter painter=pmbase as SeriesMarkPainter;
+			IGraphicsEx gx=painter.m_gx;
+			DravoTec.WinForms.Internal.ScaleInfoBase scaleInfo=painter.m_scaleInfo;
+			bool b3d=painter.IsFlag(AttributesFlags.Show3D);
 			SmoothFlags smooth=gx.Smooth;
 
 			bool bInverse;
-			if (p.m_axesStyle==AxesStyle.None)
+			if (painter.m_axesStyle==AxesStyle.None)
 				bInverse=true;
 			else if (b3d)
-				bInverse=(p.m_axesStyle==AxesStyle.Math);
+				bInverse=(painter.m_axesStyle==AxesStyle.Math);
 			else
 				bInverse=false;
 
@@ -43,7 +43,7 @@ namespace DravoTec.WinForms
 
 				yAct=axisInfo.xyAxis;
 				axisInfo.yGap=axisInfo.nGap;
-				if (b3d && axisInfo.zAxis!=si.m_zWall && axisInfo.bFirstInGroup && axisInfo.nWall!=0)		// if not Z wall
+				if (b3d && axisInfo.zAxis!=scaleInfo.m_zWall && axisInfo.bFirstInGroup && axisInfo.nWall!=0)		// if not Z wall
 				{
 					axisInfo.yGap+=axisInfo.nWall;
 				}
@@ -67,9 +67,9 @@ namespace DravoTec.WinForms
 
 				xAct=axisInfo.xyAxis;
 				axisInfo.xGap=axisInfo.nGap;
-				if (b3d && axisInfo.zAxis!=si.m_zWall && axisInfo.bFirstInGroup && axisInfo.nWall!=0)		// if not Z wall
+				if (b3d && axisInfo.zAxis!=scaleInfo.m_zWall && axisInfo.bFirstInGroup && axisInfo.nWall!=0)		// if not Z wall
 				{
-					axisInfo.xGap-=si.m_x3DSig*axisInfo.nWall;
+					axisInfo.xGap-=scaleInfo.m_x3DSig*axisInfo.nWall;
 				}
 				else
 				{
@@ -81,7 +81,7 @@ namespace DravoTec.WinForms
 			if (bInverse)
 				bNoClip=true;
 			else
-				bNoClip=(p.m_axesStyle==AxesStyle.Math);
+				bNoClip=(painter.m_axesStyle==AxesStyle.Math);
 
 			if ((paint & AxisPaint.NoBorder) != 0)
 			{
@@ -89,12 +89,12 @@ namespace DravoTec.WinForms
 				bNoClip=false;
 			}
 
-			bool bScroll=this.ShouldScrollLabels(si.m_bUseXData);
+			bool bScroll=this.ShouldScrollLabels(scaleInfo.m_bUseXData);
 			double rShift=0d;
 			if (bScroll)
 			{
 				rShift=0.5;
-				val_1-=rShift;
+				rMax-=rShift;
 			}
 
 			bool bMajor=(minorStep==majorStep || minorStep==0d);
@@ -120,10 +120,10 @@ namespace DravoTec.WinForms
 					rStep=minorStep;
 					grid=this.Grids.Minor;
 				}
-				sectionAttributes.ReadGridInfo(p, grid, axisInfo.highlightGridState);
+				sectionAttributes.ReadGridInfo(painter, grid, axisInfo.highlightGridState);
 				sectionAttributes.major=bMajor;
 
-				if (p.m_bDetecting)
+				if (painter.m_bDetecting)
 					sectionAttributes.showGrid=false;
 
 				if (axisInfo.back)
@@ -149,12 +149,12 @@ namespace DravoTec.WinForms
 				if (bScroll)
 				{
 					rRealTimeShift=rShift;
-					nRealTimeOffset=si.m_data.RealTimeDataOffset;
-					axisInfo.labelOffset=si.m_data.RealTimeLabelOffset;
+					nRealTimeOffset=scaleInfo.m_data.RealTimeDataOffset;
+					axisInfo.labelOffset=scaleInfo.m_data.RealTimeLabelOffset;
 				}
 
 				bool bBreakZero=this.ShouldBreakZero();
-				double val=bBreakZero ? 0d : val_0+rShift;
+				double val=bBreakZero ? 0d : rMin+rShift;
 				bool bCentered=bMajor && ((axisStyles & AxisStyles.Centered)!=0);
 				double rStart=this.ToLogScale(bBreakZero ? 0d : axisInfo.paintMin+rShift);
 				rStep=Math.Max(scaleData.NextTickPosition(this.ToLogScale(val), rStart, rStep, ref bCentered), 0d);
@@ -172,7 +172,7 @@ namespace DravoTec.WinForms
 					if (bScroll)
 						axisInfo.gridOffset=rShift;
 
-					if ((axisStyles & AxisStyles.LongTick)!=0 && bMajor && !p.m_rotatedView)
+					if ((axisStyles & AxisStyles.LongTick)!=0 && bMajor && !painter.m_rotatedView)
 					{
 						if (axisInfo.nTick<0)
 						{
@@ -207,12 +207,12 @@ namespace DravoTec.WinForms
 				}
 
 				val+=rStep;
-				int nIndex=(int)(val_0+rShift);
+				int nIndex=(int)(rMin+rShift);
 				if (this.sections!=null)
 					this.sections.ResetState(false);
 
 				int nPixel=0;
-				int nStartPixel=bCentered ? ValueToPixel(val_0) : 0;
+				int nStartPixel=bCentered ? ValueToPixel(rMin) : 0;
 				int nPrevPixel=nStartPixel;
 				bool bMinClamped=false;
 				bool bMaxClamped=false;
@@ -222,13 +222,13 @@ namespace DravoTec.WinForms
 				{
 					double rTolerance=nDirection*(rStep/1000d);
 					bool bForced=false;
-					if (val>val_1+rTolerance)
+					if (val>rMax+rTolerance)
 					{
-						if (bClampEnds && !bMaxClamped && val!=val_1+rStep)
+						if (bClampEnds && !bMaxClamped && val!=rMax+rStep)
 						{
-							rStep=val_1-(val-rStep);
+							rStep=rMax-(val-rStep);
 							bMaxClamped=true;
-							val=val_1;
+							val=rMax;
 							nPrevPixel=nPixel;
 							bForced=true;
 						}
@@ -249,11 +249,11 @@ namespace DravoTec.WinForms
 						}
 					}
 
-					if (val<val_0-rTolerance)
+					if (val<rMin-rTolerance)
 					{
-						if (!bClampEnds || bMinClamped || val==val_0+rStep)
+						if (!bClampEnds || bMinClamped || val==rMin+rStep)
 							break;
-						val=val_0;
+						val=rMin;
 						bMinClamped=true;
 						nPrevPixel=nPixel;
 						bForced=true;
@@ -263,14 +263,14 @@ namespace DravoTec.WinForms
 					double rLabelValue=val+axisInfo.labelOffset+axisInfo.dataOffset;
 					bool bOutside;
 					bool bPaintLabel;
-					double rNextStep=nDirection*Math.Max(scaleData.ResolveTickOffset(val, val_1, out bOutside, out bPaintLabel, ref rLabelValue), 0d);
+					double rNextStep=nDirection*Math.Max(scaleData.ResolveTickOffset(val, rMax, out bOutside, out bPaintLabel, ref rLabelValue), 0d);
 					rLabelValue=rLabelValue*labelValue/this.scaleUnit;
 
 					if (this.sections!=null)
-						axisInfo.axisSection=this.sections.ResolveSection(p, this, bMajor, rLabelValue, ref sectionAttributes);
+						axisInfo.axisSection=this.sections.ResolveSection(painter, this, bMajor, rLabelValue, ref sectionAttributes);
 
 					bool bTickMark=(sectionAttributes.tickMark!=TickMark.None);
-					bool bInterlace=bMajor && sectionAttributes.interlaced && axisInfo.back && !p.m_bDetecting;
+					bool bInterlace=bMajor && sectionAttributes.interlaced && axisInfo.back && !painter.m_bDetecting;
 
 					// draw interlaced rectangle
 					if (bInterlace && (nIndex & 1)!=(nRealTimeOffset & 1))
@@ -278,18 +278,18 @@ namespace DravoTec.WinForms
 						Brush b=new SolidBrush(sectionAttributes.colorInterlaced);
 						if (nDirection>=0)
 						{
-							p.FillRectangle(b, sectionAttributes.colorInterlaced, val+axisInfo.gridOffset, val+axisInfo.gridOffset+rNextStep, this);
+							painter.FillRectangle(b, sectionAttributes.colorInterlaced, val+axisInfo.gridOffset, val+axisInfo.gridOffset+rNextStep, this);
 						}
 						else
 						{
-							p.FillRectangle(b, sectionAttributes.colorInterlaced, val+rNextStep+axisInfo.gridOffset, val+axisInfo.gridOffset, this);
+							painter.FillRectangle(b, sectionAttributes.colorInterlaced, val+rNextStep+axisInfo.gridOffset, val+axisInfo.gridOffset, this);
 						}
 						b.Dispose();
 					}
 
 					object currentObject=gx.CurrentObject;
 					gx.CurrentObject=null;
-					nPixel=ValueToPixel(si, val+axisInfo.gridOffset);
+					nPixel=ValueToPixel(scaleInfo, val+axisInfo.gridOffset);
 					if (sectionAttributes.dashLine)
 					{
 						gx.Smooth=SmoothFlags.None;
@@ -303,7 +303,7 @@ namespace DravoTec.WinForms
 							if (bNoClip || xAct<rects[axisInfo.nRectangleIndex].Right-1)
 							{
 								if (bInverse || xAct>rects[axisInfo.nRectangleIndex].Left+1)
-									PaintInverseTicks(p, ref axisInfo, xAct, ref sectionAttributes, tick);
+									PaintInverseTicks(painter, ref axisInfo, xAct, ref sectionAttributes, tick);
 							}
 						}
 					}
@@ -315,7 +315,7 @@ namespace DravoTec.WinForms
 							if (bNoClip || yAct>rects[axisInfo.nRectangleIndex].Top+this.marginAfter+1)
 							{
 								if (bInverse || yAct<rects[axisInfo.nRectangleIndex].Bottom-this.marginBefore-1)
-									PaintTicks(p, ref axisInfo, yAct, ref sectionAttributes, tick);
+									PaintTicks(painter, ref axisInfo, yAct, ref sectionAttributes, tick);
 							}
 						}
 					}
@@ -340,15 +340,15 @@ namespace DravoTec.WinForms
 					}
 					gx.CurrentObject=currentObject;
 
-					if (bShowLabels && bPaintLabel && (rLabelOffset==0d || val+rLabelOffset<=val_1 || val+rLabelOffset>=val_0))
+					if (bShowLabels && bPaintLabel && (rLabelOffset==0d || val+rLabelOffset<=rMax || val+rLabelOffset>=rMin))
 					{
 						if (axisInfo.clipped && customStepValues!=null)
 						{
 							Size szLabel=this.ComputeLabelSize(rStep, axisInfo.clipped, axisInfo.bHorz, axisInfo.useTwoLevels, axisInfo.szLabel);
 							axisInfo.rcLabel=AlignLabelRectangle(axisInfo.alignment, axisInfo.lineAlignment, szLabel);
 						}
-						this.PaintLabel(p, ref axisInfo, xAct, yAct, ref sectionAttributes, val, nIndex, nPixel, ref nPrevPixel, ref nStartPixel, bForced, rLabelOffset, rLabelValue, bOutside);
-						if (p.m_bDetecting && p.DetectCheck())
+						this.PaintLabel(painter, ref axisInfo, xAct, yAct, ref sectionAttributes, val, nIndex, nPixel, ref nPrevPixel, ref nStartPixel, bForced, rLabelOffset, rLabelValue, bOutside);
+						if (painter.m_bDetecting && painter.DetectCheck())
 						{
 							axisInfo.axisPaintRet|=AxisPaint.Detected;
 							break;

@@ -54,23 +54,23 @@ namespace DravoTec.WinForms
 		}
 
 		internal void MeasureLabelBounds(
-			ScaleInfoBase pi,
+			ScaleInfoBase scaleInfo,
 			Axis axis,
 			RepaintFlags repaint,
 			ref Rectangle bound,
-			IGraphicsEx ge)
+			IGraphicsEx gx)
 		{
 			foreach (CustomGridLine grid in this)
 			{
 				if (grid == null)
 					continue;
 
-				RepaintFlags used = grid.GetRepaintFlags(pi, axis);
+				RepaintFlags used = grid.GetRepaintFlags(scaleInfo, axis);
 				if ((repaint & used) == 0)
 					continue;
 
 				Rectangle textBound = new Rectangle(0, 0, 0, 0);
-				Size size = ge.MeasureString(grid.GetLabelText(axis), grid.Font).ToSize();
+				Size size = gx.MeasureString(grid.GetLabelText(axis), grid.Font).ToSize();
 				LayoutHelper.AutoAdjustLabelBounds(ref textBound, used, size.Width + 4);
 				bound.X = Math.Max(bound.X, textBound.X);
 				bound.Y = Math.Max(bound.Y, textBound.Y);
