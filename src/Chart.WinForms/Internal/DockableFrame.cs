@@ -63,11 +63,11 @@ namespace DravoTec.WinForms.Internal
 
 			if (disposing)
 			{
-				foreach (object o in Bars)
+				foreach (object bar in Bars)
 				{
-					IDisposable id = o as IDisposable;
-					if (id != null)
-						id.Dispose();
+					IDisposable disposable = bar as IDisposable;
+					if (disposable != null)
+						disposable.Dispose();
 				}
 			}
 			base.DeleteAll(disposing, controlMain);

@@ -438,20 +438,20 @@ namespace DravoTec.WinForms
 		/// <summary> Clears the collection </summary>
 		public override void Clear()
 		{
-			object o = this[0];		// Hold onto main axis
+			object mainAxis = this[0];		// Hold onto main axis
 			base.Clear();			// called base to avoid index 0 removal check
-			base.Add( o );
+			base.Add( mainAxis );
 		}
 
-		internal void ReplaceAt(int n, Axis axis)
+		internal void ReplaceAt(int index, Axis axis)
 		{
-			if (n >= Count)
+			if (index >= Count)
 				throw new System.ArgumentOutOfRangeException("index");
 			else if (axis == null)
 				throw new System.ArgumentNullException();
-			Axis old = (Axis) this[n];
+			Axis old = (Axis) this[index];
 
-			this[n] = axis;
+			this[index] = axis;
 			axis.Position = old.Position;
 			Ambient.ReplaceAxis(old, axis);
 		}
