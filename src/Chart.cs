@@ -1,420 +1,609 @@
-namespace DravoTec.WinForms {
-    using System;
-    using System.Windows.Forms;
-    using System.Drawing;
-    using System.Drawing.Drawing2D;
-    using System.ComponentModel;
-    using System.Globalization;
-    using System.Runtime.CompilerServices;
-    using System.Runtime.Serialization;
-    using DravoTec.WinForms.Adornments;
-    using DravoTec.WinForms.Internal;
+using DravoTec.WinForms.Internal;
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Security;
+using System.Security.Permissions;
+using System.Windows.Forms;
 
-    public partial class Chart: Control, IDeserializationCallback, IFrameClient, IAdornmentHost, IContainerX, IDualData, IDataAmbient, IPaintDCHost, IPersistable, ISerializable, ISupportInitialize, IChartComponent {
+namespace DravoTec.WinForms
+{
+	public partial class Chart : Control, IDeserializationCallback, IFrameClient, IAdornmentHost, IContainerX, IDualData, IDataAmbient, IPaintDCHost, IPersistable, ISerializable, ISupportInitialize, IChartComponent
+	{
+		private const RepaintFlags ResizeRepaintFlag = (RepaintFlags) 0x10;
+		private const RepaintFlags PlotRepaintFlag = (RepaintFlags) 0x20;
+		private const RepaintFlags DataGridRepaintFlag = (RepaintFlags) 0x100;
+		private const RepaintFlags LegendRepaintFlag = (RepaintFlags) 0x200;
+		private const RepaintFlags ToolBarRepaintFlag = (RepaintFlags) 0x400;
+		private const RepaintFlags MenuBarRepaintFlag = (RepaintFlags) 0x800;
+		private const RepaintFlags LayoutRepaintFlag = (RepaintFlags) 0x1000;
+		private const RepaintFlags ControlRepaintFlag = (RepaintFlags) 0x2000;
+		private const RepaintFlags DesignLayoutRepaintFlag = (RepaintFlags) 0x20000;
+		private const RepaintFlags DesignRepaintFlag = (RepaintFlags) 0xF0000;
+		private const RepaintFlags BarsRepaintFlag = (RepaintFlags) 0x100000;
+		private const RepaintFlags DeferredRepaintFlag = (RepaintFlags) 0x4000000;
 
-		bool IContainerX.ValidateSeriesGallery {
-			get { return (flags & ChartStateFlags.NoGalleryValidation) == 0; }
-			set {
-				if (value) {
-					this.flags &= ~ChartStateFlags.NoGalleryValidation;
-				}
-				else {
-					this.flags |= ChartStateFlags.NoGalleryValidation;
-				}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeConditionalAttributes()
+		{
+			if (this.conditionalAttributes != null)
+			{
+				return this.conditionalAttributes.Count != 0;
 			}
-		}
-
-		IUIObject IPaintDCHost.BuildUIObject(object obj) {
-			SeriesPointIndex index;
-			return
-				((index = obj as SeriesPointIndex) != null && index.series >= 0 && index.point >= 0) ?
-					new PointTrackObject(this, index.series, index.point, !index.inBetween, index.inBetween) : (obj as IUIObject);
-		}
-
-		DravoTec.WinForms.Internal.AttributesBase IContainerX.GetAttributesBase(int series, int point, object pointAttributes) {
-			if (globalAttributes == null)
-				return null;
-			AttributesBase attributes = globalAttributes.Attributes.Clone();
-			if (attributes != null && series != -1 && point != -1) {
-				bool byPoint = (globalAttributes.TypeProp & GalleryProp.OneSeries) != 0 || attributes.IsFlag(AttributesFlags.EachBar);
-				int index = byPoint ? point : series;
-				attributes.pattern = (HatchStyle)index;
-				attributes.color = ((IAmbient)this).GetDefaultSeriesColor(index);
-				attributes.alternateColor = AdornmentPainter.ModifyColor(BorderEffect.Opposite, attributes.color);
-				this.Series.ApplyAttributes(series, attributes);
-				this.Points.SetDefaults(series, point, attributes);
-				if (attributeOverrides != null)
-					attributeOverrides.Apply(attributes);
-			}
-			PointAttributes extra = (PointAttributes)pointAttributes;
-			if (extra != null && attributes != null)
-				extra.Apply(attributes);
-			return attributes;
-		}
-
-		string[] IContainerX.PaletteNames {
-			get { 
-				InitializePalettes();
-				return this.labels;
-			}
-			set {
-				this.labels = value;
-			}
-		}
-
-		void IContainerX.SetDirty() {
-			this.RaiseUserChanged();
-		}
-
-		DravoTec.WinForms.Internal.LicenseTypes IContainerX.CheckExtension(string extension, out string message) {
-			message = null;
-			string license = licenseInfo.GetExtraField(extension);
-			if (license == null || license.Length == 0) {
-				message = String.Format(Culture, "Invalid {0} License", extension);
-				return DravoTec.WinForms.Internal.LicenseTypes.Invalid;
-			}
-			try {
-				switch (license[0]) {
-					case 'L': 
-						Reset(false, true, true); 
-						return default(DravoTec.WinForms.Internal.LicenseTypes);
-					case 'I': case 'P': case 'R': case 'S': case 'W': 
-						return default(DravoTec.WinForms.Internal.LicenseTypes);
-					case 'B': case 'T': 
-						int start = 2; 
-						int end = license.IndexOf(',', start); 
-						int startDay = Int32.Parse(license.Substring(start, end - start), CultureInfo.InvariantCulture); 
-						start = end + 1; 
-						end = license.IndexOf(',', start); 
-						if (end == -1)
-							end = license.Length;
-						int days = Int32.Parse(license.Substring(start, end - start), CultureInfo.InvariantCulture); 
-						double firstDay = startDay + 37622d; 
-						double today = DateTime.Now.ToOADate(); 
-						if (today >= firstDay && today <= firstDay + days) {
-							return DravoTec.WinForms.Internal.LicenseTypes.Trial;
-						}
-						message = String.Format(Culture, "{0} License has expired", extension);
-						return DravoTec.WinForms.Internal.LicenseTypes.Invalid | DravoTec.WinForms.Internal.LicenseTypes.Trial | DravoTec.WinForms.Internal.LicenseTypes.Expired;
-					default: 
-						return DravoTec.WinForms.Internal.LicenseTypes.Invalid;
-				}
-			} catch(ArgumentOutOfRangeException ) {
-				return DravoTec.WinForms.Internal.LicenseTypes.Invalid;
-			} catch (FormatException ) {
-				return DravoTec.WinForms.Internal.LicenseTypes.Invalid;
-			}
-		}
-
-		public event CustomPaintEventHandler PrePaint {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.customPaintHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.customPaintHandler -= value;
-			}
-		}
-
-		public event CustomPaintEventHandler PostPaint {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.customPaintHandlerAfter += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.customPaintHandlerAfter -= value;
-			}
-		}
-
-		public event AxisLabelEventHandler GetAxisLabel {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.axisLabelHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.axisLabelHandler -= value;
-			}
-		}
-
-		public event PointLabelEventHandler GetPointLabel {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.getPointLabelHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.getPointLabelHandler -= value;
-			}
-		}
-
-		public event PaintMarkerEventHandler PrePaintMarker {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.paintMarkerHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.paintMarkerHandler -= value;
-			}
-		}
-
-		public event PaintMarkerEventHandler PaintMarker {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.paintMarkerHandler2 += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.paintMarkerHandler2 -= value;
-			}
-		}
-
-		public event ConditionalAttributesEventHandler ConditionalAttributesCallback {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.conditionalAttributesHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.conditionalAttributesHandler -= value;
-			}
-		}
-
-		public event CommandUIEventHandler InternalCommand {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.commandUIHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.commandUIHandler -= value;
-			}
-		}
-
-		public event CommandUIEventHandler UserCommand {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.commandUpdateHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.commandUpdateHandler -= value;
-			}
-		}
-
-		public event ChangedByUserEventHandler ChangedByUser {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.changedByUserHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.changedByUserHandler -= value;
-			}
-		}
-
-		public event AxisEventHandler UserScroll {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.axisHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.axisHandler -= value;
-			}
-		}
-
-		public event EventHandler UserZoom {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.layoutHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.layoutHandler -= value;
-			}
-		}
-
-		public event UserZoomingEventHandler UserZooming {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.userZoomingHandler += value;
-			}
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.userZoomingHandler -= value;
-			}
-		}
-
-		protected internal void OnPrePaint(CustomPaintEventArgs e) {
-			if (customPaintHandler != null && AllowEvents)
-				customPaintHandler(this, e);
-		}
-
-		protected internal void OnPostPaint(CustomPaintEventArgs e) {
-			if (customPaintHandlerAfter != null && AllowEvents)
-				customPaintHandlerAfter(this, e);
-		}
-
-		protected internal void OnGetAxisLabel(AxisLabelEventArgs e) {
-			if (axisLabelHandler != null && AllowEvents)
-				axisLabelHandler(this, e);
-		}
-
-		protected internal void OnGetPointLabel(PointLabelEventArgs e) {
-			if (getPointLabelHandler != null && AllowEvents)
-				getPointLabelHandler(this, e);
-		}
-
-		protected internal void OnPrePaintMarker(PaintMarkerEventArgs e) {
-			if (paintMarkerHandler != null && AllowEvents)
-				paintMarkerHandler(this, e);
-		}
-
-		protected internal void OnPaintMarker(PaintMarkerEventArgs e) {
-			if (paintMarkerHandler2 != null && AllowEvents)
-				paintMarkerHandler2(this, e);
-		}
-
-		protected internal void OnUserScroll(AxisEventArgs e) {
-			if (axisHandler != null && AllowEvents)
-				axisHandler(this, e);
-		}
-
-		protected internal void OnUserZoom(EventArgs e) {
-			if (layoutHandler != null && AllowEvents)
-				layoutHandler(this, e);
-		}
-
-		protected internal void OnUserZooming(UserZoomingEventArgs e) {
-			if (userZoomingHandler != null && AllowEvents)
-				userZoomingHandler(this, e);
-		}
-
-		protected internal void OnInternalCommand(CommandUIEventArgs e) {
-			if (commandUIHandler != null && AllowEvents)
-				commandUIHandler(this, e);
-		}
-
-		protected internal void OnUserCommand(CommandUIEventArgs e) {
-			if (commandUpdateHandler != null && AllowEvents)
-				commandUpdateHandler(this, e);
-		}
-
-		protected internal void OnChangedByUser(ChangedByUserEventArgs e) {
-			if (changedByUserHandler != null && AllowEvents)
-				changedByUserHandler(this, e);
-		}
-
-		protected internal void OnConditionalAttributes(ConditionalAttributesEventArgs e) {
-			if (conditionalAttributesHandler != null && AllowEvents)
-				conditionalAttributesHandler(this, e);
-		}
-
-		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
-        public event EventHandler AttributesChanged {
-			[MethodImpl(MethodImplOptions.Synchronized)]
-			add {
-				this.attributesChangedHandler += value;
-			}
-            [MethodImpl(MethodImplOptions.Synchronized)]
-			remove {
-				this.attributesChangedHandler -= value;
-			}
-		}
-
-		protected internal void OnAttributesChanged(EventArgs e) {
-			if (attributesChangedHandler != null && AllowEvents)
-				attributesChangedHandler(this, e);
-		}
-
-		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public bool ShouldSerializeBackColor() {
-            return !backColorAmbient.IsFromAmbient;
-        }
-
-        [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public bool ShouldSerializeForeColor() {
-            return !foreColorAmbient.IsFromAmbient;
-        }
-
-        [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public bool ShouldSerializePlotAreaColor()
-        {
-            return !plotAreaColorAmbient.IsFromAmbient;
-        }
-        [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ResetPlotAreaColor() {
-            this.PlotAreaColor = Color.Empty;
-        }
-
-		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
-		public bool ShouldSerializeBorder() {
-            if (this.frame.Border is ImageBorder)
-            {
-                ImageBorder iborder;
-                iborder = (ImageBorder)this.frame.Border;
-                if (iborder.Type == ImageBorderType.Unknown)
-                {
-                    return iborder.ShouldSerializeColor();
-                }
-                else
-                    return true;
-            }
-            return true;
-        }
-        [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ResetBorder() {
-            ((IAdornmentHost)this).OnAdornmentDirty(true, true);
-            this.ApplyDefaultBorder();
-        }
-		
-		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
-		public bool ShouldSerializeBackground() {
-            if (this.frame.Background is GradientBackground) {
-                GradientBackground gradientBackground;
-                gradientBackground = (GradientBackground)this.frame.Background;
-                if (gradientBackground!=null && gradientBackground.Type != GradientType.Horizontal)
-                    return true;
-                if (gradientBackground != null && gradientBackground.ShouldSerializeColorFrom())
-                    return true;
-                return gradientBackground.ShouldSerializeColorTo();
-            }
-            return true;
-        }
-        [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ResetBackground() {
-            ((IAdornmentHost)this).OnAdornmentDirty(true, true);
-            this.ApplyDefaultBackground();
-        }
-		
-		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
-		public bool ShouldSerializePageColor() {
-            return !this.pageColorValue.IsEmpty;
-        }
-        [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ResetPageColor() {
-            this.PageColor = Color.Empty;
-        }
-		
-		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
-		public bool ShouldSerializeSeries() {
-			if (this.HasMultiSelection())
-				return (this.InternalFlag & ChartStateFlags.SeriesNotPersisted) == 0;
 			return false;
-        }
-		
-		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
-		public bool ShouldSerializePoint() {
-            return this.pointAttributes != null && this.pointAttributes.Count > 0;
-        }
-		
-		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
-		public bool ShouldSerializeTitles() {
-            return this.titles != null && this.titles.Count > 0;
-        }
-    }
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeCommands()
+		{
+			return this.commands != null;
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializePanes()
+		{
+			return this.panes.Count > 1;
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeLegendBox()
+		{
+			return this.legendBox != null;
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeDataGrid()
+		{
+			return this.dataGrid != null;
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeToolBar()
+		{
+			return this.toolBar != null;
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeMenuBar()
+		{
+			return this.toolBarBottom != null;
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializePlotAreaMargin()
+		{
+			return !this.marginSettings.Auto;
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public void ResetPlotAreaMargin()
+		{
+			this.marginSettings.Reset();
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeExtensions()
+		{
+			 return this.extensions != null;
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeGallery()
+		{
+			return this.globalAttributes.ShouldSerializeGallery();
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeGalleryAttributes()
+		{
+			Gallery gallery = this.globalAttributes.Gallery;
+			if (this.GalleryAttributes == null)
+			{
+				return false;
+			}
+			if (!(this.GalleryAttributes is DravoTec.WinForms.Internal.IPersistable))
+			{
+				return false;
+			}
+			return (int) gallery <= 20;
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializePalette()
+		{
+			return DravoTec.WinForms.Internal.Palette.IsCustomPalette(Palette);
+		}
+
+		public Chart()
+		{
+			this.EnsureResources();
+			SuspendLayout();
+			licenseInfo = (ChartLicense) System.ComponentModel.LicenseManager.Validate(typeof(Chart), this);
+			this.InitializeDefaults();
+			this.InitializeControl();
+			ResumeLayout();
+		}
+		/// <summary>
+		/// Deserializes a chart object.
+		/// </summary>
+		protected Chart(SerializationInfo info, StreamingContext context): this()
+		{
+			byte[] data = (byte[]) info.GetValue("Data", typeof(byte[]));
+			MemoryStream stream = new MemoryStream(data, false);
+			Import(FileFormat.Binary, stream);
+		}
+		[Conditional("NEVER")]
+		private static void TraceUiObject(IUIObject uiObject)
+		{
+		}
+		bool AllowEvents
+		{
+			get
+			{
+				return true;
+			}
+		}
+		private void ApplyPendingLayout()
+		{
+			if ((int) this.globalAttributes.Attributes.gallery > 20)
+			{
+				this.RequestRepaint(DesignLayoutRepaintFlag);
+			}
+			PerformLayout();
+			this.chartLayout.Reset();
+		}
+		internal bool IsInitializingFromDesignerOutput
+		{
+			get
+			{
+				return this.initDepth != 0;
+			}
+		}
+		/// <summary>
+		/// Serializes a chart object.
+		/// </summary>
+		[SecurityPermission(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.SerializationFormatter)]
+		protected virtual void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			MemoryStream stream = new MemoryStream();
+			Export(FileFormat.Binary, stream);
+			byte[] data = stream.ToArray();
+			info.AddValue("Data", data);
+		}
+		[SecurityPermission(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.SerializationFormatter)]
+		void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			this.GetObjectData(info, context);
+		}
+
+		[Conditional("NEVER")]
+		internal static void TracePersist(IPersistBase persist, bool storing)
+		{
+		}
+
+		[Conditional("NEVER")]
+		internal static void TraceLinkedPersist(bool storing, IPersistBase persist, string key, ResourceKind kind)
+		{
+		}
+
+		[Conditional("NEVER")]
+		internal static void TraceFlag(bool value)
+		{
+		}
+		internal bool CanRenderTo(IGraphicsEx graphics)
+		{
+			return true;
+		}
+		[Conditional("NEVER")]
+		internal void TraceReset()
+		{
+		}
+		[Conditional("NEVER")]
+		internal void TraceHyperlink(ILink link)
+		{
+		}
+
+		internal void RaiseUserChanged()
+		{
+			flags |= ChartStateFlags.Transient;
+			OnChangedByUser(new ChangedByUserEventArgs());
+		}
+
+		internal string UniqueID
+		{
+			get
+			{
+				string parentName = ((this.Parent == null) ? null : this.Parent.Name);
+				string name = base.Name;
+				if (string.IsNullOrEmpty(name))
+				{
+					name = "Chart1";
+				}
+				if (parentName != null)
+				{
+					name = parentName + '.' + name;
+				}
+				return name;
+			}
+		}
+		/// <summary>
+		/// Procted DefaultSize
+		/// </summary>
+		protected override System.Drawing.Size DefaultSize
+		{
+			get
+			{
+				return new Size(0x177, 250);
+			}
+		}
+		/// <summary>
+		/// Procted IsInputKey
+		/// </summary>
+		protected override bool IsInputKey(Keys keyData)
+		{
+			bool isInputKey = base.IsInputKey(keyData);
+			return ((isInputKey || (keyData == Keys.Home)) || ((((keyData == Keys.End) || (keyData == Keys.Left)) || ((keyData == Keys.Right) || (keyData == Keys.Up))) || (((keyData == Keys.Down) || (keyData == Keys.Next)) || (keyData == Keys.Prior))));
+		}
+		protected override void OnBindingContextChanged(EventArgs e)
+		{
+			this.DataSourceSettings.RefreshBindingContext();
+			base.OnBindingContextChanged(e);
+		}
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			if (!this.frame.HasSize)
+			{
+				OnResize(e);
+			}
+			if (this.personalizeAttributes.AutoLoad && this.personalizeAttributes.Enabled && !DesignMode)
+			{
+				// keep the designed chart for RestoreDefault, then load the user's settings
+				this.ApplyPersonalization();
+				this.personalizeAttributes.Load();
+			}
+			base.OnHandleCreated(e);
+		}
+		protected override void OnVisibleChanged(EventArgs e)
+		{
+			base.OnVisibleChanged(e);
+			if ((this.flags & ChartStateFlags.SuspendedFlag) != 0)
+			{
+				return;
+			}
+			this.frame.SendBarEvent(BarEvent.ParentVisible, base.Visible);
+			if (!base.Visible)
+			{
+				return;
+			}
+			if ((this.engine.m_pendingUpdates & LayoutRepaintFlag) == 0)
+			{
+				return;
+			}
+			IGraphicsEx graphics = this.CreateGraphicsEx();
+			this.RecalcLayoutFor(graphics, false);
+			graphics.Dispose();
+		}
+		protected override void OnEnabledChanged(EventArgs e)
+		{
+			if (!IsDesignMode)
+			{
+				base.OnEnabledChanged(e);
+			}
+		}
+		void IContainerX.NavigateToHyperlink(ILink link, bool newWindow)
+		{
+		}
+		string ILinkHost.ResolveUrl(string url)
+		{
+			return url;
+		}
+		string ILinkHost.GetCrossPostUrl(string url, string target)
+		{
+			return null;
+		}
+		string ILinkHost.GetPostBackUrl(string argument, bool validate)
+		{
+			return null;
+		}
+		void ISupportInitialize.BeginInit()
+		{
+			this.initDepth++;
+		}
+		void ISupportInitialize.EndInit()
+		{
+			this.initDepth--;
+		}
+		public override System.Drawing.Font Font
+		{
+			get
+			{
+				return (this.chartFont ?? base.Font);
+			}
+			set
+			{
+				this.SetChartFont(value);
+				base.Font = value;
+			}
+		}
+		/// <summary>
+		/// WinForms only
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		[Bindable(true)]
+		public string Template
+		{
+			get
+			{
+				if (!this.Dirty)
+				{
+					return null;
+				}
+				MemoryStream stream = new MemoryStream();
+				this.Export(FileFormat.BinaryTemplate, stream);
+				stream.Flush();
+				byte[] buffer = stream.ToArray();
+				string template = Convert.ToBase64String(buffer);
+				stream.Close();
+				return template;
+			}
+			set
+			{
+				if (value == null)
+				{
+					return;
+				}
+				byte[] buffer = Convert.FromBase64String(value);
+				MemoryStream stream = new MemoryStream(buffer);
+				this.Import(FileFormat.BinaryTemplate, stream);
+				stream.Close();
+			}
+		}
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeFont()
+		{
+			return ((this.flags & ChartStateFlags.CustomFont) != 0);
+		}
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public override void ResetFont()
+		{
+			AdornmentPainter.DisposeObject(ref this.chartFont, true);
+			base.Font = null;
+			this.flags &= ~ChartStateFlags.CustomFont;
+			this.ApplyRepaintFlags(LayoutRepaintFlag);
+		}
+
+		private void InitializeChildren()
+		{
+			BackColor = backColorAmbient.Get(this);
+			SetStyle((ControlStyles.UserPaint | ControlStyles.Opaque | ControlStyles.Selectable | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer), true);
+			chartLayout = new ChartSurface(this);
+			Controls.Add(this.chartLayout);
+		}
+
+		private void SyncDrawWindow(bool detach)
+		{
+			if (this.frame != null)
+			{
+				frame.DeleteAll(detach, chartLayout);
+			}
+			if (!detach)
+			{
+				Controls.Add(this.chartLayout);
+			}
+		}
+
+		internal void ApplyRepaintFlags(RepaintFlags repaint)
+		{
+			this.AccumulateRepaint(ref repaint);
+			if ((flags & ChartStateFlags.Suspended) != 0)
+			{
+				return;
+			}
+			bool invalidatePlot = (repaint & PlotRepaintFlag) != 0;
+			if ((repaint & ResizeRepaintFlag) != 0)
+			{
+				int sizeChanged = invalidatePlot ? 1 : 0;
+				if (this.chartLayout != null && invalidatePlot)
+				{
+					this.chartLayout.Invalidate(true);
+				}
+				if ((repaint & (BarsRepaintFlag | LegendRepaintFlag | PlotRepaintFlag)) != 0 && this.legendBox != null)
+				{
+					((IDockableBar) this.legendBox).BarEvent(BarEvent.SizeChanged, sizeChanged);
+				}
+				if ((repaint & (BarsRepaintFlag | DataGridRepaintFlag | PlotRepaintFlag)) != 0 && this.dataGrid != null)
+				{
+					((IDockableBar) this.dataGrid).BarEvent(BarEvent.SizeChanged, sizeChanged);
+				}
+			}
+			else
+			{
+				if (invalidatePlot && this.chartLayout != null && (this.engine.m_flags & ScaleFlags.IgnoreInvalDraw) == 0)
+				{
+					this.chartLayout.Invalidate();
+				}
+				if (invalidatePlot && (repaint & BarsRepaintFlag) != 0)
+				{
+					if (this.frame != null)
+					{
+						this.frame.SendBarEvent(BarEvent.Repaint, null);
+					}
+				}
+				else
+				{
+					if ((repaint & LegendRepaintFlag) != 0 && this.legendBox != null)
+					{
+						this.legendBox.Repaint();
+					}
+					if ((repaint & DataGridRepaintFlag) != 0 && this.dataGrid != null)
+					{
+						this.dataGrid.Repaint();
+					}
+					if ((repaint & ToolBarRepaintFlag) != 0 && this.toolBar != null)
+					{
+						this.toolBar.Repaint();
+					}
+					if ((repaint & MenuBarRepaintFlag) != 0 && this.toolBarBottom != null)
+					{
+						this.toolBarBottom.Repaint();
+					}
+				}
+				if ((repaint & ControlRepaintFlag) != 0)
+				{
+					Invalidate();
+				}
+			}
+			if ((repaint & LayoutRepaintFlag) != 0)
+			{
+				Invalidate(true);
+			}
+			if ((repaint & DesignRepaintFlag) != 0)
+			{
+				this.RequestRepaint(repaint);
+			}
+		}
+
+		private void UpdateDoubleBufferStyle()
+		{
+			bool doubleBuffer = false;
+			if ((chartStyles & ChartStyles.DoubleBuffer) != 0)
+			{
+				DravoTec.WinForms.Internal.IAdornment border = frame.Border;
+				doubleBuffer = (border == null) || (((int) border.Flags & 16) != 0);
+			}
+			SetStyle(System.Windows.Forms.ControlStyles.OptimizedDoubleBuffer, doubleBuffer);
+		}
+
+		private void ApplyDoubleBuffer()
+		{
+			bool doubleBuffer = ((this.chartStyles & ChartStyles.DoubleBuffer) != 0);
+			chartLayout.SetControlStyle(ControlStyles.OptimizedDoubleBuffer, doubleBuffer && !this.HasChartStyle(ChartStyles.CacheImage));
+			frame.SendBarEvent(BarEvent.SetDoubleBuffer, doubleBuffer);
+			this.UpdateDoubleBufferStyle();
+		}
+		private bool InteractiveImage
+		{
+			get
+			{
+				return false;
+			}
+		}
+		private void RecalcLayoutFor(IGraphicsEx graphics, bool fullLayout)
+		{
+			this.engine.PrepareLayout();
+			this.engine.m_pendingUpdates &= ~(LayoutRepaintFlag | DeferredRepaintFlag);
+			LayoutFlag lf = LayoutFlag.Interactive;
+			if (this.licenseInfo.HasRuntimeFlag())
+			{
+				lf |= LayoutFlag.IgnoreBars;
+			}
+			if (fullLayout)
+			{
+				lf |= LayoutFlag.FullLayout;
+			}
+			this.frame.RecalcLayout(graphics, lf);
+		}
+		private Rectangle GetDrawClientRectangle()
+		{
+			return this.chartLayout.ClientRectangle;
+		}
+
+		internal string GetInfoString(string text, HitType hitType, int series, int point, GetInfoStringFlag infoFlags)
+		{
+			return this.BuildInfoString(text, hitType, series, point, infoFlags, null);
+		}
+
+		internal bool IsDesignMode
+		{
+			get
+			{
+				return DesignMode;
+			}
+		}
+		internal ChartSurface DrawWindow
+		{
+			get
+			{
+				return this.chartLayout;
+			}
+		}
+		internal System.Windows.Forms.MessageBoxOptions GetMessageBoxOptions()
+		{
+			try
+			{
+				Control parent = this;
+				while (parent != null)
+				{
+					RightToLeft rightToLeft = parent.RightToLeft;
+					if (rightToLeft == RightToLeft.Yes)
+					{
+						return (MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading);
+					}
+					if (rightToLeft == RightToLeft.No)
+					{
+						return 0;
+					}
+					parent = parent.Parent;
+				}
+			}
+			catch (SecurityException)
+			{
+			}
+			return 0;
+		}
+
+		internal void ShowMessage(string text, string caption)
+		{
+			System.Windows.Forms.MessageBox.Show(text, caption, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand, System.Windows.Forms.MessageBoxDefaultButton.Button1, this.GetMessageBoxOptions());
+		}
+		internal bool TryDemandUnmanagedCode()
+		{
+			try
+			{
+				SecurityPermission permission = new SecurityPermission(SecurityPermissionFlag.UnmanagedCode);
+				permission.Demand();
+				flags |= ChartStateFlags.UnmanagedCode;
+				return true;
+			}
+			catch (SecurityException)
+			{
+				flags &= ~(ChartStateFlags.UnmanagedCode);
+				return false;
+			}
+		}
+
+	}
+
+
 }
