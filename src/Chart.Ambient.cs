@@ -402,8 +402,8 @@ namespace DravoTec.WinForms
 				this.dataGrid = null;
 			else if (bar == this.toolBar)
 				this.toolBar = null;
-			else if (bar == this.toolBarBottom)
-				this.toolBarBottom = null;
+			else if (bar == this.menuBar)
+				this.menuBar = null;
 		}
 
 		ContainerFlags IContainerX.Flags

@@ -265,7 +265,7 @@ namespace DravoTec.WinForms
 				gx.Dispose();
 			}
 			this.Update();
-			this.chartLayout.Update();
+			this.chartSurface.Update();
 		}
 
 		/// <summary>

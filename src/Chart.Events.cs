@@ -55,10 +55,10 @@ namespace DravoTec.WinForms {
 		string[] IContainerX.PaletteNames {
 			get { 
 				InitializePalettes();
-				return this.labels;
+				return this.paletteNames;
 			}
 			set {
-				this.labels = value;
+				this.paletteNames = value;
 			}
 		}
 
@@ -230,11 +230,11 @@ namespace DravoTec.WinForms {
 		public event EventHandler UserZoom {
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add {
-				this.layoutHandler += value;
+				this.userZoomHandler += value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove {
-				this.layoutHandler -= value;
+				this.userZoomHandler -= value;
 			}
 		}
 
@@ -285,8 +285,8 @@ namespace DravoTec.WinForms {
 		}
 
 		protected internal void OnUserZoom(EventArgs e) {
-			if (layoutHandler != null && AllowEvents)
-				layoutHandler(this, e);
+			if (userZoomHandler != null && AllowEvents)
+				userZoomHandler(this, e);
 		}
 
 		protected internal void OnUserZooming(UserZoomingEventArgs e) {

@@ -28,7 +28,7 @@ namespace DravoTec.WinForms
 		// layout and painting
 		private ScaleInfoBase engine;
 		private DockableFrame frame;
-		private ChartSurface chartLayout;
+		private ChartSurface chartSurface;
 		private IAdornment adornment;
 		private Margins marginSettings;
 		private Attributes3D attributes3D;
@@ -57,7 +57,7 @@ namespace DravoTec.WinForms
 		private bool highlightActive;
 		private PersonalizeAttributes personalizeAttributes;
 		private DravoTec.WinForms.Internal.Palette activePalette;
-		private string[] labels;
+		private string[] paletteNames;
 
 		// object model parts
 		private PaneCollection panes;
@@ -66,7 +66,7 @@ namespace DravoTec.WinForms
 		private LegendBox legendBox;
 		private DataGrid dataGrid;
 		private ToolBar toolBar;
-		private ToolBar toolBarBottom;
+		private ToolBar menuBar;
 		private CommandCollection commands;
 		private ChartCommandHandler commandDispatcher;
 		private ExtensionCollection extensions;
@@ -96,7 +96,7 @@ namespace DravoTec.WinForms
 		private CommandUIEventHandler commandUpdateHandler;
 		private ChangedByUserEventHandler changedByUserHandler;
 		private AxisEventHandler axisHandler;
-		private EventHandler layoutHandler;
+		private EventHandler userZoomHandler;
 		private UserZoomingEventHandler userZoomingHandler;
 		private EventHandler attributesChangedHandler;
 		private ProcessUrlEventHandler processUrlHandler;

@@ -119,7 +119,7 @@ namespace DravoTec.WinForms
 		#region IContainerX Members
 		void IAmbientDisplay.ShowContextMenu(Point point, IUIObject uiel, bool constructOnly)
 		{
-			chartLayout.ShowContextMenu(point, uiel, constructOnly);
+			chartSurface.ShowContextMenu(point, uiel, constructOnly);
 		}
 
 		void IAmbient.SetFocus()
@@ -129,14 +129,14 @@ namespace DravoTec.WinForms
 
 		void IDataAmbient.InvalidatePoint(int index, GalleryProp altProp, bool redrawPalette, bool doPoint, int valueIndex)
 		{
-			chartLayout.InvalidateSeriesMarkers(index, altProp, redrawPalette, doPoint, valueIndex);
+			chartSurface.InvalidateSeriesMarkers(index, altProp, redrawPalette, doPoint, valueIndex);
 			if (ChartCommands.IsBarVisible(dataGrid))
 				dataGrid.Repaint();
 		}
 
 		void IDataAmbient.ScrollPlotArea(int step, bool horizontal, bool view2D)
 		{
-			chartLayout.InvalidateAxisRegion(step, horizontal, view2D);
+			chartSurface.InvalidateAxisRegion(step, horizontal, view2D);
 		}
 
 		PropertyDescriptorCollection IDataAmbient.CurrentDataSourceColumns
@@ -185,7 +185,7 @@ namespace DravoTec.WinForms
 		#region IContainerX
 		Graphics IContainerX.CreateGraphics()
 		{
-			if(chartLayout != null) return chartLayout.CreateGraphics();
+			if(chartSurface != null) return chartSurface.CreateGraphics();
 			return null;
 		}
 
@@ -196,11 +196,11 @@ namespace DravoTec.WinForms
 
 			if(!r.IsEmpty)
 			{
-				chartLayout.Invalidate(r);
+				chartSurface.Invalidate(r);
 			}
 			else
 			{
-				chartLayout.Invalidate();
+				chartSurface.Invalidate();
 			}
 			engine.m_pendingUpdates |= RepaintFlags.Redraw;
 		}
@@ -209,7 +209,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return chartLayout;
+				return chartSurface;
 			}
 		}
 		#endregion
@@ -223,7 +223,7 @@ namespace DravoTec.WinForms
 					break;
 
 				case LayoutClientState.Layout:
-					chartLayout.SetBounds(lo.m_rect.X, lo.m_rect.Y, lo.m_rect.Width, lo.m_rect.Height);
+					chartSurface.SetBounds(lo.m_rect.X, lo.m_rect.Y, lo.m_rect.Width, lo.m_rect.Height);
 					ApplyRepaintFlags(RepaintFlags.SNViews | RepaintFlags.Recalc);
 					break;
 
@@ -364,7 +364,7 @@ namespace DravoTec.WinForms
 			// give precedence to highlighting
 			if (highlightAttributes.IsHighlighting)
 			{
-				highlightAttributes.HandleKey(true, e, chartLayout);
+				highlightAttributes.HandleKey(true, e, chartSurface);
 				return;
 			}
 
@@ -430,7 +430,7 @@ namespace DravoTec.WinForms
 			// give precedence to highlighting
 			if (highlightAttributes.IsHighlighting)
 			{
-				highlightAttributes.HandleKey(false, e, chartLayout);
+				highlightAttributes.HandleKey(false, e, chartSurface);
 			}
 		}
 
@@ -664,7 +664,7 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				c = chartLayout;
+				c = chartSurface;
 			}
 
 			System.Windows.Forms.MouseEventArgs mouseArgs = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, x, y, 0);
@@ -673,7 +673,7 @@ namespace DravoTec.WinForms
 			if (host != null)
 				ht = host.GetDockableBar();
 			else
-				ht = chartLayout;
+				ht = chartSurface;
 
 			IHitTestElement he = ht.HitTest(x, y);
 			return new HitTestEventArgs(mouseArgs, c, he);

@@ -162,7 +162,7 @@ namespace DravoTec.WinForms
 		/// The page number to show. Use -1 to show a full tabbed dialog.
 		/// </param>
 		public bool ShowPropertiesDialog(object context, int pageNumber) {
-			return SettingsDialog.ShowSettingsDialog(chartLayout, this, context as IUIObject, pageNumber, GetResourceSetFor("UI.PropertyFrame", typeof(ResourceSetOptimized)));
+			return SettingsDialog.ShowSettingsDialog(chartSurface, this, context as IUIObject, pageNumber, GetResourceSetFor("UI.PropertyFrame", typeof(ResourceSetOptimized)));
 		}
 
 		/// <summary>

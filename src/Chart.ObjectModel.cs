@@ -230,9 +230,9 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				if (this.toolBarBottom == null)
-					this.toolBarBottom = this.CreateToolBar(true);
-				return this.toolBarBottom;
+				if (this.menuBar == null)
+					this.menuBar = this.CreateToolBar(true);
+				return this.menuBar;
 			}
 		}
 

@@ -93,7 +93,7 @@ namespace DravoTec.WinForms {
 			DravoTec.WinForms.Internal.AmbientUtils.SetAmbient(dataGrid, this);
 			DravoTec.WinForms.Internal.AmbientUtils.SetAmbient(legendBox, this);
 			DravoTec.WinForms.Internal.AmbientUtils.SetAmbient(toolBar, this);
-			DravoTec.WinForms.Internal.AmbientUtils.SetAmbient(toolBarBottom, this);
+			DravoTec.WinForms.Internal.AmbientUtils.SetAmbient(menuBar, this);
 			DravoTec.WinForms.Internal.AmbientUtils.SetAmbient(marginSettings, this);
 			DravoTec.WinForms.Internal.AmbientUtils.SetAmbient(attributes3D, this);
 			AttachAdornment(adornment);

@@ -112,7 +112,7 @@ namespace DravoTec.WinForms {
                 }
             }
             this.toolBar = (ToolBar)persist.Serialize("ToolBar", this.toolBar, "ToolBar", ObjFlags.None);
-            this.toolBarBottom = (ToolBar)persist.Serialize("MenuBar", this.toolBarBottom, "ToolBar", ObjFlags.None);
+            this.menuBar = (ToolBar)persist.Serialize("MenuBar", this.menuBar, "ToolBar", ObjFlags.None);
             this.legendBox = (LegendBox)persist.Serialize("LegendBox", this.legendBox, "LegendBox", ObjFlags.None);
             if (((FileContents)persist.FileContents & FileContents.WorkSpaceMask) == 0) {
                 this.dataGrid = (DataGrid)persist.Serialize("DataGrid", this.dataGrid, "DataGrid", ObjFlags.None);
@@ -137,14 +137,14 @@ namespace DravoTec.WinForms {
                     this.frame.Background = adornment;
                 }
                 this.RefreshDockableBar(this.toolBar);
-                this.RefreshDockableBar(this.toolBarBottom);
+                this.RefreshDockableBar(this.menuBar);
                 this.RefreshDockableBar(this.legendBox);
                 this.RefreshDockableBar(this.dataGrid);
             }
             if (!saving) {
                 this.EnsureCommandCollection(false, false, false);
                 ChartCommands.ConfigureToolBar(this.commands, this.toolBar, false, this.InteractiveImage);
-                ChartCommands.ConfigureToolBar(this.commands, this.toolBarBottom, true, this.InteractiveImage);
+                ChartCommands.ConfigureToolBar(this.commands, this.menuBar, true, this.InteractiveImage);
             }
         }
 

@@ -71,7 +71,7 @@ namespace DravoTec.WinForms
             }
             if ( ( actions & ChartActions.SeriesUpdate ) != 0 ) {
                 this.toolBar = null;
-                this.toolBarBottom = null;
+                this.menuBar = null;
                 this.dataGrid = null;
                 this.legendBox = null;
                 if ( this.personalizeAttributes != null && suspended )
@@ -101,8 +101,8 @@ namespace DravoTec.WinForms
                     this.EnsureCommandCollection( false, false, false );
                     if ( this.toolBar != null )
                         ( ( DravoTec.WinForms.Internal.IToolBar )this.toolBar ).Commands = this.commands;
-                    if ( this.toolBarBottom != null )
-                        ( ( DravoTec.WinForms.Internal.IToolBar )this.toolBarBottom ).Commands = this.commands;
+                    if ( this.menuBar != null )
+                        ( ( DravoTec.WinForms.Internal.IToolBar )this.menuBar ).Commands = this.commands;
                 }
             }
             if ( ( actions & ChartActions.PersonalizeUpdate ) != 0 ) {
@@ -198,7 +198,7 @@ namespace DravoTec.WinForms
         }
         private void InitializePalettes()
         {
-            if ( this.labels == null ) {
+            if ( this.paletteNames == null ) {
                 lock ( typeof( Chart ) ) {
                     if ( Chart.defaultNames == null ) {
                         Chart.defaultNames = new string[ 10 ];
@@ -209,7 +209,7 @@ namespace DravoTec.WinForms
                         Chart.defaultPaletteInstance.GetSubPalettes( "Schemes3", Chart.defaultNames, new int[] { 7 } );
                         Chart.defaultPaletteInstance.GetSubPalettes( "HighContrast", Chart.defaultNames, new int[] { 9 } );
                     }
-                    this.labels = Chart.defaultNames;
+                    this.paletteNames = Chart.defaultNames;
                 }
             }
         }

@@ -84,7 +84,7 @@ namespace DravoTec.WinForms
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool ShouldSerializeMenuBar()
 		{
-			return this.toolBarBottom != null;
+			return this.menuBar != null;
 		}
 		/// <summary>
 		/// WinForms only
@@ -180,7 +180,7 @@ namespace DravoTec.WinForms
 				this.RequestRepaint(DesignLayoutRepaintFlag);
 			}
 			PerformLayout();
-			this.chartLayout.Reset();
+			this.chartSurface.Reset();
 		}
 		internal bool IsInitializingFromDesignerOutput
 		{
@@ -407,19 +407,19 @@ namespace DravoTec.WinForms
 		{
 			BackColor = backColorAmbient.Get(this);
 			SetStyle((ControlStyles.UserPaint | ControlStyles.Opaque | ControlStyles.Selectable | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer), true);
-			chartLayout = new ChartSurface(this);
-			Controls.Add(this.chartLayout);
+			chartSurface = new ChartSurface(this);
+			Controls.Add(this.chartSurface);
 		}
 
 		private void SyncDrawWindow(bool detach)
 		{
 			if (this.frame != null)
 			{
-				frame.DeleteAll(detach, chartLayout);
+				frame.DeleteAll(detach, chartSurface);
 			}
 			if (!detach)
 			{
-				Controls.Add(this.chartLayout);
+				Controls.Add(this.chartSurface);
 			}
 		}
 
@@ -434,9 +434,9 @@ namespace DravoTec.WinForms
 			if ((repaint & ResizeRepaintFlag) != 0)
 			{
 				int sizeChanged = invalidatePlot ? 1 : 0;
-				if (this.chartLayout != null && invalidatePlot)
+				if (this.chartSurface != null && invalidatePlot)
 				{
-					this.chartLayout.Invalidate(true);
+					this.chartSurface.Invalidate(true);
 				}
 				if ((repaint & (BarsRepaintFlag | LegendRepaintFlag | PlotRepaintFlag)) != 0 && this.legendBox != null)
 				{
@@ -449,9 +449,9 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				if (invalidatePlot && this.chartLayout != null && (this.engine.m_flags & ScaleFlags.IgnoreInvalDraw) == 0)
+				if (invalidatePlot && this.chartSurface != null && (this.engine.m_flags & ScaleFlags.IgnoreInvalDraw) == 0)
 				{
-					this.chartLayout.Invalidate();
+					this.chartSurface.Invalidate();
 				}
 				if (invalidatePlot && (repaint & BarsRepaintFlag) != 0)
 				{
@@ -474,9 +474,9 @@ namespace DravoTec.WinForms
 					{
 						this.toolBar.Repaint();
 					}
-					if ((repaint & MenuBarRepaintFlag) != 0 && this.toolBarBottom != null)
+					if ((repaint & MenuBarRepaintFlag) != 0 && this.menuBar != null)
 					{
-						this.toolBarBottom.Repaint();
+						this.menuBar.Repaint();
 					}
 				}
 				if ((repaint & ControlRepaintFlag) != 0)
@@ -508,7 +508,7 @@ namespace DravoTec.WinForms
 		private void ApplyDoubleBuffer()
 		{
 			bool doubleBuffer = ((this.chartStyles & ChartStyles.DoubleBuffer) != 0);
-			chartLayout.SetControlStyle(ControlStyles.OptimizedDoubleBuffer, doubleBuffer && !this.HasChartStyle(ChartStyles.CacheImage));
+			chartSurface.SetControlStyle(ControlStyles.OptimizedDoubleBuffer, doubleBuffer && !this.HasChartStyle(ChartStyles.CacheImage));
 			frame.SendBarEvent(BarEvent.SetDoubleBuffer, doubleBuffer);
 			this.UpdateDoubleBufferStyle();
 		}
@@ -536,7 +536,7 @@ namespace DravoTec.WinForms
 		}
 		private Rectangle GetDrawClientRectangle()
 		{
-			return this.chartLayout.ClientRectangle;
+			return this.chartSurface.ClientRectangle;
 		}
 
 		internal string GetInfoString(string text, HitType hitType, int series, int point, GetInfoStringFlag infoFlags)
@@ -555,7 +555,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return this.chartLayout;
+				return this.chartSurface;
 			}
 		}
 		internal System.Windows.Forms.MessageBoxOptions GetMessageBoxOptions()
