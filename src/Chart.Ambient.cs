@@ -111,18 +111,18 @@ namespace DravoTec.WinForms
 
 		bool IAmbient.IsSeriesVisible(int seriesIndex)
 		{
-			return this.GetSeriesAttributes2(seriesIndex).Visible;
+			return this.GetSeriesAttributes(seriesIndex).Visible;
 		}
 
 		bool IAmbient.IsSeriesStacked(int seriesIndex)
 		{
-			SeriesAttributes series = this.GetSeriesAttributes2(seriesIndex);
+			SeriesAttributes series = this.GetSeriesAttributes(seriesIndex);
 			return series.Stacked && (series.TypeProp & GalleryProp.Stacked) != 0;
 		}
 
 		void IAmbient.GetSeriesAxes(int seriesIndex, out AxisX axisX, out AxisY axisY)
 		{
-			SeriesAttributes series = this.GetSeriesAttributes2(seriesIndex);
+			SeriesAttributes series = this.GetSeriesAttributes(seriesIndex);
 			axisX = series.AxisX ?? this.AxisX;
 			axisY = series.AxisY ?? this.AxisY;
 		}

@@ -455,7 +455,7 @@ namespace DravoTec.WinForms
 			{
 				if (((IAmbient)this).IsSeriesVisible(i))
 				{
-					Pane pane = (this.GetSeriesAttributes2(i).AxisY ?? this.AxisY).Pane;
+					Pane pane = (this.GetSeriesAttributes(i).AxisY ?? this.AxisY).Pane;
 					paneSeries[(pane != null) ? pane.Index : 0]++;
 				}
 			}
@@ -474,7 +474,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Gets the attributes of a series: its own ones or, when it has none, those shared by all series.
 		/// </summary>
-		internal SeriesAttributes GetSeriesAttributes2(int series)
+		internal SeriesAttributes GetSeriesAttributes(int series)
 		{
 			if (this.seriesAttributes != null)
 			{
@@ -483,16 +483,6 @@ namespace DravoTec.WinForms
 					return attributes;
 			}
 			return this.globalAttributes.GetSeriesAttributes(series);
-		}
-
-		internal SeriesAttributes GetSeriesAttributes(int series)
-		{
-			return this.GetSeriesAttributes2(series);
-		}
-
-		internal string FormatInfoString(string format, HitType hitType, int series, int point, GetInfoStringFlag infoFlags)
-		{
-			return this.GetInfoString(format, hitType, series, point, infoFlags);
 		}
 
 		/// <summary>
@@ -517,7 +507,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		internal void GetSeriesRange(int series, out int firstSeries, out int count)
 		{
-			SeriesAttributes attributes = this.GetSeriesAttributes2(series);
+			SeriesAttributes attributes = this.GetSeriesAttributes(series);
 			object required = attributes.GalleryType == null ? null :
 				attributes.GalleryType.GetAttr((int)attributes.Gallery, GalleryAttribute.NumSeriesPaint, null, null);
 			count = required != null ? (int)required : attributes.RequiredSeries;
@@ -526,7 +516,7 @@ namespace DravoTec.WinForms
 			if (this.globalAttributes.HasMultiFlag(MultiFlag.Gallery))
 			{
 				firstSeries = series;
-				while (firstSeries > 0 && this.GetSeriesAttributes2(firstSeries - 1).Gallery == attributes.Gallery && series - firstSeries + 1 < count)
+				while (firstSeries > 0 && this.GetSeriesAttributes(firstSeries - 1).Gallery == attributes.Gallery && series - firstSeries + 1 < count)
 					firstSeries--;
 			}
 			else

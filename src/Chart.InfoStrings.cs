@@ -30,7 +30,7 @@ namespace DravoTec.WinForms
 
 			IData data = activeDataValues;
 
-			SeriesAttributes sa = GetSeriesAttributes2(series);
+			SeriesAttributes sa = GetSeriesAttributes(series);
 			Axis ax = sa.AxisX;
 			Axis ay = sa.AxisY;
 			Gallery gal = sa.Gallery;
@@ -134,7 +134,7 @@ namespace DravoTec.WinForms
 							if (multiGallery)
 							{
 								firstSeries = series;
-								while (firstSeries > 0 && GetSeriesAttributes2(firstSeries - 1).Gallery == gal)
+								while (firstSeries > 0 && GetSeriesAttributes(firstSeries - 1).Gallery == gal)
 									firstSeries--;
 							}
 							else

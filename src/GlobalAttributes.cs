@@ -516,7 +516,7 @@ namespace DravoTec.WinForms
 				int i = 1;
 
 				while (i < oldNumSeries && i <= seriesIndex &&
-					this.chart.GetSeriesAttributes2( seriesIndex - i ).Gallery == oldGallery)
+					this.chart.GetSeriesAttributes( seriesIndex - i ).Gallery == oldGallery)
 				{
 					first--;
 					i++;
@@ -531,17 +531,17 @@ namespace DravoTec.WinForms
 				{
 					for (int j = 0; j < numSeries; j++)
 					{
-						if (this.chart.GetSeriesAttributes2( first + j ).Gallery != oldGallery)
+						if (this.chart.GetSeriesAttributes( first + j ).Gallery != oldGallery)
 							return false;
 					}
 				}
 
 				int current = first;
 				for (i = 0; i < numSeries; i++)
-					this.chart.GetSeriesAttributes2( current++ ).ApplyGallery( gallery, numericGallery, attributes, extension );
+					this.chart.GetSeriesAttributes( current++ ).ApplyGallery( gallery, numericGallery, attributes, extension );
 
 				for (; i < oldNumSeries; i++)
-					this.chart.GetSeriesAttributes2( current++ ).ApplyGallery( Gallery.Lines, 1, null, null );
+					this.chart.GetSeriesAttributes( current++ ).ApplyGallery( Gallery.Lines, 1, null, null );
 			}
 			else if (seriesIndex != -1)
 				series.ApplyGallery( gallery, numericGallery, attributes, extension );

@@ -40,7 +40,7 @@ namespace DravoTec.WinForms
 
         public override int GetReqSeries(int series)
         {
-            return m_paintedChart.GetSeriesAttributes2(series).RequiredSeries;
+            return m_paintedChart.GetSeriesAttributes(series).RequiredSeries;
         }
 
         public void DrawCenteredText(Font font, string text)
@@ -200,7 +200,7 @@ namespace DravoTec.WinForms
             int i = 0;
             while (i < series)
             {
-                if (m_paintedChart.GetSeriesAttributes2(i).Visible)
+                if (m_paintedChart.GetSeriesAttributes(i).Visible)
                 {
                     string text = labelCollection[i];
                     if (connected)

@@ -111,7 +111,7 @@ namespace DravoTec.WinForms {
 
       if (m_attributesThis.pointLabels.format != null)
       {
-        point_String = m_paintedChart.FormatInfoString(m_attributesThis.pointLabels.format, 
+        point_String = m_paintedChart.GetInfoString(m_attributesThis.pointLabels.format, 
 			HitType.PointLabel, m_currentSeries, m_currentPoint,
                         Internal.GetInfoStringFlag.Point);
       }

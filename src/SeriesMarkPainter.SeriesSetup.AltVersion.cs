@@ -215,7 +215,7 @@ namespace DravoTec.WinForms
 		string BuildLabelText(PercLabelInfo labelInfo,double value,int pointIndex)
 		{
 			if (m_attributesThis.pointLabels.format != null)
-				return m_paintedChart.FormatInfoString(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.Default);
+				return m_paintedChart.GetInfoString(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.Default);
 			StringBuilder m_pSb=labelInfo.m_sb;
 			m_pSb.Length=0;
 			if(pointIndex>=0 && !IsLegendBoxVisible())

@@ -255,7 +255,7 @@ namespace DravoTec.WinForms {
 			StringBuilder stringBuilder;
 
 			if(m_attributesThis.pointLabels.format != null)
-				return m_ownerChart.FormatInfoString(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.None);
+				return m_ownerChart.GetInfoString(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.None);
 
 			stringBuilder = cl.m_sb;  
 			stringBuilder.Length = 0;
