@@ -196,6 +196,17 @@ namespace DravoTec.WinForms.Tests
 				chart.Refresh();
 				Application.DoEvents();
 				Assert.InRange(invalidated, 1, 50);
+
+				// a text that is no number, mapped as a value, stops the reading; once mended the table is read again
+				var texts = new DataTable();
+				texts.Columns.Add("Month", typeof(string));
+				texts.Columns.Add("Sales", typeof(string));
+				texts.Rows.Add("Jan", "n/a");
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Month", FieldUsage.Label));
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Sales", FieldUsage.Value));
+				Assert.Throws<FormatException>(() => chart.DataSource = texts);
+				texts.Rows[0]["Sales"] = "5";
+				Assert.Equal(5, chart.Data[0, 0]);
 			}
 		}
 

@@ -215,10 +215,15 @@ namespace DravoTec.WinForms.Tests
 				var mine = new Command(1000);
 				chart.Commands.Add(mine);
 				mine.Text = "Mark";
+				mine.Checked = true;
+				Assert.True(mine.Checked);
 				toolBar.Insert(0, new ToolBarItem(1000));
 				Application.DoEvents();
 				ClickCommand(chart, toolBar, (CommandId)1000);
 				Assert.Equal(new[] { (int)CommandId.Show3D, (int)CommandId.Show3D, 1000 }, commands);
+				// a bound item moved to the menu bar keeps its command
+				chart.MenuBar.Insert(0, toolBar[0]);
+				Assert.Equal(1000, chart.MenuBar[0].CommandId);
 			}
 		}
 
