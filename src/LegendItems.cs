@@ -192,9 +192,9 @@ namespace DravoTec.WinForms
 		/// </summary>
 		/// <param name="items">Copy destination, cannot be null.</param>
 		/// <param name="index">Zero-based index in items values are copied to. Must be greater than or equal to zero.</param>
-		public void CopyTo(PointAttributes[] items, int index)
+		public void CopyTo(LegendItemAttributes[] items, int index)
 		{
-			itemAttributes.CopyTo(items, index);
+			itemAttributes.Values.CopyTo(items, index);
 		}
 
 		/// <summary>

@@ -62,7 +62,7 @@ namespace DravoTec.WinForms.Tests
 		}
 
 		// the legend docks beside the plot with a swatch per series and its custom items, lies across it at the
-		// bottom, keeps a width given by hand and fits its items again on SizeToFit
+		// bottom, keeps a width given by hand and fits its items again on SizeToFit; attributes set on an item copy out
 		[Fact]
 		public void LegendListsTheSeriesBesideThePlotAndFitsItsItems()
 		{
@@ -94,6 +94,11 @@ namespace DravoTec.WinForms.Tests
 				host.Picture().Dispose();
 				Rectangle across = PlotPixels.Bar(chart);
 				Assert.True(across.Width > across.Height && across.Top >= PlotPixels.Plot(chart).Bottom);
+				var hidden = new LegendItemAttributes { Visible = false };
+				chart.LegendBox.ItemAttributes[chart.Series, 1] = hidden;
+				var copied = new LegendItemAttributes[1];
+				chart.LegendBox.ItemAttributes.CopyTo(copied, 0);
+				Assert.Same(hidden, copied[0]);
 			}
 		}
 
