@@ -16,6 +16,7 @@ namespace DravoTec.WinForms
 		private LineCap endCap;
 
 		public Line() {
+			this.width = 1;
 		}
 		public Line( Internal.ElementColor elementColor )
 			: this( null, elementColor ) {

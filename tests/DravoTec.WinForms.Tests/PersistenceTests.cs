@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -189,7 +190,8 @@ namespace DravoTec.WinForms.Tests
 			}
 		}
 
-		// Save and load: the chart's collections come back with their items, each pane with its own Y axis
+		// Save and load: the chart's collections come back with their items, each pane with its own Y axis, and the
+		// real-time loop marker with its style
 		[Fact]
 		public void ChartCollectionsComeBackWithTheirItems()
 		{
@@ -204,6 +206,7 @@ namespace DravoTec.WinForms.Tests
 				saved.AxesX.Add(new AxisX { LogBase = 10 });
 				saved.ConditionalAttributes.Add(new ConditionalAttributes(5.5, 8, Color.Green));
 				saved.Series[0].Text = "Sales";
+				saved.RealTime.LoopMarker.Style = DashStyle.Dot;
 				foreach (FileFormat format in new[] { FileFormat.Binary, FileFormat.Xml })
 					using (var other = new ChartForm())
 					{
@@ -218,6 +221,7 @@ namespace DravoTec.WinForms.Tests
 						Assert.Equal(Color.Green.ToArgb(), chart.ConditionalAttributes[0].Color.ToArgb());
 						Assert.Equal(5.5, chart.ConditionalAttributes[0].Condition.From);
 						Assert.Equal("Sales", chart.Series[0].Text);
+						Assert.Equal(new object[] { DashStyle.Dot, 1 }, new object[] { chart.RealTime.LoopMarker.Style, chart.RealTime.LoopMarker.Width });
 					}
 			}
 		}
