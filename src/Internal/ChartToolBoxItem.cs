@@ -65,7 +65,7 @@ namespace DravoTec.WinForms.Internal {
 					typeResolutionService.ReferenceAssembly(asmBase);
 					typeResolutionService.ReferenceAssembly(asmOut);
 					typeResolutionService.ReferenceAssembly(asmAdorn);
-					Type xmlModifier = Type.GetType ("ExtensionManager");				
+					Type xmlModifier = DesignerHelper.LoadDesignerType("ExtensionManager");				
 					baseComps = (IComponent[])xmlModifier.InvokeMember("Launch", BindingFlags.InvokeMethod, null, null, new object[]{typeResolutionService, host.Container, typeof(DravoTec.WinForms.Chart), true});
 				} catch (COMException) {
 					return base.CreateComponentsCore(host);
