@@ -395,7 +395,7 @@ DEV_STUDIO_PROMPT = [
     c("lbMsg4", 12, 78, 336, 20, "about licensing it for deployment."),
     c("rbShowChart", 24, 110, 300, 20, "Show the chart"),
     c("rbMoreInfo", 24, 134, 300, 20, "Get more information"),
-    c("", 142, 176, 75, 24, "OK"),
+    c("btOK", 142, 176, 75, 24, "OK"),
 ]
 
 

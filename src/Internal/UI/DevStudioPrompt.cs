@@ -37,7 +37,7 @@ namespace DravoTec.WinForms.Internal.UI
                 Controls.Add(SettingsDialog.CreateLabel(resHelper, string.Format(System.Globalization.CultureInfo.InvariantCulture, "lbMsg{0}", i)));
             rbShowChart = SettingsDialog.CreateRadioButton(resHelper, "rbShowChart");
             rbMoreInfo = SettingsDialog.CreateRadioButton(resHelper, "rbMoreInfo");
-            btOK = SettingsDialog.CreateButton(resHelper, "");
+            btOK = SettingsDialog.CreateButton(resHelper, "btOK");
             btOK.Enabled = false;
             EventHandler checkedHandler = new System.EventHandler(CheckedHandler);
             rbShowChart.Click += checkedHandler;
