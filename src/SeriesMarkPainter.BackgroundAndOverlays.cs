@@ -353,7 +353,6 @@ namespace DravoTec.WinForms
                     bounds.Height += depthOffset;
                 }
             }
-            endColor = m_attributesThis.alternateColor;
             return new LinearGradientBrush(bounds, startColor, endColor, m_scaleInfo.m_bHorizontal ? LinearGradientMode.Horizontal : LinearGradientMode.Vertical);
         }
 

@@ -257,7 +257,6 @@ namespace DravoTec.WinForms
                     rect.Height += num6;
                 }
             }
-            backColor = m_attributesThis.alternateColor;
             return new LinearGradientBrush(rect, foreColor, backColor, m_scaleInfo.m_bHorizontal ? LinearGradientMode.Horizontal : LinearGradientMode.Vertical);
         }
         public IUIObject HitTest(int x, int y, out HitType hit)
