@@ -232,13 +232,13 @@ namespace DravoTec.WinForms
 		[SpecialName]
 		public override Color LineColor()
 		{
-			return IsStyle( ChartStyles.Monochrome ) ? Color.White : GetElementColor(ElementColor.DataPanelBackground);
+			return IsStyle( ChartStyles.Monochrome ) ? Color.White : GetElementColor(ElementColor.DataPanelBorder);
 		}
 
 		[SpecialName]
 		public override Color FillColor()
 		{
-			return IsStyle( ChartStyles.Monochrome ) ? Color.White : GetElementColor(ElementColor.DataPanelBorder);
+			return IsStyle( ChartStyles.Monochrome ) ? Color.White : GetElementColor(ElementColor.DataPanelBackground);
 		}
 	}
 }
